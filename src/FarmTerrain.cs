@@ -1,0 +1,357 @@
+using System.Collections;
+using System.Collections.Generic;
+using Melvator;
+using Melvator.Data;
+using Melvator.Farm;
+using Melvator.Struct;
+using Melvator.Types;
+using Melvator.Util;
+using service.protocol.signed.constant;
+using UnityEngine;
+
+public class FarmTerrain
+{
+  public TileMgr Tiles;
+  public Dictionary<string, Facility> Facilities;
+
+  public FarmTerrain(int sizeX, int sizeY)
+  {
+    this.Tiles = new TileMgr(sizeX, sizeY);
+    this.Facilities = new Dictionary<string, Facility>();
+  }
+
+  public void Init()
+  {
+    if (!Version.IsDevelopmentBuild(Version.DeployTarget))
+      return;
+    Farm.Instance.StartCoroutine(this.TerrainSyncTest());
+  }
+
+  public void AddFacility(string key, Facility facility, int col, int row)
+  {
+    if (this.Tiles == null || string.IsNullOrEmpty(key))
+      return;
+    this.Facilities[key] = facility;
+    this.Tiles.SetFacilityTile(col, row, facility);
+    facility.SetColRow(col, row);
+  }
+
+  public void RemoveFacility(string key, int col, int row)
+  {
+    if (this.Tiles == null)
+      return;
+    Facility facility;
+    if (!this.Facilities.TryGetValue(key, out facility))
+      return;
+    this.Facilities.Remove(key);
+    if ((Object) facility == (Object) null)
+      return;
+    if (facility.Data.Type == FacilityType.Melvator || facility.Data.Type == FacilityType.Livestock)
+    {
+      facility.Model.SetColRow(-1, -1, false);
+    }
+    else
+    {
+      if (!this.Tiles.IsValidTile(col, row) || !this.Tiles[col, row].IsInExist(facility))
+        this.Tiles.ClearFacilityTile(key);
+      else
+        this.Tiles.ClearFacilityTile(col, row, facility);
+      facility.Model.SetColRow(-1, -1, false);
+    }
+  }
+
+  public void MoveFacilities(List<FacilityLandInfo> landInfos, List<Facility> facilities)
+  {
+    if (landInfos == null || facilities == null || landInfos.Count != facilities.Count)
+      return;
+    for (int index = 0; index < landInfos.Count; ++index)
+      this.Tiles.ClearFacilityTile(landInfos[index].PrevCol, landInfos[index].PrevRow, facilities[index]);
+    for (int index = 0; index < landInfos.Count; ++index)
+      this.Tiles.SetFacilityTile(facilities[index].Col, facilities[index].Row, facilities[index]);
+  }
+
+  public void Clear()
+  {
+    this.Facilities.Clear();
+    this.Tiles.Clear();
+  }
+
+  public IEnumerator TerrainSyncTest()
+  {
+    if (!Version.IsDevelopmentBuild(Version.DeployTarget))
+      yield break;
+    List<FarmTerrain.FacilityLogInfo> WrongSize = new List<FarmTerrain.FacilityLogInfo>();
+    List<FarmTerrain.FacilityLogInfo> WrongPos = new List<FarmTerrain.FacilityLogInfo>();
+    List<FarmTerrain.FacilityLogInfo> WrongAlloc = new List<FarmTerrain.FacilityLogInfo>();
+    List<FarmTerrain.FacilityLogInfo> DoubleLandFacility = new List<FarmTerrain.FacilityLogInfo>();
+    FarmTerrain.FacilityLogInfo facilityLogInfo;
+    FarmTerrain.FacilityLogInfo wrongPos;
+    FarmTerrain.FacilityLogInfo facilityLogInfo1;
+    while (true)
+    {
+      if (StaticObjects.Instance.TerrainSyncTest)
+      {
+        DoubleLandFacility.Clear();
+        WrongAlloc.Clear();
+        WrongPos.Clear();
+        WrongSize.Clear();
+        foreach (KeyValuePair<string, Facility> current in this.Facilities)
+        {
+          if (current.Value.Col != 0 || current.Value.Row != 0)
+          {
+            FacilityType type;
+            if (current.Value.Data.Type != FacilityType.Melvator)
+            {
+              type = current.Value.Data.Type;
+              if (type != FacilityType.Livestock)
+              {
+                bool isFloorDeco = current.Value.Data.DecoType == DecoType.Floor;
+                if (this.Tiles[current.Value.Col, current.Value.Row] == null || (Object) this.Tiles[current.Value.Col, current.Value.Row].GetBuilding(isFloorDeco) == (Object) null)
+                {
+                  WrongAlloc.Add(new FarmTerrain.FacilityLogInfo()
+                  {
+                    id = current.Value.Data.Id,
+                    col = current.Value.Col,
+                    row = current.Value.Row
+                  });
+                }
+                else if (!this.Tiles[current.Value.Col, current.Value.Row].GetBuilding(isFloorDeco).Equals((object) current.Value))
+                {
+                  wrongPos = new FarmTerrain.FacilityLogInfo();
+                  wrongPos.id = current.Value.Data.Id;
+                  wrongPos.col = current.Value.Col;
+                  wrongPos.row = current.Value.Row;
+                  WrongPos.Add(wrongPos);
+                }
+                else
+                {
+                  for (int col = current.Value.Col; col < current.Value.Col + current.Value.ColSize; ++col)
+                  {
+                    for (int row = current.Value.Row; row < current.Value.Row + current.Value.RowSize; ++row)
+                    {
+                      if ((Object) this.Tiles[col, row].GetBuilding(isFloorDeco) == (Object) null)
+                      {
+                        facilityLogInfo = new FarmTerrain.FacilityLogInfo();
+                        facilityLogInfo.id = current.Value.Data.Id;
+                        facilityLogInfo.col = current.Value.Col;
+                        facilityLogInfo.row = current.Value.Row;
+                        WrongSize.Add(facilityLogInfo);
+                      }
+                      else if (this.Tiles[col, row].GetBuilding(isFloorDeco).Col != 0 || this.Tiles[col, row].GetBuilding(isFloorDeco).Row != 0)
+                      {
+                        if (!this.Tiles[col, row].GetBuilding(isFloorDeco).Equals((object) current.Value))
+                        {
+                          wrongPos = new FarmTerrain.FacilityLogInfo();
+                          wrongPos.id = current.Value.Data.Id;
+                          wrongPos.col = current.Value.Col;
+                          wrongPos.row = current.Value.Row;
+                          WrongSize.Add(wrongPos);
+                        }
+                      }
+                    }
+                  }
+                  for (int index1 = 0; index1 < this.Tiles.Tiles.GetLength(0); ++index1)
+                  {
+                    for (int index2 = 0; index2 < this.Tiles.Tiles.GetLength(1); ++index2)
+                    {
+                      if ((index1 != current.Value.Col || index2 != current.Value.Row) && this.Tiles[index1, index2] != null && !((Object) this.Tiles[index1, index2].GetBuilding(isFloorDeco) == (Object) null) && this.Tiles[index1, index2].GetBuilding(isFloorDeco).Equals((object) current.Value) && (index1 > current.Value.Col + current.Value.ColSize || index1 < current.Value.Col || index2 > current.Value.Row + current.Value.RowSize || index2 < current.Value.Row))
+                      {
+                        facilityLogInfo1 = new FarmTerrain.FacilityLogInfo();
+                        facilityLogInfo1.id = current.Value.Data.Id;
+                        facilityLogInfo1.col = current.Value.Col;
+                        facilityLogInfo1.row = current.Value.Row;
+                        DoubleLandFacility.Add(facilityLogInfo1);
+                      }
+                    }
+                  }
+                }
+              }
+            }
+          }
+        }
+        foreach (FarmTerrain.FacilityLogInfo logInfo in WrongSize)
+          Debug.LogError((object) string.Format("[ [Facility_Standard]  fail Facility Sync__WrongSize] Col: {0} Row: {1} ObjectId: {2}", (object) logInfo.col, (object) logInfo.row, (object) logInfo.id));
+        foreach (FarmTerrain.FacilityLogInfo logInfo in WrongPos)
+          Debug.LogError((object) string.Format("[ [Facility_Standard] fail Facility Sync__WrongPos]  Col: {0} Row: {1} ObjectId: {2}", (object) logInfo.col, (object) logInfo.row, (object) logInfo.id));
+        foreach (FarmTerrain.FacilityLogInfo logInfo in WrongAlloc)
+          Debug.LogError((object) string.Format("[ [Facility_Standard] fail Facility Sync__WrongAlloc]  Col: {0} Row: {1} ObjectId: {2}", (object) logInfo.col, (object) logInfo.row, (object) logInfo.id));
+        DoubleLandFacility.Clear();
+        WrongAlloc.Clear();
+        WrongPos.Clear();
+        WrongSize.Clear();
+        yield return (object) new WaitForSeconds(1.5f);
+        for (int index1 = 0; index1 < this.Tiles.Tiles.GetLength(0); ++index1)
+        {
+          for (int index2 = 0; index2 < this.Tiles.Tiles.GetLength(1); ++index2)
+          {
+            if (this.Tiles[index1, index2] != null && !((Object) this.Tiles[index1, index2].Facility == (Object) null) && (!((Object) this.Tiles[index1, index2].Facility != (Object) null) || this.Tiles[index1, index2].Facility.Data.Type != FacilityType.Melvator && (!((Object) this.Tiles[index1, index2].Facility != (Object) null) || this.Tiles[index1, index2].Facility.Data.Type != FacilityType.Livestock)))
+            {
+              if (index1 != this.Tiles[index1, index2].gridX || index2 != this.Tiles[index1, index2].gridY)
+              {
+                wrongPos = new FarmTerrain.FacilityLogInfo();
+                wrongPos.id = this.Tiles[index1, index2].Facility.Data.Id;
+                wrongPos.col = this.Tiles[index1, index2].gridX;
+                wrongPos.row = this.Tiles[index1, index2].gridY;
+                WrongPos.Add(wrongPos);
+              }
+              bool flag = false;
+              foreach (KeyValuePair<string, Facility> current in this.Facilities)
+              {
+                if ((Object) current.Value == (Object) this.Tiles[index1, index2].Facility)
+                {
+                  if (flag)
+                  {
+                    if (index1 > current.Value.Col + current.Value.ColSize || index1 < current.Value.Col || index2 > current.Value.Row + current.Value.RowSize || index2 < current.Value.Row)
+                    {
+                      facilityLogInfo1 = new FarmTerrain.FacilityLogInfo();
+                      facilityLogInfo1.id = this.Tiles[index1, index2].Facility.Data.Id;
+                      facilityLogInfo1.col = index1;
+                      facilityLogInfo1.row = index2;
+                      DoubleLandFacility.Add(facilityLogInfo1);
+                    }
+                  }
+                  else
+                  {
+                    flag = true;
+                    for (int index3 = this.Tiles[index1, index2].Facility.Col; index3 < this.Tiles[index1, index2].Facility.Col + this.Tiles[index1, index2].Facility.ColSize; ++index3)
+                    {
+                      for (int index4 = this.Tiles[index1, index2].Facility.Row; index4 < this.Tiles[index1, index2].Facility.Row + this.Tiles[index1, index2].Facility.RowSize; ++index4)
+                      {
+                        if (this.Tiles[index3, index4] == null || (Object) this.Tiles[index3, index4].Facility == (Object) null)
+                        {
+                          facilityLogInfo = new FarmTerrain.FacilityLogInfo();
+                          facilityLogInfo.id = current.Value.Data.Id;
+                          facilityLogInfo.col = current.Value.Col;
+                          facilityLogInfo.row = current.Value.Row;
+                          WrongSize.Add(facilityLogInfo);
+                        }
+                        else if (this.Tiles[index3, index4].Facility.Col != 0 || this.Tiles[index3, index4].Facility.Row != 0)
+                        {
+                          if (!this.Tiles[index3, index4].Facility.Equals((object) current.Value))
+                          {
+                            wrongPos = new FarmTerrain.FacilityLogInfo();
+                            wrongPos.id = current.Value.Data.Id;
+                            wrongPos.col = current.Value.Col;
+                            wrongPos.row = current.Value.Row;
+                            WrongSize.Add(wrongPos);
+                          }
+                        }
+                      }
+                    }
+                  }
+                }
+              }
+              if (!flag)
+              {
+                facilityLogInfo1 = new FarmTerrain.FacilityLogInfo();
+                facilityLogInfo1.id = this.Tiles[index1, index2].Facility.Data.Id;
+                facilityLogInfo1.col = index1;
+                facilityLogInfo1.row = index2;
+                WrongAlloc.Add(facilityLogInfo1);
+              }
+            }
+          }
+        }
+        foreach (FarmTerrain.FacilityLogInfo logInfo in WrongSize)
+          Debug.LogError((object) string.Format("[ [Tile_Standard]  fail Facility Sync__WrongSize] Col: {0} Row: {1} ObjectId: {2}", (object) logInfo.col, (object) logInfo.row, (object) logInfo.id));
+        foreach (FarmTerrain.FacilityLogInfo logInfo in WrongPos)
+          Debug.LogError((object) string.Format("[ [Tile_Standard] fail Facility Sync__WrongPos] Col: {0} Row: {1} ObjectId: {2}", (object) logInfo.col, (object) logInfo.row, (object) logInfo.id));
+        foreach (FarmTerrain.FacilityLogInfo logInfo in WrongAlloc)
+          Debug.LogError((object) string.Format("[ [Tile_Standard] fail Facility Sync__WrongAlloc] Col: {0} Row: {1} ObjectId: {2}", (object) logInfo.col, (object) logInfo.row, (object) logInfo.id));
+        yield return (object) new WaitForSeconds(1.5f);
+        DoubleLandFacility.Clear();
+        WrongAlloc.Clear();
+        WrongPos.Clear();
+        WrongSize.Clear();
+        for (int index1 = 0; index1 < this.Tiles.Tiles.GetLength(0); ++index1)
+        {
+          for (int index2 = 0; index2 < this.Tiles.Tiles.GetLength(1); ++index2)
+          {
+            if (this.Tiles[index1, index2] != null && !((Object) this.Tiles[index1, index2].Floor == (Object) null) && (!((Object) this.Tiles[index1, index2].Floor != (Object) null) || this.Tiles[index1, index2].Floor.Data.Type != FacilityType.Melvator && (!((Object) this.Tiles[index1, index2].Floor != (Object) null) || this.Tiles[index1, index2].Floor.Data.Type != FacilityType.Livestock)))
+            {
+              if (index1 != this.Tiles[index1, index2].gridX || index2 != this.Tiles[index1, index2].gridY)
+              {
+                wrongPos = new FarmTerrain.FacilityLogInfo();
+                wrongPos.id = this.Tiles[index1, index2].Floor.Data.Id;
+                wrongPos.col = this.Tiles[index1, index2].gridX;
+                wrongPos.row = this.Tiles[index1, index2].gridY;
+                WrongPos.Add(wrongPos);
+              }
+              bool flag = false;
+              foreach (KeyValuePair<string, Facility> current in this.Facilities)
+              {
+                if ((Object) current.Value == (Object) this.Tiles[index1, index2].Floor)
+                {
+                  if (flag)
+                  {
+                    if (index1 > current.Value.Col + current.Value.ColSize || index1 < current.Value.Col || index2 > current.Value.Row + current.Value.RowSize || index2 < current.Value.Row)
+                    {
+                      facilityLogInfo1 = new FarmTerrain.FacilityLogInfo();
+                      facilityLogInfo1.id = this.Tiles[index1, index2].Floor.Data.Id;
+                      facilityLogInfo1.col = index1;
+                      facilityLogInfo1.row = index2;
+                      DoubleLandFacility.Add(facilityLogInfo1);
+                    }
+                  }
+                  else
+                  {
+                    flag = true;
+                    for (int index3 = this.Tiles[index1, index2].Floor.Col; index3 < this.Tiles[index1, index2].Floor.Col + this.Tiles[index1, index2].Floor.ColSize; ++index3)
+                    {
+                      for (int index4 = this.Tiles[index1, index2].Floor.Row; index4 < this.Tiles[index1, index2].Floor.Row + this.Tiles[index1, index2].Floor.RowSize; ++index4)
+                      {
+                        if (this.Tiles[index3, index4] == null || (Object) this.Tiles[index3, index4].Floor == (Object) null)
+                        {
+                          facilityLogInfo = new FarmTerrain.FacilityLogInfo();
+                          facilityLogInfo.id = current.Value.Data.Id;
+                          facilityLogInfo.col = current.Value.Col;
+                          facilityLogInfo.row = current.Value.Row;
+                          WrongSize.Add(facilityLogInfo);
+                        }
+                        else if (this.Tiles[index3, index4].Floor.Col != 0 || this.Tiles[index3, index4].Floor.Row != 0)
+                        {
+                          if (!this.Tiles[index3, index4].Floor.Equals((object) current.Value))
+                          {
+                            wrongPos = new FarmTerrain.FacilityLogInfo();
+                            wrongPos.id = current.Value.Data.Id;
+                            wrongPos.col = current.Value.Col;
+                            wrongPos.row = current.Value.Row;
+                            WrongSize.Add(wrongPos);
+                          }
+                        }
+                      }
+                    }
+                  }
+                }
+              }
+              if (!flag)
+              {
+                facilityLogInfo1 = new FarmTerrain.FacilityLogInfo();
+                facilityLogInfo1.id = this.Tiles[index1, index2].Floor.Data.Id;
+                facilityLogInfo1.col = index1;
+                facilityLogInfo1.row = index2;
+                WrongAlloc.Add(facilityLogInfo1);
+              }
+            }
+          }
+        }
+        foreach (FarmTerrain.FacilityLogInfo logInfo in WrongSize)
+          Debug.LogError((object) string.Format("[ [Tile_Standard]  fail Floor Sync__WrongSize] Col: {0} Row: {1} ObjectId: {2}", (object) logInfo.col, (object) logInfo.row, (object) logInfo.id));
+        foreach (FarmTerrain.FacilityLogInfo logInfo in WrongPos)
+          Debug.LogError((object) string.Format("[ [Tile_Standard] fail Floor Sync__WrongPos] Col: {0} Row: {1} ObjectId: {2}", (object) logInfo.col, (object) logInfo.row, (object) logInfo.id));
+        foreach (FarmTerrain.FacilityLogInfo logInfo in WrongAlloc)
+          Debug.LogError((object) string.Format("[ [Tile_Standard] fail Floor Sync__WrongAlloc] Col: {0} Row: {1} ObjectId: {2}", (object) logInfo.col, (object) logInfo.row, (object) logInfo.id));
+        yield return (object) new WaitForSeconds(4f);
+      }
+      else
+        yield return (object) null;
+    }
+  }
+
+  public struct FacilityLogInfo
+  {
+    public int col;
+    public int row;
+    public string id;
+  }
+}

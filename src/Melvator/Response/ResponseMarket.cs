@@ -1,0 +1,11 @@
+using Melvator.Model;
+
+namespace Melvator.Response
+{
+	public class ResponseMarket : ResponseBase
+	{
+		public ResponseMarket() { }
+
+		public MarketModel MarketSlot { get; set; }
+	}
+}

@@ -1,0 +1,7 @@
+namespace Melvator.Response {
+    public class ResponseObjectId : ResponseBase {
+        public ResponseObjectId() {
+        }
+        public string objectId { get; set; }
+    }
+}

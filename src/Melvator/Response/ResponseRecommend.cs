@@ -1,0 +1,11 @@
+using Melvator.Model;
+
+namespace Melvator.Response
+{
+    public class ResponseRecommend : ResponseBase
+    {
+        public ResponseRecommend() { }
+        
+        public RecommendModel Recommend { get; set; }
+    }
+}

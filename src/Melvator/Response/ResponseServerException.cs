@@ -1,0 +1,8 @@
+namespace Melvator.Response
+{
+    public class ResponseServerException : ResponseBase
+    {
+        public ResponseServerException(){}
+        public string Message { get; set; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace Melvator.Types {
+	public enum FactoryTrackType {
+		First = 0,
+		Second = 1
+	}
+}

@@ -1,0 +1,10 @@
+namespace Melvator.Types {
+	public enum ObjectType {
+		Facility = 0,
+		Item = 1,
+		Cash = 2,
+		Currency = 3,
+		Exp = 4,
+		Various = 5,	// 복합
+	}
+}

@@ -1,0 +1,10 @@
+namespace Melvator.Types {
+	public enum PushNotificationTypes {
+		CUSTOM = 0,
+
+		FOLLOW,
+		HELPTREE,
+		HELPADV,
+		HELPNPCQUEST,
+	}
+}

@@ -1,0 +1,5 @@
+using Melvator.Types;
+
+namespace Melvator.UI.FloatingUI {
+	public delegate void UICallback();
+}

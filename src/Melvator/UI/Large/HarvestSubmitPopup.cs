@@ -1,0 +1,3 @@
+namespace Melvator.UI.Large {
+	public delegate void HarvestSubmitSelectDelegate(string itemId, int count);
+}

@@ -1,0 +1,10 @@
+/*
+ * Declares an empty component with no fields or methods.
+ */
+using UnityEngine;
+
+namespace Melvator.UnityUtils
+{
+    public class DontChangeFont : MonoBehaviour
+    { }
+}
