@@ -324,7 +324,7 @@ namespace Melvator.Farm {
                     // Skips a closed event, and also skips one whose number differs from the
                     // player's current harvest record, so reminders are set only for the event the
                     // player is taking part in.
-                    if( HarvestInfo == null || HarvestInfo.State == EventStateType.Closed || Instance.CurrentHarvest == null || Instance.CurrentHarvest.EventNumber != HarvestInfo.Number ){ 
+                    if( HarvestInfo == null || HarvestInfo.State == Melvator.Struct.EventState.None || Instance.CurrentHarvest == null || Instance.CurrentHarvest.EventNumber != HarvestInfo.Number ){ 
                         return;
                     }
                     HarvestSettingData harvest = null;
@@ -338,7 +338,7 @@ namespace Melvator.Farm {
                 break;
 
                 case EventType.Cowork:
-                    if( EventCoworkInfo == null || EventCoworkInfo.State == EventStateType.Closed || Instance.CurrentCowork == null || Instance.CurrentCowork.EventNumber != EventCoworkInfo.Number ){ 
+                    if( EventCoworkInfo == null || EventCoworkInfo.State == Melvator.Struct.EventState.None || Instance.CurrentCowork == null || Instance.CurrentCowork.EventNumber != EventCoworkInfo.Number ){ 
                         return;
                     }                
                     CoworkSettingData cowork = null;

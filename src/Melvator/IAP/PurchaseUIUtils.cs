@@ -113,7 +113,7 @@ namespace Melvator.IAP
                 ui.Init(L.Get("GuestWarning.Title"), L.Get("GuestWarning.Text.1"), false);
         }
 
-        public static AlertUI ShowAlertUI(Melvator.Helper.SDKHelper.Error error)
+        public static AlertUI ShowAlertUI(Melvator.Helper.SDKHelper.SDKHelper.Error error)
         {
             // A user cancel gets its own message; every other code is shown inside the failure
             // text.
@@ -169,7 +169,7 @@ namespace Melvator.IAP
                     // until it ends.
                     mono.StartCoroutine(Purchase(product, successCallback, errorCallback));
                 },
-                (Melvator.Helper.SDKHelper.Error error) =>
+                (Melvator.Helper.SDKHelper.SDKHelper.Error error) =>
                 {
                     UnLockRefresh();
 

@@ -358,7 +358,7 @@ namespace Melvator.UI
             if (Version.DeployTarget == DeployTarget.PRODUCTION_GLOBAL_PUB || Version.DeployTarget == DeployTarget.QA_GLOBAL_PUB) {
                 host = "publisher-cdn-global";
             }
-            return string.Format("https://{0}.s3.amazonaws.com/{1}", host, key);
+            return string.Format("{0}/{1}", ObscuredPrefs.GetString("S3Url", string.Format("https://{0}.s3.amazonaws.com", host)), key);
         }
 
         IEnumerator PullAppInfo(System.Action<Dictionary<string, object>> callback)

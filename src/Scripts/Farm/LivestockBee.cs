@@ -53,9 +53,9 @@ namespace Melvator.Farm
 				long now = Timer.GetTimestamp();
 				int elapsed = (int)(now - this.Model.ProducingAt);
 				// Example: a ProductionTime of 600 with 450 seconds elapsed leaves 150, so the
-				// state is Progress; at 0 or below it is Complete.
+				// state is InProgress; at 0 or below it is Complete.
 				remainTime = item.ProductionTime - elapsed;
-				State = remainTime > 0 ? FacilityState.Progress : FacilityState.Complete;
+				State = remainTime > 0 ? FacilityState.InProgress : FacilityState.Complete;
 			} else {
 				StartCoroutine(CoroutineProducing);
 			}

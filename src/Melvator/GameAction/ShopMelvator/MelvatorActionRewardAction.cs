@@ -39,7 +39,7 @@ namespace Melvator.GameAction.ShopMelvator
             }
 
             MelvatorModel melvator = user.Qltons[this.ObjectId];
-            if (melvator.State == ActionState.None)
+            if (melvator.State == MelvatorState.Default)
             {
                 return ResultType.Invalid;
             }

@@ -27,6 +27,13 @@ namespace Melvator.Helper.SDKHelper
     {
         public string MyGuid;
 
+        // SDK 호출이 실패했을 때 넘어오는 오류
+        public class Error
+        {
+            public int code;
+            public string message;
+        }
+
         public abstract Struct.SDKType GetSdkType();
 
         /// <summary>

@@ -7,6 +7,7 @@
  * failed lookup all end there.
  */
 using Melvator.Data;
+using Melvator.Model;
 using Melvator.Farm;
 using Melvator.UI.Screen;
 using Melvator.Util;

@@ -14,6 +14,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using Melvator.Model;
+using Melvator.Data;
 using Melvator.Response;
 using Melvator.GameAction.NpcQuest;
 

@@ -1,0 +1,40 @@
+using UnityEngine;
+
+namespace Melvator.UI.FloatingUI
+{
+    /// <summary>
+    /// 농장 오브젝트 위에 뜨는 UI 들을 모아 둔다. 씬에 하나 있다.
+    /// </summary>
+    public class FloatingUI : MonoBehaviour
+    {
+        public static FloatingUI Instance { get; private set; }
+
+        public FloatingProgress progress;
+        public FloatingMenu menu;
+        public FloatingSlot slot;
+        public FloatingTooltip tooltip;
+        public FloatingBuilding building;
+        public FloatingEditMode EditMode;
+        public FloatingArrow arrow;
+        public FloatingDecoInfo DecoInfo;
+
+        private void Awake()
+        {
+            Instance = this;
+        }
+
+        /// <summary>
+        /// 떠 있는 UI 를 모두 닫는다. 편집 모드의 버튼은 건물을 내려놓으므로 건드리지 않는다.
+        /// </summary>
+        public void HideAll()
+        {
+            menu.Hide();
+            progress.Hide();
+            slot.Hide();
+            tooltip.Hide();
+            building.Hide();
+            arrow.Hide();
+            DecoInfo.Hide();
+        }
+    }
+}

@@ -1,0 +1,8 @@
+// Stand-in for Mobile Native's MNDialogResult: how a native dialog was answered.
+public enum MNDialogResult
+{
+    RATED,
+    REMIND,
+    DECLINED,
+    NO
+}

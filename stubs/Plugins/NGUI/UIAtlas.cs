@@ -1,0 +1,6 @@
+// Stand-in for NGUI's UIAtlas: a set of sprites on one texture; the art is not here, so it only stands for the atlas that sprites name.
+using UnityEngine;
+
+public class UIAtlas : MonoBehaviour
+{
+}
