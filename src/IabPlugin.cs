@@ -8,6 +8,7 @@ using System.Linq;
 using Melvator.Analytics;
 using Melvator.Log;
 using Melvator.Helper;
+using Melvator.Helper.SDKHelper;
 
 internal class IabPlugin : MonoBehaviour
 {

@@ -15,6 +15,7 @@ using Melvator.Network;
 using Melvator.Response;
 using Melvator.Schema;
 using Melvator.Types;
+using Melvator.Util;
 using Newtonsoft.Json;
 
 namespace GameServer
@@ -35,8 +36,9 @@ namespace GameServer
     public class ActionRunner
     {
         readonly Server server;
-        readonly Dictionary<RequestType, Type> actions = new Dictionary<RequestType, Type>();
+        readonly Dictionary<RequestType, List<Type>> actions = new Dictionary<RequestType, List<Type>>();
         readonly Dictionary<RequestType, Rule> rules = new Dictionary<RequestType, Rule>();
+        readonly CashHelper cash = new ServerCashHelper();
 
         public ActionRunner(Server server)
         {
@@ -44,17 +46,28 @@ namespace GameServer
             foreach (var type in ActionTypes())
             {
                 var info = Info(type);
-                if (info != null && !actions.ContainsKey(info.RequestType))
-                    actions[info.RequestType] = type;
+                if (info == null)
+                    continue;
+                if (!actions.ContainsKey(info.RequestType))
+                    actions[info.RequestType] = new List<Type>();
+                actions[info.RequestType].Add(type);
             }
             LoginRules.Register(rules);
+            UserRules.Register(rules);
+            QuestRules.Register(rules);
+            MarketRules.Register(rules);
+            UserShopRules.Register(rules);
+            FriendRules.Register(rules);
         }
 
         public ResponseBase Run(Session session, BatchedRequest request)
         {
-            Type type;
-            if (!actions.TryGetValue(request.RequestType, out type))
+            List<Type> types;
+            if (!actions.TryGetValue(request.RequestType, out types))
                 return ResultType.InvalidRoute;
+            // Where two actions send the same request type, the one whose properties the parameters name.
+            var keys = request.Paramaters == null ? new List<string>() : request.Paramaters.Keys.ToList();
+            Type type = types.FirstOrDefault(t => keys.All(k => Properties(t).Any(p => Key(p) == k))) ?? types[0];
             bool anonymous = Info(type).IsAllowAnonymous();
             if (session == null && !anonymous)
                 return ResultType.ChangedToken;
@@ -67,17 +80,27 @@ namespace GameServer
                 context.User.SessionContext = context;
             var call = new Call { Server = server, Session = session, Context = context, Action = Build(type, context, request.Paramaters) };
 
-            ResponseBase response = call.Action.Execute();
-            if (response.Result == ResultType.RunOnServer)
+            // Cash moves on the server's copy while the action runs.
+            var clientCash = CashHelper.GetHelper();
+            CashHelper.Init(cash);
+            try
             {
-                Rule rule;
-                if (!rules.TryGetValue(request.RequestType, out rule))
-                    return new ResponseServerException { Result = ResultType.ServerException, Message = "no server rule for " + request.RequestType };
-                response = rule(call);
+                ResponseBase response = call.Action.Execute();
+                if (response.Result == ResultType.RunOnServer)
+                {
+                    Rule rule;
+                    if (!rules.TryGetValue(request.RequestType, out rule))
+                        return new ResponseServerException { Result = ResultType.ServerException, Message = "no server rule for " + request.RequestType };
+                    response = rule(call);
+                }
+                if (context.FullSync && response.UserSchema == null)
+                    response.UserSchema = context.User;
+                return response;
             }
-            if (context.FullSync && response.UserSchema == null)
-                response.UserSchema = context.User;
-            return response;
+            finally
+            {
+                CashHelper.Init(clientCash);
+            }
         }
 
         static IEnumerable<Type> ActionTypes()
@@ -122,14 +145,24 @@ namespace GameServer
 
             if (parameters == null)
                 return action;
-            foreach (var property in type.GetProperties(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly))
+            foreach (var property in Properties(type))
             {
-                string key = property.Name.Substring(0, 1).ToLower() + property.Name.Substring(1);
                 string value;
-                if (property.CanWrite && parameters.TryGetValue(key, out value))
+                if (property.CanWrite && parameters.TryGetValue(Key(property), out value))
                     property.SetValue(action, Parse(value, property.PropertyType));
             }
             return action;
+        }
+
+        /// <summary>The properties URLLoader.Serialize sends, and the key it sends each under.</summary>
+        static PropertyInfo[] Properties(Type type)
+        {
+            return type.GetProperties(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly);
+        }
+
+        static string Key(PropertyInfo property)
+        {
+            return property.Name.Substring(0, 1).ToLower() + property.Name.Substring(1);
         }
 
         /// <summary>Reads a parameter back: ints and enums as numbers, strings as they are, the rest as JSON.</summary>

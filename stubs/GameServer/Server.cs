@@ -1,5 +1,5 @@
 // Stand-in for the game server and its file host (CDN): the HTTP side. GET serves the files the
-// client fetches before login and the master data zip; POST /rb/{session}/{first}/{last} answers a
+// client fetches before login, the master data zip and the uploaded profile pictures; POST /rb/{session}/{first}/{last} answers a
 // batch of game actions (Protocol). Requests are handled one at a time, in the order they come.
 using System;
 using System.IO;
@@ -86,7 +86,11 @@ namespace GameServer
                 return;
             }
 
-            byte[] file = request.HttpMethod == "GET" ? Master.GetFile(Uri.UnescapeDataString(path)) : null;
+            byte[] file = null;
+            if (request.HttpMethod == "GET" && path.StartsWith("/profile/"))
+                Users.Pictures.TryGetValue(path.Substring("/profile/".Length), out file);
+            else if (request.HttpMethod == "GET")
+                file = Master.GetFile(Uri.UnescapeDataString(path));
             if (file == null)
             {
                 Reply(response, 404, Encoding.UTF8.GetBytes("not found: " + path), null);

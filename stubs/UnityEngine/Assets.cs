@@ -120,6 +120,8 @@ namespace UnityEngine
         public int renderQueue { get; set; } = 2000;
         public Color color { get { return Get("_Color", Color.white); } set { SetColor("_Color", value); } }
         public Texture mainTexture { get { return Get<Texture>("_MainTex", null); } set { properties["_MainTex"] = value; } }
+        public Vector2 mainTextureScale { get { return Get("_MainTex_Scale", Vector2.one); } set { properties["_MainTex_Scale"] = value; } }
+        public Vector2 mainTextureOffset { get { return Get("_MainTex_Offset", Vector2.zero); } set { properties["_MainTex_Offset"] = value; } }
 
         T Get<T>(string name, T defaultValue) { object v; return properties.TryGetValue(name, out v) && v is T t ? t : defaultValue; }
         public void SetColor(string name, Color value) { properties[name] = value; }

@@ -13,17 +13,13 @@ namespace UnityEngine
         static readonly List<Coroutine> coroutines = new List<Coroutine>();
         static readonly List<Object> destroyQueue = new List<Object>();
         static readonly List<KeyValuePair<Object, float>> timedDestroys = new List<KeyValuePair<Object, float>>();
-        static readonly List<Invocation> invocations = new List<Invocation>();
         internal static readonly HashSet<GameObject> keptOnLoad = new HashSet<GameObject>();
         internal static string pendingScene;
         static readonly List<Action> nextFrame = new List<Action>();
 
-        class Invocation { public MonoBehaviour Target; public string Method; public float Due, Repeat; }
-
         // ---- registry ----
         public static void AddRoot(GameObject go) { if (!roots.Contains(go)) roots.Add(go); }
         public static void RemoveRoot(GameObject go) { roots.Remove(go); }
-        public static int RootIndex(GameObject go) { return roots.IndexOf(go); }
         public static IEnumerable<GameObject> Roots() { return roots.Where(r => r).ToList(); }
         public static IEnumerable<GameObject> Tree(GameObject go)
         {
@@ -118,7 +114,6 @@ namespace UnityEngine
             if (c is MonoBehaviour mb)
             {
                 StopCoroutines(mb, co => true);
-                CancelInvoke(mb, null);
                 if (c.awoken) Messages.Invoke(c, "OnDestroy");
             }
         }
@@ -142,14 +137,6 @@ namespace UnityEngine
             foreach (var co in coroutines.Where(c => c.Owner == (object)owner && which(c)).ToList()) co.Stop();
         }
 
-        // ---- invokes ----
-        public static void Schedule(MonoBehaviour target, string method, float delay, float repeat)
-        {
-            invocations.Add(new Invocation { Target = target, Method = method, Due = Time.time + delay, Repeat = repeat });
-        }
-        public static void CancelInvoke(MonoBehaviour target, string method) { invocations.RemoveAll(i => i.Target == (object)target && (method == null || i.Method == method)); }
-        public static bool IsInvoking(MonoBehaviour target, string method) { return invocations.Any(i => i.Target == (object)target && (method == null || i.Method == method)); }
-
         // ---- the frame ----
         public static void NextFrame(Action action) { lock (nextFrame) nextFrame.Add(action); }
 
@@ -161,11 +148,6 @@ namespace UnityEngine
             foreach (var action in due)
                 try { action(); } catch (Exception e) { Debug.LogException(e); }
             RunStarts();
-            foreach (var inv in invocations.Where(i => i.Due <= Time.time).ToList())
-            {
-                if (inv.Repeat >= 0f) inv.Due += Math.Max(inv.Repeat, 0.001f); else invocations.Remove(inv);
-                if (inv.Target) Messages.Invoke(inv.Target, inv.Method);
-            }
             Broadcast("Update");
             foreach (var co in coroutines.ToList()) co.Resume(false);
             Broadcast("LateUpdate");
@@ -219,7 +201,7 @@ namespace UnityEngine
         {
             foreach (var root in roots.ToList()) DestroyNow(root);
             roots.Clear(); components.Clear(); coroutines.Clear(); destroyQueue.Clear();
-            timedDestroys.Clear(); invocations.Clear(); keptOnLoad.Clear();
+            timedDestroys.Clear(); keptOnLoad.Clear();
             lock (nextFrame) nextFrame.Clear();
             TouchScreenKeyboard.open = null;
             pendingScene = null;

@@ -383,7 +383,7 @@ namespace Melvator.Schema
             }
         }
 
-        public int EarnExp(int exp, BaseSessionContext context, ResponseBase response, bool isNeedToSetLevelRewardResponse)
+        public int EarnExp(int exp, BaseSessionContext context, ResponseBase response, bool isNeedToSetLevelRewardResponse = true)
         {
             JsonStore<PlayerData> Player = ConstData.Instance.Player;
             if (!Player.ContainsKey((int)Info.Level) || !Player.ContainsKey((int)Info.Level + 1))
@@ -445,7 +445,7 @@ namespace Melvator.Schema
             EventNewbie = new EventNewbieInfo();
         }
 
-        public void EventEarnExp(object sender, int earnExp, int earnLevel)
+        public void EventEarnExp(object sender, int earnExp, int earnLevel = 0)
         {
             if (earnExp > 0)
             {
@@ -529,7 +529,7 @@ namespace Melvator.Schema
         #endregion
 
         #region CheckMission
-        public void CheckMission(MissionType type, string paramId, int count)
+        public void CheckMission(MissionType type, string paramId, int count = 1)
         {
             CheckAchievement(type, paramId, count);
             CheckAchievementDaily(type, paramId, count);
@@ -2373,7 +2373,7 @@ namespace Melvator.Schema
             EventEarnItem(sender, itemId, count, true, true, false);
         }
 
-        public void EventEarnItem(object sender, string itemId, int count, bool showDropItem, bool showGauge)
+        public void EventEarnItem(object sender, string itemId, int count, bool showDropItem, bool showGauge = true)
         {
             EventEarnItem(sender, itemId, count, showDropItem, showGauge, false);
         }

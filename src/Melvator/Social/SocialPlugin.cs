@@ -219,7 +219,7 @@ namespace Melvator.Social
 
         public abstract void Logout(Action<bool, string, string> callback);
 
-        public abstract void GetSnsInfo(Action<SDKHelper.SnsInfo> successCallback, Action<string, string> errorCallback);
+        public abstract void GetSnsInfo(Action<Helper.SDKHelper.SnsInfo> successCallback, Action<string, string> errorCallback);
 
         public abstract void GetFriendList(Action<List<string>> callback);
 

@@ -10,6 +10,8 @@ namespace Melvator.Struct
         public HelpRequestType HelpRequestType { get; set; }
         public string HelpParamValue { get; set; }
         public string UserId { get; set; }
+        public string UserName { get; set; }
+        public int UserLevel { get; set; }
         public string UserProfileUrl { get; set; }
         public bool IsProvideUserInfo { get; set; }
     }

@@ -8,7 +8,7 @@ namespace Melvator.Struct
 	{
 		public UserPartInfo() { }
 
-		public UserPartInfo(UserSchema user, bool getDetail)
+		public UserPartInfo(UserSchema user, bool getDetail = false)
 		{
 			SocialInfo = user.SocialInfo;
 			UserId = user.UserId;

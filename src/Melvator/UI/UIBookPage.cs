@@ -10,5 +10,20 @@ namespace Melvator.UI
 		public int Index;
 		public bool IsLeft;
 		public bool IsLast;
+
+		/// <summary>
+		/// 끌어서 넘긴 것처럼 쪽을 넘긴다: 왼쪽 쪽은 앞 펼침으로, 오른쪽 쪽은 다음 펼침으로. 책이 잠겨 있으면 넘기지 않는다.
+		/// </summary>
+		public void AutoDrag()
+		{
+			UIBook book = GetComponentInParent<UIBook>();
+			if (book == null || book.PageLock)
+				return;
+
+			if (IsLeft)
+				book.PrevPage();
+			else
+				book.NextPage();
+		}
 	}
 }

@@ -18,6 +18,16 @@ namespace Melvator.Util
             return data.MainType;
         }
 
+        public static SubType GetSubType(string dataId)
+        {
+            VariousItemTypeData data;
+            if (string.IsNullOrEmpty(dataId) || !ConstData.Instance.VariousType.TryGetValue(dataId, out data))
+            {
+                return SubType.None;
+            }
+            return data.SubType;
+        }
+
         /// <summary>
         /// 랜덤박스가 어떤 보상표(RandomBoxRewardData.LogicIdx)를 쓰는지.
         /// </summary>

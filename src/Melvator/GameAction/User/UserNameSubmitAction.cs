@@ -51,7 +51,7 @@ namespace Melvator.GameAction.User
         /// </summary>
         public TutorialSyncInfo TutorialInfo { get; set; }
 
-        public UserNameSubmitAction(BaseSessionContext context, string text, TutorialSyncInfo tutorialInfo) : base(context)
+        public UserNameSubmitAction(BaseSessionContext context, string text, TutorialSyncInfo tutorialInfo = null) : base(context)
         {
             Text = text;
             TutorialInfo = tutorialInfo;

@@ -7,6 +7,7 @@ using Melvator.Schema;
 using Melvator.Model;
 using Melvator.Data;
 using Melvator.Log;
+using Melvator.Types;
 
 namespace Melvator.GameAction.Warehouse
 {

@@ -65,7 +65,7 @@ namespace Melvator.UI.Large
     /// </summary>
     private MelvatorInfoUI parentUI;
 
-    public void Init(MelvatorModel melvator, string objectId, MelvatorInfoUI parentUI)
+    public void Init(MelvatorModel melvator, string objectId, MelvatorInfoUI parentUI = null)
     {
       if (melvator == null)
       {

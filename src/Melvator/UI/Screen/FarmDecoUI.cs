@@ -62,6 +62,11 @@ namespace Melvator.UI.Screen
         /// </summary>
         private readonly int useDecoTab = 2;
 
+        /// <summary>
+        /// サブタイプの表示順.
+        /// </summary>
+        private readonly List<DecoType> subTypeOrder = new List<DecoType> { DecoType.Table, DecoType.Chair, DecoType.Shelf, DecoType.Road, DecoType.Fence, DecoType.Flower, DecoType.Tree, DecoType.Bed, DecoType.Waterpool, DecoType.Etc, DecoType.Landmark, DecoType.Floor, DecoType.Lamp, DecoType.Topiary };
+
         //# ---------------------------------------------------------------------
         // パブリック.
 

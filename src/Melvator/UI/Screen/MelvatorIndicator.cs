@@ -3,7 +3,7 @@
  * normal reward, by activating only the icon that matches the state passed in.
  */
 using Melvator.UI.Dialog;
-using ShopMelvator;
+using static ShopMelvator;
 using UnityEngine;
 using Melvator.Farm;
 using Melvator.UI.Large;

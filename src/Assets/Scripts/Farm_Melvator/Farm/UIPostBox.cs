@@ -8,6 +8,7 @@ using Melvator.GameAction.GiftBox;
 using Melvator.Farm;
 using Melvator.Response;
 using Melvator.Struct;
+using Melvator.Types;
 using Melvator.UI;
 using Melvator.UI.Medium;
 using Melvator.UI.small;

@@ -24,7 +24,7 @@ using WebSocketSharp;
 using Newtonsoft.Json;
 using Melvator.URLScheme;
 using Melvator.URLScheme.Data;
-using ShopMelvator;
+using static ShopMelvator;
 namespace Melvator.Farm
 {
 	public class UIAnimation : MonoBehaviour

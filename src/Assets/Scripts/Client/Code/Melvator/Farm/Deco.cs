@@ -425,7 +425,7 @@ namespace Melvator.Farm
 
         private bool CheckLandableCount()
         {
-            if( Version.DeployTarget == DeployTarget.QA_GLOBAL )
+            if( Melvator.Version.DeployTarget == DeployTarget.QA_GLOBAL )
             {
                 return true;
             }

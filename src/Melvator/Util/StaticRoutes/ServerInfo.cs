@@ -1,0 +1,19 @@
+namespace Melvator.Util.StaticRoutes
+{
+	// CDN 에 올려 둔 서버 정보 파일 (server/{서버 아이디}.json).
+	// Title 이 앱 정보의 ServerId 로 받아 로그인 서버 주소와 버전 제한을 읽는다.
+	public class ServerInfo
+	{
+		public string Url { get; set; }
+		// 이 버전보다 낮으면 업데이트 필수
+		public int MinimumVersion { get; set; }
+		// 이 버전보다 낮으면 업데이트 권장
+		public int UpdateRecommendVersion { get; set; }
+
+		// isTest: 검수용 서버 정보 파일
+		public static string GetFileName(string serverId, bool isTest)
+		{
+			return string.Format("server/{0}{1}.json", serverId, isTest ? "_test" : string.Empty);
+		}
+	}
+}

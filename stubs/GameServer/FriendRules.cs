@@ -1,0 +1,101 @@
+// Stand-in for the game server: following other users and visiting their farms. Who follows whom
+// is kept by the server (UserStore); a neighbour of the FarmNpc table has a farm the master data
+// starts, at its own level.
+using System.Collections.Generic;
+using System.Linq;
+using Melvator.Data;
+using Melvator.GameAction;
+using Melvator.GameAction.Friend;
+using Melvator.Network;
+using Melvator.Response;
+using Melvator.Schema;
+using Melvator.Struct;
+using Melvator.Types;
+
+namespace GameServer
+{
+    public static class FriendRules
+    {
+        public static void Register(Dictionary<RequestType, Rule> rules)
+        {
+            rules[RequestType.Friend_Follow] = Follow;
+            rules[RequestType.FetchFriend] = FetchFriend;
+            rules[RequestType.Friend_KakaoInvite] = KakaoInvite;
+        }
+
+        static ResponseBase Follow(Call call)
+        {
+            var user = call.User;
+            string targetId = ((FriendFollowAction)call.Action).NewFollowUserId;
+            var target = call.Server.Users.FindUser(targetId ?? string.Empty);
+            if (target == null || target == user)
+                return ResultType.NotExistsUser;
+            var follows = call.Server.Users.Follows(user.UserId);
+            if (!follows.Contains(targetId))
+            {
+                if (follows.Count >= SettingData.GetSettingValueAsInteger("SocialMaxFollowCount", 10))
+                    return ResultType.FollowCountMax;
+                follows.Add(targetId);
+                user.FollowCount = follows.Count;
+                target.FollowerCount++;
+            }
+            return new ResponseFollowChange { Result = ResultType.OK, IsFollow = true, UpdateFriendUserId = targetId, UpdateUserPartInfo = new UserPartInfo(target, true) };
+        }
+
+        /// <summary>The visited farm, as the client's FriendVisitHelper lays it out.</summary>
+        static ResponseBase FetchFriend(Call call)
+        {
+            string friendId = ((FetchFriendAction)call.Action).FriendUserId;
+            var friend = call.Server.Users.FindUser(friendId ?? string.Empty);
+            if (friend == null)
+                return ResultType.NotExistsUser;
+            if (!friend.VisitedUserDaily.Contains(call.User.UserId))
+                friend.VisitedUserDaily.Add(call.User.UserId);
+            var shop = call.Server.Users.Shop(friend.UserId);
+            return new ResponseFriend
+            {
+                Result = ResultType.OK,
+                UserId = friend.UserId,
+                userInfo = friend.Info,
+                area = friend.Area,
+                warehouse = friend.Warehouse,
+                boardQuest = friend.BoardQuest,
+                facility = friend.Facility,
+                NpcQuest = friend.NpcQuest,
+                Obstacles = friend.Obstacles,
+                Qltons = friend.Qltons,
+                Achievement = friend.Achievement,
+                UserShopSlotCount = Melvator.Util.Helper.TotalUserShopSlot(friend),
+                UserShop = shop,
+                AdvQuest = friend.AdvQuest,
+                LastLoginTime = friend.LastLoginTime,
+                AdvDockRepiarIsComplete = friend.AdvDockRepiarIsComplete,
+                VisitingUserInfo = new Dictionary<string, UserPartInfo> { { friend.UserId, new UserPartInfo(friend, true) } },
+            };
+        }
+
+        /// <summary>Records the invitation; the invited friend's own sign-in is a service the stand-in does not run.</summary>
+        static ResponseBase KakaoInvite(Call call)
+        {
+            var action = (FriendKakaoInviteAction)call.Action;
+            if (string.IsNullOrEmpty(action.KakaoUserId))
+                return ResultType.Invalid;
+            call.User.InvitedKakaoUser[action.KakaoUserId] = Melvator.Util.Timer.GetTimestamp();
+            return new ResponseKakaoInvite { Result = ResultType.OK, InvitedKakaoUser = call.User.InvitedKakaoUser };
+        }
+
+        /// <summary>What the first polling tells of the user's friends.</summary>
+        public static void Fill(Call call, ResponseFirstPolling response)
+        {
+            var users = call.Server.Users;
+            var follows = users.Follows(call.User.UserId);
+            var followers = users.Followers(call.User.UserId);
+            response.Follows = follows.ToList();
+            response.Followers = followers;
+            response.FollowerCount = followers.Count;
+            response.UserInfo = follows.Concat(followers).Distinct()
+                .Select(users.FindUser).Where(u => u != null)
+                .ToDictionary(u => u.UserId, u => new UserPartInfo(u, true));
+        }
+    }
+}

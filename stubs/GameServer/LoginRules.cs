@@ -1,0 +1,181 @@
+// Stand-in for the game server: its answers to the start and login actions (guest access key,
+// Login, FirstSync, DataCheckInfo, FirstPolling, Polling, Reconnect). A new user is built from the
+// master data's initial values: the warehouses, the starting level, money, cash and items
+// (UserInitData "0") and the farm's starting facilities (FarmInitData, by facility id, which
+// ConstData declares but leaves unloaded: only the server reads it).
+using System.Collections.Generic;
+using System.Linq;
+using Melvator;
+using Melvator.Data;
+using Melvator.GameAction.Login;
+using Melvator.GameAction.Reconnect.Login;
+using Melvator.Model;
+using Melvator.Network;
+using Melvator.Response;
+using Melvator.Schema;
+using Melvator.Struct;
+using Melvator.Types;
+using Melvator.Util;
+
+namespace GameServer
+{
+    public static class LoginRules
+    {
+        public static void Register(Dictionary<RequestType, Rule> rules)
+        {
+            rules[RequestType.RequestGuestAccessKey] = GuestAccessKey;
+            rules[RequestType.Login] = Login;
+            rules[RequestType.FirstSync] = FirstSync;
+            rules[RequestType.DataCheckInfo] = DataCheckInfo;
+            rules[RequestType.FirstPolling] = FirstPolling;
+            rules[RequestType.Polling] = Polling;
+            rules[RequestType.Reconnect] = Reconnect;
+        }
+
+        static ResponseBase GuestAccessKey(Call call)
+        {
+            return new ResponseGuestAccessKey { Result = ResultType.OK, GuestAccessKey = call.Server.Users.NewGuestAccessKey() };
+        }
+
+        static ResponseBase Login(Call call)
+        {
+            var action = (LoginAction)call.Action;
+            if (action.SocialInfo == null || string.IsNullOrEmpty(action.SocialInfo.Uid))
+                return ResultType.NotExistsUser;
+            var session = call.Server.Users.Login(action.SocialInfo);
+            return new ResponseLogin { Result = ResultType.OK, UserId = session.UserId, SessionId = session.Id, ServerTime = Timer.GetTimestamp() };
+        }
+
+        static ResponseBase FirstSync(Call call)
+        {
+            var action = (FirstSyncAction)call.Action;
+            var user = call.Session.User;
+            if (user == null)
+            {
+                user = NewUser(call.Session);
+                call.Server.Users.Add(call.Session, user);
+            }
+            if (action.AppVersion != null)
+            {
+                user.ClientVersion = action.AppVersion.Version;
+                user.OsType = action.AppVersion.OSType;
+            }
+            if (!string.IsNullOrEmpty(action.ProfileUrl))
+                user.Info.ProfileUrl = action.ProfileUrl;
+            long now = Timer.GetTimestamp();
+            user.LoginCountToday = Timer.GetDayCount(user.LastLoginTime) == Timer.GetDayCount(now) ? user.LoginCountToday + 1 : 1;
+            user.LoginCount++;
+            user.LastLoginTime = now;
+
+            return new ResponseFirstSync
+            {
+                Result = ResultType.OK,
+                UserSchema = user,
+                SearchCode = user.UserId,
+                HarvestInfo = HarvestEvent(),
+                EventCoworkInfo = CoworkEvent(),
+                DecoIds = ConstData.Instance.Facility.Values.Where(f => f.Type == FacilityType.Deco).Select(f => f.Id).ToList(),
+            };
+        }
+
+        /// <summary>A user as the master data starts one.</summary>
+        public static UserSchema NewUser(Session session)
+        {
+            var user = new UserSchema { UserId = session.UserId, SocialInfo = session.SocialInfo };
+            user.Info.JoinAt = Timer.GetTimestamp();
+            foreach (var warehouse in ConstData.Instance.Warehouse.Keys)
+                user.Warehouse[warehouse] = new WarehouseModel();
+
+            UserInitData init;
+            if (ConstData.Instance.UserInit.TryGetValue("0", out init))
+            {
+                user.Info.Level = init.Level;
+                user.Info.GameMoney = init.GameMoney;
+                user.Info.FreeCash = init.Cash;
+                if (init.Items != null)
+                    foreach (var item in init.Items)
+                        user.EarnItem(item.DataId, item.Count, true);
+            }
+
+            foreach (var facility in JsonStore.Load<FarmInitData>())
+            {
+                foreach (var position in facility.Value.Positions)
+                {
+                    var model = new FacilityModel { DataId = facility.Key, Rotate = position.Rotate, CreateAt = user.Info.JoinAt };
+                    model.SetColRow(position.Col, position.Row);
+                    user.Facility[user.NewFacilityObjectId()] = model;
+                }
+            }
+            return user;
+        }
+
+        static ResponseBase DataCheckInfo(Call call)
+        {
+            var action = (DataCheckInfoAction)call.Action;
+            var master = call.Server.Master;
+            var response = new ResponseDataInfo { Result = ResultType.OK };
+            if (action.GameDataVersion != master.Version)
+                response.ZipInfo = new MasterDataZipInfo { Url = master.ZipUrl, Size = (master.ZipSize + 1023) / 1024, GameDataVersion = master.Version };
+            return response;
+        }
+
+        static ResponseBase FirstPolling(Call call)
+        {
+            var response = new ResponseFirstPolling { Result = ResultType.OK, ServerTime = Timer.GetTimestamp(), CashDiscount = call.User.CashDiscount, UserShop = UserShopRules.Due(call) };
+            FriendRules.Fill(call, response);
+            return response;
+        }
+
+        static ResponseBase Polling(Call call)
+        {
+            var action = (PollingAction)call.Action;
+            var user = call.User;
+            return new ResponsePolling
+            {
+                Result = ResultType.OK,
+                ServerTime = Timer.GetTimestamp(),
+                UserSchema = action.FullSync ? user : null,
+                Status = user.Status,
+                Recommend = user.Recommend,
+                HarvestInfo = HarvestEvent(),
+                CurrentEventHarvest = user.CurrentHarvest,
+                CoworkInfo = CoworkEvent(),
+                CurrentEventCowork = user.CurrentCowork,
+                UserShop = UserShopRules.Due(call),
+            };
+        }
+
+        static ResponseBase Reconnect(Call call)
+        {
+            var session = call.Server.Users.Renew(call.Session);
+            return new ResponseReconnect { Result = ResultType.OK, SessionId = session.Id, ServerTime = Timer.GetTimestamp() };
+        }
+
+        static EventInfo HarvestEvent()
+        {
+            return CurrentEvent(EventConstData.Instance.HarvestSetting.Values.Select(s => new[] { s.Id, s.TeaserStartDate, s.StartDate, s.EndDate, s.ResultEndDate }));
+        }
+
+        static EventInfo CoworkEvent()
+        {
+            return CurrentEvent(EventConstData.Instance.CoworkSetting.Values.Select(s => new[] { s.Id, s.TeaserStartDate, s.StartDate, s.EndDate, s.ResultEndDate }));
+        }
+
+        /// <summary>
+        /// The event whose period holds now, from its settings' {Id, TeaserStartDate, StartDate,
+        /// EndDate, ResultEndDate}: teaser, main, then result; none when no period holds now.
+        /// </summary>
+        static EventInfo CurrentEvent(IEnumerable<string[]> settings)
+        {
+            long now = Timer.GetTimestamp();
+            foreach (var s in settings)
+            {
+                if (now < Timer.ParseQltDateString(s[1]) || now >= Timer.ParseQltDateString(s[4]))
+                    continue;
+                var state = now < Timer.ParseQltDateString(s[2]) ? EventState.Teaser : now < Timer.ParseQltDateString(s[3]) ? EventState.Main : EventState.Result;
+                return new EventInfo { Number = int.Parse(s[0]), State = state };
+            }
+            return new EventInfo { Number = 0, State = EventState.None };
+        }
+    }
+}

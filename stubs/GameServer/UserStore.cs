@@ -1,0 +1,129 @@
+// Stand-in for the game server: its accounts and sessions, kept in memory for as long as it runs.
+// An account is found by the social id it logs in with (a guest logs in with its access key) and
+// holds the user's UserSchema once its first sync has built it, its roadside shop and whom it
+// follows.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Melvator;
+using Melvator.Data;
+using Melvator.Model;
+using Melvator.Schema;
+
+namespace GameServer
+{
+    public class Session
+    {
+        public string Id { get; set; }
+        public string UserId { get; set; }
+        public SocialInfo SocialInfo { get; set; }
+        /// <summary>Null until FirstSync.</summary>
+        public UserSchema User { get; set; }
+    }
+
+    public class UserStore
+    {
+        readonly Dictionary<string, string> userIds = new Dictionary<string, string>();
+        readonly Dictionary<string, UserSchema> users = new Dictionary<string, UserSchema>();
+        readonly Dictionary<string, Session> sessions = new Dictionary<string, Session>();
+        readonly Dictionary<string, List<string>> follows = new Dictionary<string, List<string>>();
+        readonly Dictionary<string, Dictionary<int, UserShopModel>> shops = new Dictionary<string, Dictionary<int, UserShopModel>>();
+        int lastUserId = 10000;
+
+        /// <summary>The profile pictures users uploaded, by user id.</summary>
+        public readonly Dictionary<string, byte[]> Pictures = new Dictionary<string, byte[]>();
+
+        public string NewGuestAccessKey()
+        {
+            return Guid.NewGuid().ToString("N");
+        }
+
+        /// <summary>Opens a session for the account of that social id, making the account on its first login.</summary>
+        public Session Login(SocialInfo socialInfo)
+        {
+            string key = socialInfo.ToString();
+            string userId;
+            if (!userIds.TryGetValue(key, out userId))
+            {
+                userId = (++lastUserId).ToString();
+                userIds[key] = userId;
+            }
+            return NewSession(userId, socialInfo);
+        }
+
+        /// <summary>A new session for the same account, as a reconnect gets.</summary>
+        public Session Renew(Session session)
+        {
+            sessions.Remove(session.Id);
+            return NewSession(session.UserId, session.SocialInfo);
+        }
+
+        Session NewSession(string userId, SocialInfo socialInfo)
+        {
+            UserSchema user;
+            users.TryGetValue(userId, out user);
+            var session = new Session { Id = Guid.NewGuid().ToString("N"), UserId = userId, SocialInfo = socialInfo, User = user };
+            sessions[session.Id] = session;
+            return session;
+        }
+
+        public Session FindSession(string sessionId)
+        {
+            Session session;
+            return sessionId != null && sessions.TryGetValue(sessionId, out session) ? session : null;
+        }
+
+        /// <summary>A user, or a FarmNpc neighbour, whose farm the master data starts on first sight.</summary>
+        public UserSchema FindUser(string userId)
+        {
+            UserSchema user;
+            FarmNpcData npc;
+            if (!users.TryGetValue(userId, out user) && ConstData.Instance.FarmNpc.TryGetValue(userId, out npc))
+            {
+                users[userId] = user = LoginRules.NewUser(new Session { UserId = userId });
+                user.Info.Level = npc.Level;
+            }
+            return user;
+        }
+
+        /// <summary>The ids the user follows.</summary>
+        public List<string> Follows(string userId)
+        {
+            List<string> list;
+            if (!follows.TryGetValue(userId, out list))
+                follows[userId] = list = new List<string>();
+            return list;
+        }
+
+        public List<string> Followers(string userId)
+        {
+            return follows.Where(f => f.Value.Contains(userId)).Select(f => f.Key).ToList();
+        }
+
+        public IEnumerable<KeyValuePair<string, Dictionary<int, UserShopModel>>> Shops { get { return shops; } }
+
+        /// <summary>The user's roadside shop, by slot index (the client keeps it beside its UserSchema, not in it).</summary>
+        public Dictionary<int, UserShopModel> Shop(string userId)
+        {
+            Dictionary<int, UserShopModel> shop;
+            if (!shops.TryGetValue(userId, out shop))
+                shops[userId] = shop = new Dictionary<int, UserShopModel>();
+            return shop;
+        }
+
+        public bool NameTaken(string name, UserSchema except)
+        {
+            foreach (var user in users.Values)
+                if (user != except && user.Info.Name == name)
+                    return true;
+            return false;
+        }
+
+        /// <summary>Keeps the user built by the session's first sync.</summary>
+        public void Add(Session session, UserSchema user)
+        {
+            users[session.UserId] = user;
+            session.User = user;
+        }
+    }
+}
