@@ -122,7 +122,7 @@ namespace Player
             var uidInput = uidLabel.gameObject.AddComponent<UIInput>();
             uidInput.onChange.Add(new EventDelegate(() => uidLabel.text = uidInput.value));
             uidInput.onSubmit.Add(Call(setting, "OnChangeUid"));
-            Wire(Child(go, "BtnNewUid"), setting, "OnNewUid");
+            Wire(((Component)Get(setting, "UidNewBtn")).gameObject, setting, "OnNewUid");
             Wire(Child(go, "BtnCleanPlayerPrefs"), setting, "CleanPlayerPrefs");
             Wire(Child(go, "BtnCleanCache"), setting, "CleanCache");
             Wire(Child(go, "BtnClose"), setting, "OnClose", go);

@@ -359,7 +359,7 @@ namespace Melvator
             /// moves to the in-progress animal with the least remaining time, so remaining times 30
             /// and 10 pick the 10.
             /// </summary>
-            public void ShowMenu(bool isLivestockTouched)
+            public void ShowMenu(bool isLivestockTouched = true)
             {
                 bool noAnimal = false;
                 bool readyToHarvest = false;

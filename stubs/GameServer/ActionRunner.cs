@@ -58,6 +58,10 @@ namespace GameServer
             MarketRules.Register(rules);
             UserShopRules.Register(rules);
             FriendRules.Register(rules);
+            FacilityRules.Register(rules);
+            MelvatorRules.Register(rules);
+            NpcQuestRules.Register(rules);
+            HelpRules.Register(rules);
         }
 
         public ResponseBase Run(Session session, BatchedRequest request)
@@ -85,7 +89,7 @@ namespace GameServer
             CashHelper.Init(cash);
             try
             {
-                ResponseBase response = call.Action.Execute();
+                ResponseBase response = HelpRules.InsteadOfExecute.Contains(request.RequestType) ? ResultType.RunOnServer : call.Action.Execute();
                 if (response.Result == ResultType.RunOnServer)
                 {
                     Rule rule;

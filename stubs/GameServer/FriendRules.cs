@@ -67,6 +67,7 @@ namespace GameServer
                 Achievement = friend.Achievement,
                 UserShopSlotCount = Melvator.Util.Helper.TotalUserShopSlot(friend),
                 UserShop = shop,
+                HelpRequests = call.Server.Users.HelpRequests(friend.UserId),
                 AdvQuest = friend.AdvQuest,
                 LastLoginTime = friend.LastLoginTime,
                 AdvDockRepiarIsComplete = friend.AdvDockRepiarIsComplete,

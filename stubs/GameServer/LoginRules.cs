@@ -1,8 +1,8 @@
 // Stand-in for the game server: its answers to the start and login actions (guest access key,
 // Login, FirstSync, DataCheckInfo, FirstPolling, Polling, Reconnect). A new user is built from the
 // master data's initial values: the warehouses, the starting level, money, cash and items
-// (UserInitData "0") and the farm's starting facilities (FarmInitData, by facility id, which
-// ConstData declares but leaves unloaded: only the server reads it).
+// (UserInitData "0"), the farm's starting facilities (FarmInitData, by facility id, which
+// ConstData declares but leaves unloaded: only the server reads it) and the quests of its level.
 using System.Collections.Generic;
 using System.Linq;
 using Melvator;
@@ -103,9 +103,11 @@ namespace GameServer
                 {
                     var model = new FacilityModel { DataId = facility.Key, Rotate = position.Rotate, CreateAt = user.Info.JoinAt };
                     model.SetColRow(position.Col, position.Row);
+                    model.Activate();
                     user.Facility[user.NewFacilityObjectId()] = model;
                 }
             }
+            user.CreateQuest();
             return user;
         }
 
@@ -121,7 +123,7 @@ namespace GameServer
 
         static ResponseBase FirstPolling(Call call)
         {
-            var response = new ResponseFirstPolling { Result = ResultType.OK, ServerTime = Timer.GetTimestamp(), CashDiscount = call.User.CashDiscount, UserShop = UserShopRules.Due(call) };
+            var response = new ResponseFirstPolling { Result = ResultType.OK, ServerTime = Timer.GetTimestamp(), CashDiscount = call.User.CashDiscount, UserShop = UserShopRules.Due(call), HelpRequests = call.Server.Users.HelpRequests(call.User.UserId) };
             FriendRules.Fill(call, response);
             return response;
         }
@@ -142,6 +144,8 @@ namespace GameServer
                 CoworkInfo = CoworkEvent(),
                 CurrentEventCowork = user.CurrentCowork,
                 UserShop = UserShopRules.Due(call),
+                ReceivedHelpRequests = call.Server.Users.HelpRequests(user.UserId),
+                UpdateFriendNeedHelpRequest = HelpRules.FriendsNeedingHelp(call),
             };
         }
 

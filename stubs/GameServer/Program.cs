@@ -22,6 +22,8 @@ namespace GameServer
                 }
             }
 
+            // The game's code that the server runs keeps its files (the tables it reads) here, apart from the player's.
+            UnityEngine.StandIn.DataPath = Path.Combine(Path.GetTempPath(), "gameserver-" + port);
             var server = new Server(port, data ?? FindDataFolder());
             server.Start();
             Console.WriteLine("GameServer on {0}, data {1}", server.Url, server.Master.Folder);

@@ -28,10 +28,9 @@ namespace GameServer
         public string Answer(string path, string body)
         {
             string[] parts = path.Split('/');
-            if (parts.Length != 5)
+            if (parts.Length != 5 || parts[1] != "rb")
                 throw new ArgumentException("expected /rb/{session}/{first}/{last}: " + path);
             string sessionId = parts[2];
-            int first = int.Parse(parts[3]);
 
             var packet = JsonConvert.DeserializeObject<RequestPacket>(body);
             Dictionary<int, string> before;
@@ -42,10 +41,8 @@ namespace GameServer
             foreach (var request in packet.Requests)
             {
                 string json;
-                if (before == null || request.PacketNumber < first || !before.TryGetValue(request.PacketNumber, out json))
-                {
+                if (before == null || !before.TryGetValue(request.PacketNumber, out json))
                     json = Run(sessionId, request);
-                }
                 now[request.PacketNumber] = json;
                 responses.Add(new BatchedResponse { PacketNumber = request.PacketNumber, ResponseJson = json });
             }

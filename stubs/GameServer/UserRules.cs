@@ -1,7 +1,10 @@
 // Stand-in for the game server: its answers to the user's own actions that only the server decides
-// (name, comment, profile picture, purchase, tutorial skip, the client's error log).
+// (name, comment, profile picture, purchase, tutorial skip, the full level cheat, the client's
+// error log).
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using Melvator.Data;
 using Melvator.GameAction;
 using Melvator.GameAction.Log;
 using Melvator.GameAction.User;
@@ -22,6 +25,7 @@ namespace GameServer
             rules[RequestType.ClientErrorWrite] = ClientErrorWrite;
             rules[RequestType.UserProfileSet] = ProfileUpload;
             rules[RequestType.PurchaseProduct] = Purchase;
+            rules[RequestType.SetFullLevel] = SetFullLevel;
         }
 
         /// <summary>
@@ -86,6 +90,17 @@ namespace GameServer
         static ResponseBase Purchase(Call call)
         {
             return ResultType.PaymentValidationFailed;
+        }
+
+        /// <summary>The cheat: the top level of PlayerData, with the tutorial's steps done as a skip marks them.</summary>
+        static ResponseBase SetFullLevel(Call call)
+        {
+            var user = call.User;
+            user.Info.Level = ConstData.Instance.Player.Values.Max(p => p.Level);
+            user.Info.Exp = 0;
+            for (int step = 1; step <= 15; step++)
+                user.TutorialStep[step] = 1;
+            return ResultType.OK;
         }
 
         static ResponseBase ClientErrorWrite(Call call)

@@ -1,7 +1,7 @@
 // Stand-in for the game server: its accounts and sessions, kept in memory for as long as it runs.
 // An account is found by the social id it logs in with (a guest logs in with its access key) and
-// holds the user's UserSchema once its first sync has built it, its roadside shop and whom it
-// follows.
+// holds the user's UserSchema once its first sync has built it, its roadside shop, whom it
+// follows and its help requests.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -9,6 +9,7 @@ using Melvator;
 using Melvator.Data;
 using Melvator.Model;
 using Melvator.Schema;
+using Melvator.Struct;
 
 namespace GameServer
 {
@@ -27,6 +28,7 @@ namespace GameServer
         readonly Dictionary<string, UserSchema> users = new Dictionary<string, UserSchema>();
         readonly Dictionary<string, Session> sessions = new Dictionary<string, Session>();
         readonly Dictionary<string, List<string>> follows = new Dictionary<string, List<string>>();
+        readonly Dictionary<string, List<UserHelpRequestInfo>> helpRequests = new Dictionary<string, List<UserHelpRequestInfo>>();
         readonly Dictionary<string, Dictionary<int, UserShopModel>> shops = new Dictionary<string, Dictionary<int, UserShopModel>>();
         int lastUserId = 10000;
 
@@ -109,6 +111,15 @@ namespace GameServer
             if (!shops.TryGetValue(userId, out shop))
                 shops[userId] = shop = new Dictionary<int, UserShopModel>();
             return shop;
+        }
+
+        /// <summary>The help requests the user has made, helped ones with their helper.</summary>
+        public List<UserHelpRequestInfo> HelpRequests(string userId)
+        {
+            List<UserHelpRequestInfo> list;
+            if (!helpRequests.TryGetValue(userId, out list))
+                helpRequests[userId] = list = new List<UserHelpRequestInfo>();
+            return list;
         }
 
         public bool NameTaken(string name, UserSchema except)

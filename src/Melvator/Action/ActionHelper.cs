@@ -620,7 +620,7 @@ namespace Melvator.Action
                         break;
                     case ResultType.NotEnoughCash:
                         UIManager.Instance.CloseAll();
-                        CashShopUI.OpenCashShop(callingFrom: "action_helper");
+                        CashShopUI.OpenCashShop(label: "action_helper");
                         break;
                     case ResultType.NotEnoughGachaTicket:
                         // NotEnoughCash 대신 NotEnoughGachaTicket 이지만

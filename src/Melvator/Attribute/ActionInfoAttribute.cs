@@ -16,12 +16,12 @@ namespace Melvator.Attribute
         /// <summary>
         /// struct of API Info
         /// </summary>
-        /// <param name="resultType">This API's result type </param>
+        /// <param name="responseType">This API's result type </param>
         /// <param name="actionInfoOption">traffic option </param>
-        public ActionInfoAttribute(RequestType requestType, Type resultType, ActionInfoOption actionInfoOption = ActionInfoOption.Default)
+        public ActionInfoAttribute(RequestType type, Type responseType, ActionInfoOption actionInfoOption = ActionInfoOption.Default)
         {
-            RequestType = requestType;
-            ResultType = resultType;
+            RequestType = type;
+            ResultType = responseType;
             ActionInfoOption = actionInfoOption;
         }
 

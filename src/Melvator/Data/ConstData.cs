@@ -19,7 +19,7 @@ namespace Melvator.Data
         #region Singleton
         // "遅延生成"を用いたスレッドセーフシングルトン
         // → 遅延生成 + lockを最初に挟む方法と比べて、パフォーマンスが若干向上する
-        private static Lazy<ConstData> instance = new Lazy<ConstData>();
+        private static Util.Lazy<ConstData> instance = new Util.Lazy<ConstData>();
 
         private ConstData()
         {
@@ -123,7 +123,7 @@ namespace Melvator.Data
         /// <summary>
         /// リロード処理が行われた際にコールバックするActionExpress
         /// </summary>
-        public static Action OnReload = null;
+        public static System.Action OnReload = null;
         #endregion
 
         #region Properties
@@ -240,7 +240,7 @@ namespace Melvator.Data
         {
             // instanceの代入は最後のここだけ
             // Valueプロパティを参照する瞬間に値が入る
-            var newInstance = new Lazy<ConstData>();
+            var newInstance = new Util.Lazy<ConstData>();
             if (!lazy)
             {
                 var value = newInstance.Value;

@@ -10,6 +10,11 @@ namespace Melvator.Effect
     /// </summary>
     public class Effect : MonoBehaviour
     {
+        /// <summary>
+        /// 이펙트가 재생되는 시간(초). 프리팹에 적혀 있다.
+        /// </summary>
+        public float duration;
+
         public static Effect Create(string name, Vector3 position)
         {
             return Spawn(AssetLoader.Instance.Load<GameObject>(string.Format("Effect/{0}", name)), position);

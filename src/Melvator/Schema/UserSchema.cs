@@ -1226,7 +1226,7 @@ namespace Melvator.Schema
         {
             if (EventNewbie == null || EventNewbie.IsCompleted) { return; }
             EventNewbieData eventNewbieData;
-            if (!ConstData.Instance.EventNewbie.TryGetValue(EventNewbie.Step + 1, out eventNewbieData) || eventNewbieData.Type != EventNewbieType.ClearQuest) { return; }
+            if (!ConstData.Instance.EventNewbie.TryGetValue(EventNewbie.Step + 1, out eventNewbieData) || eventNewbieData.Type != NewbieDataType.Mission) { return; }
             if (eventNewbieData.MissionType != type) { return; }
             if (!String.IsNullOrEmpty(eventNewbieData.DataId) && eventNewbieData.DataId != paramId) { return; }
             EventNewbie.Count += count;

@@ -345,7 +345,7 @@ namespace Melvator.Social
         /// </summary>
         public IEnumerator GetGuestUid(Action<string> successCallback, Action<string, string> errorCallback)
         {
-            MelvatorGameAction action = new RequestGuestAccessKeyAction(User.Instance.Context, true);
+            GameAction.ActionBase action = new RequestGuestAccessKeyAction(User.Instance.Context, true);
             ActionHelper<ResponseGuestAccessKey> helper = new ActionHelper<ResponseGuestAccessKey>(action, false, false);
             yield return helper.StartCoroutine(delegate(ResponseGuestAccessKey response)
             {

@@ -29,6 +29,10 @@ namespace Melvator.Struct
         FruitTree = 0,
         Adventure = 1,
         NpcQuest = 2,
+        // 과일나무 도움 요청의 다른 이름들
+        Infection = FruitTree,
+        Facility = FruitTree,
+        GrowthTree = FruitTree,
     }
 
     public enum SDKType

@@ -6,5 +6,6 @@ namespace Melvator.Types {
 		Currency = 3,
 		Exp = 4,
 		Various = 5,	// 복합
+		Deco = Facility,	// 장식 보상
 	}
 }

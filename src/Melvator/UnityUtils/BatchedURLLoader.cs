@@ -121,7 +121,7 @@ namespace Melvator.UnityUtils
                 if (response != null && response.Result == Types.ResultType.ServerException)
                 {
                     var exception = JsonConverter.ToObject<Melvator.Response.ResponseServerException>(batchedResponse.ResponseJson);
-                    Debug.LogWarning(exception.Message);
+                    UnityEngine.Debug.LogWarning(exception.Message);
                 }
 
                 batchedLoader.Remove(batchedResponse.PacketNumber);

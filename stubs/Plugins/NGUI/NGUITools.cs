@@ -38,7 +38,7 @@ public static class NGUITools
         return go.AddComponent<T>();
     }
 
-    public static T AddMissingComponent<T>(GameObject go) where T : Component
+    public static T AddMissingComponent<T>(this GameObject go) where T : Component
     {
         T comp = go.GetComponent<T>();
         return comp != null ? comp : go.AddComponent<T>();

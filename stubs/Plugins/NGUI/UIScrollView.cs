@@ -18,6 +18,12 @@ public class UIScrollView : MonoBehaviour
         if (mStartKept) transform.localPosition = mStart;
     }
 
+    /// Scrolls the view by the given amount.
+    public void MoveRelative(Vector3 relative)
+    {
+        transform.localPosition += relative;
+    }
+
     /// Brings scroll bars in line with the content; a view without scroll bars has nothing to update.
     public void UpdatePosition()
     {

@@ -99,7 +99,7 @@ namespace Melvator.UI.Large
                 UIManager.Instance.ShowIndicator();
 
                 string receiverUserId = User.Instance.CurrentFarmUser.UserId;
-                BaseGameAction gameAction = new PrivateBoardFetchAction(User.Instance.Context, receiverUserId, -1);
+                ActionBase gameAction = new PrivateBoardFetchAction(User.Instance.Context, receiverUserId, -1);
                 gameAction.GameObject = this.gameObject;
                 var helper = new ActionHelper<ResponseBoardList>(gameAction);
                 yield return helper.StartCoroutine(

@@ -292,14 +292,14 @@ namespace Melvator.UI.Large
         }
 
         /// <summary>
-        /// Hide gives the no-score text. Percent uses rankPercent, and every other type uses
+        /// NoScore gives the no-score text. Percent uses rankPercent, and every other type uses
         /// rankCount; in both, a value of zero or less means not ranked yet. For example, Percent
         /// with 0 gives the not-yet text, and a normal rank of 1234 formats Numbering(1234) into
         /// Event.Rank.
         /// </summary>
         public static string SetRankLabel(RankShowType showType, int rankCount, int rankPercent = -1)
         {
-            if (showType == RankShowType.Hide)
+            if (showType == RankShowType.NoScore)
             {
                 return L.Get("Harvest.Result.NoScore", true);
             }

@@ -215,9 +215,9 @@ namespace Melvator.UI.Large
         // parent info screen.
         Close();
         
-        NotEnoughMelvatorExpUI ui = UIManager.Instance.Open<NotEnoughMelvatorExpUI>();
-        if (ui != null)
-          ui.Init(parentUI);
+        NotEnoughMelvatorExpUI expUI = UIManager.Instance.Open<NotEnoughMelvatorExpUI>();
+        if (expUI != null)
+          expUI.Init(parentUI);
         return;
       }
 

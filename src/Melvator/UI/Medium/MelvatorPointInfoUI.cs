@@ -153,7 +153,7 @@ namespace Melvator.UI.Medium
 
         private bool IsEventActive()
         {
-            if (User.Instance.HarvestInfo == null || User.Instance.HarvestInfo.State == Types.HarvestState.End || User.Instance.CurrentHarvest == null)
+            if (User.Instance.HarvestInfo == null || User.Instance.HarvestInfo.State == Struct.EventState.None || User.Instance.CurrentHarvest == null)
             {
                 return false;
             }

@@ -351,7 +351,7 @@ namespace Melvator.UI.Slot
         private IEnumerator UpdateAsync()
         {
             UIManager.Instance.ShowIndicator();
-            BaseGameAction gameAction = new PrivateBoardUpdateAction(User.Instance.Context, boardInfo);
+            ActionBase gameAction = new PrivateBoardUpdateAction(User.Instance.Context, boardInfo);
             gameAction.GameObject = this.gameObject;
             var helper = new ActionHelper<ResponseBoardList>(gameAction);
             yield return helper.StartCoroutine(

@@ -1,3 +1,4 @@
+using Melvator.GameAction;
 using Melvator.GameAction.Board;
 using Melvator.UI.Large;
 using Melvator.Farm;
@@ -76,7 +77,7 @@ namespace Melvator.UI.small
 
             PrivateBoardType type = isSecret ? PrivateBoardType.Secret : PrivateBoardType.Normal;
 
-            BaseGameAction gameAction = new PrivateBoardWriteAction(User.Instance.Context, receiverUserId, text, lastId, type);
+            ActionBase gameAction = new PrivateBoardWriteAction(User.Instance.Context, receiverUserId, text, lastId, type);
             gameAction.GameObject = this.gameObject;
             var helper = new ActionHelper<ResponseBoardList>(gameAction);
             yield return helper.StartCoroutine(

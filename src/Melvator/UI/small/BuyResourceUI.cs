@@ -7,6 +7,7 @@ using Melvator.GameAction.User;
 using Melvator.Response;
 using Melvator.Types;
 using Melvator.UI.Large;
+using Melvator.Util;
 using UnityEngine;
 
 namespace Melvator.UI.small

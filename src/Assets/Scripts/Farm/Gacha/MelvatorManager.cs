@@ -77,7 +77,7 @@ namespace Melvator.Farm.Gacha
             for (var melvatorIndex = Qltons.Count - 1; melvatorIndex >= 0; melvatorIndex--)
             {
                 var melvator = Qltons[melvatorIndex];
-                if (melvator != null && melvator.Type == FarmMelvator.MelvatorType.BASE) continue;
+                if (melvator != null && melvator.Type == Melvator.Types.MelvatorType.Base) continue;
                 if (melvator != null && melvator.gameObject != null) Destroy(melvator.gameObject);
                 Qltons.RemoveAt(melvatorIndex);
             }
@@ -91,7 +91,7 @@ namespace Melvator.Farm.Gacha
             for (var melvatorIndex = 0; melvatorIndex < Qltons.Count; melvatorIndex++)
             {
                 var melvator = Qltons[melvatorIndex];
-                if (melvator == null || !melvator.gameObject.activeSelf || melvator.Type != FarmMelvator.MelvatorType.BASE) continue;
+                if (melvator == null || !melvator.gameObject.activeSelf || melvator.Type != Melvator.Types.MelvatorType.Base) continue;
                 melvator.SetInfo();
             }
         }

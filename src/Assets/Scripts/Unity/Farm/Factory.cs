@@ -672,7 +672,7 @@ namespace Melvator.Farm {
 			// Without enough of this currency, the cash shop opens and the alert flag is cleared,
 			// so the next attempt alerts again.
 			if(!User.Instance.CheckCurrency("10200000", cash)) {
-				CashShopUI.OpenCashShop(funnelModel: "factory_instant_complete");
+				CashShopUI.OpenCashShop(label: "factory_instant_complete");
 				FarmUI.Instance.IsCashUsageAlerted = false;
 				return;
 			}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace Melvator.Util
+{
+    /// <summary>
+    /// Base of the components that a pool keeps and hands out again (SoundPoolObject).
+    /// </summary>
+    public class ObjectPoolBase : MonoBehaviour
+    {
+    }
+}
