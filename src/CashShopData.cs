@@ -4,7 +4,6 @@ using Melvator.Response;
 using Melvator.Schema;
 using Melvator.Log;
 
-using Melvator.Data.Local;
 
 /// <summary>
 /// マスタデータ　キャッシュショップ

@@ -6,7 +6,6 @@ using Melvator.Farm;
 using Melvator.Struct;
 using Melvator.Types;
 using Melvator.Util;
-using service.protocol.signed.constant;
 using UnityEngine;
 
 public class FarmTerrain

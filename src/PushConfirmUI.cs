@@ -5,7 +5,6 @@
  */
 using UnityEngine;
 using Melvator.UI;
-using Melvator.UI.Table;
 using Melvator.Context;
 using Melvator.Util;
 using Melvator.UnityUtils;

@@ -6,7 +6,6 @@
 using UnityEngine;
 using Melvator.UI;
 using Melvator.Sound;
-using Asks;
 using Melvator.Util;
 using Melvator.Struct;
 using Facebook.MiniJSON;

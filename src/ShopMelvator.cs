@@ -9,7 +9,6 @@
  */
 using Melvator;
 using Melvator.Action;
-using Melvator.DataDownloader;
 using Melvator.Farm;
 using Melvator.Farm.Unit;
 using Melvator.GameAction.Facility;

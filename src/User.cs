@@ -21,14 +21,9 @@ using Melvator.Schema;
 using Melvator.Types;
 using Melvator.Struct;
 using Melvator.Data;
-using Melvator.UI.Component;
-using Melvator.UI.Window;
 using Melvator.UI.Screen;
 using Melvator.Tutorial;
 using Melvator.Context;
-using Melvator.Extension;
-using Melvator.Dao;
-using Melvator.Dao.Entity;
 using Melvator.Helper.SDKHelper;
 using Melvator.UnityUtils;
 

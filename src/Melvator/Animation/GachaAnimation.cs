@@ -4,7 +4,6 @@ using Melvator.Types;
 using System.Collections.Generic;
 using Melvator.Sound;
 using Melvator.UnityUtils;
-using Melvator.Web;
 using Melvator.Log;
 using Melvator.UI.Screen;
 

@@ -7,7 +7,6 @@ using Melvator.Helper;
 using Melvator.Response;
 using Melvator.Log;
 
-using Melvator.Data.Local;
 
 namespace Melvator.Data
 {

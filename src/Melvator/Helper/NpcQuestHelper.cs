@@ -4,8 +4,6 @@ using System.Linq;
 using Melvator.Context;
 using Melvator.Data;
 using Melvator.Farm;
-using Melvator.Extension;
-using Melvator.Map;
 using Melvator.Schema;
 using Melvator.Types;
 using Melvator.Model;

@@ -1,6 +1,5 @@
 namespace Melvator.Helper
 {
-    using Melvator.Constant;
     using Melvator.Data;
     using Melvator.Model;
     using Melvator.Schema;

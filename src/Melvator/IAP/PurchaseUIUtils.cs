@@ -15,8 +15,6 @@ using Melvator.Response;
 using Melvator.Struct;
 using Melvator.Types;
 using Melvator.UI;
-using Melvator.UI.FarmAndFarm;
-using Melvator.UI.Hometown;
 using Melvator.UI.Medium;
 using Melvator.UI.small;
 using Melvator.Util;

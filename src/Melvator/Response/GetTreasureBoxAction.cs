@@ -11,12 +11,10 @@ using Melvator.Response;
 using Melvator.Schema;
 using Melvator.Model;
 using Melvator.Helper;
-using Melvator.Support;
 using Melvator.IAP;
 using Melvator.Types;
 using Melvator.Struct;
 using Melvator.Context;
-using Melvator.GameSetting;
 
 namespace Melvator.Response
 {

@@ -8,7 +8,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using Melvator.Data;
-using Melvator.Farm.GameItem;
 using Melvator.Types;
 
 namespace Melvator.UI {

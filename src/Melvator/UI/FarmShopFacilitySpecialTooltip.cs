@@ -6,7 +6,6 @@
 using UnityEngine;
 using System.Collections;
 using Melvator.Data;
-using Melvator.Farm.GameItem;
 using Melvator.Types;
 using Melvator.Util;
 

@@ -14,7 +14,6 @@ using UnityEngine;
 using Melvator.Util;
 using Melvator.UnityUtils;
 using Melvator.Farm;
-using Melvator.Farm.LandCraft;
 
 using Melvator.UI.FloatingUI;
 using Melvator.UI.Screen;

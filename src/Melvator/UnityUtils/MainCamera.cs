@@ -1,5 +1,4 @@
 using Melvator.Farm;
-using Melvator.Global;
 using Melvator.Struct;
 using Melvator.Types;
 using Melvator.UI;
@@ -451,7 +450,7 @@ namespace Melvator.UnityUtils {
 			IsTouchable = true;
 		}
 
-		public IEnumerator InitAngle(bool isFirstLoad, bool isOpenRoadsideShop) {
+		public IEnumerator InitAngle(bool isFirstLoad, bool isOpenRoadsideShop = false) {
 			if (isFirstLoad && Farm.Farm.Instance.GachaManager != null && Farm.Farm.Instance.GachaManager.IsFirstShow) {
 				Farm.Farm.Instance.GachaManager.TryToShowEffect(DefaultZoomValue);
 			}
@@ -493,7 +492,7 @@ namespace Melvator.UnityUtils {
 			_hold = false;
 		}
 
-		public void MoveTo(Vector3 position, float duration) {
+		public void MoveTo(Vector3 position, float duration = 1.0f) {
 			MoveTo(position, duration, Camera.main.orthographicSize);
 		}
 

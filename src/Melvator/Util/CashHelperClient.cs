@@ -3,10 +3,7 @@
  * always used before paid cash, and earnings always go to free cash.
  */
 using Melvator.Context;
-using Melvator.Framework.GameData.Table;
-using Melvator.Resources.Table;
 using Melvator.Schema;
-using Melvator.Model.Table;
 using SolJSON.Convert;
 using Melvator.Util;
 using Melvator.Farm;

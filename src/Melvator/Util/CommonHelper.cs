@@ -7,9 +7,7 @@ using Melvator.UI.Medium;
 using Melvator.UI.small;
 using Melvator.Data;
 using Melvator.Model;
-using Melvator.Audio;
 using Melvator.UnityUtils;
-using Melvator.Farm.Animal;
 using System.Collections.Generic;
 using System.Linq;
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Diagnostics;
 using System.Text;
-using Melvator.Util.Serialize;
 
 namespace Melvator.Util
 {

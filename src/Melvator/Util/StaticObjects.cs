@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using Melvator;
 using Melvator.Util;
-using Melvator.DB;
 using Melvator.Farm;
 using Melvator.UI;
 using Melvator.UI.Screen;

@@ -6,7 +6,6 @@ using Melvator.Farm;
 using Melvator.UI;
 using Melvator.UI.small;
 using Melvator.UI.Screen;
-using Melvator.Action.Miscellaneous;
 
 namespace Melvator.Farm
 {

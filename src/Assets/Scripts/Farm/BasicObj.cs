@@ -25,7 +25,6 @@ namespace Melvator.Farm
 	using Melvator.Response;
 	using Melvator.Struct;
 	using Melvator.Action;
-	using Melvator.Message;
 	using Melvator.Types;
 	using Melvator.Data;
 	using Melvator.Util;

@@ -1953,7 +1953,7 @@ namespace Melvator.Farm
 					break;
 			}
 			facility.isReuseObject = recycled;
-			facility.Init(objectId, model, data);
+			facility.Init(objectId, model, data, true);
 			return facility;
 		}
 

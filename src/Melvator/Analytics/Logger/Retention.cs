@@ -1,5 +1,4 @@
 using Melvator.Farm;
-using Melvator.Greetings;
 
 namespace Melvator.Analytics.Logger
 {

@@ -3,7 +3,6 @@ namespace Melvator.GameAction.Field
     using Melvator.Attribute;
     using Melvator.Context;
     using Melvator.Data;
-    using Melvator.Farm.Enum;
     using Melvator.Model;
     using Melvator.Network;
     using Melvator.Response;

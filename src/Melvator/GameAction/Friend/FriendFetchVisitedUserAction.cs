@@ -5,7 +5,6 @@ namespace Melvator.GameAction.Friend
 	using Melvator.Network;
 	using Melvator.Response;
 	using Melvator.Types;
-	using Melvator.Util.Pool;
 
 	using Schema;
 

@@ -1,11 +1,8 @@
 using Melvator.Attribute;
 using Melvator.Context;
-using Melvator.DataStore;
 using Melvator.Log;
 using Melvator.Network;
-using Melvator.Request;
 using Melvator.Response;
-using Melvator.Global.SO;
 using Melvator.Types;
 using Melvator.Model;
 

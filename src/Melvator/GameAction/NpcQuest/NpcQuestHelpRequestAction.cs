@@ -52,7 +52,7 @@ namespace Melvator.GameAction.NpcQuest
 				IsProvideUserInfo = true,
 				UserId = string.Empty
 			};
-			User.Instance.ReceivedHelpRequests.Add(info);
+			Farm.User.Instance.ReceivedHelpRequests.Add(info);
 			return ResultType.RunOnServer;
 		}
 	}

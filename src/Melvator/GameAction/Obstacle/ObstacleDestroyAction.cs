@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Melvator.Attribute;
 using Melvator.Context;
 using Melvator.Data;
-using Melvator.Extension;
 using Melvator.Helper;
 using Melvator.Log;
 using Melvator.Network;

@@ -10,7 +10,6 @@ namespace Melvator.GameAction.Quest
     using Melvator.Log;
     using Melvator.Model;
     using Melvator.Network;
-    using Melvator.Requests;
     using Melvator.Response;
     using Melvator.Schema;
     using Melvator.Struct;

@@ -3,7 +3,6 @@ namespace Melvator.GameAction.Quest
     using Melvator.Attribute;
     using Melvator.Context;
     using Melvator.Network;
-    using Melvator.Requests;
     using Melvator.Response;
     using Melvator.Types;
 

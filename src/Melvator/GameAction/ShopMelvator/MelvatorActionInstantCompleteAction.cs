@@ -7,7 +7,6 @@ namespace Melvator.GameAction.ShopMelvator
     using Melvator.Log;
     using Melvator.Model;
     using Melvator.Network;
-    using Melvator.Requests;
     using Melvator.Response;
     using Melvator.Schema;
     using Melvator.Struct;

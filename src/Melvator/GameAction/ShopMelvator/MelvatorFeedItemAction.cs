@@ -9,7 +9,6 @@ namespace Melvator.GameAction.ShopMelvator
     using Melvator.Helper;
     using Melvator.Log;
     using Melvator.Network;
-    using Melvator.Requests;
     using Melvator.Response;
     using Melvator.Schema;
     using Melvator.Types;

@@ -8,9 +8,7 @@ using Melvator.Schema;
 using Melvator.Types;
 using Melvator.Context;
 using Melvator.IAP;
-using Melvator.Blackmarket;
 
-using Melvator.GameAutomation;
 
 namespace Melvator.GameAction.User
 {

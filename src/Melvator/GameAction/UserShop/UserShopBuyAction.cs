@@ -10,8 +10,6 @@ using Melvator.Schema;
 using Melvator.Types;
 using Melvator.Context;
 
-using Melvator.Ranking;
-using Melvator.Notice;
 namespace Melvator.GameAction.UserShop
 {
     [ActionInfoAttribute(

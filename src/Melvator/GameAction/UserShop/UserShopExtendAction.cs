@@ -8,7 +8,6 @@ using Melvator.Schema;
 using Melvator.Types;
 using Melvator.Context;
 using Melvator.Data;
-using Melvator.Delibird;
 
 namespace Melvator.GameAction.UserShop
 {

@@ -10,7 +10,6 @@ using Melvator.Schema;
 using Melvator.Types;
 using Melvator.Context;
 using Melvator.Data;
-using Melvator.Delibird;
 
 namespace Melvator.GameAction.UserShop
 {

@@ -9,10 +9,7 @@ using Melvator.Model;
 using Melvator.Schema;
 using Melvator.Types;
 using Melvator.Context;
-using Melvator.Blackmarket;
-using Melvator.GameAutomation;
 
-using Melvator.Ranking;
 
 namespace Melvator.GameAction.UserShop
 {

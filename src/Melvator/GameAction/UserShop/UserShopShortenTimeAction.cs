@@ -10,10 +10,7 @@ using Melvator.Context;
 using Melvator.Data;
 using Melvator.Util;
 
-using Melvator.Ranking;
 
-using Melvator.Delibird;
-using Melvator.Inbox;
 
 namespace Melvator.GameAction.UserShop
 {

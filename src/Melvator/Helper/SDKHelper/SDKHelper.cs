@@ -16,7 +16,6 @@ using Melvator.Model;
 using Melvator.UI;
 using Melvator.UI.Large;
 using Melvator.UI.small;
-using MelvatorCommon.Const;
 using CodeStage.AntiCheat.ObscuredTypes;
 using Melvator.Types;
 using Melvator.UnityUtils;

@@ -5,7 +5,6 @@ using Melvator.Action;
 using Melvator.Data;
 using Melvator.Farm;
 using Melvator.GameAction.Debug;
-using Melvator.Graphic;
 using Melvator.Log;
 using Melvator.Model;
 using Melvator.Response;

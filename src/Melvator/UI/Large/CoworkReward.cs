@@ -14,7 +14,6 @@ using System.Collections;
 using System.Collections.Generic;
 
 using Melvator;
-using Melvator.UI.Component;
 using Melvator.UI.Slot;
 using Melvator.Data;
 using Melvator.Farm;

@@ -13,11 +13,8 @@ using Melvator.Farm;
 using Melvator.Model;
 using Melvator.Struct;
 using Melvator.Response;
-using Melvator.Task;
-using Melvator.Text;
 using Melvator.Types;
 using Melvator.UI.Slot;
-using Melvator.UI.Web.dialog;
 namespace Melvator.UI.Large
 {
 	public class LaboratoryUI : UIBase 

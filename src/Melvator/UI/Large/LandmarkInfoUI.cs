@@ -7,7 +7,6 @@ namespace Melvator.UI.Large {
 	using Melvator.UI.small;
 	using Melvator.UI.Slot;
 	using Melvator.UI.Screen;
-	using Melvator.Template;
 	using UnityEngine;
 	using BuyResourceUI = Melvator.UI.small.BuyResourceUI;
 

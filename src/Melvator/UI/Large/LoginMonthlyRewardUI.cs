@@ -6,7 +6,6 @@ using System.Text;
 
 using UnityEngine;
 
-using Melvator.Worksheet;
 using Melvator.Data;
 using Melvator.Farm;
 

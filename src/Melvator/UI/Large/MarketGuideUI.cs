@@ -7,7 +7,6 @@ using UnityEngine;
 using Melvator.Data;
 using Melvator.Model;
 using Melvator.Util;
-using Melvator.Text;
 
 namespace Melvator.UI.Large
 {

@@ -19,7 +19,6 @@ using Melvator.GameAction.Market;
 using Melvator.Response;
 using Melvator.Model;
 using Melvator.Util;
-using Melvator.Text;
 using Melvator.UI.Slot;
 using Melvator.UI.Screen;
 using Melvator.UI.small;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using AssemblyCSharp;
 using Melvator.Action;
 using Melvator.Data;
 using Melvator.Farm;

@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using AssemblyCSharp;
 using Melvator.Action;
 using Melvator.Data;
 using Melvator.Farm;

@@ -4,7 +4,6 @@
 using UnityEngine;
 using Melvator.Action;
 using Melvator.GameAction.User;
-using Melvator.UI.Window;
 using Melvator.UI.small;
 using Melvator.UI.Screen;
 

@@ -3,7 +3,6 @@
  * either switches to that farm, which saves the account as the login and restarts, or keeps the
  * current farm unlinked.
  */
-using System;
 using Melvator.Farm;
 using Melvator.Social;
 using Melvator.Struct;
@@ -19,7 +18,7 @@ namespace Melvator.UI.Large
 
         private SocialInfo socialInfo;
 
-        public void Show(SocialPlugin plugin, SocialInfo socialInfo, UserPartInfo otherFarm, Action successCallback)
+        public void Show(SocialPlugin plugin, SocialInfo socialInfo, UserPartInfo otherFarm, System.Action successCallback)
         {
             this.socialInfo = socialInfo;
 

@@ -15,25 +15,16 @@ using Melvator.Struct;
 using Melvator.Data;
 using Melvator.Network;
 using Melvator.Util;
-using MelvatorConst;
 using UnityEngine;
 using Melvator.Sound;
-using Melvator.Util.RecipeLabel;
 using WebSocketSharp;
 using Newtonsoft.Json.Linq;
 using Melvator.GameAction;
 using Melvator.GameAction.Tutorial;
 using Melvator.GameAction.Wanderpage;
 using Melvator.Helper;
-using Melvator.URLScheme.CustomType;
-using Melvator.URLScheme.Data;
 using Melvator.UI.Medium;
-using Melvator.UI.Small;
-using Melvator.UI.Dialog;
-using Melvator.Contents.Event;
 using Melvator.UnityUtils;
-using Melvator.Contents.Farming;
-using Melvator.UI.Common;
 
 namespace Melvator.UI.Large
 {

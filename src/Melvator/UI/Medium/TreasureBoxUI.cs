@@ -5,10 +5,7 @@
 using System.Runtime.Remoting.Contexts;
 using UnityEngine;
 using Melvator.Util;
-using MelvatorConst;
-using Melvator.Util.RecipeLabel;
 using Melvator.Data;
-using Melvator.URLScheme.CustomType;
 
 namespace Melvator.UI.Medium
 {

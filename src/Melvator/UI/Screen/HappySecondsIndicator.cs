@@ -11,7 +11,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using Melvator.Farm;
 using Melvator.Util;
-using Melvator.UI.Dialog;
 
 namespace Melvator.UI.Screen {
 	/// <summary>

@@ -5,8 +5,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Melvator.Action;
 using Melvator.Farm;
-using Melvator.SolException;
-using Melvator.ApplicationController;
 using Melvator.Data;
 using Melvator.GameEvent;
 using Melvator.IAP;
@@ -18,14 +16,8 @@ using Melvator.Util;
 using Melvator.Analytics;
 using SolJSON.Convert;
 using JetBrains.Annotations;
-using Melvator.Farm.Grow;
 using SolJSON;
-using Melvator.Farm.Migration;
-using Melvator.Request.Farm;
-using Melvator.Request.Farm.FarmMigration;
 using Melvator.Helper;
-using Melvator.UI.Screen.Craft;
-using Melvator.UI.Screen.Craft.Animals;
 
 namespace Melvator.UI.Screen
 {

@@ -2,16 +2,12 @@
  * Facility status marker that shows at most one of three icons, level up, energy shortage or
  * normal reward, by activating only the icon that matches the state passed in.
  */
-using Melvator.UI.Dialog;
 using static ShopMelvator;
 using UnityEngine;
 using Melvator.Farm;
 using Melvator.UI.Large;
 using Melvator.UI.Medium;
-using Melvator.UI.Small;
-using Melvator.Util.RecipeLabel;
 using Melvator.Data;
-using Melvator.Structures;
 
 namespace Melvator.UI.Screen
 {

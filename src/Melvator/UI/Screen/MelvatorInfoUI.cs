@@ -193,9 +193,9 @@ namespace Melvator.UI.Screen
             string dataId = User.Instance.Qltons[objectId].DataId;
             Request(new ShopMelvatorRewardAction(User.Instance.Context, objectId), (ResponseBase response) =>
             {
-                ResponseMelvatorReward reward = (ResponseMelvatorReward)response;
+                ResponseMelvatorReward reward = response as ResponseMelvatorReward;
                 MelvatorWorkResultUI ui = UIManager.Instance.Open<MelvatorWorkResultUI>();
-                if (ui != null)
+                if (ui != null && reward != null)
                 {
                     ui.Init(dataId, reward.Exp, reward.Energy, reward.EarnedLevel, reward.Reward);
                 }

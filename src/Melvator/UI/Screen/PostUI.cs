@@ -20,7 +20,6 @@ using Melvator.GameAction.GiftBox;
 using Melvator.Model;
 using Melvator.UI.Slot;
 using Melvator.Types;
-using Melvator.UI.Common;
 using Melvator.UI.Large;
 
 namespace Melvator.UI.Screen

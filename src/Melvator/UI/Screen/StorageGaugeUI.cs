@@ -8,7 +8,6 @@ using Melvator.GameEvent;
 using Melvator.Farm;
 using Melvator.Model;
 using Melvator.Data;
-using Melvator.Worksheet;
 using Melvator.UI.small;
 
 namespace Melvator.UI.Screen

@@ -4,7 +4,6 @@ using System.Collections;
 using UnityEngine;
 
 using Melvator.Types;
-using Melvator.Worksheet;
 using Melvator.Data;
 using Melvator.UI;
 using Melvator.GameEvent;

@@ -1,7 +1,6 @@
 using Melvator.Action;
 using Melvator.Data;
 using Melvator.Farm;
-using Melvator.Factory;
 using Melvator.GameAction;
 using Melvator.GameAction.Board;
 using Melvator.Response;

@@ -4,7 +4,6 @@ using Melvator.Model;
 using Melvator.UI.Large;
 using Melvator.UI.Screen;
 using Melvator.UnityUtils;
-using Melvator.UnityUtils.Source;
 using Melvator.Util;
 using UnityEngine;
 

@@ -8,7 +8,6 @@ using UnityEngine;
 using System.Collections.Generic;
 
 using Melvator;
-using Melvator.Application;
 using Melvator.Data;
 using Melvator.Types;
 using Melvator.Struct;

@@ -12,7 +12,6 @@ using Melvator.Util;
 using UnityEngine;
 using Melvator.Model;
 using Melvator.Response;
-using Melvator.Account;
 using Melvator.Struct;
 
 namespace Melvator.UI.Slot

@@ -7,9 +7,7 @@ using Melvator.Util;
 using Melvator.Data;
 using Melvator.Action;
 
-using Melvator.UI.Network;
 using Melvator.Social;
-using Melvator.Util.Serialize;
 
 
 

@@ -14,7 +14,6 @@ using Melvator.Util;
 using GooglePlayGames;
 using Melvator.Helper;
 using Melvator.Social;
-using Melvator.Chat;
 
 namespace Melvator.Farm
 {

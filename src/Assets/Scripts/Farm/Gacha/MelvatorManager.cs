@@ -11,7 +11,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using System.Linq;
-using Melvator.Basis;
 using Melvator.Data;
 using Melvator.Farm.Unit;
 using Melvator.Model;

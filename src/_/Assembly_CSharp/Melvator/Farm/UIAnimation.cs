@@ -9,21 +9,15 @@
 using UnityEngine;
 using Melvator.Sound;
 using Melvator.UI;
-using Melvator.Util.RecipeLabel;
-using Melvator.UI.Common;
 using Melvator.UI.Medium;
 using Melvator.Util;
 using Melvator.UnityUtils;
 using Melvator.UI.Large;
 using Melvator.Network;
-using Melvator.UI.Dialog;
 using Melvator.Data;
-using Melvator.Contents.IAP;
 using Melvator.Action;
 using WebSocketSharp;
 using Newtonsoft.Json;
-using Melvator.URLScheme;
-using Melvator.URLScheme.Data;
 using static ShopMelvator;
 namespace Melvator.Farm
 {
