@@ -368,11 +368,11 @@ public class AssetLoader : MonoBehaviour
 
         if (!string.IsNullOrEmpty(pathForResource))
         {
-            T asset = Resources.Load<T>(string.Format("Assets/{0}", pathForResource));
+            T resourceAsset = Resources.Load<T>(string.Format("Assets/{0}", pathForResource));
 
-            if (asset != null)
+            if (resourceAsset != null)
             {
-                action(asset);
+                action(resourceAsset);
                 yield break;
             }
         }

@@ -71,6 +71,8 @@ namespace GameServer
             {
                 Result = ResultType.OK,
                 UserSchema = user,
+                // No asset bundles: the engine stand-in loads Resources and blank placeholders.
+                Assets = "{}",
                 SearchCode = user.UserId,
                 HarvestInfo = HarvestEvent(),
                 EventCoworkInfo = CoworkEvent(),

@@ -235,7 +235,7 @@ namespace Melvator.Action
                 }
             }
 
-            return (result.Result == ResultType.Success || result.Result == ResultType.RunOnServer);
+            return (result.Result == ResultType.OK || result.Result == ResultType.RunOnServer);
         }
 
         public void CheckServerResult(URLLoader<T> loader)

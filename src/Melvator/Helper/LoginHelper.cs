@@ -92,7 +92,7 @@ namespace Melvator.Helper
         /// <summary>
         /// マスターデータ解凍
         /// </summary>
-        private static void ExtractMasterDataZip(byte[] zipBytes, Action errorCallback = null)
+        private static void ExtractMasterDataZip(byte[] zipBytes, System.Action errorCallback = null)
         {
             using (var memStream = new MemoryStream(zipBytes))
             using (ZipFile zip = ZipFile.Read(memStream))
@@ -163,7 +163,7 @@ namespace Melvator.Helper
 
             StaticObjects.Instance.CacheHelperRetryCount = 0;
         }
-        public static IEnumerator RefreshMasterData(Action<bool> updateCallback)
+        public static IEnumerator RefreshMasterData(Action<bool> updateCallback = null)
         {
             var gameDataVersion = ResourceHelper.GetGameDataVersion ();
             var dataCheckAction = new DataCheckInfoAction(null, Version.ToAppVersion(), null, gameDataVersion);

@@ -208,7 +208,7 @@ namespace Melvator.IAP
 
 
             UIManager.Instance.ShowIndicator();
-            PurchaseProductAction action = new PurchaseProductAction(User.Instance.Context, product, info.IsoCurrencyCode, info.Price);
+            PurchaseProductAction action = new PurchaseProductAction(User.Instance.Context, product, info.IsoCurrencyCode, (double)info.Price);
             Melvator.Action.ActionHelper<ResponseBase> helper = new Melvator.Action.ActionHelper<ResponseBase>(action, false, false);
             yield return helper.StartCoroutine(
                 (ResponseBase successResponse) =>

@@ -343,7 +343,7 @@ namespace Melvator.Social
         /// refreshes SocialInfo, then passes it to successCallback. On failure, errorCallback gets
         /// the numeric result code and its enum name.
         /// </summary>
-        public IEnumerator GetGuestUid(Action<string> successCallback, Action<string, string> errorCallback)
+        public IEnumerator GetGuestUid(Action<string> successCallback = null, Action<string, string> errorCallback = null)
         {
             GameAction.ActionBase action = new RequestGuestAccessKeyAction(User.Instance.Context, true);
             ActionHelper<ResponseGuestAccessKey> helper = new ActionHelper<ResponseGuestAccessKey>(action, false, false);

@@ -105,10 +105,13 @@ namespace Melvator.Sound
             });
         }
 
-        public void PlaySoundByPool(string soundName)
+        // 空いているプールがなければ null を返す (呼び出し側は PlaySound で鳴らす)
+        public SoundPoolObject PlaySoundByPool(string soundName)
         {
             InitSoundPoolList();
-            SoundPoolObject pool = soundPool.Find(x => !x.audiosource.isPlaying) ?? soundPool[0];
+            SoundPoolObject pool = soundPool.Find(x => !x.audiosource.isPlaying);
+            if (pool == null)
+                return null;
             Load(soundName, false, clip => {
                 if (clip == null)
                     return;
@@ -116,6 +119,7 @@ namespace Melvator.Sound
                 pool.audiosource.loop = false;
                 pool.audiosource.Play();
             });
+            return pool;
         }
 
         public void PlayEffectSoundWithSettingBGMVolumeVeryLow(string soundName)

@@ -5,6 +5,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Melvator.Data;
+using Melvator.Farm;
 using Melvator.Util;
 
 namespace Melvator.Struct
@@ -35,6 +36,23 @@ namespace Melvator.Struct
 		public bool IsInProgress()
 		{
 			return Timer.GetTimestamp() >= StartedAt;
+		}
+
+		/// <summary>
+		/// A slot with a help request ("AdvId:index") among the user's received requests, unless
+		/// the user filled it himself.
+		/// </summary>
+		public bool IsHelpedSlot(int index)
+		{
+			User user = User.Instance;
+			var receiveList = user.IsVisiting ? user.VisitingUserReceivedHelpRequest : user.ReceivedHelpRequests;
+			if (receiveList == null)
+				return false;
+			var helpParamValue = string.Format("{0}:{1}", AdvId, index);
+			UserHelpRequestInfo helpInfo = receiveList.Find(x => x.HelpRequestType == HelpRequestType.Adventure && x.HelpParamValue == helpParamValue);
+			if (helpInfo != null && !user.IsVisiting && !string.IsNullOrEmpty(helpInfo.UserId) && helpInfo.UserId.Equals(user.UserId))
+				return false;
+			return helpInfo != null;
 		}
 
 		public bool IsCompletedAll()

@@ -5,11 +5,8 @@ namespace Melvator.Struct
     /// <summary>
     /// 선물로 주고받는 것: 무엇(아이템, 시설 등)을 몇 개.
     /// </summary>
-    public class GiftDataInfo
+    public class GiftDataInfo : DataInfo
     {
-        public ObjectType ObjectType { get; set; }
-        public string DataId { get; set; }
-        public int Count { get; set; }
         public ItemGiftType ItemGiftType { get; set; }
     }
 }

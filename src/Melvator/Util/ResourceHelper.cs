@@ -50,7 +50,7 @@ namespace Melvator.Util
             }
         }
 
-        public static void SaveText(string path, string content, Action errorCallback = null)
+        public static void SaveText(string path, string content, System.Action errorCallback = null)
         {
             // check disk full exception
             try
@@ -77,7 +77,7 @@ namespace Melvator.Util
             }
         }
 
-        public static void SplitAndSaveQuestData(Action errorCallback = null)
+        public static void SplitAndSaveQuestData(System.Action errorCallback = null)
         {
             try
             {

@@ -13,6 +13,8 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 
         public static implicit operator ObscuredString(string value) { return value == null ? null : new ObscuredString(value); }
         public static implicit operator string(ObscuredString value) { return value == null ? null : value.value; }
+        public static bool operator ==(ObscuredString a, ObscuredString b) { return ReferenceEquals(a, null) ? ReferenceEquals(b, null) : a.Equals(b); }
+        public static bool operator !=(ObscuredString a, ObscuredString b) { return !(a == b); }
 
         public bool Equals(ObscuredString other) { return !ReferenceEquals(other, null) && value == other.value; }
         public override bool Equals(object obj) { return Equals(obj as ObscuredString); }

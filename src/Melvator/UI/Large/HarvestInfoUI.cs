@@ -216,7 +216,7 @@ namespace Melvator.UI.Large
                 LabelRankGroup.text = SetRankLabel(response.GroupRankShowType, response.MyGroupRank);
                 return true;
             }, 
-            failed: response =>
+            errorCallback: response =>
             {
                 UIManager.Instance.HideIndicator();
                 return false;

@@ -46,9 +46,9 @@ namespace Melvator.UI.Screen
         /// <summary>
         /// 終了コールバック
         /// </summary>
-        private Action animCallback;
+        private System.Action animCallback;
 
-        public static TipDialogIndicator Create(GameObject target, string textKey, bool isIntro = false, Action animCallback = null)
+        public static TipDialogIndicator Create(GameObject target, string textKey, bool isIntro = false, System.Action animCallback = null)
         {
             var prefab = Assets.Load<GameObject>("UI/Prefab/UI/TipDialogIndicator.prefab");
             if (prefab == null)
@@ -95,7 +95,7 @@ namespace Melvator.UI.Screen
         /// <param name="textKey">テキストのキー</param>
         /// <param name="isIntro">イントロか</param>
         /// <param name="animCallback">アニメコールバック</param>
-        public void Init(GameObject target, string textKey, bool isIntro, Action animCallback)
+        public void Init(GameObject target, string textKey, bool isIntro, System.Action animCallback)
         {
             if (this.Label == null || this.Bg == null)
             {

@@ -23,7 +23,7 @@ namespace SolJSON.Convert
             return ToObject<T>(File.ReadAllText(path, Encoding.UTF8));
         }
 
-        public static string ToJSON(object value, bool prettyPrint)
+        public static string ToJSON(object value, bool prettyPrint = false)
         {
             return JsonConvert.SerializeObject(value, prettyPrint ? Formatting.Indented : Formatting.None);
         }

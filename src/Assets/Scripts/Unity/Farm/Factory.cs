@@ -196,7 +196,7 @@ namespace Melvator.Farm {
 				return;
 
 			if(BuildState != FacilityState.Idle) {
-				MainCamera.Instance.MoveCamera(gameObject.transform.position, Types.FloatingType.Menu, isEditMove: false);
+				MainCamera.Instance.MoveCamera(gameObject.transform.position, Types.FloatingType.Menu, false);
 
 				if(BuildState == FacilityState.Complete) {
 					Activate();
@@ -440,8 +440,7 @@ namespace Melvator.Farm {
 
 			var action = new FactoryProduceAction(User.Instance.Context, ObjectId, itemId);
 			action.GameObject = gameObject;
-			// During the tutorial, allowAction is false.
-			var helper = new ActionHelper<ResponseBase>(action, enableWaitUI: false, allowAction: !Tutorial.Tutorial.Instance.IsEnable());
+			var helper = new ActionHelper<ResponseBase>(action);
 
 			if(waitServerProduce) {
 				helper.ServerCallback = ServerReadyCallback;
@@ -598,7 +597,7 @@ namespace Melvator.Farm {
 			}
 			var action = new FactoryGatherAction(User.Instance.Context, ObjectId);
 			action.GameObject = gameObject;
-			var helper = new ActionHelper<ResponseObjectId>(action, enableWaitUI: false, allowAction: false);
+			var helper = new ActionHelper<ResponseObjectId>(action);
 			yield return helper.StartCoroutine(
 				(response) => {
 					// 모델에서 값을 가져온다.
@@ -692,7 +691,7 @@ namespace Melvator.Farm {
 			// Sends the remaining seconds as read from the model at the time of the request.
 			var action = new FactoryInstanceCompleteAction(User.Instance.Context, ObjectId, remains);
 			action.GameObject = gameObject;
-			var helper = new ActionHelper<ResponseBase>(action, enableWaitUI: false, allowAction: false);
+			var helper = new ActionHelper<ResponseBase>(action);
 			helper.ServerCallback = ServerReadyCallback;
 			yield return helper.StartCoroutine(
 				(response) => {

@@ -656,7 +656,7 @@ namespace Melvator.Farm
                     }
                     return false;
                 });
-            if ((helper2.Response != null) && (helper2.Response.Result == ResultType.Success))
+            if ((helper2.Response != null) && (helper2.Response.Result == ResultType.OK))
             {
                 yield return new WaitForSeconds(0.5f);
                 SoundManager.Instance.PlaySound("se156_happy_tap_add.ogg", SoundType.E_EFFECT_TYPE);
