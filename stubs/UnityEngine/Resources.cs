@@ -90,6 +90,9 @@ namespace UnityEngine
             return scripts.TryGetValue(name, out found) ? found : null;
         }
 
+        // Drops the cache, so that assets nothing else holds can go; later loads read them again.
+        public static void UnloadUnusedAssets() { loaded.Clear(); }
+
         internal static void Reset() { loaded.Clear(); }
     }
 }

@@ -9,5 +9,6 @@ namespace Melvator.Types {
 		PRODUCTION_GLOBAL = 5,
 		QA_GLOBAL_PUB = 8,
 		PRODUCTION_GLOBAL_PUB = 6,
+		TARGETDUMMY = 9,
 	}
 }

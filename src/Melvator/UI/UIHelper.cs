@@ -164,17 +164,18 @@ namespace Melvator.UI
 			}
 		}
 
-		public static void SetDecoIcon(UISprite sprite, string dataId, float scale = 1f, bool rotated = false, bool crop = false)
+		public static bool SetDecoIcon(UISprite sprite, string dataId, float scale = 1f, bool rotated = false, bool crop = false)
 		{
-			SetDecoIcon(sprite, dataId, 0, scale, rotated, crop);
+			return SetDecoIcon(sprite, dataId, 0, scale, rotated, crop);
 		}
 
 		/// <summary>
 		/// A deco icon from the deco atlas, whose sprites are named after the icon files
 		/// ("Facility.{id}", a landmark's later looks with "_{prefabIdx}"). rotated mirrors it as the
 		/// deco is turned on the farm; crop keeps the widget's size, cutting the icon to it.
+		/// Answers whether a deco atlas was there to show it.
 		/// </summary>
-		public static void SetDecoIcon(UISprite sprite, string dataId, int prefabIdx, float scale = 1f, bool rotated = false, bool crop = false)
+		public static bool SetDecoIcon(UISprite sprite, string dataId, int prefabIdx, float scale = 1f, bool rotated = false, bool crop = false)
 		{
 			string name = prefabIdx > 0 ? string.Format("Facility.{0}_{1}", dataId, prefabIdx) : string.Format("Facility.{0}", dataId);
 			sprite.atlas = StaticObjects.Instance.DecoAtlas;
@@ -184,6 +185,7 @@ namespace Melvator.UI
 				sprite.MakePixelPerfect();
 			}
 			sprite.transform.localScale = new Vector3(rotated ? -scale : scale, scale, 1f);
+			return sprite.atlas != null;
 		}
 		#endregion
 	}

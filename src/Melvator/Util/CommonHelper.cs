@@ -296,7 +296,7 @@ namespace Melvator.Util
 						}
 						break;
 					case ItemType.Melvator:
-						FarmUI.Instance.bottom.ShowShop(ShopType.Melvator, null, null);
+						FarmUI.Instance.bottom.ShowShop(ShopType.Melvator);
 						return;
 
 					default:
@@ -325,7 +325,7 @@ namespace Melvator.Util
 				.Where(x => x.DataId == itemData.FacilityId || x.DataId == mappedItemFacilityId);
 			if (facilities == null || facilities.Count() == 0)
 			{
-				FarmUI.Instance.bottom.ShowShop(shopType, null, null);
+				FarmUI.Instance.bottom.ShowShop(shopType);
 				return null;
 			}
 

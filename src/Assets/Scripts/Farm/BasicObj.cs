@@ -36,7 +36,6 @@ namespace Melvator.Farm
 	using Melvator.Farm.Npc;
 	using Melvator.Farm.Gacha;
 	using Melvator.GameAction.Mine;
-	using Melvator.GameAction.MarketPlace;
 	
 	public partial class BasicObj : Facility
 	{

@@ -18,7 +18,7 @@ namespace Melvator.GameAction.Facility
     public class FacilityLandAction : Melvator.GameAction.ActionBase
     {
         public FacilityLandAction(BaseSessionContext context, string objectId, string dataId, bool rotate, int col, int row,
-            HashSet<string> exceptObjectId) : base(context)
+            HashSet<string> exceptObjectId = null) : base(context)
         {
             ObjectId = objectId;
             DataId = dataId;

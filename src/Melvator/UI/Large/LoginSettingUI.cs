@@ -200,7 +200,7 @@ namespace Melvator.UI.Large
             // carried over to the newly chosen id.
             ObscuredPrefs.DeleteKey(Tutorial.Tutorial.Instance.tutorialPrefsKey);
             
-            TitleUI.ShowUserId(isShow: true);
+            TitleUI.ShowUserId(true);
         }
 
         /// <summary>

@@ -19,7 +19,6 @@ using Melvator.Types;
 using Melvator.UI.Slot;
 using Melvator.Util;
 using Melvator.GameAction.User;
-using Melvator.GameAction.UI;
 
 namespace Melvator.UI.Large {
     /// <summary>

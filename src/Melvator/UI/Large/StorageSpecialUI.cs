@@ -7,7 +7,6 @@ using Farm = Melvator.Farm;
 using GameEvent = Melvator.GameEvent;
 using Model = Melvator.Model;
 using Data = Melvator.Data;
-using Event = Melvator.Event;
 using UI = Melvator.UI;
 using Slot = Melvator.UI.Slot;
 using Sound = Melvator.Sound;

@@ -8,7 +8,6 @@ using Farm = Melvator.Farm;
 using GameEvent = Melvator.GameEvent;
 using Model = Melvator.Model;
 using Data = Melvator.Data;
-using Event = Melvator.Event;
 using UI = Melvator.UI;
 using Slot = Melvator.UI.Slot;
 using Sound = Melvator.Sound;
@@ -734,7 +733,7 @@ namespace Melvator.UI.Large
         {
             this.Close();
 
-            UI.UIManager.Instance.Open<UI.Large.ExtendMaterialInfoUI>();
+            UI.UIManager.Instance.Open<ExtendMaterialInfoUI>();
         }
 
     }

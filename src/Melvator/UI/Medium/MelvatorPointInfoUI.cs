@@ -9,6 +9,7 @@
 using Melvator.Data;
 using Melvator.Farm;
 using Melvator.Farm.Gacha;
+using Melvator.Model;
 using Melvator.UI.Large;
 using Melvator.UI.Screen;
 using Melvator.UI.Slot;

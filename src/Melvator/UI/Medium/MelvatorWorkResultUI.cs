@@ -9,7 +9,6 @@ using Melvator.Action;
 using Melvator.Animation;
 using Melvator.Data;
 using Melvator.Farm;
-using Melvator.GameAction.Npc;
 using Melvator.Helper;
 using Melvator.Model;
 using Melvator.Struct;

@@ -13,7 +13,6 @@ using Melvator.Action;
 using Melvator.Response;
 using Melvator.Types;
 using Melvator.UI.Large;
-using Melvator.GameAction.Cash;
 
 
 namespace Melvator.UI.small {

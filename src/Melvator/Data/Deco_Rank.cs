@@ -1,4 +1,4 @@
-namespace Melvator.Types
+namespace Melvator.Data
 {
 	/// <summary>
 	/// 장식의 등급. 1~3 은 별이 없고, 4 부터 별이 하나씩 늘어난다.
