@@ -1,4 +1,5 @@
 // Part of the stand-in for the Unity engine: art and data assets. Art is a blank placeholder.
+using System;
 using System.Collections.Generic;
 using System.Text;
 
@@ -21,6 +22,29 @@ namespace UnityEngine
         internal Texture2D() { }
 
         public TextureFormat format { get; private set; } = TextureFormat.RGBA32;
+
+        /// <summary>Lays the textures out in rows on this texture and gives each one's place in UV units.</summary>
+        public Rect[] PackTextures(Texture2D[] textures, int padding, int maximumAtlasSize)
+        {
+            var places = new Vector2[textures.Length];
+            int x = 0, y = 0, rowHeight = 0, used = 0;
+            for (int i = 0; i < textures.Length; i++)
+            {
+                var t = textures[i];
+                if (x > 0 && x + t.width > maximumAtlasSize) { x = 0; y += rowHeight + padding; rowHeight = 0; }
+                places[i] = new Vector2(x, y);
+                x += t.width + padding;
+                used = Math.Max(used, x - padding);
+                rowHeight = Math.Max(rowHeight, t.height);
+            }
+            width = Math.Max(1, used);
+            height = Math.Max(1, y + rowHeight);
+            pixels = null;
+            var rects = new Rect[textures.Length];
+            for (int i = 0; i < textures.Length; i++)
+                rects[i] = new Rect(places[i].x / width, places[i].y / height, textures[i].width / (float)width, textures[i].height / (float)height);
+            return rects;
+        }
 
         Color[] Pixels { get { return pixels ?? (pixels = new Color[width * height]); } }
 

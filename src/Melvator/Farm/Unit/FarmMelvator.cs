@@ -29,7 +29,7 @@ namespace Melvator.Farm.Unit
         public Farm Farm;
         public bool ForceWait;
         /// <summary>
-        /// 설치된 칸(col, row)이 정해져 있으면 SetInfo 가 그 칸에 세운다. 아니면 농장의 빈 칸을 고른다.
+        /// 설치된 칸(col, row)이 정해져 있으면 SetInfo 가 그 칸에 세운다. 아니면 멜베이터 시설의 칸에, 시설이 없으면 농장의 빈 칸에 세운다.
         /// </summary>
         public bool IsLandPositionFixed;
         public int col;
@@ -79,7 +79,13 @@ namespace Melvator.Farm.Unit
         /// </summary>
         public void SetInfo()
         {
-            if (!this.IsLandPositionFixed)
+            Facility facility = base.GetComponent<Facility>();
+            if (!this.IsLandPositionFixed && facility != null && facility.Model != null && facility.Col >= 0)
+            {
+                this.col = facility.Col;
+                this.row = facility.Row;
+            }
+            else if (!this.IsLandPositionFixed)
             {
                 this.FindFreeTile(this.col, this.row, Define.FarmColSize / 2);
             }
