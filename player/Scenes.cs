@@ -42,16 +42,18 @@ namespace Player
             var cameraScript = Add(mainCamera, "Melvator.UnityUtils.MainCamera", false);
             if (cameraScript != null) Set(cameraScript, "zoomMaxOrthographicSize", 6f);
 
-            // The farm waits inactive until the title has logged in and turns it on.
+            // The farm's script is there from the start (actions ask it whether the farm is up); its world
+            // waits inactive until the title has logged in and turns it on.
             var farm = new GameObject("Farm");
-            farm.SetActive(false);
             Add(farm, "Melvator.Farm.Farm");
+            var world = Child(farm, "World");
+            world.SetActive(false);
 
             var statics = new GameObject("StaticObjects");
             var staticObjects = Add(statics, "Melvator.Util.StaticObjects", false);
             if (staticObjects != null)
             {
-                Set(staticObjects, "FarmObj", farm);
+                Set(staticObjects, "FarmObj", world);
                 foreach (var atlas in new[] { "ItemAtlas", "FacilityAtlas", "UIAtlas" })
                     Set(staticObjects, atlas, Child(statics, atlas).AddComponent<UIAtlas>());
             }

@@ -173,7 +173,7 @@ namespace Melvator.UI
 		/// A deco icon from the deco atlas, whose sprites are named after the icon files
 		/// ("Facility.{id}", a landmark's later looks with "_{prefabIdx}"). rotated mirrors it as the
 		/// deco is turned on the farm; crop keeps the widget's size, cutting the icon to it.
-		/// Answers whether a deco atlas was there to show it.
+		/// Answers whether the deco atlas holds that icon.
 		/// </summary>
 		public static bool SetDecoIcon(UISprite sprite, string dataId, int prefabIdx, float scale = 1f, bool rotated = false, bool crop = false)
 		{
@@ -185,7 +185,7 @@ namespace Melvator.UI
 				sprite.MakePixelPerfect();
 			}
 			sprite.transform.localScale = new Vector3(rotated ? -scale : scale, scale, 1f);
-			return sprite.atlas != null;
+			return sprite.atlas != null && sprite.atlas.spriteList.Exists(x => x.name == name);
 		}
 		#endregion
 	}

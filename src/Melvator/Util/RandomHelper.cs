@@ -1,4 +1,6 @@
 using System;
+using System.Reflection;
+using System.Runtime.Serialization;
 using System.Threading;
 
 namespace Melvator.Util
@@ -9,7 +11,7 @@ namespace Melvator.Util
     /// ただ自信はないし試していないので メンテナブルな形で実装
     /// </summary>
     [Serializable]
-    public class RandomWrapper : Random
+    public class RandomWrapper : Random, ISerializable
     {
         public RandomWrapper()
             : base()
@@ -19,6 +21,21 @@ namespace Melvator.Util
         public RandomWrapper(int seed)
             : base(seed)
         {
+        }
+
+        // Random itself is not serializable on every runtime, so its state is written field by field.
+        static readonly FieldInfo[] StateFields = typeof(Random).GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+
+        protected RandomWrapper(SerializationInfo info, StreamingContext context)
+        {
+            foreach (var field in StateFields)
+                field.SetValue(this, info.GetValue(field.Name, field.FieldType));
+        }
+
+        public void GetObjectData(SerializationInfo info, StreamingContext context)
+        {
+            foreach (var field in StateFields)
+                info.AddValue(field.Name, field.GetValue(this), field.FieldType);
         }
 
         public override int Next()
