@@ -16,9 +16,14 @@ namespace GameServer
 {
     public static class FriendRules
     {
+        const int RecommendCount = 10;
+
         public static void Register(Dictionary<RequestType, Rule> rules)
         {
             rules[RequestType.Friend_Follow] = Follow;
+            rules[RequestType.Friend_Unfollow] = Unfollow;
+            rules[RequestType.Friend_Search] = Search;
+            rules[RequestType.Friend_Recommend] = Recommend;
             rules[RequestType.FetchFriend] = FetchFriend;
             rules[RequestType.Friend_KakaoInvite] = KakaoInvite;
         }
@@ -40,6 +45,52 @@ namespace GameServer
                 target.FollowerCount++;
             }
             return new ResponseFollowChange { Result = ResultType.OK, IsFollow = true, UpdateFriendUserId = targetId, UpdateUserPartInfo = new UserPartInfo(target, true) };
+        }
+
+        static ResponseBase Unfollow(Call call)
+        {
+            var user = call.User;
+            string targetId = ((FriendUnfollowAction)call.Action).UnfollowUserId;
+            var target = call.Server.Users.FindUser(targetId ?? string.Empty);
+            if (target == null)
+                return ResultType.NotExistsUser;
+            var follows = call.Server.Users.Follows(user.UserId);
+            if (follows.Remove(targetId))
+            {
+                user.FollowCount = follows.Count;
+                target.FollowerCount--;
+            }
+            return new ResponseFollowChange { Result = ResultType.OK, IsFollow = false, UpdateFriendUserId = targetId, UpdateUserPartInfo = new UserPartInfo(target, true) };
+        }
+
+        /// <summary>The user of that id (the search code FirstSync hands out is the user id).</summary>
+        static ResponseBase Search(Call call)
+        {
+            var found = call.Server.Users.FindUser(((FriendSearchAction)call.Action).FriendId ?? string.Empty);
+            var list = new List<UserPartInfo>();
+            if (found != null && found != call.User)
+                list.Add(new UserPartInfo(found, true));
+            return new ResponseUserPartInfoList { Result = ResultType.OK, InfoList = list };
+        }
+
+        /// <summary>
+        /// The user's social friends who play, then the other users, leaving out the user, those it
+        /// follows and those recommended before: RecommendCount at the most.
+        /// </summary>
+        static ResponseBase Recommend(Call call)
+        {
+            var action = (FriendRecommendAction)call.Action;
+            var users = call.Server.Users;
+            var follows = users.Follows(call.User.UserId);
+            var recommended = action.RecommendedList ?? new string[0];
+            var friendUids = action.FriendUids ?? new List<string>();
+            var list = users.All
+                .Where(u => u != call.User && u.SocialInfo != null && !follows.Contains(u.UserId) && !recommended.Contains(u.UserId))
+                .OrderByDescending(u => u.SocialInfo.SocialType == action.SocialType && friendUids.Contains(u.SocialInfo.Uid))
+                .Take(RecommendCount)
+                .Select(u => new UserPartInfo(u, true))
+                .ToList();
+            return new ResponseUserPartInfoList { Result = ResultType.OK, InfoList = list };
         }
 
         /// <summary>The visited farm, as the client's FriendVisitHelper lays it out.</summary>

@@ -88,6 +88,8 @@ namespace GameServer
             return user;
         }
 
+        public IEnumerable<UserSchema> All { get { return users.Values; } }
+
         /// <summary>The ids the user follows.</summary>
         public List<string> Follows(string userId)
         {
