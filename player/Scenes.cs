@@ -27,6 +27,13 @@ namespace Player
 
         static void BuildFarm()
         {
+            // The static objects come first: a loaded scene's objects all exist before any wakes, and the camera's Awake asks for them.
+            var statics = new GameObject("StaticObjects");
+            var staticObjects = Add(statics, "Melvator.Util.StaticObjects", false);
+            if (staticObjects != null)
+                foreach (var atlas in new[] { "ItemAtlas", "FacilityAtlas", "UIAtlas" })
+                    Set(staticObjects, atlas, Child(statics, atlas).AddComponent<UIAtlas>());
+
             var uiRoot = new GameObject("UI Root");
             uiRoot.AddComponent<UIRoot>();
             var uiCamera = Child(uiRoot, "Camera");
@@ -45,18 +52,13 @@ namespace Player
             // The farm's script is there from the start (actions ask it whether the farm is up); its world
             // waits inactive until the title has logged in and turns it on.
             var farm = new GameObject("Farm");
-            Add(farm, "Melvator.Farm.Farm");
+            var farmScript = Add(farm, "Melvator.Farm.Farm");
+            // The roadside shop on the farm is a facility: its marker shows what has sold.
+            if (farmScript != null) SetFacility((GameObject)Get(farmScript, "RoadsideShop"), "RoadsideShop");
             var world = Child(farm, "World");
             world.SetActive(false);
 
-            var statics = new GameObject("StaticObjects");
-            var staticObjects = Add(statics, "Melvator.Util.StaticObjects", false);
-            if (staticObjects != null)
-            {
-                Set(staticObjects, "FarmObj", world);
-                foreach (var atlas in new[] { "ItemAtlas", "FacilityAtlas", "UIAtlas" })
-                    Set(staticObjects, atlas, Child(statics, atlas).AddComponent<UIAtlas>());
-            }
+            if (staticObjects != null) Set(staticObjects, "FarmObj", world);
 
             Add(Child(uiRoot, "FloatingUI"), "Melvator.UI.FloatingUI.FloatingUI");
             // The title is built inactive and woken once whole, as a loaded scene is.
@@ -140,6 +142,13 @@ namespace Player
                 return null;
             }
             return filled ? StandIn.AddFilled(go, type) : go.AddComponent(type);
+        }
+
+        /// <summary>Gives a farm object the facility script of the given kind, as the farm's scene does.</summary>
+        static void SetFacility(GameObject go, string kind)
+        {
+            var facility = Add(go, "Melvator.Farm.UIFacility", false);
+            if (facility != null) Set(facility, "prefabType", Enum.Parse(Field(facility, "prefabType").FieldType, kind));
         }
 
         static GameObject Child(GameObject parent, string name)
