@@ -18,6 +18,12 @@ namespace Player
         /// <summary>The locale names the game knows, as its language flags and title logos are named.</summary>
         static readonly string[] Locales = { "Korean", "Japanese", "English" };
 
+        /// <summary>The prefabs the game loads that are not named after their script, with the script each carries.</summary>
+        public static readonly Dictionary<string, string> PrefabScripts = new Dictionary<string, string>
+        {
+            { "RoadsideShopIndicator", "Melvator.UI.Screen.FacilityIndicator" },
+        };
+
         public static void Build(string scene)
         {
             if (scene == "PreTitle") Add(new GameObject("PreTitle"), "Melvator.UI.PreTitle");
@@ -54,7 +60,12 @@ namespace Player
             var farm = new GameObject("Farm");
             var farmScript = Add(farm, "Melvator.Farm.Farm");
             // The roadside shop on the farm is a facility: its marker shows what has sold.
-            if (farmScript != null) SetFacility((GameObject)Get(farmScript, "RoadsideShop"), "RoadsideShop");
+            if (farmScript != null)
+            {
+                SetFacility((GameObject)Get(farmScript, "RoadsideShop"), "RoadsideShop");
+                // The grid is drawn as a mesh with its own material.
+                ((GameObject)Get(farmScript, "Grid")).AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Unlit/Transparent"));
+            }
             var world = Child(farm, "World");
             world.SetActive(false);
 

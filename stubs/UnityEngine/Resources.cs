@@ -87,7 +87,7 @@ namespace UnityEngine
                 }
             }
             Type found;
-            return scripts.TryGetValue(name, out found) ? found : null;
+            return StandIn.PrefabScripts.TryGetValue(name, out found) || scripts.TryGetValue(name, out found) ? found : null;
         }
 
         // Drops the cache, so that assets nothing else holds can go; later loads read them again.

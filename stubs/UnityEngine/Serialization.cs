@@ -106,13 +106,14 @@ namespace UnityEngine
 
         // Plays the part of a scene or prefab: fills the script's empty references with blank
         // placeholders named after the field, children of the script's object.
-        public static void Fill(Component target) { Fill(target, new HashSet<Type>(), 0, new int[1]); }
+        public static void Fill(Component target) { Fill(target, new List<Component>(), 0, new int[1]); }
 
-        // chain: the script types being filled, which are not filled again inside themselves;
+        // chain: the scripts being filled; a reference of one of their types points at that script, as a
+        // scene's reference to the script above it does, so no second copy of it is made;
         // made: placeholders made so far, which stops at FillBudget.
-        static void Fill(Component target, HashSet<Type> chain, int depth, int[] made)
+        static void Fill(Component target, List<Component> chain, int depth, int[] made)
         {
-            chain.Add(target.GetType());
+            chain.Add(target);
             foreach (var f in SerializedFields(target.GetType()))
             {
                 var t = f.FieldType;
@@ -134,7 +135,7 @@ namespace UnityEngine
                 else if (Fillable(t) && !(f.GetValue(target) as Object))
                     f.SetValue(target, Placeholder(target, f.Name, t, chain, depth, made));
             }
-            chain.Remove(target.GetType());
+            chain.Remove(target);
         }
 
         static bool Fillable(Type t)
@@ -142,8 +143,10 @@ namespace UnityEngine
             return typeof(Object).IsAssignableFrom(t) && !t.IsAbstract && t != typeof(Object) && t != typeof(Component) && t != typeof(Behaviour) && t != typeof(MonoBehaviour);
         }
 
-        static Object Placeholder(Component owner, string name, Type type, HashSet<Type> chain, int depth, int[] made)
+        static Object Placeholder(Component owner, string name, Type type, List<Component> chain, int depth, int[] made)
         {
+            var outer = chain.FirstOrDefault(type.IsInstanceOfType);
+            if (outer) return outer;
             if (++made[0] > FillBudget) return null;
             if (!typeof(GameObject).IsAssignableFrom(type) && !typeof(Component).IsAssignableFrom(type))
                 return Resources.Blank(name, type);
@@ -152,7 +155,7 @@ namespace UnityEngine
             if (type == typeof(GameObject)) return go;
             if (type == typeof(Transform)) return go.transform;
             var c = Engine.AddComponentTo(go, type, false);
-            if (!chain.Contains(type) && depth < FillDepth) Fill(c, chain, depth + 1, made);
+            if (depth < FillDepth) Fill(c, chain, depth + 1, made);
             return c;
         }
     }

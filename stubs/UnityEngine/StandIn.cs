@@ -23,6 +23,9 @@ namespace UnityEngine
         /// <summary>Creates a scene's objects when SceneManager loads it, as the scene file would.</summary>
         public static Action<string> BuildScene { get; set; }
 
+        /// <summary>Prefabs not named after the script they carry: prefab name to script type, as the prefab file says.</summary>
+        public static readonly Dictionary<string, Type> PrefabScripts = new Dictionary<string, Type>(StringComparer.OrdinalIgnoreCase);
+
         /// <summary>Set once the game has called Application.Quit.</summary>
         public static bool HasQuit { get; internal set; }
 
