@@ -49,7 +49,7 @@ namespace Player
 
             StandIn.SceneNames.AddRange(Scenes.Names);
             StandIn.BuildScene = Scenes.Build;
-            foreach (var prefab in Scenes.PrefabScripts) StandIn.PrefabScripts[prefab.Key] = System.Type.GetType(prefab.Value + ", Assembly-CSharp", true);
+            StandIn.BuildPrefab = Scenes.BuildPrefab;
             SceneManager.LoadScene(0);
 
             new Thread(() => ReadCommands(script)) { IsBackground = true }.Start();

@@ -18,11 +18,46 @@ namespace Player
         /// <summary>The locale names the game knows, as its language flags and title logos are named.</summary>
         static readonly string[] Locales = { "Korean", "Japanese", "English" };
 
-        /// <summary>The prefabs the game loads that are not named after their script, with the script each carries.</summary>
-        public static readonly Dictionary<string, string> PrefabScripts = new Dictionary<string, string>
+        /// <summary>Completes the prefabs the game loads that are not named after their script, or whose widgets the code finds by type.</summary>
+        public static void BuildPrefab(GameObject prefab)
         {
-            { "RoadsideShopIndicator", "Melvator.UI.Screen.FacilityIndicator" },
-        };
+            switch (prefab.name)
+            {
+                case "RoadsideShopIndicator": Add(prefab, "Melvator.UI.Screen.FacilityIndicator"); break;
+                case "FarmUIPreload": BuildFarmUI(prefab); break;
+                case "UIManager": BuildUIManager(prefab); break;
+                // The question whether push notices are wanted, answered by its two buttons.
+                case "PushConfirmUI":
+                    Wire(Child(prefab, "BtnOk"), prefab.GetComponent("PushConfirmUI"), "OnOk");
+                    Wire(Child(prefab, "BtnReject"), prefab.GetComponent("PushConfirmUI"), "OnReject");
+                    break;
+                // The storage's marker turns its icon, a sprite, to face the storage.
+                case "ExpandStorageIndicator": ((GameObject)Get(prefab.GetComponent("ExpandStorageIndicator"), "Icon")).AddComponent<UISprite>(); break;
+            }
+        }
+
+        // The windows' manager: its panel, the dim background that fades in, and the click on it that closes the top window.
+        static void BuildUIManager(GameObject prefab)
+        {
+            prefab.AddComponent<UIPanel>();
+            var manager = prefab.GetComponent("UIManager");
+            if (manager == null) return;
+            ((Component)Get(manager, "background")).gameObject.AddComponent<TweenAlpha>();
+            ((UIButton)Get(manager, "backgroundClicker")).onClick.Add(Call(manager, "OnClose"));
+        }
+
+        // The farm screen: a panel that fades in, its menu toggle and world button drawn as sprites.
+        static void BuildFarmUI(GameObject prefab)
+        {
+            prefab.AddComponent<UIPanel>();
+            prefab.AddComponent<TweenAlpha>();
+            var farmUI = Add(prefab, "Melvator.UI.Screen.FarmUI");
+            if (farmUI == null) return;
+            ((Component)Get(farmUI, "menu")).gameObject.AddComponent<UISprite>();
+            var world = (GameObject)Get(farmUI, "WorldBtn");
+            world.AddComponent<UISprite>();
+            world.AddComponent<UIButton>();
+        }
 
         public static void Build(string scene)
         {
@@ -63,6 +98,10 @@ namespace Player
             if (farmScript != null)
             {
                 SetFacility((GameObject)Get(farmScript, "RoadsideShop"), "RoadsideShop");
+                // The quest board shows its slots, and a tap on it opens the board quests.
+                var board = (GameObject)Get(farmScript, "Board");
+                Add(board, "Melvator.Farm.BoardQuestObject");
+                SetFacility(board, "BoardQuest");
                 // The grid is drawn as a mesh with its own material.
                 ((GameObject)Get(farmScript, "Grid")).AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Unlit/Transparent"));
             }
@@ -185,8 +224,10 @@ namespace Player
             uiButton.onClick.Add(Call(target, method, args));
         }
 
+        /// <summary>A call of the handler; one without arguments is named on its target, as a scene or prefab keeps it, so a clone calls its own copy.</summary>
         static EventDelegate Call(Component target, string method, params object[] args)
         {
+            if (args.Length == 0) return new EventDelegate((MonoBehaviour)target, method);
             var info = target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
             return new EventDelegate(() =>
             {

@@ -61,15 +61,15 @@ namespace UnityEngine
         }
 
         // A prefab placeholder, out of the scene: named like a script of the loaded assemblies (bundles
-        // give lower-case paths), it carries that script, filled, and takes the script's name.
+        // give lower-case paths), it carries that script, filled, and takes the script's name; the player completes the rest.
         static Object Prefab(string name, Type wanted = null)
         {
             var script = wanted ?? ScriptNamed(name);
             var go = new GameObject(script != null && wanted == null ? script.Name : name) { isAsset = true };
             Engine.RemoveRoot(go);
-            if (script == null) return go;
-            var c = Engine.AddComponentTo(go, script, false);
-            if (c) Serialization.Fill(c);
+            Component c = null;
+            if (script != null && (c = Engine.AddComponentTo(go, script, false))) Serialization.Fill(c);
+            StandIn.BuildPrefab?.Invoke(go);
             return wanted == null ? (Object)go : c;
         }
 
@@ -87,7 +87,7 @@ namespace UnityEngine
                 }
             }
             Type found;
-            return StandIn.PrefabScripts.TryGetValue(name, out found) || scripts.TryGetValue(name, out found) ? found : null;
+            return scripts.TryGetValue(name, out found) ? found : null;
         }
 
         // Drops the cache, so that assets nothing else holds can go; later loads read them again.

@@ -23,8 +23,8 @@ namespace UnityEngine
         /// <summary>Creates a scene's objects when SceneManager loads it, as the scene file would.</summary>
         public static Action<string> BuildScene { get; set; }
 
-        /// <summary>Prefabs not named after the script they carry: prefab name to script type, as the prefab file says.</summary>
-        public static readonly Dictionary<string, Type> PrefabScripts = new Dictionary<string, Type>(StringComparer.OrdinalIgnoreCase);
+        /// <summary>Completes a prefab placeholder as its prefab file would: the scripts and widgets the code finds on it.</summary>
+        public static Action<GameObject> BuildPrefab { get; set; }
 
         /// <summary>Set once the game has called Application.Quit.</summary>
         public static bool HasQuit { get; internal set; }

@@ -16,6 +16,8 @@ namespace Melvator.Cache
 			if (Farm.Farm.Instance == null || context.User.Facility == null)
 				yield break;
 
+			// 모델 이름은 농장 주인의 정보(랜드마크)로 정해지므로, 그리기 전에 읽는 지금은 이 유저가 주인이다.
+			Farm.Farm.Instance.user = context.User;
 			var prefabs = StaticObjects.Instance.UnloadPrefabs;
 			foreach (var kvp in context.User.Facility)
 			{

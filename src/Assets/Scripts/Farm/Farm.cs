@@ -125,7 +125,7 @@ namespace Melvator.Farm
 			get { return farmHelper.IsFarmInitiated(); }
 		}
 
-		public UserSchema user { get { return User.Instance.CurrentFarmUser; } }
+		public UserSchema user { get; set; }
 
 		public GameObject LatestTouchedObject;
 
