@@ -17,8 +17,8 @@ namespace Melvator.UI.Medium
 
         private SelectCallback callback;
         private string itemId;
-        private int count;
-        private int maxCount;
+        protected int count;
+        protected int maxCount;
 
         public void Show(SelectCallback callback, string itemId, int count)
         {
@@ -50,7 +50,7 @@ namespace Melvator.UI.Medium
             ShowCount();
         }
 
-        private void ShowCount()
+        protected void ShowCount()
         {
             LabelCount.text = string.Format("{0}/{1}", count, maxCount);
         }
