@@ -31,6 +31,12 @@ namespace Player
                     Wire(Child(prefab, "BtnOk"), prefab.GetComponent("PushConfirmUI"), "OnOk");
                     Wire(Child(prefab, "BtnReject"), prefab.GetComponent("PushConfirmUI"), "OnReject");
                     break;
+                // The warning that a guest's farm is linked to no account; in its quit form (the back button on the farm) one button quits.
+                case "WarningPlatformLinkUI":
+                    var warning = prefab.GetComponent("WarningPlatformLinkUI");
+                    Wire((GameObject)Get(warning, "BtnGoogleQuit"), warning, "OnGooglePlayConnect");
+                    Wire(Child((GameObject)Get(warning, "ContainerQuit"), "BtnQuit"), warning, "OnQuit");
+                    break;
                 // The storage's marker turns its icon, a sprite, to face the storage.
                 case "ExpandStorageIndicator": ((GameObject)Get(prefab.GetComponent("ExpandStorageIndicator"), "Icon")).AddComponent<UISprite>(); break;
             }

@@ -89,7 +89,9 @@ namespace GameServer
             CashHelper.Init(cash);
             try
             {
-                ResponseBase response = HelpRules.InsteadOfExecute.Contains(request.RequestType) ? ResultType.RunOnServer : call.Action.Execute();
+                ResponseBase response;
+                using (new ServerFarm(context.User))
+                    response = HelpRules.InsteadOfExecute.Contains(request.RequestType) ? ResultType.RunOnServer : call.Action.Execute();
                 if (response.Result == ResultType.RunOnServer)
                 {
                     Rule rule;
