@@ -10,7 +10,7 @@ using Object = UnityEngine.Object;
 
 namespace Player
 {
-    public static class Scenes
+    public static partial class Scenes
     {
         /// <summary>Build order: scene 0 (PreTitle) is where the game starts and restarts; it opens "Farm".</summary>
         public static readonly string[] Names = { "PreTitle", "Farm" };
@@ -39,6 +39,11 @@ namespace Player
                     break;
                 // The storage's marker turns its icon, a sprite, to face the storage.
                 case "ExpandStorageIndicator": ((GameObject)Get(prefab.GetComponent("ExpandStorageIndicator"), "Icon")).AddComponent<UISprite>(); break;
+                // The other windows and objects, each area's in its own file (Prefabs*.cs).
+                default:
+                    foreach (var build in new Func<GameObject, bool>[] { BuildHudPrefab, BuildFarmPrefab, BuildShopPrefab, BuildQuestPrefab, BuildFriendPrefab, BuildWorkerPrefab, BuildEventPrefab, BuildOptionPrefab })
+                        if (build(prefab)) break;
+                    break;
             }
         }
 

@@ -52,16 +52,13 @@ namespace GameServer
                     actions[info.RequestType] = new List<Type>();
                 actions[info.RequestType].Add(type);
             }
-            LoginRules.Register(rules);
-            UserRules.Register(rules);
-            QuestRules.Register(rules);
-            MarketRules.Register(rules);
-            UserShopRules.Register(rules);
-            FriendRules.Register(rules);
-            FacilityRules.Register(rules);
-            MelvatorRules.Register(rules);
-            NpcQuestRules.Register(rules);
-            HelpRules.Register(rules);
+            // Each *Rules class of the stand-in registers its answers.
+            foreach (var rulesType in typeof(ActionRunner).Assembly.GetTypes().Where(t => t.Name.EndsWith("Rules")))
+            {
+                var register = rulesType.GetMethod("Register", BindingFlags.Public | BindingFlags.Static);
+                if (register != null)
+                    register.Invoke(null, new object[] { rules });
+            }
         }
 
         public ResponseBase Run(Session session, BatchedRequest request)

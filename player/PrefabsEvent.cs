@@ -1,0 +1,17 @@
+// The start: the events' windows, completed as their prefabs hold them.
+using UnityEngine;
+
+namespace Player
+{
+    public static partial class Scenes
+    {
+        /// <summary>Completes the prefab when it is one of this area's; false when it is not.</summary>
+        static bool BuildEventPrefab(GameObject prefab)
+        {
+            switch (prefab.name)
+            {
+                default: return false;
+            }
+        }
+    }
+}
