@@ -1,5 +1,9 @@
 // The start: the farm world: facilities, fields, factories, obstacles, decos, floating menus, completed as their prefabs hold them.
+using System;
+using Melvator.Data;
+using Melvator.Types;
 using UnityEngine;
+using Object = UnityEngine.Object;
 
 namespace Player
 {
@@ -8,10 +12,88 @@ namespace Player
         /// <summary>Completes the prefab when it is one of this area's; false when it is not.</summary>
         static bool BuildFarmPrefab(GameObject prefab)
         {
-            switch (prefab.name)
+            // A menu item: it shows how many of a seed or feed the user has, in a label that slides out as the menu opens.
+            if (prefab.name == "FloatingMenuItem")
             {
-                default: return false;
+                var item = prefab.GetComponent("FloatingMenuItem");
+                Set(item, "showCount", true);
+                ((Component)Get(item, "labelCount")).gameObject.AddComponent<TweenPosition>();
+                return true;
             }
+            // The markers that stand for buildings (and obstacles) in edit mode: a flat mesh drawn with its own material.
+            if (prefab.name == "MarkingObj" || prefab.name == "ObstacleMarkingObj")
+            {
+                if (prefab.GetComponent("MarkingObj") == null) Add(prefab, "MarkingObj", false);
+                prefab.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Unlit/Transparent"));
+                return true;
+            }
+            // The leaves a tapped tree shakes off, for as long as they live.
+            if (prefab.name.StartsWith("tree_touch_effect_"))
+            {
+                prefab.AddComponent<EllipsoidParticleEmitter>().minEnergy = 1f;
+                return true;
+            }
+            // A farm object's prefab is named after its facility data id ("03000001", a landmark "05000001_2").
+            FacilityData data;
+            var facilities = ConstData.Instance == null ? null : ConstData.Instance.Facility;
+            if (facilities == null || !facilities.TryGetValue(prefab.name.Split('_')[0], out data)) return false;
+            // A removed obstacle's falling apart, which then gives the exp of its removal.
+            if (prefab.name.EndsWith("_destroy"))
+            {
+                Add(prefab, "Melvator.Effect.DelayedDestroy", false);
+                return true;
+            }
+            switch (data.Type)
+            {
+                // The basic buildings and the workers: each area's file completes its own.
+                case FacilityType.BasicObj:
+                case FacilityType.Melvator:
+                    return false;
+                // A field: the soil and the crop growing on it, each a mesh that the crop's stage and texture change.
+                case FacilityType.Field:
+                    Child(prefab, "field").AddComponent<MeshRenderer>();
+                    var crop = Child(prefab, "Crop");
+                    crop.AddComponent<MeshRenderer>();
+                    crop.AddComponent<MeshFilter>();
+                    break;
+            }
+            return true;
+        }
+
+        // The farm scene's own objects: its obstacles, named by facility id and shape, each on its cell (x the row, z the column, as Farm.InitObstacles reads them).
+        static void BuildFarmWorld(Component farm)
+        {
+            var obstacles = (GameObject)Get(farm, "ObstacleGroup");
+            foreach (var cell in new[] { new Vector2(36, 30), new Vector2(20, 32) })
+            {
+                var obstacle = Child(obstacles, "19000001_0#" + cell);
+                obstacle.name = "19000001_0";
+                obstacle.transform.localPosition = new Vector3(cell.y, 0f, cell.x);
+                Add(obstacle, "Melvator.Farm.Obstacle", false);
+            }
+        }
+
+        // The menus, progress bars and tooltips that float over farm objects: hidden until a tap shows one.
+        static void BuildFloatingUI(Component floating)
+        {
+            if (floating == null) return;
+            // The menu's items come from a prefab.
+            var menu = (Component)Get(floating, "menu");
+            Object.DestroyImmediate(((Component)Get(menu, "itemPrefab")).gameObject);
+            Set(menu, "itemPrefab", Resources.Load("UI/Prefab/FloatingUI/FloatingMenuItem", Type.GetType("Melvator.UI.FloatingUI.FloatingMenuItem, Assembly-CSharp")));
+            // The edit mode's buttons over a lifted object, each a sprite that its handler answers.
+            var editMode = (Component)Get(floating, "EditMode");
+            foreach (var button in new[] { "Lining:OnSelectLine", "Rotate:OnRotate", "Land:OnLand", "Store:OnStore", "Cancel:OnCancel" })
+            {
+                var go = (GameObject)Get(editMode, "Btn" + button.Split(':')[0]);
+                go.AddComponent<UISprite>();
+                Wire(go, editMode, button.Split(':')[1]);
+            }
+            // A landmark's name carries the button to its exp up.
+            var decoInfo = (Component)Get(floating, "DecoInfo");
+            Wire((GameObject)Get(decoInfo, "BtnLandmark"), decoInfo, "OnClickLandmark");
+            foreach (var part in new[] { "progress", "menu", "slot", "tooltip", "building", "EditMode", "arrow", "DecoInfo" })
+                ((Component)Get(floating, part)).gameObject.SetActive(false);
         }
     }
 }

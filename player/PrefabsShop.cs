@@ -10,8 +10,122 @@ namespace Player
         {
             switch (prefab.name)
             {
+                // The market: a slot to copy for each offer, whose box buys it; refresh, guide and close buttons.
+                case "MarketUI":
+                    BuildPopup(prefab);
+                    var market = prefab.GetComponent("MarketUI");
+                    var marketSlot = Add((GameObject)Get(market, "Slot"), "Melvator.UI.Slot.MarketSlot");
+                    Wire(((Component)Get(marketSlot, "BtnBox")).gameObject, marketSlot, "OnSelectSlot");
+                    marketSlot.gameObject.SetActive(false);
+                    WireWith(Child(prefab, "BtnRefresh"), market, "OnRefreshList");
+                    Wire(Child(prefab, "BtnGuide"), market, "OnGuide");
+                    Wire(Child(prefab, "BtnClose"), market, "Close");
+                    break;
+                // The roadside shop: a slot to copy for each place, tapped to list, gather or empty it; the friends' shops and home.
+                case "RoadSideShopUI":
+                    BuildPopup(prefab);
+                    var shop = prefab.GetComponent("RoadSideShopUI");
+                    // The prefab holds no slots: they are made from the template as the shop loads.
+                    var placeholders = (System.Collections.IList)Get(shop, "userShopSlot");
+                    foreach (Component placeholder in placeholders) Object.DestroyImmediate(placeholder.gameObject);
+                    placeholders.Clear();
+                    var shopSlot = Add((GameObject)Get(shop, "Slot"), "Melvator.UI.Slot.RoadSideShopSlot");
+                    Wire(shopSlot.gameObject, shopSlot, "OnSelectSlot");
+                    // What a listing shows stands in its container, hidden while the place is empty.
+                    var listing = ((GameObject)Get(shopSlot, "ContainerItem")).transform;
+                    foreach (var part in new[] { "Icon", "LabelQuantity", "LabelPrice", "Sold", "LabelBuyer" })
+                        shopSlot.transform.Find(part).SetParent(listing, false);
+                    ((GameObject)Get(shopSlot, "Sold")).SetActive(false);
+                    shopSlot.gameObject.SetActive(false);
+                    ((GameObject)Get(shop, "SlotAddByFollow")).SetActive(false);
+                    ((GameObject)Get(shop, "buyCountObject")).SetActive(false);
+                    ((Component)Get(shop, "toolTip")).gameObject.SetActive(false);
+                    Wire(((Component)Get(shop, "btnReturnHome")).gameObject, shop, "OnClickReturn");
+                    Wire(((Component)Get(shop, "btnLeftFriend")).gameObject, shop, "OnClickLeftFriend");
+                    Wire(((Component)Get(shop, "btnRightFriend")).gameObject, shop, "OnClickRightFriend");
+                    Wire(Child(prefab, "BtnClose"), shop, "OnBackBtn");
+                    break;
+                // Listing an item: a tab per storage (named by its id), the rows of what it holds, the advertisement and entry buttons.
+                case "RoadSideShopSelectUI":
+                    BuildPopup(prefab);
+                    var select = prefab.GetComponent("RoadSideShopSelectUI");
+                    var tab = (GameObject)Get(select, "DefaultTab");
+                    tab.name = "02000001";
+                    foreach (var storageTab in new[] { tab, Child(tab.transform.parent.gameObject, "02000002") })
+                        storageTab.AddComponent<UIToggle>().onChange.Add(new EventDelegate((MonoBehaviour)select, "OnTabClicked", storageTab));
+                    var row = (GameObject)Get((Component)Get(select, "List"), "TemplatePrefab");
+                    Add(row, "Melvator.UI.Slot.RoadSideItemSlot");
+                    WireWith(row, select, "OnClickItem");
+                    row.SetActive(false);
+                    Wire(((Component)Get(select, "BtnEntry")).gameObject, select, "OnEntry");
+                    Wire((GameObject)Get(select, "BtnAdvertise"), select, "OnAdvertiseClick");
+                    Wire((GameObject)Get(select, "BtnAdvertiseCash"), select, "OnAdvertiseByCash");
+                    Wire(Child(prefab, "BtnClose"), select, "OnBackBtn");
+                    break;
+                // The storage: a slot to copy for each item it holds; the materials the next level needs, each with its buy button; extend and info.
+                case "StorageUI":
+                    BuildPopup(prefab);
+                    var storage = prefab.GetComponent("StorageUI");
+                    var itemSlot = (GameObject)Get(storage, "SlotPrefab");
+                    Add(itemSlot, "Melvator.UI.Slot.RoadSideItemSlot");
+                    itemSlot.SetActive(false);
+                    var material = Add(Child((GameObject)Get(storage, "materials"), "Material"), "Melvator.UI.Slot.MaterialSlot");
+                    var buy = (UIButton)Get(material, "btnBuy");
+                    buy.transform.SetParent(((GameObject)Get(material, "buy")).transform, false);
+                    buy.onClick.Add(new EventDelegate((MonoBehaviour)storage, "OnBuy", ((Component)Get(material, "icon")).gameObject));
+                    Wire(((Component)Get(storage, "btnExtend")).gameObject, storage, "OnBtn");
+                    Wire((GameObject)Get(storage, "InfoButton"), storage, "OpenExtendMaterialInfoUI");
+                    Wire(Child(prefab, "BtnClose"), storage, "Close");
+                    break;
+                // Where expansion materials come from: the fields and the happy seconds.
+                case "ExtendMaterialInfoUI":
+                    BuildPopup(prefab);
+                    var sources = prefab.GetComponent("ExtendMaterialInfoUI");
+                    Wire(((Component)Get(sources, "FieldBtn")).gameObject, sources, "MoveField");
+                    Wire(((Component)Get(sources, "HappySecondBtn")).gameObject, sources, "HappySecond");
+                    Wire(Child(prefab, "BtnClose"), sources, "Close");
+                    break;
+                // A full storage: expand it, or make room by selling at the roadside shop or the storage, or by orders and the board.
+                case "AlertStorageExpandUI":
+                    BuildPopup(prefab);
+                    var full = prefab.GetComponent("AlertStorageExpandUI");
+                    foreach (var way in new[] { "Npc", "AdvAirship", "Board", "RoadSide", "StorageSell", "Melvator" })
+                        Wire(((Component)Get(full, "Goto" + way + "Btn")).gameObject, full, way == "RoadSide" ? "GotoRoadsideShop" : way == "StorageSell" ? "GotoStorage" : "Goto" + way);
+                    Wire(((Component)Get(full, "LabelBtn")).gameObject, full, "OnClickBtn");
+                    Wire(Child(prefab, "BtnClose"), full, "Close");
+                    break;
+                // The small windows with a close button: the market's guide, the cash held, and the green points lacking (with the way to the shop).
+                case "MarketGuideUI":
+                case "OptionCashInfoUI":
+                case "DPConfirmUI":
+                    BuildPopup(prefab);
+                    var window = prefab.GetComponent(prefab.name);
+                    Wire(Child(prefab, "BtnClose"), window, prefab.name == "OptionCashInfoUI" ? "Close" : "OnClose");
+                    if (prefab.name == "DPConfirmUI") Wire(Child(prefab, "BtnShop"), window, "OnShop");
+                    break;
+                // The cash shop and the game money shop: a slot for each product, whose tap buys it through the store; a close button.
+                case "CashShopUI":
+                case "CashShopEventUI":
+                case "GameMoneyShopUI":
+                    BuildPopup(prefab);
+                    var products = prefab.GetComponent(prefab.name);
+                    for (int i = 0; i < 3; i++)
+                    {
+                        var product = Add(Child(prefab, "Slot" + i), "Melvator.UI.Slot.CashShopSlot");
+                        product.gameObject.AddComponent<UIButton>().onClick.Add(new EventDelegate((MonoBehaviour)products, "OnSlotClick", product.gameObject));
+                    }
+                    Wire(Child(prefab, "BtnClose"), products, "OnClose");
+                    break;
                 default: return false;
             }
+            return true;
+        }
+
+        /// <summary>A click runs the handler with the button itself, as a prefab's delegate keeps it, so a copy's button hands on itself.</summary>
+        static void WireWith(GameObject button, Component target, string method)
+        {
+            var uiButton = button.GetComponent<UIButton>() ?? button.AddComponent<UIButton>();
+            uiButton.onClick.Add(new EventDelegate((MonoBehaviour)target, method, button));
         }
     }
 }

@@ -88,6 +88,8 @@ namespace Player
                     if (target != null) UICamera.Notify(target, "OnClick", null);
                     break;
                 case "type": Type(rest); break;
+                case "drag": Drag(rest); break;
+                case "tap": Tap(rest); break;
                 case "wait":
                     float seconds;
                     if (float.TryParse(rest, NumberStyles.Float, CultureInfo.InvariantCulture, out seconds)) StandIn.Run(seconds);
@@ -95,7 +97,7 @@ namespace Player
                     break;
                 case "back": StandIn.PressKey(KeyCode.Escape); break;
                 case "quit": return false;
-                default: Console.WriteLine("commands: show [PATH], click PATH, type PATH TEXT, wait SECONDS, back, quit"); break;
+                default: Console.WriteLine("commands: show [PATH], click PATH, type PATH TEXT, tap PATH, drag PATH > TARGET, wait SECONDS, back, quit"); break;
             }
             Console.Out.Flush();
             return true;
@@ -115,6 +117,59 @@ namespace Player
             if (input == null) { Console.WriteLine("no text field at " + PathOf(target)); return; }
             input.value = text;
             input.Submit();
+        }
+
+        /// <summary>A finger put down on the object and lifted: OnPress(true), OnPress(false) and OnClick, as UICamera sends a tap.</summary>
+        static void Tap(string path)
+        {
+            var target = FindObject(path);
+            if (target == null) return;
+            UICamera.selectedObject = target;
+            StandIn.Touch(ScreenPoint(target), true);
+            UICamera.Notify(target, "OnPress", true);
+            StandIn.Run(0.1f);
+            StandIn.Touch(ScreenPoint(target), false);
+            UICamera.Notify(target, "OnPress", false);
+            UICamera.Notify(target, "OnClick", null);
+        }
+
+        /// <summary>
+        /// A finger pressed on PATH, moved onto TARGET (an object, or the farm's cell "COL,ROW") and lifted there, with the
+        /// messages NGUI's UICamera sends the pressed object: OnPress(true), OnDrag, OnDragEnd, OnPress(false).
+        /// </summary>
+        static void Drag(string rest)
+        {
+            var parts = rest.Split(new[] { " > " }, 2, StringSplitOptions.None);
+            if (parts.Length < 2) { Console.WriteLine("drag PATH > TARGET (an object or a farm cell COL,ROW)"); return; }
+            var source = FindObject(parts[0].Trim());
+            var cell = parts[1].Trim().Split(',');
+            int col, row;
+            Vector3 to;
+            if (cell.Length == 2 && int.TryParse(cell[0], out col) && int.TryParse(cell[1], out row)) to = Camera.main.WorldToScreenPoint(new Vector3(col, 0f, row));
+            else
+            {
+                var target = FindObject(parts[1].Trim());
+                if (target == null) return;
+                to = ScreenPoint(target);
+            }
+            if (source == null) return;
+            UICamera.selectedObject = source;
+            StandIn.Touch(ScreenPoint(source), true);
+            UICamera.Notify(source, "OnPress", true);
+            StandIn.Run(0.2f);
+            StandIn.Touch(to, true);
+            UICamera.Notify(source, "OnDrag", Vector2.zero);
+            StandIn.Run(0.2f);
+            UICamera.Notify(source, "OnDragEnd", null);
+            StandIn.Touch(to, false);
+            UICamera.Notify(source, "OnPress", false);
+        }
+
+        /// <summary>Where the object shows on the screen: through the UI's camera for the UI's objects, else the main camera.</summary>
+        static Vector3 ScreenPoint(GameObject go)
+        {
+            var camera = go.GetComponentInParent<UIRoot>() != null ? UICamera.currentCamera : Camera.main;
+            return camera.WorldToScreenPoint(go.transform.position);
         }
 
         /// <summary>Each active object under PATH (everything without one), with the text its labels and fields show.</summary>
@@ -144,6 +199,15 @@ namespace Player
         /// <summary>The active object at the path `show` prints, or the only active one whose path ends so ("Grid/English", "English").</summary>
         static GameObject FindObject(string path, bool complain = true)
         {
+            // "PATH#N" is the Nth (from 1) active object that PATH names, in the order `show` prints them: farm objects share their data id as name.
+            int hash = path.LastIndexOf('#'), nth;
+            if (hash > 0 && int.TryParse(path.Substring(hash + 1), out nth))
+            {
+                var all = StandIn.AllObjects.Where(g => g.activeInHierarchy && (PathOf(g) == path.Substring(0, hash) || ("/" + PathOf(g)).EndsWith("/" + path.Substring(0, hash)))).ToList();
+                if (nth >= 1 && nth <= all.Count) return all[nth - 1];
+                if (complain) Console.WriteLine("no object #" + nth + " at " + path.Substring(0, hash));
+                return null;
+            }
             var active = StandIn.AllObjects.Where(g => g.activeInHierarchy).ToList();
             var found = active.Where(g => PathOf(g) == path).ToList();
             if (found.Count == 0) found = active.Where(g => ("/" + PathOf(g)).EndsWith("/" + path)).ToList();

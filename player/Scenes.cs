@@ -23,7 +23,8 @@ namespace Player
         {
             switch (prefab.name)
             {
-                case "RoadsideShopIndicator": Add(prefab, "Melvator.UI.Screen.FacilityIndicator"); break;
+                case "RoadsideShopIndicator":
+                case "MyHouseIndicator": Add(prefab, "Melvator.UI.Screen.FacilityIndicator"); break;
                 case "FarmUIPreload": BuildFarmUI(prefab); break;
                 case "UIManager": BuildUIManager(prefab); break;
                 // The question whether push notices are wanted, answered by its two buttons.
@@ -68,6 +69,9 @@ namespace Player
             var world = (GameObject)Get(farmUI, "WorldBtn");
             world.AddComponent<UISprite>();
             world.AddComponent<UIButton>();
+            BuildHud(farmUI);
+            BuildQuestList((Component)Get(farmUI, "questList"));
+            BuildFriendFarmUI(farmUI);
         }
 
         public static void Build(string scene)
@@ -108,11 +112,18 @@ namespace Player
             // The roadside shop on the farm is a facility: its marker shows what has sold.
             if (farmScript != null)
             {
+                BuildFarmWorld(farmScript);
                 SetFacility((GameObject)Get(farmScript, "RoadsideShop"), "RoadsideShop");
                 // The quest board shows its slots, and a tap on it opens the board quests.
                 var board = (GameObject)Get(farmScript, "Board");
                 Add(board, "Melvator.Farm.BoardQuestObject");
+                // The mailbox: a tap opens the post, or takes in the box the pelican brought.
+                Add((GameObject)Get(farmScript, "PostMail"), "Melvator.Farm.UIPost");
                 SetFacility(board, "BoardQuest");
+                // The ad board: a tap asks for a rewarded video.
+                SetFacility(Child(farm, "Ads"), "Ads");
+                // The NPC orders' place: a tap opens the orders.
+                SetFacility(((Component)Get(farmScript, "NpcQuestManager")).gameObject, "NpcQuest");
                 // The grid is drawn as a mesh with its own material.
                 ((GameObject)Get(farmScript, "Grid")).AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Unlit/Transparent"));
             }
@@ -121,7 +132,7 @@ namespace Player
 
             if (staticObjects != null) Set(staticObjects, "FarmObj", world);
 
-            Add(Child(uiRoot, "FloatingUI"), "Melvator.UI.FloatingUI.FloatingUI");
+            BuildFloatingUI(Add(Child(uiRoot, "FloatingUI"), "Melvator.UI.FloatingUI.FloatingUI"));
             // The title is built inactive and woken once whole, as a loaded scene is.
             var title = Child(uiRoot, "Title");
             title.SetActive(false);
@@ -235,10 +246,10 @@ namespace Player
             uiButton.onClick.Add(Call(target, method, args));
         }
 
-        /// <summary>A call of the handler; one without arguments is named on its target, as a scene or prefab keeps it, so a clone calls its own copy.</summary>
+        /// <summary>A call of the handler; one whose arguments are objects is named on its target, as a scene or prefab keeps it, so a clone calls its own copy with its own objects.</summary>
         static EventDelegate Call(Component target, string method, params object[] args)
         {
-            if (args.Length == 0) return new EventDelegate((MonoBehaviour)target, method);
+            if (args.All(a => a is Object)) return new EventDelegate((MonoBehaviour)target, method, args.Cast<Object>().ToArray());
             var info = target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
             return new EventDelegate(() =>
             {

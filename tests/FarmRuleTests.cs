@@ -254,6 +254,7 @@ namespace Tests
             var user = RuleWorld.NewUser();
             string factory = NewFactory(user);
             var model = user.Facility[factory];
+            RuleWorld.AddRows(ConstData.Instance.Setting, "{ \"FacilitySlotCashPriceList\": { \"Id\": \"FacilitySlotCashPriceList\" } }");
             Assert.Equal(ResultType.Invalid, new FactoryBuySlotAction(user.Context, factory).Execute().Result);
             RuleWorld.AddRows(ConstData.Instance.Setting, "{ \"FacilitySlotCashPriceList\": { \"Id\": \"FacilitySlotCashPriceList\", \"Value\": \"5, 8\" } }");
 
@@ -275,7 +276,9 @@ namespace Tests
         public void WarehouseExpandSpendsItsMaterialsAndRaisesTheStorageLevel()
         {
             var user = RuleWorld.NewUser();
+            user.Warehouse[RuleWorld.Storage].Level = 9;
             Assert.Equal(ResultType.NotExistsData, new WarehouseExpandAction(user.Context, RuleWorld.Storage).Execute().Result);
+            user.Warehouse[RuleWorld.Storage].Level = 1;
             RuleWorld.AddRows(ConstData.Instance.Item, "{ \"21000001\": { \"Id\": \"21000001\", \"Type\": \"StorageExpansionMaterial\" } }");
             RuleWorld.AddRows(ConstData.Instance.WarehouseSetting, "{ \"1\": { \"Id\": \"1\", \"FacilityId\": \"02000001\", \"Level\": 1, \"Capacity\": 50, " +
                 "\"UpgradeMaterialIds\": [ \"21000001\" ], \"UpgradeMaterialCount\": [ 2 ] } }");

@@ -83,7 +83,7 @@ namespace Tests
             Assert.Equal(init.GameMoney, (int)user.Info.GameMoney);
             Assert.Equal(init.Cash, (int)user.Info.FreeCash);
             Assert.All(init.Items, item => Assert.Equal(item.Count, user.GetItemCount(item.DataId)));
-            Assert.Equal(JsonStore.Load<FarmInitData>().Sum(f => f.Value.Positions.Count), user.Facility.Count);
+            Assert.Equal(JsonStore.Load<FarmInitData>().Where(f => !f.Key.StartsWith("190")).Sum(f => f.Value.Positions.Count), user.Facility.Count);
             Assert.Equal(ConstData.Instance.Warehouse.Keys.OrderBy(k => k), user.Warehouse.Keys.OrderBy(k => k));
             Assert.Equal(1, user.LoginCount);
 
@@ -168,7 +168,7 @@ namespace Tests
         static string FirstField(UserSchema user, out ItemData crop)
         {
             var field = user.Facility.First(f => ConstData.Instance.Facility[f.Value.DataId].Type == FacilityType.Field);
-            crop = ConstData.Instance.Item.Values.First(i => i.FacilityId == field.Value.DataId);
+            crop = ConstData.Instance.Item.Values.First(i => i.FacilityId == field.Value.DataId && user.GetItemCount(i.Materials[0].DataId) >= i.Materials[0].Count);
             return field.Key;
         }
 

@@ -11,12 +11,14 @@ using System.Runtime.Serialization;
 using Melvator.Attribute;
 using Melvator.Context;
 using Melvator.GameAction;
+using Melvator.GameEvent;
 using Melvator.Network;
 using Melvator.Response;
 using Melvator.Schema;
 using Melvator.Types;
 using Melvator.Util;
 using Newtonsoft.Json;
+using UnityEngine;
 
 namespace GameServer
 {
@@ -39,6 +41,8 @@ namespace GameServer
         readonly Dictionary<RequestType, List<Type>> actions = new Dictionary<RequestType, List<Type>>();
         readonly Dictionary<RequestType, Rule> rules = new Dictionary<RequestType, Rule>();
         readonly CashHelper cash = new ServerCashHelper();
+        readonly List<FieldInfo> events = typeof(GameEvent).GetFields(BindingFlags.Static | BindingFlags.NonPublic)
+            .Where(f => typeof(Delegate).IsAssignableFrom(f.FieldType)).ToList();
 
         public ActionRunner(Server server)
         {
@@ -63,6 +67,13 @@ namespace GameServer
 
         public ResponseBase Run(Session session, BatchedRequest request)
         {
+            // The server's farm grid is made of the engine's objects, which a client's frames (the tests run one in this process) must not see half made.
+            lock (StandIn.FrameLock)
+                return RunAction(session, request);
+        }
+
+        ResponseBase RunAction(Session session, BatchedRequest request)
+        {
             List<Type> types;
             if (!actions.TryGetValue(request.RequestType, out types))
                 return ResultType.InvalidRoute;
@@ -81,9 +92,12 @@ namespace GameServer
                 context.User.SessionContext = context;
             var call = new Call { Server = server, Session = session, Context = context, Action = Build(type, context, request.Paramaters) };
 
-            // Cash moves on the server's copy while the action runs.
+            // Cash moves on the server's copy while the action runs; the game's events, which only a client's
+            // screens listen to (the tests run one in this process), are set aside meanwhile.
             var clientCash = CashHelper.GetHelper();
             CashHelper.Init(cash);
+            var listeners = events.Select(f => f.GetValue(null)).ToList();
+            events.ForEach(f => f.SetValue(null, null));
             try
             {
                 ResponseBase response;
@@ -103,6 +117,8 @@ namespace GameServer
             finally
             {
                 CashHelper.Init(clientCash);
+                for (int i = 0; i < events.Count; i++)
+                    events[i].SetValue(null, listeners[i]);
             }
         }
 

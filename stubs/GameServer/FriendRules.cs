@@ -26,6 +26,7 @@ namespace GameServer
             rules[RequestType.Friend_Recommend] = Recommend;
             rules[RequestType.FetchFriend] = FetchFriend;
             rules[RequestType.Friend_KakaoInvite] = KakaoInvite;
+            rules[RequestType.Friend_FetchVisitedUser] = FetchVisitedUser;
         }
 
         static ResponseBase Follow(Call call)
@@ -123,6 +124,19 @@ namespace GameServer
                 LastLoginTime = friend.LastLoginTime,
                 AdvDockRepiarIsComplete = friend.AdvDockRepiarIsComplete,
                 VisitingUserInfo = new Dictionary<string, UserPartInfo> { { friend.UserId, new UserPartInfo(friend, true) } },
+            };
+        }
+
+        /// <summary>Who came by today (FetchFriend keeps the visitors) and who helped with the user's requests.</summary>
+        static ResponseBase FetchVisitedUser(Call call)
+        {
+            var users = call.Server.Users;
+            return new ResponseVisitedUserList
+            {
+                Result = ResultType.OK,
+                HappySecondsList = call.User.VisitedUserDaily.Select(users.FindUser).Where(u => u != null).Select(u => new UserPartInfo(u, true)).ToList(),
+                HelpList = users.HelpRequests(call.User.UserId).Where(r => !string.IsNullOrEmpty(r.UserId)).Select(r => r.UserId).Distinct()
+                    .Select(users.FindUser).Where(u => u != null).Select(u => new UserPartInfo(u, true)).ToList(),
             };
         }
 

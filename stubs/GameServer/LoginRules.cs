@@ -66,6 +66,7 @@ namespace GameServer
             user.LoginCountToday = Timer.GetDayCount(user.LastLoginTime) == Timer.GetDayCount(now) ? user.LoginCountToday + 1 : 1;
             user.LoginCount++;
             user.LastLoginTime = now;
+            EventRules.Join(call.Server, user);
 
             return new ResponseFirstSync
             {
@@ -74,6 +75,7 @@ namespace GameServer
                 // No asset bundles: the engine stand-in loads Resources and blank placeholders.
                 Assets = "{}",
                 SearchCode = user.UserId,
+                GiftBox = GiftRules.All(call.Server.Users, user),
                 HarvestInfo = HarvestEvent(),
                 EventCoworkInfo = CoworkEvent(),
                 DecoIds = ConstData.Instance.Facility.Values.Where(f => f.Type == FacilityType.Deco).Select(f => f.Id).ToList(),
@@ -103,6 +105,14 @@ namespace GameServer
             {
                 foreach (var position in facility.Value.Positions)
                 {
+                    // Obstacles are the farm scene's own objects, kept by their name ("19000001_0") and cell.
+                    if (facility.Key.StartsWith(Define.ObstaclePrefix))
+                    {
+                        if (user.Obstacles == null) user.Obstacles = new Dictionary<string, HashSet<KeyValuePair<int, int>>>();
+                        if (!user.Obstacles.ContainsKey(facility.Key)) user.Obstacles[facility.Key] = new HashSet<KeyValuePair<int, int>>();
+                        user.Obstacles[facility.Key].Add(new KeyValuePair<int, int>(position.Col, position.Row));
+                        continue;
+                    }
                     var model = new FacilityModel { DataId = facility.Key, Rotate = position.Rotate, CreateAt = user.Info.JoinAt };
                     model.SetColRow(position.Col, position.Row);
                     model.Activate();
@@ -127,6 +137,7 @@ namespace GameServer
         {
             var response = new ResponseFirstPolling { Result = ResultType.OK, ServerTime = Timer.GetTimestamp(), CashDiscount = call.User.CashDiscount, UserShop = UserShopRules.Due(call), HelpRequests = call.Server.Users.HelpRequests(call.User.UserId) };
             FriendRules.Fill(call, response);
+            EventRules.Fill(call, response);
             return response;
         }
 
@@ -134,6 +145,7 @@ namespace GameServer
         {
             var action = (PollingAction)call.Action;
             var user = call.User;
+            EventRules.Join(call.Server, user);
             return new ResponsePolling
             {
                 Result = ResultType.OK,
@@ -147,7 +159,11 @@ namespace GameServer
                 CurrentEventCowork = user.CurrentCowork,
                 UserShop = UserShopRules.Due(call),
                 ReceivedHelpRequests = call.Server.Users.HelpRequests(user.UserId),
+                NpcQuest = user.NpcQuest,
                 UpdateFriendNeedHelpRequest = HelpRules.FriendsNeedingHelp(call),
+                UpdateGiftBox = GiftRules.New(call.Server.Users, user),
+                GiftBoxListMaxId = user.GiftBoxListMaxId,
+                OpenEventStatus = EventRules.OpenEvents(call.Server),
             };
         }
 

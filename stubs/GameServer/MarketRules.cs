@@ -40,6 +40,7 @@ namespace GameServer
                 if (!CashHelper.GetHelper().SpendCash(call.Context, cash, CashHelper.CashSpendType.MARKET_REFRESH))
                     return ResultType.NotEnoughCash;
                 response.SetSpendCurrency("10200000", cash);
+                response.SetEventSpendCurrency("10200000", cash);
             }
 
             int paid = user.Market.Count(m => m.IsPaid);
@@ -66,6 +67,7 @@ namespace GameServer
             user.Market.Add(slot);
             var response = new ResponseMarket { Result = ResultType.OK, MarketSlot = slot };
             response.SetSpendCurrency("10200000", price);
+            response.SetEventSpendCurrency("10200000", price);
             return response;
         }
 

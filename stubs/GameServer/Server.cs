@@ -12,7 +12,7 @@ namespace GameServer
 {
     public class Server
     {
-        readonly HttpListener listener = new HttpListener();
+        HttpListener listener;
 
         public Server(int port, string dataFolder)
         {
@@ -20,7 +20,6 @@ namespace GameServer
             Master = new MasterData(dataFolder, Url);
             Users = new UserStore();
             Protocol = new Protocol(this);
-            listener.Prefixes.Add(Url + "/");
         }
 
         /// <summary>The server's own address, the one the server info hands the client.</summary>
@@ -31,17 +30,22 @@ namespace GameServer
 
         public void Start()
         {
-            Master.Load();
+            if (Master.Version == null)
+                Master.Load();
+            var listening = listener = new HttpListener();
+            listener.Prefixes.Add(Url + "/");
             listener.Start();
-            new Thread(Serve) { IsBackground = true, Name = "GameServer" }.Start();
+            new Thread(() => Serve(listening)) { IsBackground = true, Name = "GameServer" }.Start();
         }
 
+        /// <summary>Stops answering; a later Start answers again, with the users it keeps.</summary>
         public void Stop()
         {
-            listener.Close();
+            if (listener != null)
+                listener.Close();
         }
 
-        void Serve()
+        void Serve(HttpListener listener)
         {
             while (listener.IsListening)
             {

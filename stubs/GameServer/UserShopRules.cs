@@ -91,6 +91,7 @@ namespace GameServer
 
             var response = Answer(call, user, slot);
             response.SetEarnCurrency("10100000", price);
+            response.SetEventEarnCurrency("10100000", price);
             return response;
         }
 
@@ -119,6 +120,7 @@ namespace GameServer
 
             var response = Answer(call, user, null);
             response.SetSpendCurrency("10200000", cash);
+            response.SetEventSpendCurrency("10200000", cash);
             return response;
         }
 
@@ -146,6 +148,7 @@ namespace GameServer
 
             var response = Answer(call, owner, slot);
             response.SetSpendCurrency("10100000", slot.Price);
+            response.SetEventSpendCurrency("10100000", slot.Price);
             response.SetEarnItem(slot.ItemID, slot.Quantity);
             return response;
         }
@@ -165,6 +168,7 @@ namespace GameServer
             var response = Answer(call, user, null);
             if (cash > 0)
                 response.SetSpendCurrency("10200000", cash);
+                response.SetEventSpendCurrency("10200000", cash);
             return response;
         }
 
@@ -226,9 +230,13 @@ namespace GameServer
             return shop;
         }
 
+        /// <summary>The owner's shop as the client draws it: every slot it has, the unlisted ones empty.</summary>
         static ResponseUserShopList Answer(Call call, UserSchema owner, UserShopModel updated)
         {
             var shop = call.Server.Users.Shop(owner.UserId);
+            for (int i = 0; i < Helper.TotalUserShopSlot(owner); i++)
+                if (!shop.ContainsKey(i))
+                    shop[i] = new UserShopModel { SlotIndex = i };
             var buyers = new Dictionary<string, UserPartInfo>();
             foreach (var slot in shop.Values.Where(s => s.IsSold))
             {

@@ -30,6 +30,7 @@ namespace GameServer
         readonly Dictionary<string, List<string>> follows = new Dictionary<string, List<string>>();
         readonly Dictionary<string, List<UserHelpRequestInfo>> helpRequests = new Dictionary<string, List<UserHelpRequestInfo>>();
         readonly Dictionary<string, Dictionary<int, UserShopModel>> shops = new Dictionary<string, Dictionary<int, UserShopModel>>();
+        readonly Dictionary<string, Dictionary<long, GiftInfo>> gifts = new Dictionary<string, Dictionary<long, GiftInfo>>();
         int lastUserId = 10000;
 
         /// <summary>The profile pictures users uploaded, by user id.</summary>
@@ -113,6 +114,15 @@ namespace GameServer
             if (!shops.TryGetValue(userId, out shop))
                 shops[userId] = shop = new Dictionary<int, UserShopModel>();
             return shop;
+        }
+
+        /// <summary>The user's gift box, by gift id.</summary>
+        public Dictionary<long, GiftInfo> Gifts(string userId)
+        {
+            Dictionary<long, GiftInfo> box;
+            if (!gifts.TryGetValue(userId, out box))
+                gifts[userId] = box = new Dictionary<long, GiftInfo>();
+            return box;
         }
 
         /// <summary>The help requests the user has made, helped ones with their helper.</summary>

@@ -1,5 +1,6 @@
 // Part of the stand-in for the Unity engine: the phone's Java side. Calls do nothing and answer
-// defaults, except the billing store behind the activity, which always answers "not bought".
+// defaults, except the billing store behind the activity, which always answers "not bought", and
+// the storage permission, which it grants.
 using System;
 
 namespace UnityEngine
@@ -46,6 +47,8 @@ namespace UnityEngine
                 case "initIab": Answer("OnInitSuccess", ""); break;
                 case "purchase": Answer("OnPurchaseFailure", NotBought); break;
                 case "consume": Answer("OnConsumeFailure", NotBought); break;
+                // The phone grants the storage permission the profile picture picker asks for.
+                case "TryToGrantExternalStoragePermission": Engine.NextFrame(() => GameObject.Find("StaticObjects")?.SendMessage("GrantPermissionSuccess", null, SendMessageOptions.DontRequireReceiver)); break;
             }
         }
 

@@ -29,6 +29,8 @@ namespace UnityEngine
         internal readonly IEnumerator Routine;
         internal readonly string MethodName;
         readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
+        // The coroutines that wait for this one: as in Unity, each goes on as soon as this one ends.
+        readonly List<Coroutine> waiters = new List<Coroutine>();
         object waitingFor;
         float resumeAt;
         int steppedFrame = -1;
@@ -43,12 +45,12 @@ namespace UnityEngine
         internal void Stop() { Done = true; stack.Clear(); }
 
         // Resumes the routine if what it waits for has come; endOfFrame tells which point of the frame this is.
-        internal void Resume(bool endOfFrame)
+        internal void Resume(bool endOfFrame, bool waited = false)
         {
             if (Done) return;
             if (!Owner || !Owner.gameObject.activeInHierarchy) { Stop(); return; }
             if (waitingFor is WaitForEndOfFrame != endOfFrame) return;
-            if (!endOfFrame && steppedFrame == Time.frameCount) return;
+            if (!endOfFrame && !waited && steppedFrame == Time.frameCount) return;
             if (!Ready()) return;
             Step();
         }
@@ -77,12 +79,13 @@ namespace UnityEngine
                 if (!moved)
                 {
                     stack.Pop();
-                    if (stack.Count == 0) { Done = true; return; }
+                    if (stack.Count == 0) { Done = true; foreach (var waiter in waiters) waiter.Resume(false, true); return; }
                     continue;
                 }
                 var current = top.Current;
                 if (current is IEnumerator nested && !(current is CustomYieldInstruction)) { stack.Push(nested); continue; }
                 waitingFor = current;
+                if (current is Coroutine other && !other.Done) other.waiters.Add(this);
                 if (current is WaitForSeconds w) resumeAt = Time.time + w.seconds;
                 return;
             }

@@ -142,6 +142,8 @@ namespace UnityEngine
 
         public static void Frame()
         {
+            // What a click or a test destroyed between frames is gone before this frame runs, as after the frame that took the click.
+            DestroyQueued();
             Time.BeginFrame();
             Action[] due;
             lock (nextFrame) { due = nextFrame.ToArray(); nextFrame.Clear(); }
@@ -158,13 +160,18 @@ namespace UnityEngine
                 timedDestroys.Remove(td);
                 DestroyAtFrameEnd(td.Key);
             }
+            DestroyQueued();
+            if (pendingScene != null) LoadPendingScene();
+        }
+
+        static void DestroyQueued()
+        {
             while (destroyQueue.Count > 0)
             {
                 var obj = destroyQueue[0];
                 destroyQueue.RemoveAt(0);
                 DestroyNow(obj);
             }
-            if (pendingScene != null) LoadPendingScene();
         }
 
         static void RunStarts()

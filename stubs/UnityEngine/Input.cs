@@ -29,13 +29,25 @@ namespace UnityEngine
         internal static int pressedFrame = -1;
 
         public static Vector3 mousePosition { get; internal set; }
-        public static Touch[] touches { get { return new Touch[0]; } }
-        public static int touchCount { get { return 0; } }
+        // The finger as a touch too: down, then moved or still, and ended in the frame it is lifted.
+        public static Touch[] touches
+        {
+            get
+            {
+                if (touchCount == 0) return new Touch[0];
+                var phase = mouseUpFrame == Time.frameCount ? TouchPhase.Ended : mouseDownFrame == Time.frameCount ? TouchPhase.Began : mouseMovedFrame == Time.frameCount ? TouchPhase.Moved : TouchPhase.Stationary;
+                return new[] { new Touch { position = mousePosition, phase = phase } };
+            }
+        }
+        public static int touchCount { get { return mouseHeld || mouseUpFrame == Time.frameCount ? 1 : 0; } }
 
         public static bool GetKey(KeyCode key) { return pressedFrame == Time.frameCount && pressed.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { return GetKey(key); }
-        public static bool GetMouseButton(int button) { return false; }
-        public static bool GetMouseButtonDown(int button) { return false; }
-        public static bool GetMouseButtonUp(int button) { return false; }
+        // The one finger (mouse button 0), moved and lifted through StandIn.Touch.
+        internal static bool mouseHeld;
+        internal static int mouseDownFrame = -1, mouseUpFrame = -1, mouseMovedFrame = -1;
+        public static bool GetMouseButton(int button) { return button == 0 && mouseHeld; }
+        public static bool GetMouseButtonDown(int button) { return button == 0 && mouseDownFrame == Time.frameCount; }
+        public static bool GetMouseButtonUp(int button) { return button == 0 && mouseUpFrame == Time.frameCount; }
     }
 }

@@ -30,7 +30,10 @@ namespace UnityEngine
         public static bool HasQuit { get; internal set; }
 
         /// <summary>Runs one frame: pending Start, Update, coroutines, LateUpdate, end-of-frame yields, destroys, scene loads.</summary>
-        public static void Frame() { Engine.Frame(); }
+        public static void Frame() { lock (FrameLock) Engine.Frame(); }
+
+        /// <summary>Held while a frame runs: another thread that touches the engine's objects (the server stand-in, in the tests' process) takes it too.</summary>
+        public static readonly object FrameLock = new object();
 
         /// <summary>Runs frames, about 30 a second, until that much real time has passed.</summary>
         public static void Run(float seconds)
@@ -50,6 +53,16 @@ namespace UnityEngine
             Input.pressed.Clear();
             Input.pressed.Add(key);
             Input.pressedFrame = Time.frameCount + 1;
+        }
+
+        /// <summary>The finger at a screen point, down or lifted (Input's mouse button 0); a press or lift shows in the next frame.</summary>
+        public static void Touch(Vector3 screenPoint, bool down)
+        {
+            if (down && Input.mouseHeld && screenPoint != Input.mousePosition) Input.mouseMovedFrame = Time.frameCount + 1;
+            Input.mousePosition = screenPoint;
+            if (down && !Input.mouseHeld) Input.mouseDownFrame = Time.frameCount + 1;
+            if (!down && Input.mouseHeld) Input.mouseUpFrame = Time.frameCount + 1;
+            Input.mouseHeld = down;
         }
 
         /// <summary>True while the game has the phone's soft keyboard open.</summary>
@@ -85,6 +98,7 @@ namespace UnityEngine
             Engine.Reset();
             Resources.Reset();
             HasQuit = false;
+            Input.mouseHeld = false;
         }
     }
 }

@@ -1,12 +1,19 @@
 using System;
 using System.Collections.Generic;
 using IgaworksUnity;
+using Melvator.Action;
+using Melvator.Farm;
+using Melvator.GameAction.Log;
+using Melvator.Response;
+using Melvator.Types;
+using Melvator.UnityUtils;
 
 namespace Melvator.Analytics
 {
     /// <summary>
     /// Analytics and crash reports of the game: the Igaworks session and user id, the events the
-    /// loggers send, and exceptions, which go to the log and to the crash reporter.
+    /// loggers send, and exceptions, which go to the log, to the crash reporter and, once the user
+    /// has logged in, to the game server's client error log (lightly, without the stack trace, when asked so).
     /// </summary>
     public static class Common
     {
@@ -86,6 +93,12 @@ namespace Melvator.Analytics
                 {
                     {"userid", userId}
                 });
+            }
+            if (!string.IsNullOrEmpty(userId))
+            {
+                var info = new ClientLogInfo { OStype = Version.OSType, Deploytarget = Version.DeployTarget, VersionNum = Version.NumericVersion, Locale = GameSettings.Locale };
+                var action = new ClientErrorLogWriteAction(User.Instance.Context, message, stackTrace, LogLevel.ERROR, info, !withStackTrace);
+                new ActionHelper<ResponseBase>(action).StartCoroutine(null, response => true);
             }
         }
     }

@@ -24,8 +24,8 @@ namespace Melvator.Cache
 				FacilityData data;
 				if (kvp.Value == null || !ConstData.Instance.Facility.TryGetValue(kvp.Value.DataId, out data))
 					continue;
-				// 집 모델은 농장 주인의 레벨로 정해지므로 농장을 그릴 때 읽는다.
-				if (data.Type == FacilityType.House)
+				// 집 모델은 농장 주인의 레벨로 정해지므로 농장을 그릴 때 읽는다. 장식은 그려진 뒤 스스로 모델을 읽는다(Deco.Start).
+				if (data.Type == FacilityType.House || data.Type == FacilityType.Deco)
 					continue;
 
 				string resourceName = Farm.Farm.Instance.GetFacilityModelName(kvp.Key, kvp.Value.DataId, data.Type, kvp.Value);

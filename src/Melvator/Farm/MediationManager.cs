@@ -1,3 +1,7 @@
+using System.Collections;
+using Melvator.Action;
+using Melvator.GameAction.User;
+using Melvator.Response;
 using Melvator.UI;
 using Melvator.UI.small;
 using UnityEngine;
@@ -5,23 +9,41 @@ using UnityEngine;
 namespace Melvator.Farm
 {
     /// <summary>
-    /// The farm's ad mediation: the rewarded video behind the ad board and the ad shown once the
-    /// farm has loaded. Ads come from the ad SDK, whose stand-in never has one to show, so the
-    /// board tells the player there is no ad and nothing is shown after loading.
+    /// The farm's ad mediation: the rewarded video behind the ad board, asked of the ad SDK. A video
+    /// watched to the end earns cash (EarnCashByAdsAction); when the SDK has none ready, the board
+    /// tells the player there is no ad. Nothing is shown after the farm has loaded.
     /// </summary>
     public class MediationManager : MonoBehaviour
     {
         public void WatchAds()
         {
-            AlertUI alert = UIManager.Instance.Open<AlertUI>();
-            if (alert != null)
+            if (!Supersonic.Agent.HasRewardedVideo())
             {
-                alert.Show(L.Get("Ads.NotReady"));
+                AlertUI alert = UIManager.Instance.Open<AlertUI>();
+                if (alert != null)
+                {
+                    alert.Show(L.Get("Ads.NotReady"));
+                }
+                return;
             }
+
+            Supersonic.Agent.ShowRewardedVideo(watched =>
+            {
+                if (watched)
+                {
+                    StartCoroutine(EarnCash());
+                }
+            });
+        }
+
+        private IEnumerator EarnCash()
+        {
+            var helper = new ActionHelper<ResponseBase>(new EarnCashByAdsAction(User.Instance.Context));
+            yield return helper.StartCoroutine();
         }
 
         /// <summary>
-        /// Shows the after-load ad when the SDK has one ready; it never has.
+        /// Called once the farm has loaded; this game shows no ad then.
         /// </summary>
         public void TryToShowObject()
         {

@@ -16,8 +16,8 @@ namespace Melvator.Helper
         {
             string userId = User.Instance.UserId;
             long seenLastId;
-            if (!long.TryParse(PlayerPrefs.GetString(string.Format("{0}.{1}", userId, "PollingPrivateBoardLastId"), "-1"), out seenLastId))
-                seenLastId = -1;
+            if (!long.TryParse(PlayerPrefs.GetString(string.Format("{0}.{1}", userId, "PollingPrivateBoardLastId"), "0"), out seenLastId))
+                seenLastId = 0;
 
             if (privateBoardLastId <= seenLastId)
                 return false;

@@ -97,6 +97,7 @@ namespace Melvator.Network
 
         private AbstractUrlLoader currentUrlLoader;
         private ScopedIndicator currentIndicator;
+        private int retryCount;
         void Update()
         {
             
@@ -116,6 +117,7 @@ namespace Melvator.Network
             RequestPacket packet = new RequestPacket();
 
             BatchedURLLoader batchedLoader = new BatchedURLLoader(urlLoaderQueue);
+            batchedLoader.RetryCount = retryCount;
             packet.Requests = batchedLoader.BatchedRequests;
             string jsonString = JsonConverter.ToJSON(packet, false);
 
@@ -233,7 +235,7 @@ namespace Melvator.Network
 
                 if (string.IsNullOrEmpty(rawResult))
                 {
-                    ++currentUrlLoader.RetryCount;
+                    retryCount = ++currentUrlLoader.RetryCount;
                     if (currentUrlLoader.RetryCount < Define.NetworkRetryCount - 1)
                     {
                         return;
@@ -246,6 +248,7 @@ namespace Melvator.Network
                     }
                 }
 
+                retryCount = 0;
                 OnNetworkResponse(rawResult, currentNetworkException);
             }
             catch (Exception e)
@@ -269,6 +272,11 @@ namespace Melvator.Network
             if (currentNetworkException != null)
             {
                 currentUrlLoader.NetworkException = currentNetworkException;
+                foreach (var loader in urlLoaderQueue)
+                {
+                    loader.NetworkException = currentNetworkException;
+                    loader.IsCompleted = true;
+                }
                 return;
             }
             else

@@ -1,5 +1,6 @@
-// Stand-in for the IGAWorks Android plug-in (analytics, AdBrix events and LiveOps popups): nothing
-// is sent anywhere and no popup or ad is ever shown.
+// Stand-in for the IGAWorks Android plug-in (analytics, AdBrix events and LiveOps popups): the
+// AdBrix events are written to standard error, as the analytics server would take them; no popup
+// or ad is ever shown.
 namespace IgaworksUnityAOS
 {
     public static class IgaworksUnityPluginAOS
@@ -16,11 +17,16 @@ namespace IgaworksUnityAOS
 
         public static class Adbrix
         {
-            public static void firstTimeExperience(string name) { }
-            public static void firstTimeExperience(string name, string param) { }
-            public static void retention(string name) { }
-            public static void retention(string name, string param) { }
-            public static void buy(string name) { }
+            public static void firstTimeExperience(string name) { Send("firstTimeExperience", name, null); }
+            public static void firstTimeExperience(string name, string param) { Send("firstTimeExperience", name, param); }
+            public static void retention(string name) { Send("retention", name, null); }
+            public static void retention(string name, string param) { Send("retention", name, param); }
+            public static void buy(string name) { Send("buy", name, null); }
+
+            static void Send(string kind, string name, string param)
+            {
+                System.Console.Error.WriteLine("analytics: adbrix {0} {1} {2}", kind, name, param);
+            }
         }
 
         public static class LiveOps

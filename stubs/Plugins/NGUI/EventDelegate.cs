@@ -12,11 +12,14 @@ public class EventDelegate
 
     [SerializeField] MonoBehaviour mTarget;
     [SerializeField] string mMethodName;
+    [SerializeField] UnityEngine.Object[] mParameters;
     Callback mCallback;
 
     public EventDelegate() { }
     public EventDelegate(Callback call) { Set(call); }
     public EventDelegate(MonoBehaviour target, string methodName) { Set(target, methodName); }
+    /// A method that takes objects, as a prefab's delegate keeps its parameters; a copied prefab's point at the copy's.
+    public EventDelegate(MonoBehaviour target, string methodName, params UnityEngine.Object[] parameters) { Set(target, methodName); mParameters = parameters; }
 
     public void Set(Callback call)
     {
@@ -32,7 +35,7 @@ public class EventDelegate
         mCallback = null;
     }
 
-    /// Calls the callback, or the named method (public or not, without parameters) on the target.
+    /// Calls the callback, or the named method (public or not, with the kept parameters) on the target.
     public bool Execute()
     {
         if (mCallback != null)
@@ -41,8 +44,9 @@ public class EventDelegate
             return true;
         }
         if (mTarget == null || string.IsNullOrEmpty(mMethodName)) return false;
+        var types = mParameters == null ? Type.EmptyTypes : Array.ConvertAll(mParameters, p => p.GetType());
         MethodInfo method = mTarget.GetType().GetMethod(mMethodName,
-            BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
+            BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, types, null);
         if (method == null)
         {
             Debug.LogError("EventDelegate: " + mTarget.GetType().Name + " has no method " + mMethodName + "()");
@@ -50,7 +54,7 @@ public class EventDelegate
         }
         try
         {
-            method.Invoke(mTarget, null);
+            method.Invoke(mTarget, mParameters);
         }
         catch (TargetInvocationException e)
         {

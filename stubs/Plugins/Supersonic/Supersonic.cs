@@ -1,4 +1,5 @@
-// Stand-in for the Supersonic ads SDK: there are no ads, so the app's pauses and resumes tell it nothing.
+// Stand-in for the Supersonic ads SDK: there are no ads, so no rewarded video is ever ready, and the
+// app's pauses and resumes tell it nothing.
 public class Supersonic
 {
     public static readonly Supersonic Agent = new Supersonic();
@@ -9,5 +10,17 @@ public class Supersonic
 
     public void onResume()
     {
+    }
+
+    /// A rewarded video ready to be shown: never.
+    public bool HasRewardedVideo()
+    {
+        return false;
+    }
+
+    /// Shows the rewarded video, then tells whether it was watched to the end; with none, it closes unwatched.
+    public void ShowRewardedVideo(System.Action<bool> closed)
+    {
+        closed(false);
     }
 }

@@ -2121,7 +2121,7 @@ namespace Melvator.Farm
 
 				// 퀀톤의 경우 비활성화면 배치하지 않는다.
 				if (data.Type == FacilityType.Melvator && null != user.Qltons &&
-				    user.Qltons.ContainsKey(key) && user.Qltons[key].State != MelvatorState.Inactive)
+				    user.Qltons.ContainsKey(key) && user.Qltons[key].State == MelvatorState.Inactive)
 				{
 					continue;
 				}
@@ -2348,7 +2348,7 @@ namespace Melvator.Farm
 
 				// 퀀톤의 경우 비활성화면 배치하지 않는다.
 				if (data.Type == FacilityType.Melvator && null != user.Qltons &&
-				    user.Qltons.ContainsKey(key) && user.Qltons[key].State != MelvatorState.Inactive)
+				    user.Qltons.ContainsKey(key) && user.Qltons[key].State == MelvatorState.Inactive)
 				{
 					continue;
 				}

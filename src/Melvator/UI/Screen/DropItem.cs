@@ -31,17 +31,17 @@ namespace Melvator.UI.Screen
 
         public static void EarnGameMoney(GameObject from, int count)
         {
-            Earn(from, UserState.dropGameMoney.gameObject, Define.GameMoneyItem, count, UserState.tweenGameMoney, null);
+            Earn(from, UserState.dropGameMoney.gameObject, Define.GameMoneyItem, count, UserState.tweenGameMoney, UserState.Refresh);
         }
 
         public static void EarnCash(GameObject from, int count)
         {
-            Earn(from, UserState.dropCash.gameObject, Define.CashItem, count, UserState.tweenCash, null);
+            Earn(from, UserState.dropCash.gameObject, Define.CashItem, count, UserState.tweenCash, UserState.Refresh);
         }
 
         public static void EarnExp(GameObject from, int exp)
         {
-            Earn(from, UserState.dropExp.gameObject, null, exp, UserState.tweenExp, null);
+            Earn(from, UserState.dropExp.gameObject, null, exp, UserState.tweenExp, UserState.Refresh);
         }
 
         public static void EarnMelvatorPoint(string dataId, GameObject from, int count)
@@ -51,7 +51,7 @@ namespace Melvator.UI.Screen
 
         public static void EarnSlotTicket(string dataId, GameObject from, int count)
         {
-            Earn(from, UserState.dropSlotTicket.gameObject, dataId, count, UserState.tweenSlotTicket, null);
+            Earn(from, UserState.dropSlotTicket.gameObject, dataId, count, UserState.tweenSlotTicket, UserState.Refresh);
         }
 
         /// <summary>
@@ -100,9 +100,18 @@ namespace Melvator.UI.Screen
 
         private static void Earn(GameObject from, GameObject to, string dataId, int count, UITweener arrivalTween, System.Action arrived)
         {
+            // The display it flies to shows the new value once it lands, or at once when nothing can fly.
             DropItem item = Create(dataId, string.Format("+{0}", count));
             if (item == null || from == null || to == null)
             {
+                if (item != null)
+                {
+                    item.Finish();
+                }
+                if (arrived != null)
+                {
+                    arrived();
+                }
                 return;
             }
             item.transform.position = CalcPosition(from);

@@ -148,11 +148,17 @@ namespace Melvator.UI.Slot
         }
 
         /// <summary>
-        /// Every box is filled: the rewards replace the boxes.
+        /// Every box is filled: the rewards replace the boxes; an order with none to take is completed at once.
         /// </summary>
         public void OnComplete()
         {
-            ShowQuest(helper.GetQuest(questIdx), true);
+            NpcQuestModel quest = helper.GetQuest(questIdx);
+            if (!quest.HasReward())
+            {
+                OnRewardAll();
+                return;
+            }
+            ShowQuest(quest, true);
         }
 
         /// <summary>

@@ -1,0 +1,79 @@
+// Stand-in for the game server: the login rewards, given once a day. The monthly reward of the user's
+// group goes to the next day of its list (the list starts again after MonthlyLoginResetDay days or
+// when all is received); a new or returning user also gets the day's reward of its week, a week
+// after which it is a normal user.
+using System.Collections.Generic;
+using System.Linq;
+using Melvator.Data;
+using Melvator.Network;
+using Melvator.Response;
+using Melvator.Types;
+using Melvator.Util;
+
+namespace GameServer
+{
+    public static class LoginRewardRules
+    {
+        public static void Register(Dictionary<RequestType, Rule> rules)
+        {
+            rules[RequestType.LoginReward_Get] = Get;
+        }
+
+        static ResponseBase Get(Call call)
+        {
+            var user = call.User;
+            int today = Timer.GetDayCount(Timer.GetTimestamp());
+            if (user.LastRefreshedDay != today)
+            {
+                user.LastRefreshedDay = today;
+                user.HasLoginMonthlyReward = false;
+                user.HasLoginReward = false;
+            }
+
+            if (!user.HasLoginMonthlyReward)
+            {
+                var month = ConstData.Instance.LoginMonthlyReward.FindAll(x => x.GroupNumber == user.LoginMonthlyRewardGroup);
+                int resetDay = SettingData.GetSettingValueAsInteger("MonthlyLoginResetDay", 30);
+                if (user.LoginMonthlyRewardCount == 0 || user.LoginMonthlyRewardCount >= month.Count || user.LoginMonthlyRewardStartDay + resetDay <= today)
+                {
+                    user.LoginMonthlyRewardStartDay = today;
+                    user.LoginMonthlyRewardCount = 0;
+                }
+                user.LoginMonthlyRewardCount++;
+                var reward = month.FirstOrDefault(x => x.Day == user.LoginMonthlyRewardCount);
+                if (reward != null)
+                    Earn(call, reward.RewardType, reward.RewardId, reward.RewardCount);
+                user.HasLoginMonthlyReward = true;
+            }
+
+            if (!user.HasLoginReward && user.LoginRewardType != LoginRewardType.Normal)
+            {
+                if (user.LoginRewardDay >= 7)
+                {
+                    user.LoginRewardType = LoginRewardType.Normal;
+                }
+                else
+                {
+                    user.LoginRewardDay++;
+                    var reward = ConstData.Instance.LoginReward.Find(x => x.LoginRewardType == user.LoginRewardType && x.Day == user.LoginRewardDay);
+                    if (reward != null)
+                        Earn(call, reward.RewardType, reward.RewardId, reward.RewardCount);
+                    user.HasLoginReward = true;
+                }
+            }
+            call.Context.FullSync = true;
+            return ResultType.OK;
+        }
+
+        static void Earn(Call call, ObjectType type, string id, int count)
+        {
+            switch (type)
+            {
+                case ObjectType.Item: call.User.EarnItem(id, count, true); break;
+                case ObjectType.Cash: CashHelper.GetHelper().EarnCash(call.Context, count, CashHelper.FreeCashEarnType.LOGIN_REWARD); break;
+                case ObjectType.Currency: call.User.EarnCurrency(id, count, "login_reward"); break;
+                case ObjectType.Exp: call.User.EarnExp(count, call.Context, new ResponseBase()); break;
+            }
+        }
+    }
+}

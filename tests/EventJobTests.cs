@@ -1,0 +1,165 @@
+using System.IO;
+using System.Linq;
+using Melvator.Types;
+using Xunit;
+
+namespace Tests
+{
+    // The events, from the farm screen's event buttons against the server stand-in: each screen opens while its
+    // event is on and its button is hidden while it is off; a harvest submission counts toward the ranking;
+    // the newbie and new year rewards are received.
+    [Collection("Engine")]
+    public class EventJobTests
+    {
+        const string Farm = "UI Root/FarmUI/";
+        const string Windows = "UI Root/UIManager/";
+
+        /// <summary>A new guest on the farm; the harvest and cowork boards, new to this phone, open by themselves and are closed.</summary>
+        static void Login()
+        {
+            Game.LoginAsNewGuest();
+            foreach (var board in new[] { "CoworkInfoUI", "HarvestInfoUI" })
+            {
+                if (Game.RunUntilFound(Windows + board + "/BtnClose", 5f, false) != null)
+                    Game.Click(Windows + board + "/BtnClose");
+                Game.Run(2f);
+            }
+        }
+
+        /// <summary>The label's text once it reads as expected, or after some seconds.</summary>
+        static string LabelOnceSet(string path, string expected)
+        {
+            for (int i = 0; i < 50 && Game.Label(path) != expected; i++) Game.Run(0.1f);
+            return Game.Label(path);
+        }
+
+        [Fact]
+        public void AHarvestSubmissionCountsTowardTheRankingAndSendsThePassedPointRewardToTheGiftBox()
+        {
+            Game.Start(server =>
+            {
+                Login();
+                var user = server.Users.All.Single();
+                Game.Click(Farm + "EventModule");
+                Game.Click(Windows + "HarvestInfoUI/BtnSubmit");
+                // The starting wheat, among the field's crops.
+                Game.RunUntilFound(Windows + "HarvestSubmitUI/Grid/Item0/LabelName");
+                Game.Run(1f);
+                Game.Click(Enumerable.Range(0, 8).Select(i => Windows + "HarvestSubmitUI/Grid/Item" + i).First(slot => Game.Find(slot + "/LabelName") != null && Game.Label(slot + "/LabelName") == "Wheat"));
+                Game.Click(Windows + "HarvestSubmitSelectUI/BtnMax");
+                Game.Click(Windows + "HarvestSubmitSelectUI/BtnOk");
+                Assert.Equal("40", LabelOnceSet(Windows + "HarvestSubmitUI/LabelEPTotal", "40"));
+                Game.Click(Windows + "HarvestSubmitUI/BtnSubmit");
+
+                Assert.Equal("40", LabelOnceSet(Windows + "HarvestSubmitResultUI/LabelEPTotal", "40"));
+                Assert.Equal(40, user.CurrentHarvest.EP);
+                Assert.Equal(1, user.CurrentHarvest.RankWorld);
+                Assert.Equal(0, user.GetItemCount("20100001"));
+                // 40 points pass the 20-point reward, not the 100-point one.
+                Assert.Equal(100, server.Users.Gifts(user.UserId).Values.Single().GiftData.Count);
+
+                Game.Click(Windows + "HarvestSubmitResultUI/BtnOk");
+                Game.Run(1f);
+                Game.Click(Farm + "EventModule");
+                Game.Click(Windows + "HarvestInfoUI/Ranking");
+                Assert.Equal("40 point", Game.Label(Windows + "HarvestInfoUI/RankingUI/ListUser/scrollView/item index:0/LabelEPTotal"));
+            });
+        }
+
+        [Fact]
+        public void EachEventsScreenOpensFromItsButtonWhileTheEventIsOn()
+        {
+            Game.Start(server =>
+            {
+                Login();
+                foreach (var pair in new[] { new[] { "EventModule", "HarvestInfoUI" }, new[] { "EventNewYearModule", "EventNewYearUI" },
+                    new[] { "EventFriendInviteModule", "EventFriendInviteUI" }, new[] { "EventNewbie", "EventNewbieUI" } })
+                {
+                    Game.Click(Farm + pair[0]);
+                    Game.RunUntilFound(Windows + pair[1] + "/BtnClose", 10f);
+                    Game.Click(Windows + pair[1] + "/BtnClose");
+                    Game.Run(2f);
+                }
+            });
+        }
+
+        [Fact]
+        public void WhileTheEventsAreOffTheirButtonsAreHiddenAndTheBoardOpensTheCoworkEvent()
+        {
+            var data = Game.DataCopy();
+            var harvest = Path.Combine(data, "tables", "HarvestSettingData.qlt");
+            File.WriteAllText(harvest, File.ReadAllText(harvest).Replace("2099-12-30", "2020-01-03").Replace("2099-12-31", "2020-01-04"));
+            File.WriteAllText(Path.Combine(data, "events.json"), "[]");
+            var settings = Path.Combine(data, "tables", "SettingData.qlt");
+            File.WriteAllText(settings, File.ReadAllText(settings).Replace("\"EventNewbieMinLevel\", \"Value\": \"1\"", "\"EventNewbieMinLevel\", \"Value\": \"3\""));
+            Game.Start(server =>
+            {
+                Login();
+                Game.Run(3f);
+                foreach (var button in new[] { "EventModule", "EventNewYearModule", "EventFriendInviteModule", "EventNewbie" })
+                    Assert.Null(Game.Find(Farm + button));
+                Assert.Null(server.Users.All.Single().CurrentHarvest);
+
+                Game.Click(Farm + "EventCowork");
+                Game.RunUntilFound(Windows + "CoworkInfoUI/BtnClose", 10f);
+                Game.Click(Windows + "CoworkInfoUI/Ranking");
+                // No one has points yet: the ranking's list is empty.
+                Game.RunUntilFound(Windows + "CoworkInfoUI/RankingUI/LabelLoadError", 10f);
+            }, data);
+        }
+
+        [Fact]
+        public void TheNewbieMissionFilledBySubmittingSendsTheNewbieRewardsToTheGiftBox()
+        {
+            Game.Start(server =>
+            {
+                Login();
+                var user = server.Users.All.Single();
+                Game.Click(Farm + "EventNewbie");
+                // The reward waits for the missions.
+                Game.Click(Windows + "EventNewbieUI/BtnReward");
+                Assert.False(user.EventNewbie.IsCompleted);
+
+                Game.Click(Windows + "EventNewbieUI/MissionGrid/MissionSlotTemplate(Clone)/BtnSubmit");
+                Game.Click(Windows + "EventQuestSubmitSelectUI/BtnMax");
+                Game.Click(Windows + "EventQuestSubmitSelectUI/BtnOk");
+                Game.RunUntilFound(Windows + "RewardReceiveUI/BtnClose", 10f);
+                Assert.Equal("2/2", Game.Label(Windows + "EventNewbieUI/MissionGrid/MissionSlotTemplate(Clone)/MissionSlot/LabelCount"));
+                Assert.Equal(1, user.EventNewbie.Step);
+                Assert.Equal(2, user.GetItemCount("20100001"));
+                Game.Click(Windows + "RewardReceiveUI/BtnClose");
+
+                Game.Click(Windows + "EventNewbieUI/BtnReward");
+                Game.RunUntilFound(Windows + "CommonUI/btnOK", 10f);
+                Assert.Equal("Received", Game.Label(Windows + "EventNewbieUI/LabelRewardBtn"));
+                Assert.True(user.EventNewbie.IsCompleted);
+                Assert.Equal(new[] { 10, 300, 10 }, server.Users.Gifts(user.UserId).Values.Select(g => g.GiftData.Count));
+            });
+        }
+
+        [Fact]
+        public void TheNewYearRewardTakesOneOfEachCharacterAndGivesARewardDrawnFromTheTable()
+        {
+            Game.Start(server =>
+            {
+                Login();
+                var user = server.Users.All.Single();
+                Game.Click(Farm + "EventNewYearModule");
+                Game.Click(Windows + "EventNewYearUI/BtnReward");
+                Assert.Equal("Event.NewYear.Reward.Failed", Game.Label(Windows + "AlertUI/labelText"));
+                Game.Click(Windows + "AlertUI/btnOk");
+
+                for (int i = 0; i < 12; i++) user.EventNewYear[i] = i == 0 ? 2 : 1;
+                Melvator.Farm.User.Instance.EventNewYear = user.EventNewYear.ToDictionary(p => p.Key, p => p.Value);
+                int money = (int)user.Info.GameMoney, cash = (int)user.Info.FreeCash;
+                Game.Click(Windows + "EventNewYearUI/BtnReward");
+                Game.RunUntilFound(Windows + "RewardReceiveUI/BtnClose", 10f);
+                Assert.Equal(1, user.EventNewYearCompleteCount);
+                Assert.Equal(1, user.EventNewYear[0]);
+                Assert.Equal(0, user.EventNewYear[11]);
+                Assert.True((int)user.Info.GameMoney == money + 1000 || (int)user.Info.FreeCash == cash + 20);
+                Assert.Equal("1Unit.Count", Game.Label(Windows + "EventNewYearUI/LabelOwnCount0"));
+            });
+        }
+    }
+}

@@ -1,0 +1,195 @@
+using System;
+using System.IO;
+using System.Linq;
+using Melvator.Farm;
+using Melvator.Model;
+using Melvator.Schema;
+using Melvator.UI.FloatingUI;
+using Melvator.UI.Slot;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+    // The farm world's jobs, by taps and drags from the player's start against the server stand-in.
+    [Collection("Engine")]
+    public class FarmJobTests
+    {
+        // The master data with the crop and the factory's product ready within seconds.
+        static string QuickData()
+        {
+            var data = Game.DataCopy();
+            var items = Path.Combine(data, "tables", "ItemData.qlt");
+            File.WriteAllText(items, File.ReadAllText(items).Replace("\"ProductionTime\": 60", "\"ProductionTime\": 2"));
+            return data;
+        }
+
+        static UserSchema StoredUser(GameServer.Server server) { return server.Users.All.Single(); }
+
+        [Fact]
+        public void ACropDraggedFromTheFieldsMenuOntoAFieldGrowsAndIsHarvestedIntoTheStorage()
+        {
+            Game.Start(server =>
+            {
+                Game.LoginAsNewGuest();
+                var field = FarmObjects("03000001").First();
+                Tap(field);
+                Drag(MenuItem("20100001"), field);
+                Assert.True(field.transform.Find("Crop").gameObject.activeSelf);
+                var planted = StoredUser(server).Facility.Values.Single(f => f.Producing.Count > 0);
+                Assert.Equal("20100001", planted.Producing[0]);
+                Assert.Equal(3, StoredUser(server).GetItemCount("20100001"));
+
+                Game.Run(3f);
+                Tap(field);
+                Drag(MenuItem("03000001"), field);
+                Game.Run(2f);
+                Assert.False(field.transform.Find("Crop").gameObject.activeSelf);
+                Assert.Equal(1, (int)StoredUser(server).Info.Exp);
+                Assert.Equal(5, StoredUser(server).GetItemCount("20100001"));
+                Assert.Empty(planted.Producing);
+
+                CloseWindows();
+                Tap(Game.RunUntilFound("Farm/02000001"));
+                Assert.Contains("5", StandIn.AllObjects.Where(g => g.activeInHierarchy && Game.PathOf(g) == "UI Root/UIManager/StorageUI/Grid/SlotPrefab(Clone)/Label").Select(g => g.GetComponent<UILabel>().text));
+            }, QuickData());
+        }
+
+        // The farm's objects of the data id, in the order the player's `show` lists them.
+        static GameObject[] FarmObjects(string dataId)
+        {
+            Func<GameObject[]> find = () => StandIn.AllObjects.Where(g => g.activeInHierarchy && g.name == dataId && g.transform.parent != null && g.transform.parent.name == "Farm").ToArray();
+            for (int i = 0; i < 100 && find().Length == 0; i++) Game.Run(0.1f);
+            return find();
+        }
+
+        [Fact]
+        public void AnObstacleIsRemovedWithTheToolOfItsMenuBoughtForCashWhenTheUserHasNone()
+        {
+            Game.Start(server =>
+            {
+                Game.LoginAsNewGuest();
+                CloseWindows();
+                var obstacle = Game.RunUntilFound("Farm/ObstacleGroup").transform.GetChild(0).gameObject;
+                Tap(obstacle);
+                Drag(MenuItem("30300001"), obstacle);
+                Game.Click("UI Root/UIManager/BuyResourceUI/btnOk");
+                Game.Run(3f);
+                Assert.False(obstacle.activeSelf);
+                Assert.Single(StoredUser(server).Obstacles["19000001_0"]);
+                Assert.Equal(18, StoredUser(server).Info.Cash);
+                Assert.Equal(2, (int)StoredUser(server).Info.Exp);
+                Assert.Equal("18", Game.Label("UI Root/FarmUI/userState/labelCash"));
+            });
+        }
+
+        [Fact]
+        public void AFactoryDraggedFromTheShopOntoTheFarmIsBoughtPlacedAndProducesWhatIsGathered()
+        {
+            Game.Start(server =>
+            {
+                Game.LoginAsNewGuest();
+                CloseWindows();
+                Game.Click("UI Root/FarmUI/homeContainer/BtnShop");
+                var slot = StandIn.AllObjects.Single(g => g.activeInHierarchy && g.GetComponent<FarmShopSlot>() != null && g.GetComponentsInChildren<UILabel>().Any(l => l.name == "LabelName" && l.text == L.Facility("04000001")));
+                Drag(slot, Camera.main.WorldToScreenPoint(new Vector3(30, 0, 38)));
+                var factory = FarmObjects("04000001").Single();
+                var model = StoredUser(server).Facility.Values.Single(f => f.DataId == "04000001");
+                Assert.Equal(30, model.Col);
+                Assert.Equal(38, model.Row);
+                Assert.Equal("400", Game.Label("UI Root/FarmUI/userState/labelGameMoney"));
+
+                Tap(factory);
+                Drag(MenuItem("20400002"), factory);
+                Assert.Equal(new[] { "20400002" }, model.Producing);
+                Assert.Equal(3, StoredUser(server).GetItemCount("20100001"));
+                Game.Run(2f);
+                Tap(factory);
+                Game.Run(2f);
+                Assert.Empty(model.Producing);
+                Assert.Equal(3, StoredUser(server).GetItemCount("20400002"));
+                Assert.Equal(1, (int)StoredUser(server).Info.Exp);
+            }, QuickData());
+        }
+
+        [Fact]
+        public void ADecoBoughtFromTheShopIsPlacedAndMovedInEditModeByDraggingIt()
+        {
+            Game.Start(server =>
+            {
+                Game.LoginAsNewGuest();
+                CloseWindows();
+                Game.Click("UI Root/FarmUI/homeContainer/BtnShop");
+                Game.Click("UI Root/FarmUI/bottom/shop/tabs[5]");
+                var slot = StandIn.AllObjects.Single(g => g.activeInHierarchy && g.GetComponent<FarmShopSlot>() != null && g.GetComponentsInChildren<UILabel>().Any(l => l.name == "LabelName" && l.text == L.Facility("90000001")));
+                Drag(slot, Camera.main.WorldToScreenPoint(new Vector3(32, 0, 38)));
+                var model = StoredUser(server).Facility.Values.Single(f => f.DataId == "90000001");
+                Assert.Equal(new[] { 32, 38 }, new[] { model.Col, model.Row });
+                Assert.Equal("490", Game.Label("UI Root/FarmUI/userState/labelGameMoney"));
+
+                Game.Click("UI Root/FarmUI/homeContainer/BtnEdit");
+                var deco = FarmObjects("90000001").Single();
+                Game.Click(deco);
+                Drag(deco, Camera.main.WorldToScreenPoint(new Vector3(34, 0, 38)));
+                Game.Click("UI Root/FloatingUI/EditMode/BtnLand");
+                Game.Run(1f);
+                Assert.Equal(new[] { 34, 38 }, new[] { model.Col, model.Row });
+                Assert.Equal(34f, deco.transform.position.x);
+                Game.Click("UI Root/FarmUI/BtnEditModeOff");
+            }, QuickData());
+        }
+
+        // The windows that opened over the farm (event notices), closed by the back button.
+        static void CloseWindows()
+        {
+            for (int i = 0; i < 5 && Melvator.UI.UIManager.Instance.GetOpenUICount() > 0; i++)
+            {
+                StandIn.PressKey(KeyCode.Escape);
+                Game.Run(0.5f);
+            }
+        }
+
+        // The floating menu's item of the item (or, to harvest, the facility) id.
+        static GameObject MenuItem(string id)
+        {
+            return UnityEngine.Object.FindObjectsOfType<FloatingMenuItem>().Single(i => i.gameObject.activeInHierarchy && i.ItemId == id).gameObject;
+        }
+
+        // A finger put down on the object and lifted, as the player's tap command does.
+        static void Tap(GameObject target)
+        {
+            UICamera.selectedObject = target;
+            StandIn.Touch(ScreenPoint(target), true);
+            UICamera.Notify(target, "OnPress", true);
+            Game.Run(0.1f);
+            StandIn.Touch(ScreenPoint(target), false);
+            UICamera.Notify(target, "OnPress", false);
+            UICamera.Notify(target, "OnClick", null);
+            Game.Run(0.5f);
+        }
+
+        // A finger pressed on the object, moved to the screen point and lifted there, as the player's drag command does.
+        static void Drag(GameObject source, GameObject target) { Drag(source, ScreenPoint(target)); }
+
+        static void Drag(GameObject source, Vector3 to)
+        {
+            UICamera.selectedObject = source;
+            StandIn.Touch(ScreenPoint(source), true);
+            UICamera.Notify(source, "OnPress", true);
+            Game.Run(0.2f);
+            StandIn.Touch(to, true);
+            UICamera.Notify(source, "OnDrag", Vector2.zero);
+            Game.Run(0.2f);
+            UICamera.Notify(source, "OnDragEnd", null);
+            StandIn.Touch(to, false);
+            UICamera.Notify(source, "OnPress", false);
+            Game.Run(1f);
+        }
+
+        static Vector3 ScreenPoint(GameObject go)
+        {
+            var camera = go.GetComponentInParent<UIRoot>() != null ? UICamera.currentCamera : Camera.main;
+            return camera.WorldToScreenPoint(go.transform.position);
+        }
+    }
+}

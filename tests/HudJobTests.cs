@@ -1,0 +1,149 @@
+using System.IO;
+using Melvator.Farm;
+using Melvator.UI;
+using Melvator.UI.small;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+    // The farm screen's HUD, run from the player's start against the server stand-in: its buttons and the windows they open.
+    [Collection("Engine")]
+    public class HudJobTests
+    {
+        const string Windows = "UI Root/UIManager/";
+
+        [Fact]
+        public void TheHudFollowsTheMoneyAndExpAQuestGivesAndItsLevelUpOpensTheLevelUpWindowWithTheLevelsBonus()
+        {
+            var data = Game.DataCopy();
+            var levels = Path.Combine(data, "tables", "PlayerData.qlt");
+            var table = JObject.Parse(File.ReadAllText(levels));
+            table["1"]["Exp"] = 1;
+            File.WriteAllText(levels, table.ToString());
+            Game.Start(server =>
+            {
+                Game.LoginAsNewGuest();
+                UIManager.Instance.CloseAll();
+                Assert.Equal("0/1", Game.Label("UI Root/FarmUI/userState/labelExp"));
+                Game.Click("Quest Main2");
+                Game.Click(Windows + "QuestUI/btnOk");
+
+                Assert.Equal("2", Game.Label(Windows + "LevelUpUI/labelCurrLevel"));
+                Assert.Equal("1", Game.Label(Windows + "LevelUpUI/labelPrevLevel"));
+                Assert.Equal("+" + table["2"]["BonusItems"][0]["Count"], Game.Label(Windows + "LevelUpUI/grid/slotPrefab(Clone)/labelCount"));
+                var stored = server.Users.FindUser(User.Instance.UserId);
+                Assert.Equal(2, (int)stored.Info.Level);
+                Assert.True((int)stored.Info.GameMoney > 500);
+                // The money and exp fly to the HUD, which shows them as they land.
+                Game.Run(1.5f);
+                Assert.Equal("2", Game.Label("UI Root/FarmUI/userState/labelLevel"));
+                Assert.Equal("0/" + table["2"]["Exp"], Game.Label("UI Root/FarmUI/userState/labelExp"));
+                Assert.Equal(((int)stored.Info.GameMoney).ToString(), Game.Label("UI Root/FarmUI/userState/labelGameMoney"));
+
+                Game.Click(Windows + "LevelUpUI/labelBtn");
+                Game.Run(2f);
+                Assert.Null(Game.Find(Windows + "LevelUpUI"));
+            }, data);
+        }
+
+        [Fact]
+        public void EachHudButtonOpensItsWindow()
+        {
+            Game.Start(server =>
+            {
+                Game.LoginAsNewGuest();
+                var buttons = new[,]
+                {
+                    { "menu/SubMenu/BtnSettings", "OptionUI" }, { "menu/SubMenu/BtnFriends", "FriendsUI" }, { "menu/SubMenu/BtnBoard", "BoardUI" },
+                    { "menu/SubMenu/BtnGift", "GiftBoxUI" }, { "menu/SubMenu/BtnCheat", "CheatUI" }, { "menu/SubMenu/BtnScreenShot", "ScreenshotUI" },
+                    { "WorldBtn", "FriendsUI" }, { "userState/GoldContainer/BtnAdd", "GameMoneyShopUI" }, { "userState/CashAddBtn", "CashShopUI" },
+                    { "userState/BtnProfile", "ProfileUI" }, { "LoginRewardUIBtn", "LoginMonthlyRewardUI" },
+                };
+                for (int i = 0; i < buttons.GetLength(0); i++)
+                {
+                    UIManager.Instance.CloseAll();
+                    Game.Run(0.2f);
+                    Game.Click("UI Root/FarmUI/" + buttons[i, 0]);
+                    Assert.True(Game.RunUntilFound(Windows + buttons[i, 1], 5f, false) != null, buttons[i, 0] + " opens no " + buttons[i, 1]);
+                }
+
+                // The shop button slides the bottom bar's shop up, and again down.
+                UIManager.Instance.CloseAll();
+                Game.Click("UI Root/FarmUI/homeContainer/BtnShop");
+                Assert.NotNull(Game.Find("UI Root/FarmUI/bottom/shop/list"));
+                Game.Click("UI Root/FarmUI/bottom/btnShop");
+                Assert.False(Melvator.UI.Screen.FarmUI.Instance.bottom.IsActive);
+            });
+        }
+
+        [Fact]
+        public void WindowsStackTheBackButtonClosesTheTopOneFirstAndAReusableWindowReopensFromTheCache()
+        {
+            Game.Start(server =>
+            {
+                Game.LoginAsNewGuest();
+                UIManager.Instance.CloseAll();
+                Game.Run(0.2f);
+                Game.Click("UI Root/FarmUI/menu/SubMenu/BtnSettings");
+                Game.Click("UI Root/FarmUI/WorldBtn");
+                var friends = Game.RunUntilFound(Windows + "FriendsUI");
+                Game.Run(2f);
+                Assert.NotNull(Game.Find(Windows + "OptionUI"));
+                Assert.Equal(2, UIManager.Instance.GetOpenUICount());
+
+                Back();
+                Assert.Null(Game.Find(Windows + "FriendsUI"));
+                Assert.NotNull(Game.Find(Windows + "OptionUI"));
+                Back();
+                Assert.Null(Game.Find(Windows + "OptionUI"));
+                Assert.Equal(0, UIManager.Instance.GetOpenUICount());
+
+                // The closed friends window was kept, hidden: the world button shows that same window again.
+                Assert.True(friends != null);
+                Game.Click("UI Root/FarmUI/WorldBtn");
+                Assert.Same(friends, Game.RunUntilFound(Windows + "FriendsUI"));
+            });
+        }
+
+        [Fact]
+        public void AConfirmWindowsYesRunsWhatTheCallerAskedItsNoWhatItAskedForNoAndEitherClosesIt()
+        {
+            Game.Start(server =>
+            {
+                Game.LoginAsNewGuest();
+                UIManager.Instance.CloseAll();
+                int yes = 0, no = 0;
+                foreach (var button in new[] { "btnCancel", "btnOk" })
+                {
+                    var confirm = UIManager.Instance.Open<ConfirmUI>();
+                    confirm.okCallback = new EventDelegate(() => yes++);
+                    confirm.cancelCallback = new EventDelegate(() => no++);
+                    Game.Run(0.2f);
+                    Game.Click(Windows + "ConfirmUI/" + button);
+                    Game.Run(0.5f);
+                    Assert.Null(Game.Find(Windows + "ConfirmUI"));
+                }
+                Assert.Equal(1, no);
+                Assert.Equal(1, yes);
+
+                var confirm2 = UIManager.Instance.Open<ConfirmUI2>();
+                confirm2.okCallback = new EventDelegate(() => yes++);
+                confirm2.SetText("title", "text");
+                Game.Run(0.2f);
+                Assert.Equal("title", Game.Label(Windows + "ConfirmUI2/labelTitle"));
+                Game.Click(Windows + "ConfirmUI2/btnOk");
+                Game.Run(0.5f);
+                Assert.Equal(2, yes);
+                Assert.Null(Game.Find(Windows + "ConfirmUI2"));
+            });
+        }
+
+        static void Back()
+        {
+            StandIn.PressKey(KeyCode.Escape);
+            Game.Run(1f);
+        }
+    }
+}

@@ -1,0 +1,281 @@
+using System.Linq;
+using Melvator.Data;
+using Melvator.Farm;
+using Melvator.Types;
+using Xunit;
+
+namespace Tests
+{
+    // Area F from the player's start: quests, NPC orders, board quests, the farm's board, achievements, login rewards, stories.
+    [Collection("Engine")]
+    public class QuestJobTests
+    {
+        [Fact]
+        public void TheFirstQuestCompletedFromTheQuestListGivesItsRewardsAndTheNextQuestTakesItsPlace()
+        {
+            Game.Start(server =>
+            {
+                Game.LoginAsNewGuest();
+                Game.Click("Quest Main2");
+                Assert.Equal("2/2", Game.Label("UI Root/UIManager/QuestUI/missionSlots[0]/LabelCount"));
+                Assert.Equal("20", Game.Label("UI Root/UIManager/QuestUI/labelRewardGameMoney"));
+                Game.Click("UI Root/UIManager/QuestUI/btnOk");
+                Game.Run(2f);
+                Assert.Equal("Quest.2002.Title", Game.Label("Quest Main2/Title"));
+                var stored = server.Users.FindUser(User.Instance.UserId);
+                Assert.Equal("2002", stored.Quests["Main2"].Id);
+                Assert.Equal(520, (int)stored.Info.GameMoney);
+                Assert.Equal(1, (int)stored.Info.Exp);
+            });
+        }
+
+        [Fact]
+        public void TheLoginRewardButtonGivesTodaysMonthlyAndNewUserRewardsOnceAndShowsTheMonth()
+        {
+            Game.Start(server =>
+            {
+                Game.LoginAsNewGuest();
+                Game.Click("UI Root/FarmUI/LoginRewardUIBtn");
+                Game.Run(2f);
+                var days = Game.RunUntilFound("UI Root/UIManager/LoginMonthlyRewardUI/Grid").transform;
+                Assert.Equal(7, days.childCount);
+                Assert.True(days.GetChild(0).Find("IconGet").gameObject.activeSelf);
+                Assert.Null(Game.Find("UI Root/FarmUI/LoginRewardUIBtn"));
+                var stored = server.Users.FindUser(User.Instance.UserId);
+                // 100 coins of the month's first day, 200 of a new user's first day.
+                Assert.Equal(800, (int)stored.Info.GameMoney);
+                Assert.Equal(1, stored.LoginMonthlyRewardCount);
+                Assert.Equal(1, stored.LoginRewardDay);
+            });
+        }
+
+        [Fact]
+        public void AnArticleWrittenOnTheOwnBoardIsStoredAndListed()
+        {
+            Game.Start(server =>
+            {
+                Game.LoginAsNewGuest();
+                Game.Click("UI Root/FarmUI/menu");
+                Game.Click("BtnBoard");
+                Game.Click("UI Root/UIManager/BoardUI/BtnWrite");
+                var input = Game.RunUntilFound("BoardWriteUI/InputChat").GetComponent<UIInput>();
+                input.value = "Hello farm";
+                Game.Click("BoardWriteUI/LabelBtnWrite");
+                Game.Run(2f);
+                Assert.Equal("Hello farm", Game.Label("BoardUI/list/scrollView/item index:0/labelText"));
+                Assert.Null(Game.Find("UI Root/UIManager/BoardWriteUI"));
+            });
+        }
+
+        [Fact]
+        public void TheCoinsOfACompletedQuestCountTowardsTheAchievementTheHouseShows()
+        {
+            Game.Start(server =>
+            {
+                Game.LoginAsNewGuest();
+                Game.Click("Quest Main2");
+                Game.Click("UI Root/UIManager/QuestUI/btnOk");
+                Game.Run(1f);
+                // A tap on the house: pressed, released, clicked, as NGUI sends it.
+                var house = Game.Find("Farm/01000001");
+                UICamera.Notify(house, "OnPress", true);
+                Game.Run(0.3f);
+                UICamera.Notify(house, "OnPress", false);
+                Game.Click(house);
+                Game.Click("AchievementUI/tabs[1]");
+                Game.Run(0.5f);
+                Assert.Equal("20/100", Game.Label("AchievementUI/ScrollList/scrollView/item index:0/labelCount"));
+                Assert.Equal(20, server.Users.FindUser(User.Instance.UserId).Achievement["1"].Count);
+            });
+        }
+
+        [Fact]
+        public void AReachedAchievementLevelIsCollectedFromItsSlotOnce()
+        {
+            Game.Start(server =>
+            {
+                Game.LoginAsNewGuest();
+                // The login rewards' coins reach the first level of the coins achievement.
+                Game.Click("UI Root/FarmUI/LoginRewardUIBtn");
+                Game.Run(2f);
+                var stored = server.Users.FindUser(User.Instance.UserId);
+                int money = stored.Info.GameMoney;
+                var house = Game.Find("Farm/01000001");
+                UICamera.Notify(house, "OnPress", true);
+                Game.Run(0.3f);
+                UICamera.Notify(house, "OnPress", false);
+                Game.Click(house);
+                Game.Click("AchievementUI/tabs[1]");
+                Game.Click("AchievementUI/ScrollList/scrollView/item index:0/btnCollect");
+                Game.Run(1f);
+                var level = ConstData.Instance.Achievement["1"].Levels[0];
+                Assert.Equal(new[] { true }, stored.Achievement["1"].Collected);
+                Assert.Equal(money + level.GameMoney, (int)stored.Info.GameMoney);
+                Assert.Null(Game.Find("AchievementUI/ScrollList/scrollView/item index:0/btnCollect"));
+            });
+        }
+
+        [Fact]
+        public void AnNpcOrderIsRepairedFilledCalledAtOnceAndItsRewardsTaken()
+        {
+            Game.Start(server =>
+            {
+                Game.LoginAsNewGuest();
+                var stored = server.Users.FindUser(User.Instance.UserId);
+                // Enough of every crop an order may ask, on the phone's copy and the server's alike.
+                foreach (var crop in ConstData.Instance.Item.Values.Where(i => i.Type == ItemType.Vegetable))
+                {
+                    User.Instance.EarnItem(crop.Id, 10, true);
+                    stored.EarnItem(crop.Id, 10, true);
+                }
+                var place = Game.Find("Farm/NpcQuestManager");
+                UICamera.Notify(place, "OnPress", true);
+                Game.Click(place);
+                Game.Click("Slot[0]/ContainerLocked/BtnRepair");
+                Game.Click("ConfirmUI/btnOk");
+                // The first order has no reward: filled, it is completed and the next order comes a minute later.
+                Fill(0);
+                Fill(1);
+                Game.Click("Slot[0]/ContainerWait/BtnInstantCall");
+                Game.Click("ConfirmUI/btnOk");
+                Fill(0);
+                Fill(1);
+                var rewards = stored.NpcQuest[0].Reward;
+                Assert.Equal(2, rewards.Count);
+                var items = rewards.Select(r => r.DataId).Distinct().ToDictionary(id => id, id => stored.GetItemCount(id));
+                int money = stored.Info.GameMoney;
+                Game.Click("Slot[0]/ContainerReward/Reward[0]");
+                Game.Run(1f);
+                Game.Click("Slot[0]/ContainerReward/Reward[1]");
+                Game.Run(1f);
+                Assert.NotNull(Game.RunUntilFound("Slot[0]/ContainerWait/BtnInstantCall"));
+                Assert.Equal(3, stored.NpcQuest[0].Id);
+                foreach (var item in rewards.Where(r => r.ObjectType == ObjectType.Item).GroupBy(r => r.DataId))
+                    Assert.Equal(items[item.Key] + item.Sum(r => r.Count), stored.GetItemCount(item.Key));
+                Assert.Equal(money + rewards.Where(r => r.DataId == "10100000").Sum(r => r.Count), (int)stored.Info.GameMoney);
+                Assert.Equal(19, (int)stored.Info.FreeCash);
+            });
+        }
+
+        [Fact]
+        public void ALevelUpPutsABoardQuestUpWhoseItemsCompleteItForItsReward()
+        {
+            Game.Start(server =>
+            {
+                Game.LoginAsNewGuest();
+                var stored = server.Users.FindUser(User.Instance.UserId);
+                foreach (var crop in ConstData.Instance.Item.Values.Where(i => i.Type == ItemType.Vegetable))
+                {
+                    User.Instance.EarnItem(crop.Id, 20, true);
+                    stored.EarnItem(crop.Id, 20, true);
+                }
+                // Both quests done: the second one's experience is a level up, which puts the board's first order up.
+                for (int i = 0; i < 2; i++)
+                {
+                    Game.Click("Quest Main2");
+                    Game.Click("UI Root/UIManager/QuestUI/btnOk");
+                    Game.Run(1f);
+                }
+                Assert.True(stored.Info.Level > 1);
+                var order = stored.BoardQuest["0"];
+                var board = Game.Find("Farm/Board");
+                UICamera.Notify(board, "OnPress", true);
+                Game.Click(board);
+                Assert.Equal(string.Format("{0}/{1}", stored.GetItemCount(order.Orders[0].DataId), order.Orders[0].Count), Game.Label("BoardQuestUI/items[0]/labelCount"));
+                int money = stored.Info.GameMoney;
+                Game.Click("BoardQuestUI/btnComplete");
+                Game.Run(1f);
+                // The order is delivered, a new one takes its place, and the helper brings the reward back after its flight.
+                Assert.Same(order, stored.BoardQuestAuxiliary.Reward);
+                Assert.NotSame(order, stored.BoardQuest["0"]);
+                Game.Click("UI Root/UIManager/BoardQuestUI/BtnClose");
+                Game.Run(20f);
+                Game.Click("Farm/aimit");
+                Game.Run(1f);
+                Assert.Equal(money + order.RewardGameMoney, (int)stored.Info.GameMoney);
+                Assert.Null(stored.BoardQuestAuxiliary.Reward);
+            });
+        }
+
+        [Fact]
+        public void AQuestsStoryReplaysBalloonByBalloonAndClosesAfterTheLast()
+        {
+            Game.Start(server =>
+            {
+                Game.LoginAsNewGuest();
+                Game.Click("Quest Main2");
+                Game.Click("QuestUI/BtnReplay");
+                Game.Run(3f);
+                Assert.Equal("Story.Quest.2001", Said(Game.Find("StoryUI/View/BalloonPrefab(Clone)")));
+                Game.Click("UI Root/UIManager/StoryUI");
+                Game.Run(3f);
+                var balloons = Game.Find("StoryUI/View").transform;
+                Assert.Equal(2, balloons.childCount);
+                Assert.Equal("Story.Quest.2001.2", Said(balloons.GetChild(1).gameObject));
+                Game.Click("UI Root/UIManager/StoryUI");
+                Assert.Null(Game.Find("UI Root/UIManager/StoryUI"));
+            });
+        }
+
+        [Fact]
+        public void AFriendFillsTheBoxAnNpcOrderAskedHelpWithAndTheOwnerTakesTheHelpIn()
+        {
+            var data = Game.DataCopy();
+            var settings = System.IO.Path.Combine(data, "tables", "SettingData.qlt");
+            System.IO.File.WriteAllText(settings, System.IO.File.ReadAllText(settings).Replace("\"Value\": \"45\"", "\"Value\": \"2\""));
+            Game.Start(server =>
+            {
+                Game.LoginAsNewGuest();
+                var place = Game.Find("Farm/NpcQuestManager");
+                UICamera.Notify(place, "OnPress", true);
+                Game.Click(place);
+                Game.Click("Slot[0]/ContainerLocked/BtnRepair");
+                Game.Click("ConfirmUI/btnOk");
+                Game.Click("Slot[0]/ContainerBox/Box[0]");
+                Game.Click("BtnHelpEnabled");
+                Game.Run(1f);
+                var owner = server.Users.FindUser(User.Instance.UserId);
+                var request = server.Users.HelpRequests(owner.UserId).Single();
+                Assert.Equal("1:0:0", request.HelpParamValue);
+                Assert.NotNull(Game.Find("Slot[0]/ContainerBox/Box[0]/HelpObj"));
+                Game.Click("UI Root/UIManager/NpcQuestUI/BtnClose");
+
+                // A friend fills the box on the owner's farm.
+                var friend = server.Users.Login(Melvator.SocialInfo.Create(SocialType.GUEST, "friend"));
+                server.Users.Add(friend, GameServer.LoginRules.NewUser(friend));
+                var box = owner.NpcQuest[0].Box[0];
+                friend.User.EarnItem(box.DataId, box.Count, true);
+                var filled = new GameServer.ActionRunner(server).Run(friend, new Melvator.Network.BatchedRequest
+                {
+                    RequestType = Melvator.Network.RequestType.NpcQuest_PartlyComplete,
+                    Paramaters = new System.Collections.Generic.Dictionary<string, string> { { "questId", "1" }, { "index", "0" }, { "boxIndex", "0" }, { "friendUid", owner.UserId }, { "material", "{}" } },
+                });
+                Assert.Equal(ResultType.OK, filled.Result);
+                Assert.Equal(friend.UserId, request.UserId);
+
+                // The owner's polling brings the help in; a tap on the box takes it.
+                Game.Run(5f);
+                UICamera.Notify(place, "OnPress", true);
+                Game.Click(place);
+                Assert.NotNull(Game.RunUntilFound("Slot[0]/ContainerBox/Box[0]/HelpReceiveObj"));
+                Game.Click("Slot[0]/ContainerBox/Box[0]");
+                Game.Run(1f);
+                Assert.True(owner.NpcQuest[0].Box[0].IsHelpReceived);
+                Assert.NotNull(Game.Find("Slot[0]/ContainerBox/Box[0]/ProfileObj"));
+            }, data);
+        }
+
+        /// <summary>The text a story balloon has typed out, without its colour marks.</summary>
+        static string Said(UnityEngine.GameObject balloon)
+        {
+            return System.Text.RegularExpressions.Regex.Replace(balloon.transform.Find("progressLabel").GetComponent<UILabel>().text, @"\[[^\]]*\]", "");
+        }
+
+        static void Fill(int box)
+        {
+            Game.Click(string.Format("Slot[0]/ContainerBox/Box[{0}]", box));
+            Game.Click("BtnPartlyComplete");
+            Game.Run(1f);
+        }
+    }
+}
