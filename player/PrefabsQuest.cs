@@ -94,6 +94,7 @@ namespace Player
                     Under(orders, "PopupHelp", "PopupHelpArrow", "IconPopupHelp", "LabelCountPopupHelp", "LabelExp", "LabelGameMoney");
                     Under(orders, "PopupHelpedInfo", "PopupHelpedInfoArrow", "HelpedProfileObj", "LabelHelpedLevel", "LabelHelpedName");
                     Wire(Child((GameObject)Get(orders, "Popup"), "BtnPartlyComplete"), orders, "OnPartlyComplete");
+                    Wire(Child((GameObject)Get(orders, "PopupHelp"), "BtnPartlyComplete"), orders, "OnPartlyComplete");
                     Wire((GameObject)Get(orders, "BtnHelpEnabled"), orders, "OnHelp");
                     Wire(Child(prefab, "BtnClose"), orders, "OnClose");
                     break;

@@ -171,7 +171,7 @@ namespace Tests
         // A finger pressed on the object, moved to the screen point and lifted there, as the player's drag command does.
         static void Drag(GameObject source, GameObject target) { Drag(source, ScreenPoint(target)); }
 
-        static void Drag(GameObject source, Vector3 to)
+        internal static void Drag(GameObject source, Vector3 to)
         {
             UICamera.selectedObject = source;
             StandIn.Touch(ScreenPoint(source), true);

@@ -39,14 +39,28 @@ namespace Tests
             if (push != null) Game.Click(push);
         }
 
+        static void OpenOrders()
+        {
+            var place = Game.Find("Farm/NpcQuestManager");
+            UICamera.Notify(place, "OnPress", true);
+            Game.Click(place);
+        }
+
         [Fact]
-        public void TwoGuestsSeeACommentFollowEachOtherAndAGiftSentByOneIsAcceptedByTheOther()
+        public void TwoGuestsSeeACommentFollowEachOtherHelpWithAnOrderAndAGiftSentByOneIsAcceptedByTheOther()
         {
             Game.Start(server =>
             {
-                // B writes a comment on its profile.
+                // B asks help with a box of its NPC order, and writes a comment on its profile.
                 string phoneB = StandIn.DataPath;
                 Game.LoginAsNewGuest();
+                OpenOrders();
+                Game.Click("Slot[0]/ContainerLocked/BtnRepair");
+                Game.Click("ConfirmUI/btnOk");
+                Game.Click("Slot[0]/ContainerBox/Box[0]");
+                Game.Click("BtnHelpEnabled");
+                Game.Run(1f);
+                Game.Click("UI Root/UIManager/NpcQuestUI/BtnClose");
                 Game.Click("userState/BtnProfile");
                 Game.Click("ProfileUI/inputComment");
                 StandIn.TypeOnKeyboard("hello from B");
@@ -58,7 +72,6 @@ namespace Tests
                 StartPhone(server, NewPhone());
                 Game.LoginAsNewGuest();
                 UserSchema a = server.Users.All.Single(u => u != b);
-                int wheat = a.GetItemCount(Wheat);
                 Game.Click("UI Root/FarmUI/WorldBtn");
                 Game.Click("tabGrid/Recommend");
                 Assert.Equal("hello from B", Game.Label("Recommend/scrollView/item index:0/Right/labelText"));
@@ -68,6 +81,18 @@ namespace Tests
                 Game.Run(2f);
                 Assert.Equal("Btn.Unfollow", Game.Label("friendState/LabelFollowUnfollow"));
                 Assert.Equal(new[] { b.UserId }, server.Users.Follows(a.UserId));
+                // A fills B's box (the order is drawn at random: A buys what it lacks, or confirms using its last).
+                Game.Click("friendState/BtnHelpNpcQuest");
+                Game.Click("Slot[0]/ContainerBox/Box[0]");
+                Game.Click("PopupHelp/BtnPartlyComplete");
+                var prompt = Game.RunUntilFound("BuyResourceUI/btnOk", 1f, false) ?? Game.RunUntilFound("ConfirmUI/btnOk", 1f, false);
+                if (prompt != null) Game.Click(prompt);
+                Game.Run(2f);
+                Assert.True(b.NpcQuest[0].Box[0].Completed);
+                Assert.NotNull(Game.Find("Slot[0]/ContainerBox/Box[0]/ProfileObj"));
+                Assert.Null(Game.Find("friendState/BtnHelpNpcQuest"));
+                Game.Click("UI Root/UIManager/NpcQuestUI/BtnClose");
+                int wheat = a.GetItemCount(Wheat);
                 Game.Click("friendState/BtnGift");
                 Game.Click("GiftSendUI/02000001");
                 Game.Click("GiftSendUI/list/scrollView/item index:0/btn");
@@ -87,6 +112,11 @@ namespace Tests
                 Assert.Equal(wheatB + 1, b.GetItemCount(Wheat));
                 Assert.True(server.Users.Gifts(b.UserId).Single().Value.IsReceived);
                 Game.Click("GiftBoxUI/BtnClose");
+                OpenOrders();
+                Game.Click("Slot[0]/ContainerBox/Box[0]");
+                Game.Run(1f);
+                Assert.True(b.NpcQuest[0].Box[0].IsHelpReceived);
+                Game.Click("UI Root/UIManager/NpcQuestUI/BtnClose");
                 Game.Click("UI Root/FarmUI/WorldBtn");
                 Game.Click("tabGrid/Follower");
                 Game.Click("Follower/scrollView/item index:0/Left/btn");

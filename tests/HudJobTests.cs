@@ -1,7 +1,6 @@
 using System.IO;
 using Melvator.Farm;
 using Melvator.UI;
-using Melvator.UI.small;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
@@ -108,37 +107,42 @@ namespace Tests
         }
 
         [Fact]
-        public void AConfirmWindowsYesRunsWhatTheCallerAskedItsNoWhatItAskedForNoAndEitherClosesIt()
+        public void TheRoadsideShopsConfirmKeepsTheListingAtNoAndTakesItDownAtYes()
         {
             Game.Start(server =>
             {
                 Game.LoginAsNewGuest();
                 UIManager.Instance.CloseAll();
-                int yes = 0, no = 0;
-                foreach (var button in new[] { "btnCancel", "btnOk" })
-                {
-                    var confirm = UIManager.Instance.Open<ConfirmUI>();
-                    confirm.okCallback = new EventDelegate(() => yes++);
-                    confirm.cancelCallback = new EventDelegate(() => no++);
-                    Game.Run(0.2f);
-                    Game.Click(Windows + "ConfirmUI/" + button);
-                    Game.Run(0.5f);
-                    Assert.Null(Game.Find(Windows + "ConfirmUI"));
-                }
-                Assert.Equal(1, no);
-                Assert.Equal(1, yes);
-
-                var confirm2 = UIManager.Instance.Open<ConfirmUI2>();
-                confirm2.okCallback = new EventDelegate(() => yes++);
-                confirm2.SetText("title", "text");
                 Game.Run(0.2f);
-                Assert.Equal("title", Game.Label(Windows + "ConfirmUI2/labelTitle"));
-                Game.Click(Windows + "ConfirmUI2/btnOk");
+                const string Shop = Windows + "RoadSideShopUI";
+                var stand = Game.RunUntilFound("Farm/RoadsideShop");
+                UICamera.Notify(stand, "OnPress", true);
+                Game.Run(0.3f);
+                UICamera.Notify(stand, "OnPress", false);
+                Game.Click(stand);
                 Game.Run(0.5f);
-                Assert.Equal(2, yes);
-                Assert.Null(Game.Find(Windows + "ConfirmUI2"));
+                Game.Click(Slot(Shop));
+                Game.Click(Windows + "RoadSideShopSelectUI/List/scrollView/item index:0");
+                Game.Click(Windows + "RoadSideShopSelectUI/BtnEntry");
+                Game.Run(1f);
+                var user = server.Users.FindUser(User.Instance.UserId);
+
+                Game.Click(Slot(Shop));
+                Game.Click(Windows + "ConfirmUI/btnCancel");
+                Game.Run(1f);
+                Assert.Null(Game.Find(Windows + "ConfirmUI"));
+                Assert.False(server.Users.Shop(user.UserId)[0].IsEmpty);
+
+                Game.Click(Slot(Shop));
+                Game.Click(Windows + "ConfirmUI/btnOk");
+                Game.Run(1f);
+                Assert.Null(Game.Find(Windows + "ConfirmUI"));
+                Assert.True(server.Users.Shop(user.UserId)[0].IsEmpty);
+                Assert.True(Slot(Shop).transform.Find("ContainerEmpty").gameObject.activeSelf);
             });
         }
+
+        static GameObject Slot(string shop) { return Game.RunUntilFound(shop + "/Grid").GetComponentsInChildren<Melvator.UI.Slot.RoadSideShopSlot>()[0].gameObject; }
 
         static void Back()
         {

@@ -186,6 +186,7 @@ namespace Tests
                 Game.Run(1f);
                 Assert.Equal(504, (int)user.Info.GameMoney);
                 Assert.Equal(504, (int)Melvator.Farm.User.Instance.Info.GameMoney);
+                Assert.Equal("504", Game.Label("UI Root/FarmUI/userState/labelGameMoney"));
                 Assert.True(listed.IsEmpty);
                 Assert.True(ShopSlot(0).transform.Find("ContainerEmpty").gameObject.activeSelf);
             }, DataWith("SettingData.qlt", "\"Value\": \"45\"", "\"Value\": \"1\""));

@@ -1,11 +1,7 @@
 using System.Linq;
 using GameServer;
 using Melvator;
-using Melvator.Context;
 using Melvator.Data;
-using Melvator.GameAction;
-using Melvator.GameAction.ShopMelvator;
-using Melvator.Response;
 using UnityEngine;
 using Xunit;
 
@@ -28,28 +24,22 @@ namespace Tests
             Game.Click("Content/AnimationSkip");
         }
 
-        /// <summary>
-        /// The guest buys on the server (its user runs the shop's buy action, as the shop's drag ends in) and earns
-        /// items, then starts the game again and finds them on the farm.
-        /// </summary>
-        static string BuyAndRestart(Server server, System.Func<BaseSessionContext, ActionBase> buy, int col, int row, params string[] items)
+        /// <summary>The shop's tab's first facility dragged onto the farm cell, as the player buys it.</summary>
+        static void BuyFromShop(int tab, string list, int col, int row)
         {
-            var user = server.Users.All.Single();
-            string objectId;
-            using (new ServerFarm(user))
-                objectId = ((ResponseObjectId)buy(new BaseSessionContext(user)).Execute()).objectId;
-            user.Facility[objectId].SetColRow(col, row);
-            foreach (var item in items)
-                user.EarnItem(item, 5, true);
+            Game.Click("UI Root/FarmUI/homeContainer/BtnShop");
+            Game.Click("UI Root/FarmUI/bottom/shop/tabs[" + tab + "]");
+            FarmJobTests.Drag(Game.Find("UI Root/FarmUI/bottom/shop/" + list + "/scrollView/item index:0"), Camera.main.WorldToScreenPoint(new Vector3(col, 0, row)));
+        }
 
-            var phone = StandIn.DataPath;
-            Game.Reset();
-            StandIn.DataPath = phone;
-            Game.Boot(server.Url);
-            var level = Game.RunUntilFound("UI Root/FarmUI/userState/labelLevel").GetComponent<UILabel>();
-            for (int i = 0; i < 600 && string.IsNullOrEmpty(level.text); i++) Game.Run(0.1f);
-            Game.Run(2f);
-            return objectId;
+        /// <summary>A new guest grows none of these yet: they are put in the stored and the phone's storage.</summary>
+        static void Earn(Server server, params string[] items)
+        {
+            foreach (var item in items)
+            {
+                server.Users.All.Single().EarnItem(item, 5, true);
+                Melvator.Farm.User.Instance.EarnItem(item, 5, true);
+            }
         }
 
         [Fact]
@@ -58,7 +48,8 @@ namespace Tests
             Game.Start(server =>
             {
                 Game.LoginAsNewGuest();
-                BuyAndRestart(server, context => new Melvator.GameAction.Facility.FacilityBuyAction(context, "04000001", false, 20, 32), 20, 32, "20602000");
+                BuyFromShop(0, "list", 30, 38);
+                Earn(server, "20602000");
                 Game.Click("Farm/" + Define.LaboratoryId);
                 Game.Click("LaboratoryUI/list/scrollView/item index:0");
                 Game.Click(Game.RunUntilFound("LaboratoryUpgradeUI/EffectGrid").transform.GetChild(0).Find("BtnUpgrade").gameObject);
@@ -73,12 +64,15 @@ namespace Tests
         }
 
         [Fact]
-        public void AWorkerIsFedUntilItsExpIsFullThenLevelsUpForItsMaterials()
+        public void AWorkerDraggedFromTheShopIsFedUntilItsExpIsFullThenLevelsUpForItsMaterials()
         {
             Game.Start(server =>
             {
                 Game.LoginAsNewGuest();
-                var objectId = BuyAndRestart(server, context => new ShopMelvatorBuyAction(context, "30001", "en"), 27, 28, "20100002", "20400001");
+                BuyFromShop(3, "ListBig", 27, 28);
+                Earn(server, "20100002", "20400001");
+                var user = server.Users.All.Single();
+                var objectId = user.Qltons.Keys.Single();
                 Game.Click("Farm/MelvatorManager/30001");
                 Game.Click("MelvatorUI/BtnShowInfo");
                 // A worker whose energy is full takes 65% of a feed's exp (MelvatorEarnExpFactor): 6 of 10, four feeds to fill 20.
@@ -94,9 +88,8 @@ namespace Tests
                 Game.Run(3f);
                 Game.RunUntilFound("UI Root/UIManager/MelvatorLevelUpUI");
 
-                var worker = server.Users.All.Single().Qltons[objectId];
-                Assert.Equal(2, (int)worker.Level);
-                Assert.Equal(500 - 100 - 50, (int)server.Users.All.Single().Info.GameMoney);
+                Assert.Equal(2, (int)user.Qltons[objectId].Level);
+                Assert.Equal(500 - 100 - 50, (int)user.Info.GameMoney);
             });
         }
 
@@ -106,7 +99,8 @@ namespace Tests
             Game.Start(server =>
             {
                 Game.LoginAsNewGuest();
-                var objectId = BuyAndRestart(server, context => new ShopMelvatorBuyAction(context, "30001", "en"), 27, 28);
+                BuyFromShop(3, "ListBig", 27, 28);
+                var objectId = server.Users.All.Single().Qltons.Keys.Single();
                 Game.Click("Farm/MelvatorManager/30001");
                 Game.Click("MelvatorUI/BtnShowInfo");
                 int price = int.Parse(Game.Label("MelvatorInfoUI/LabelInstantCash"));

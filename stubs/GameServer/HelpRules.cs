@@ -57,7 +57,7 @@ namespace GameServer
         {
             var requests = call.Server.Users.HelpRequests(call.User.UserId);
             requests.RemoveAll(r => r.HelpRequestType == type && r.HelpParamValue == param);
-            requests.Add(new UserHelpRequestInfo { HelpRequestType = type, HelpParamValue = param, UserId = string.Empty });
+            requests.Add(new UserHelpRequestInfo { HelpRequestType = type, HelpParamValue = param });
         }
 
         /// <summary>The followed users who wait for help.</summary>
