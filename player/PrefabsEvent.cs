@@ -111,6 +111,10 @@ namespace Player
                     Child(row, "Count").AddComponent<UILabel>();
                     Wire(Child(prefab, "BtnClose"), ui, "OnClose");
                     break;
+                // The white day box that flies from a touched decoration to the home button: its icon.
+                case "WhiteDayDropItem":
+                    Add(prefab, "Melvator.UI.Screen.EventWhiteDayDropItem");
+                    break;
                 case "PopupTeaserUI":
                     Wire(Child(prefab, "BtnClose"), ui, "Close");
                     break;

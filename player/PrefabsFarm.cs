@@ -20,6 +20,9 @@ namespace Player
                 ((Component)Get(item, "labelCount")).gameObject.AddComponent<TweenPosition>();
                 return true;
             }
+            // A cage's products ready to gather, floating over it.
+            if (prefab.name == "FloatingLivestockProductList")
+                return Add(prefab, "Melvator.UI.FloatingUI.FloatingProductList") != null;
             // The markers that stand for buildings (and obstacles) in edit mode: a flat mesh drawn with its own material.
             if (prefab.name == "MarkingObj" || prefab.name == "ObstacleMarkingObj")
             {

@@ -28,6 +28,12 @@ namespace Player
                     ((Component)Get(said, "progressLabel")).gameObject.AddComponent<UILabel>();
                     Wire(((Component)Get(story, "BtnSkip")).gameObject, story, "Close");
                     break;
+                // The tutorial's name: a text field that counts its letters, the error line, and OK that submits the name.
+                case "TutorialInputNameUI":
+                    var inputName = prefab.GetComponent("TutorialInputNameUI");
+                    ((UIInput)Get(inputName, "input")).onChange.Add(Call(inputName, "OnChange"));
+                    Wire(Child(prefab, "BtnSubmit"), inputName, "Ok");
+                    break;
                 // The month's login rewards: a slot to copy for each day, and the button that closes the window.
                 case "LoginMonthlyRewardUI":
                     var month = prefab.GetComponent("LoginMonthlyRewardUI");
@@ -35,6 +41,15 @@ namespace Player
                     Add(daySlot, "Melvator.UI.Slot.LoginRewardSlot");
                     daySlot.SetActive(false);
                     ((GameObject)Get(month, "Btn")).AddComponent<UIButton>();
+                    break;
+                // A new or returning user's week of login rewards: a slot to each day, and the button that closes the window.
+                case "LoginRewardForNewReturnedUserUI":
+                    var week = prefab.GetComponent("LoginRewardForNewReturnedUserUI");
+                    foreach (Component day in Trim(week, "Slot", 7))
+                        ((GameObject)Get(day, "Container")).AddComponent<UIWidget>();
+                    Wire((GameObject)Get(week, "Btn"), week, "OnClose");
+                    // Its opening's end plays today's icon, which brings the close button back.
+                    prefab.AddComponent<TweenScale>().onFinished.Add(Call(week, "PlayTweenIcon"));
                     break;
                 // A farm's board: its articles in a list of slots, and the buttons that write, refresh and close.
                 case "BoardUI":

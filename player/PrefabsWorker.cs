@@ -1,4 +1,5 @@
 // The start: workers, gacha, laboratory, landmark, sticker book, treasure box, completed as their prefabs hold them.
+using System.Linq;
 using UnityEngine;
 
 namespace Player
@@ -105,6 +106,23 @@ namespace Player
                     Wire(Child(prefab, "BtnOk"), checkCash, "OnBuy");
                     Wire(Child(prefab, "BtnClose"), checkCash, "OnClose");
                     return true;
+                // The workers' list: a row per worker (its info, store, install), and an empty row that opens the shop.
+                case "MelvatorListUI":
+                    var list = prefab.GetComponent("MelvatorListUI");
+                    var row = Template((Component)Get(list, "List"), "Melvator.UI.Slot.MelvatorListSlot");
+                    // A worker's row is in its Container, the empty row's count in ContainerEmpty: each shows alone.
+                    var container = ((GameObject)Get(row, "Container")).transform;
+                    foreach (Transform part in row.transform.Cast<Transform>().ToList())
+                        if (part != container && part.name != "ContainerEmpty" && part.name != "ExclamationMarkObj")
+                            part.SetParent(part.name.StartsWith("LabelMelvator") ? ((GameObject)Get(row, "ContainerEmpty")).transform : container);
+                    foreach (var pair in new[] { "BtnFindMelvator:OnFindMelvator", "BtnInstall:OnInstall", "BtnStore:OnStore" })
+                        Wire((GameObject)Get(row, pair.Split(':')[0]), row, pair.Split(':')[1]);
+                    Wire((GameObject)Get(row, "Container"), row, "OnShowInfo");
+                    Wire(((Component)Get(row, "IconSkill")).gameObject, row, "OnShowSkill");
+                    Wire((GameObject)Get(row, "ContainerEmpty"), row, "OnShowShopMelvator");
+                    Wire(Child(prefab, "BtnClose"), list, "Close");
+                    return true;
+                case "MelvatorSkillInfoUI": Wire(Child(prefab, "BtnClose"), prefab.GetComponent("MelvatorSkillInfoUI"), "OnClose"); return true;
                 case "MelvatorWorkResultUI": Wire(Child(prefab, "BtnOk"), prefab.GetComponent("MelvatorWorkResultUI"), "OnClose"); return true;
                 // The laboratory: its factories, a factory's upgrades, and the question that spends the jewels.
                 case "LaboratoryUI":

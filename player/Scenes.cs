@@ -42,7 +42,7 @@ namespace Player
                 case "ExpandStorageIndicator": ((GameObject)Get(prefab.GetComponent("ExpandStorageIndicator"), "Icon")).AddComponent<UISprite>(); break;
                 // The other windows and objects, each area's in its own file (Prefabs*.cs).
                 default:
-                    foreach (var build in new Func<GameObject, bool>[] { BuildHudPrefab, BuildFarmPrefab, BuildShopPrefab, BuildQuestPrefab, BuildFriendPrefab, BuildWorkerPrefab, BuildEventPrefab, BuildOptionPrefab })
+                    foreach (var build in new Func<GameObject, bool>[] { BuildHudPrefab, BuildFarmPrefab, BuildShopPrefab, BuildQuestPrefab, BuildFriendPrefab, BuildWorkerPrefab, BuildEventPrefab, BuildOptionPrefab, BuildAdvPrefab, BuildMonthlyQuestPrefab })
                         if (build(prefab)) break;
                     break;
             }
@@ -124,6 +124,7 @@ namespace Player
                 SetFacility(Child(farm, "Ads"), "Ads");
                 // The NPC orders' place: a tap opens the orders.
                 SetFacility(((Component)Get(farmScript, "NpcQuestManager")).gameObject, "NpcQuest");
+                BuildAdvPlace(farmScript);
                 // The grid is drawn as a mesh with its own material.
                 ((GameObject)Get(farmScript, "Grid")).AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Unlit/Transparent"));
             }

@@ -1,6 +1,7 @@
 using System.IO;
 using System.Linq;
 using Melvator.Types;
+using UnityEngine;
 using Xunit;
 
 namespace Tests
@@ -160,6 +161,52 @@ namespace Tests
                 Assert.True((int)user.Info.GameMoney == money + 1000 || (int)user.Info.FreeCash == cash + 20);
                 Assert.Equal("1Unit.Count", Game.Label(Windows + "EventNewYearUI/LabelOwnCount0"));
             });
+        }
+
+        [Fact]
+        public void WhileWhiteDayIsOnAHappySecondsTouchOnAFollowedFriendsDecorationDropsAWhiteDayBoxOpenedFromTheGiftBox()
+        {
+            var data = Game.DataCopy();
+            var settings = Path.Combine(data, "tables", "SettingData.qlt");
+            File.WriteAllText(settings, File.ReadAllText(settings).Replace("\"HappySecondsUnlockLevel\", \"Value\": \"5\"", "\"HappySecondsUnlockLevel\", \"Value\": \"1\"")
+                .Replace("\"PollingInterval\", \"Value\": \"45\"", "\"PollingInterval\", \"Value\": \"2\""));
+            Game.Start(server =>
+            {
+                Login();
+                var owner = server.Users.All.Single();
+                // A second guest, on its own phone, visits the first from the recommended users and follows it.
+                Game.Run(2f);
+                Game.Reset();
+                StandIn.DataPath = Path.Combine(Path.GetTempPath(), "phone-" + System.Guid.NewGuid().ToString("N"));
+                server.Master.Load();
+                Game.Boot(server.Url);
+                Login();
+                var toucher = server.Users.All.Single(u => u != owner);
+                Game.Click(Farm + "WorldBtn");
+                Game.Click("tabGrid/Recommend");
+                Game.Click("Recommend/scrollView/item index:0/Right/btn");
+                Game.Click("friendState/BtnFollowUnfollow");
+                Game.Click("ConfirmUI2/btnOk");
+                Game.Run(2f);
+
+                Game.Click("Farm/90100001");
+                Game.RunUntilFound("UI Root/WhiteDayDropItem(Clone)", 5f);
+                Game.Run(2f);
+                // The landmark's seconds and the touches left show on the visited farm's bar.
+                Assert.Equal("60Time.Sec", Game.Label("friendState/labelSeconds"));
+                Assert.Equal("2", Game.Label("friendState/labelTouchCount"));
+                Assert.Equal("19100000", server.Users.Gifts(toucher.UserId).Values.Single().GiftData.DataId);
+
+                // Back home, the box waits in the gift box and opens to one of its rewards.
+                Game.Click(Farm + "HomeButton");
+                Game.Run(6f);
+                int money = (int)toucher.Info.GameMoney, cash = (int)toucher.Info.FreeCash;
+                Game.Click(Farm + "menu");
+                Game.Click("SubMenu/BtnGift");
+                Game.Click("GiftBoxUI/scrollList/scrollView/item index:0/BtnContainer/BtnGet");
+                Game.RunUntilFound(Windows + "RewardReceiveUI/BtnClose", 10f);
+                Assert.True((int)toucher.Info.GameMoney == money + 100 || (int)toucher.Info.FreeCash == cash + 5);
+            }, data);
         }
     }
 }

@@ -1,11 +1,13 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using GameServer;
 using Melvator;
 using Melvator.Network;
 using Melvator.Response;
 using Melvator.Struct;
 using Melvator.Types;
+using Melvator.Util;
 using Newtonsoft.Json;
 using UnityEngine;
 using Xunit;
@@ -110,7 +112,12 @@ namespace Tests
             Assert.Equal(ResultType.OK, touched.Result);
             Assert.Equal(4, touched.HappySecondsRemainCountOnToday);
             Assert.Equal(1, toucher.User.EventNewYear[touched.EventNewYearCharacter]);
-            Assert.Equal(ResultType.OK, Touch(toucher, owner.UserId).Result);
+            // White day is on: the day's first touch alone sends a box, which opens in the gift box to one of its rewards.
+            Assert.True(touched.IsGetWhiteDayRandomBox);
+            Assert.False(((ResponseHappySeconds)Touch(toucher, owner.UserId)).IsGetWhiteDayRandomBox);
+            var box = server.Users.Gifts(toucher.UserId).Single();
+            var opened = (ResponseGiftBoxList)Send(toucher, RequestType.GiftBox_Accept, new Dictionary<string, string> { { "giftId", box.Key.ToString() } });
+            Assert.Contains(opened.RandomBoxData[box.Key].DataId, new[] { "10100000", "10200000" });
             Assert.Equal(ResultType.OK, Touch(toucher, owner.UserId).Result);
             Assert.Equal(ResultType.ExceedCountLimit, Touch(toucher, owner.UserId).Result);
 
@@ -122,6 +129,57 @@ namespace Tests
             Assert.Equal(3, ((ResponseHappySeconds)Send(owner, RequestType.HappySeconds_ReceiveAll, null)).UpdateHappySeconds.Count);
             Assert.Equal(coins + 3, owner.User.Info.GiftCoin);
             Assert.Empty(((ResponseHappySeconds)Send(owner, RequestType.HappySeconds_ReceiveAll, null)).UpdateHappySeconds);
+        }
+
+        [Fact]
+        public void WhileWhiteDayIsOffATouchDropsNoBoxAndWhileHappySecondsAreOffThereAreNoVisitsAndNoTouches()
+        {
+            var data = Game.DataCopy();
+            File.WriteAllText(Path.Combine(data, "events.json"), "[]");
+            Start(data);
+            var toucher = SignIn("toucher");
+            var owner = SignIn("owner");
+            toucher.User.Info.Level = 5;
+            server.Users.Follows(toucher.UserId).Add(owner.UserId);
+            var touched = (ResponseHappySeconds)Touch(toucher, owner.UserId);
+            Assert.False(touched.IsGetWhiteDayRandomBox);
+            Assert.Equal(-1, touched.EventNewYearCharacter);
+            Assert.Empty(server.Users.Gifts(toucher.UserId));
+
+            var happy = Path.Combine(data, "tables", "HappySecondsData.qlt");
+            File.WriteAllText(happy, File.ReadAllText(happy).Replace("2099-12-31", "2020-01-02"));
+            Start(data);
+            toucher = SignIn("toucher");
+            Assert.Equal(0, toucher.User.HappySecondsRemainCountOnToday);
+            Assert.Equal(ResultType.ExceedTimeLimit, Touch(toucher, SignIn("owner").UserId).Result);
+        }
+
+        [Fact]
+        public void TheScheduleOpensAnEventFromItsStartUntilItsEndAndTheClientKeepsItOpenUntilItsEndByTypeAndParam()
+        {
+            var data = Game.DataCopy();
+            long now = Timer.GetTimestamp();
+            System.Func<long, string> date = t => System.DateTimeOffset.FromUnixTimeSeconds(t).ToString("yyyy-MM-dd HH:mm:ss");
+            File.WriteAllText(Path.Combine(data, "events.json"), JsonConvert.SerializeObject(new[]
+            {
+                new { EventType = "NewYear", EventParam = 2, StartDate = date(now - 60), EndDate = date(now + 60) },
+                new { EventType = "WhiteDay", EventParam = 0, StartDate = date(now + 60), EndDate = date(now + 120) },
+                new { EventType = "FriendInvite", EventParam = 0, StartDate = date(now - 120), EndDate = date(now - 60) },
+            }));
+            Start(data);
+            var open = EventRules.OpenEvents(server);
+            Assert.Equal(EventType.NewYear, Assert.Single(open).EventType);
+
+            var state = new EventStateManager();
+            Assert.False(state.IsOpenEvent(EventType.NewYear));
+            state.Init(open);
+            Assert.True(state.IsOpenEvent(EventType.NewYear));
+            Assert.True(state.IsOpenEvent(EventType.NewYear, 2));
+            Assert.False(state.IsOpenEvent(EventType.NewYear, 0));
+            Assert.False(state.IsOpenEvent(EventType.WhiteDay));
+            open[0].EndAt = now - 1;
+            Assert.False(state.IsOpenEvent(EventType.NewYear));
+            Assert.Null(state.GetOpenEvent(EventType.NewYear));
         }
     }
 }

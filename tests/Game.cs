@@ -87,6 +87,8 @@ namespace Tests
             Click("UI Root/Title/PolicyPopup/LabelBtnOk");
             var level = RunUntilFound("UI Root/FarmUI/userState/labelLevel").GetComponent<UILabel>();
             for (int i = 0; i < 600 && string.IsNullOrEmpty(level.text); i++) StandIn.Run(0.1f);
+            var skip = RunUntilFound("StoryUI/BtnSkip", 5f, false);
+            if (skip != null) Click(skip);
             var push = RunUntilFound("BtnOk", 5f, false);
             if (push != null) Click(push);
             StandIn.Run(1f);

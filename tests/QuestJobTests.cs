@@ -50,6 +50,31 @@ namespace Tests
         }
 
         [Fact]
+        public void AReturningUsersLoginGivesItsWeeksFirstDayAndTheFarmShowsIt()
+        {
+            Game.Start(server =>
+            {
+                Game.LoginAsNewGuest();
+                var stored = server.Users.FindUser(User.Instance.UserId);
+                stored.LastLoginTime -= 86400L * GameServer.LoginRewardRules.ReturnedAfterDays;
+                int money = stored.Info.GameMoney;
+                // The phone keeps its storage; the game starts again as a new process.
+                Game.Reset();
+                Game.Boot(server.Url);
+                Game.RunUntilFound("UI Root/UIManager/LoginRewardForNewReturnedUserUI", 90f);
+                // Today's icon plays, then the close button comes back.
+                Game.Run(3f);
+                Assert.Equal("LoginReward.ReturnedUser.Title", Game.Label("LoginRewardForNewReturnedUserUI/LabelTitle"));
+                Assert.True(Game.Find("LoginRewardForNewReturnedUserUI/Slot[0]/IconGet").activeSelf);
+                Assert.Equal(LoginRewardType.ReturnedUser, stored.LoginRewardType);
+                Assert.Equal(1, stored.LoginRewardDay);
+                Assert.Equal(money + 200, (int)stored.Info.GameMoney);
+                Game.Click("LoginRewardForNewReturnedUserUI/Btn");
+                Assert.Null(Game.Find("UI Root/UIManager/LoginRewardForNewReturnedUserUI"));
+            });
+        }
+
+        [Fact]
         public void AnArticleWrittenOnTheOwnBoardIsStoredAndListed()
         {
             Game.Start(server =>
@@ -121,21 +146,17 @@ namespace Tests
             Game.Start(server =>
             {
                 Game.LoginAsNewGuest();
-                var stored = server.Users.FindUser(User.Instance.UserId);
-                // Enough of every crop an order may ask, on the phone's copy and the server's alike.
-                foreach (var crop in ConstData.Instance.Item.Values.Where(i => i.Type == ItemType.Vegetable))
-                {
-                    User.Instance.EarnItem(crop.Id, 10, true);
-                    stored.EarnItem(crop.Id, 10, true);
-                }
+                var stored = EarnEveryCrop(server, 10);
                 var place = Game.Find("Farm/NpcQuestManager");
                 UICamera.Notify(place, "OnPress", true);
                 Game.Click(place);
+                Assert.Equal("0", Game.Label("Slot[0]/ContainerLocked/LabelRepairPrice"));
                 Game.Click("Slot[0]/ContainerLocked/BtnRepair");
                 Game.Click("ConfirmUI/btnOk");
                 // The first order has no reward: filled, it is completed and the next order comes a minute later.
                 Fill(0);
                 Fill(1);
+                Assert.Equal("1", Game.Label("Slot[0]/ContainerWait/LabelInstantCash"));
                 Game.Click("Slot[0]/ContainerWait/BtnInstantCall");
                 Game.Click("ConfirmUI/btnOk");
                 Fill(0);
@@ -163,12 +184,7 @@ namespace Tests
             Game.Start(server =>
             {
                 Game.LoginAsNewGuest();
-                var stored = server.Users.FindUser(User.Instance.UserId);
-                foreach (var crop in ConstData.Instance.Item.Values.Where(i => i.Type == ItemType.Vegetable))
-                {
-                    User.Instance.EarnItem(crop.Id, 20, true);
-                    stored.EarnItem(crop.Id, 20, true);
-                }
+                var stored = EarnEveryCrop(server, 20);
                 // Both quests done: the second one's experience is a level up, which puts the board's first order up.
                 for (int i = 0; i < 2; i++)
                 {
@@ -178,6 +194,9 @@ namespace Tests
                 }
                 Assert.True(stored.Info.Level > 1);
                 var order = stored.BoardQuest["0"];
+                // The order may also ask for a product of the farm's other facilities.
+                foreach (var item in order.Orders)
+                    Earn(stored, item.DataId, item.Count);
                 var board = Game.Find("Farm/Board");
                 UICamera.Notify(board, "OnPress", true);
                 Game.Click(board);
@@ -269,6 +288,21 @@ namespace Tests
         static string Said(UnityEngine.GameObject balloon)
         {
             return System.Text.RegularExpressions.Regex.Replace(balloon.transform.Find("progressLabel").GetComponent<UILabel>().text, @"\[[^\]]*\]", "");
+        }
+
+        /// <summary>Enough of every crop an order may ask, on the phone's copy and the server's alike; the server's copy is returned.</summary>
+        static Melvator.Schema.UserSchema EarnEveryCrop(GameServer.Server server, int count)
+        {
+            var stored = server.Users.FindUser(User.Instance.UserId);
+            foreach (var crop in ConstData.Instance.Item.Values.Where(i => i.Type == ItemType.Vegetable))
+                Earn(stored, crop.Id, count);
+            return stored;
+        }
+
+        static void Earn(Melvator.Schema.UserSchema stored, string item, int count)
+        {
+            User.Instance.EarnItem(item, count, true);
+            stored.EarnItem(item, count, true);
         }
 
         static void Fill(int box)

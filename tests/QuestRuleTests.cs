@@ -1,6 +1,8 @@
 using Melvator.Data;
+using Melvator.GameAction.NpcQuest;
 using Melvator.GameAction.Quest;
 using Melvator.Types;
+using Melvator.Util;
 using Xunit;
 
 namespace Tests
@@ -35,6 +37,48 @@ namespace Tests
 
             // The next quest asks for level 3.
             Assert.Equal(ResultType.Invalid, new QuestCompleteAction(user.Context, "Main").Execute().Result);
+        }
+
+        [Fact]
+        public void AnOrderSlotIsRepairedInTurnForItsPriceAndOnlyWhileOrdersAreLeft()
+        {
+            var user = RuleWorld.NewUser();
+            Assert.Equal(ResultType.Invalid, new NpcQuestRepairAction(user.Context, 1).Execute().Result);
+            Assert.Equal(ResultType.OK, new NpcQuestRepairAction(user.Context, 0).Execute().Result);
+
+            // The second slot costs 100 coins, and its order comes after the slot's waiting time.
+            user.SpendCurrency("10100000", 450, string.Empty);
+            Assert.Equal(ResultType.NotEnoughGameMoney, new NpcQuestRepairAction(user.Context, 1).Execute().Result);
+            Assert.Single(user.NpcQuest);
+            user.EarnCurrency("10100000", 450, string.Empty);
+            Assert.Equal(ResultType.OK, new NpcQuestRepairAction(user.Context, 1).Execute().Result);
+            Assert.Equal(400, (int)user.Info.GameMoney);
+            Assert.InRange(user.NpcQuest[1].StartedAt - Timer.GetTimestamp(), 58, 60);
+
+            Assert.Equal(ResultType.OK, new NpcQuestRepairAction(user.Context, 2).Execute().Result);
+            Assert.Equal(15, (int)user.Info.FreeCash);
+            Assert.Equal(ResultType.NotExistsData, new NpcQuestRepairAction(user.Context, 3).Execute().Result);
+        }
+
+        [Fact]
+        public void AnInstantCallChargesTheLongerOfTheClientsAndTheServersWaitAndIsFreeOnceTheNpcIsThere()
+        {
+            var user = RuleWorld.NewUser();
+            Assert.Equal(ResultType.Invalid, new NpcQuestInstantCallAction(user.Context, 0, 60).Execute().Result);
+            new NpcQuestRepairAction(user.Context, 0).Execute();
+            var order = user.NpcQuest[0];
+
+            order.StartedAt = Timer.GetTimestamp() + 3600;
+            Assert.Equal(ResultType.OK, new NpcQuestInstantCallAction(user.Context, 0, 60).Execute().Result);
+            Assert.Equal(20 - Calculator.TimeToCashValue(3595, true), (int)user.Info.FreeCash);
+            Assert.True(order.StartedAt <= Timer.GetTimestamp());
+            Assert.Equal(ResultType.OK, new NpcQuestInstantCallAction(user.Context, 0, 0).Execute().Result);
+            Assert.Equal(8, (int)user.Info.FreeCash);
+
+            long later = Timer.GetTimestamp() + 36000;
+            order.StartedAt = later;
+            Assert.Equal(ResultType.NotEnoughCash, new NpcQuestInstantCallAction(user.Context, 0, 0).Execute().Result);
+            Assert.Equal(later, order.StartedAt);
         }
     }
 }

@@ -76,6 +76,38 @@ namespace Tests
         }
 
         [Fact]
+        public void AStoredUsersLoginGivesTheDayOfItsWeekOnceAndALongAbsenceStartsAReturningUsersWeek()
+        {
+            var session = SignIn("week");
+            var user = session.User;
+            // The sync that makes the user, and another the same day, give nothing: a new user's first day comes when asked.
+            Send(session, RequestType.FirstSync);
+            Send(session, RequestType.FirstSync);
+            Assert.Equal(0, user.LoginRewardDay);
+
+            long day = 86400L;
+            user.LastLoginTime -= day;
+            int money = user.Info.GameMoney;
+            Send(session, RequestType.FirstSync);
+            Send(session, RequestType.FirstSync);
+            Assert.Equal(1, user.LoginRewardDay);
+            Assert.True(user.HasLoginReward);
+            Assert.Equal(money + 200, (int)user.Info.GameMoney);
+
+            // A normal user away a day less than the absence that makes a returning user stays normal.
+            user.LoginRewardType = LoginRewardType.Normal;
+            user.LastLoginTime -= (LoginRewardRules.ReturnedAfterDays - 1) * day;
+            Send(session, RequestType.FirstSync);
+            Assert.Equal(LoginRewardType.Normal, user.LoginRewardType);
+
+            user.LastLoginTime -= LoginRewardRules.ReturnedAfterDays * day;
+            Send(session, RequestType.FirstSync);
+            Assert.Equal(LoginRewardType.ReturnedUser, user.LoginRewardType);
+            Assert.Equal(1, user.LoginRewardDay);
+            Assert.Equal(money + 400, (int)user.Info.GameMoney);
+        }
+
+        [Fact]
         public void ASecretArticleShowsToTheOwnerAndItsWriterAloneAndOnlyTheyRemoveIt()
         {
             var owner = SignIn("owner");

@@ -30,6 +30,8 @@ namespace Tests
                 const string quit = "UI Root/UIManager/WarningPlatformLinkUI/ContainerQuit/BtnQuit";
                 for (int i = 0; i < 5 && Game.Find(quit) == null; i++)
                 {
+                    // The tutorial's story takes no back button: its skip closes it.
+                    if (Game.Find("StoryUI/BtnSkip") != null) Game.Click("StoryUI/BtnSkip");
                     StandIn.PressKey(KeyCode.Escape);
                     StandIn.Run(1f);
                 }

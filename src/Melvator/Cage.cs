@@ -382,7 +382,7 @@ namespace Melvator
                     if (target == null)
                         target = livestock;
 
-                    if (livestock.State == FacilityState.Empty)
+                    if (livestock.State == FacilityState.Idle)
                         noAnimal = true;
                     else if (livestock.State == FacilityState.Complete)
                     {

@@ -9,7 +9,9 @@
 // rewards drawn by weight or sent to the gift box. A happy seconds touch on a followed friend's decoration
 // (while HappySecondsData runs: TouchLimit touches a farm, VisitLimit farms a day) gives the toucher the
 // decoration's seconds to take off its production, leaves the owner a gift coin to receive, and drops
-// a new year character while that event is open.
+// a new year character while that event is open; while white day is open, the day's first touch sends
+// the toucher a white day random box (EventWhiteDayBoxDataId) to its gift box, opened there by
+// RandomBoxRewardData's rows of its sub type drawn by weight.
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -50,7 +52,7 @@ namespace GameServer
             rules[RequestType.HappySeconds_ReceiveAll] = HappySecondsReceiveAll;
         }
 
-        /// <summary>Takes the user into the harvest and cowork events that run now at its level, and into the newbie event at its levels.</summary>
+        /// <summary>Takes the user into the harvest and cowork events that run now at its level, and into the newbie event at its levels; sets its happy seconds counts of the day.</summary>
         public static void Join(Server server, UserSchema user)
         {
             long now = Timer.GetTimestamp();
@@ -68,6 +70,10 @@ namespace GameServer
             int level = (int)user.Info.Level;
             if (user.EventNewbie == null && level >= SettingData.GetSettingValueAsInteger("EventNewbieMinLevel", 3) && level <= SettingData.GetSettingValueAsInteger("EventNewbieMaxLevel", 4))
                 user.EventNewbie = new EventNewbieInfo();
+            MonthlyQuestRules.Give(server, user);
+            var data = HappySecondsHelper.SelectData();
+            user.HappySecondsTouchCountOnToday = TouchesToday(server, user.UserId).GroupBy(t => t.Owner).ToDictionary(g => g.Key, g => g.Count());
+            user.HappySecondsRemainCountOnToday = data == null ? 0 : data.VisitLimit + user.HappySecondsAddCountOnToday - user.HappySecondsTouchCountOnToday.Count;
         }
 
         /// <summary>The events of the schedule that are open now.</summary>
@@ -328,12 +334,20 @@ namespace GameServer
                 update[id] = box[id];
         }
 
-        /// <summary>Gives the reward at once, and tells the client what it earned.</summary>
-        public static void Give(Call call, ResponseBase response, DataInfo reward)
+        /// <summary>Gives the reward at once, and tells the client what it earned: a random box is opened, and what it held (returned) is given.</summary>
+        public static DataInfo Give(Call call, ResponseBase response, DataInfo reward)
         {
             var user = call.User;
             switch (reward.ObjectType)
             {
+                case ObjectType.Various:
+                    var selector = new WeightedSelector<RandomBoxRewardData>();
+                    foreach (var row in ConstData.Instance.RandomBoxReward.FindAll(x => x.SubType == VariousTypeHelper.GetSubType(reward.DataId) && x.LogicIdx == VariousTypeHelper.GetLogicIdx(reward.DataId)))
+                        selector.Add(row, row.Weight);
+                    if (selector.GetCount() == 0)
+                        return reward;
+                    var drawn = selector.Select();
+                    return Give(call, response, new DataInfo { ObjectType = drawn.RewardType, DataId = drawn.RewardId, Count = drawn.RewardCount });
                 case ObjectType.Cash:
                     CashHelper.GetHelper().EarnCash(call.Context, reward.Count, CashHelper.FreeCashEarnType.HARVEST_REWARD);
                     response.SetEarnCurrency("10200000", reward.Count);
@@ -354,12 +368,14 @@ namespace GameServer
                     user.EarnDeco(reward.DataId, reward.Count);
                     break;
             }
+            return reward;
         }
         /// <summary>A happy seconds touch: the toucher's record (its seconds, Used once applied) and the owner's (ReceivedAt once its gift coin is taken).</summary>
         class Touch
         {
             public string Toucher, Owner;
             public HappySecondsInfo Given, Received;
+            public bool WhiteDayBox;
         }
 
         static readonly ConditionalWeakTable<UserStore, List<Touch>> touches = new ConditionalWeakTable<UserStore, List<Touch>>();
@@ -431,6 +447,11 @@ namespace GameServer
                 user.EventNewYear[character] = count + 1;
                 response.EventNewYearCharacter = character;
                 response.EventNewYear = user.EventNewYear;
+            }
+            if (IsOpen(call.Server, EventType.WhiteDay) && !today.Any(t => t.WhiteDayBox))
+            {
+                touch.WhiteDayBox = response.IsGetWhiteDayRandomBox = true;
+                Gift(call, user, new DataInfo { ObjectType = ObjectType.Various, DataId = SettingData.GetSettingValue("EventWhiteDayBoxDataId", "19100000").Trim(), Count = 1 }, null, GiftType.Service);
             }
             return response;
         }

@@ -138,7 +138,9 @@ namespace GameServer
         /// <summary>What the gift holds goes to the user as a reward does (a deco is stored here, the client stores its own copy).</summary>
         static void Receive(Call call, long id, GiftInfo gift, ResponseGiftBoxList response)
         {
-            EventRules.Give(call, response, gift.GiftData);
+            var given = EventRules.Give(call, response, gift.GiftData);
+            if (gift.GiftData.ObjectType == ObjectType.Various)
+                (response.RandomBoxData = response.RandomBoxData ?? new Dictionary<long, DataInfo>())[id] = given;
             gift.IsReceived = true;
             response.UpdateGiftBox[id] = gift;
         }

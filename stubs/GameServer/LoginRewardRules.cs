@@ -1,12 +1,15 @@
 // Stand-in for the game server: the login rewards, given once a day. The monthly reward of the user's
 // group goes to the next day of its list (the list starts again after MonthlyLoginResetDay days or
 // when all is received); a new or returning user also gets the day's reward of its week, a week
-// after which it is a normal user.
+// after which it is a normal user. A user whose last login is ReturnedAfterDays days or more ago is a
+// returning user. The week's reward comes with the first login of a day (a stored user's FirstSync,
+// which the farm shows at once) or, when none came so, with the monthly one when asked.
 using System.Collections.Generic;
 using System.Linq;
 using Melvator.Data;
 using Melvator.Network;
 using Melvator.Response;
+using Melvator.Schema;
 using Melvator.Types;
 using Melvator.Util;
 
@@ -19,9 +22,26 @@ namespace GameServer
             rules[RequestType.LoginReward_Get] = Get;
         }
 
-        static ResponseBase Get(Call call)
+        public const int ReturnedAfterDays = 30;
+
+        /// <summary>A stored user's first login of a day, before its last login is overwritten: a returning user starts its week, and the week's reward of the day is given.</summary>
+        public static void AtLogin(Call call, UserSchema user, long now)
         {
-            var user = call.User;
+            int days = Timer.GetDayCount(now) - Timer.GetDayCount(user.LastLoginTime);
+            if (user.LastLoginTime <= 0 || days == 0)
+                return;
+            if (days >= ReturnedAfterDays)
+            {
+                user.LoginRewardType = LoginRewardType.ReturnedUser;
+                user.LoginRewardDay = 0;
+                user.HasLoginReward = false;
+            }
+            Refresh(user);
+            Weekly(call, user);
+        }
+
+        static void Refresh(UserSchema user)
+        {
             int today = Timer.GetDayCount(Timer.GetTimestamp());
             if (user.LastRefreshedDay != today)
             {
@@ -29,6 +49,13 @@ namespace GameServer
                 user.HasLoginMonthlyReward = false;
                 user.HasLoginReward = false;
             }
+        }
+
+        static ResponseBase Get(Call call)
+        {
+            var user = call.User;
+            int today = Timer.GetDayCount(Timer.GetTimestamp());
+            Refresh(user);
 
             if (!user.HasLoginMonthlyReward)
             {
@@ -46,6 +73,13 @@ namespace GameServer
                 user.HasLoginMonthlyReward = true;
             }
 
+            Weekly(call, user);
+            call.Context.FullSync = true;
+            return ResultType.OK;
+        }
+
+        static void Weekly(Call call, UserSchema user)
+        {
             if (!user.HasLoginReward && user.LoginRewardType != LoginRewardType.Normal)
             {
                 if (user.LoginRewardDay >= 7)
@@ -61,8 +95,6 @@ namespace GameServer
                     user.HasLoginReward = true;
                 }
             }
-            call.Context.FullSync = true;
-            return ResultType.OK;
         }
 
         static void Earn(Call call, ObjectType type, string id, int count)

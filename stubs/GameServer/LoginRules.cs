@@ -65,6 +65,7 @@ namespace GameServer
             long now = Timer.GetTimestamp();
             user.LoginCountToday = Timer.GetDayCount(user.LastLoginTime) == Timer.GetDayCount(now) ? user.LoginCountToday + 1 : 1;
             user.LoginCount++;
+            LoginRewardRules.AtLogin(call, user, now);
             user.LastLoginTime = now;
             EventRules.Join(call.Server, user);
 
@@ -119,6 +120,13 @@ namespace GameServer
                     user.Facility[user.NewFacilityObjectId()] = model;
                 }
             }
+            // The starting chickens live in the starting cage.
+            var cage = user.Facility.FirstOrDefault(f => f.Value.DataId == Define.ChickenCageId).Key;
+            foreach (var chicken in user.Facility.Where(f => cage != null && f.Value.DataId == Define.ChickenId))
+            {
+                chicken.Value.Cage = cage;
+                user.Facility[cage].Livestocks.Add(chicken.Key);
+            }
             user.CreateQuest();
             return user;
         }
@@ -160,6 +168,7 @@ namespace GameServer
                 UserShop = UserShopRules.Due(call),
                 ReceivedHelpRequests = call.Server.Users.HelpRequests(user.UserId),
                 NpcQuest = user.NpcQuest,
+                AdvQuest = AdvRules.Current(user),
                 UpdateFriendNeedHelpRequest = HelpRules.FriendsNeedingHelp(call),
                 UpdateGiftBox = GiftRules.New(call.Server.Users, user),
                 GiftBoxListMaxId = user.GiftBoxListMaxId,

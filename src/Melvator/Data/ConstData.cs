@@ -107,6 +107,8 @@ namespace Melvator.Data
             NpcQuest = JsonStore.Load<NpcQuestData>();
             NpcQuestDetail = JsonStore.Load<NpcQuestDetailData>();
             NpcQuestReward = JsonStore.Load<NpcQuestRewardData>();
+            AdvQuest = JsonStore.Load<AdvQuestData>();
+            AdvReward = JsonStore.Load<AdvRewardData>();
 
             //QRコード景品報酬
             MelvatorReward = JsonStore.Load<MelvatorRewardData>();

@@ -3,6 +3,7 @@ using Melvator.Action;
 using Melvator.GameAction.Adv;
 using Melvator.Response;
 using Melvator.Struct;
+using Melvator.Util;
 using UnityEngine;
 
 namespace Melvator.Farm
@@ -51,6 +52,17 @@ namespace Melvator.Farm
             bool helped = advQuest.Orders != null &&
                 Enumerable.Range(0, advQuest.Orders.Count).Any(i => advQuest.Orders[i].IsCompleted && advQuest.IsHelpedSlot(i));
             SetIndicator(helped);
+        }
+
+        /// <summary>
+        /// Keeps the time left that the adventure screens read: until the airship arrives while
+        /// the quest waits, until the quest's time runs out while it is in progress.
+        /// </summary>
+        void Update()
+        {
+            AdvInfo quest = User.Instance.AdvQuest;
+            long end = quest == null ? 0 : quest.IsInProgress() ? quest.EndAt : quest.StartedAt;
+            StaticObjects.Instance.AdvRemainTime = System.Math.Max(0, end - Timer.GetTimestamp());
         }
 
         public void SetIndicator(bool isActive)

@@ -21,6 +21,11 @@ namespace Melvator.Struct
 		/// </summary>
 		public long StartedAt { get; set; }
 
+		/// <summary>
+		/// Timestamp at which the quest's time runs out.
+		/// </summary>
+		public long EndAt { get; set; }
+
 		public int RewardExp { get; set; }
 		public int RewardGameMoney { get; set; }
 		public string RewardMelvatorPointId { get; set; }

@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Linq;
 using UnityEngine;
 
 using CodeStage.AntiCheat.ObscuredTypes;
@@ -8,6 +9,7 @@ using Melvator.GameAction;
 using Melvator.Response;
 using Melvator.Types;
 using Melvator.UI;
+using Melvator.UI.Medium;
 using Melvator.UI.Screen;
 using Melvator.UnityUtils;
 
@@ -15,8 +17,9 @@ namespace Melvator.Tutorial
 {
     /// <summary>
     /// 튜토리얼 진행. 첫 농장에서는 도입부와 해피세컨즈를 차례로, 그 뒤로는 각 컨텐츠를 처음 열 때
-    /// 그 단계를 한 번 진행한다. 단계마다 안내 스토리("Tutorial.{단계}.1")를 보여주고 TutorialAction 으로
-    /// 서버에 기록한다. 단계가 진행되는 동안에는 IsEnable 이 false 라서 농장과 UI 의 입력이 막힌다.
+    /// 그 단계를 한 번 진행한다. 단계마다 안내 스토리("Tutorial.{단계}.1")를 보여주고, 플레이어가 농장에서
+    /// 그 단계를 해낸 것을 기다린 뒤 TutorialAction 으로 서버에 기록한다. 도입부 스토리의 스킵은 도입부(1 ~ 15)를
+    /// 스킵으로 기록한다. 단계가 진행되는 동안에는 플레이어의 차례에만 IsEnable 이 true 다.
     /// </summary>
     public class Tutorial : MonoBehaviour
     {
@@ -37,12 +40,21 @@ namespace Melvator.Tutorial
         }
 
         /// <summary>
-        /// 첫 농장에서 차례로 진행하는 단계. 도입부(1 ~ 15)는 Intro_1 의 스킵 한 번으로 기록된다.
+        /// 첫 농장에서 차례로 진행하는 단계.
         /// </summary>
-        static readonly TutorialStep[] Flow = { TutorialStep.Intro_1, TutorialStep.HappySeconds };
+        static readonly TutorialStep[] Flow =
+        {
+            TutorialStep.Intro_1, TutorialStep.Intro_2, TutorialStep.Intro_3, TutorialStep.FeedingChickens,
+            TutorialStep.BuildingFeedMill, TutorialStep.ProduceChickenFeed, TutorialStep.AddingFields,
+            TutorialStep.BuildingOven, TutorialStep.InputName, TutorialStep.HappySeconds
+        };
 
         bool running = false;
         bool paused = false;
+        /// <summary>
+        /// 단계가 플레이어의 조작(먹이 주기, 건설, 생산)을 기다리는 중.
+        /// </summary>
+        bool waiting = false;
 
         public TutorialStep CurrentStep { get; private set; } = TutorialStep.End;
 
@@ -84,11 +96,12 @@ namespace Melvator.Tutorial
         }
 
         /// <summary>
-        /// 입력을 받아도 되는지. 단계가 진행되는 동안에는 누구의 입력도 받지 않는다.
+        /// 입력을 받아도 되는지. 단계가 진행되는 동안에는 플레이어의 차례에만, 그 단계가 가리키는 농장의 시설과
+        /// 카메라, 상점을 여는 농장 UI 의 입력만 받는다.
         /// </summary>
         public bool IsEnable(object sender = null)
         {
-            return !running || paused;
+            return !running || paused || (waiting && (sender == null || sender is Facility || sender is UIFacility || sender is MainCamera || sender is FarmUI));
         }
 
         public void ClearPrefs()
@@ -104,6 +117,7 @@ namespace Melvator.Tutorial
             StopAllCoroutines();
             running = false;
             paused = false;
+            waiting = false;
             IsFinishedHappySeconds = false;
             CurrentStep = TutorialStep.End;
             ClearPrefs();
@@ -186,24 +200,31 @@ namespace Melvator.Tutorial
                 yield return null;
             }
 
+            bool isIntro = (int)step <= (int)TutorialStep.InputName;
             bool seen = ObscuredPrefs.GetInt(tutorialPrefsKey, 0) == (int)step;
             ObscuredPrefs.SetInt(tutorialPrefsKey, (int)step);
+            bool skipped = false;
             if (!seen)
             {
                 bool closed = false;
                 StoryUI story = UIManager.Instance.Open<StoryUI>();
                 if (story != null)
                 {
+                    var skip = EventDelegate.Add(story.BtnSkip.onClick, () => skipped = true);
                     story.Show(string.Format("Tutorial.{0}.1", step), null, new EventDelegate(() => closed = true));
                     while (!closed)
                     {
                         yield return null;
                     }
+                    story.BtnSkip.onClick.Remove(skip);
                 }
             }
+            if (!skipped)
+            {
+                yield return StartCoroutine(WaitForPlayer(step));
+            }
 
-            bool isIntro = (int)step <= (int)TutorialStep.InputName;
-            var action = new TutorialAction(User.Instance.Context, (int)step, isIntro, GameSettings.Locale);
+            var action = new TutorialAction(User.Instance.Context, (int)step, isIntro && skipped, GameSettings.Locale);
             var helper = new ActionHelper<ResponseBase>(action);
             yield return helper.StartCoroutine(response =>
             {
@@ -215,6 +236,52 @@ namespace Melvator.Tutorial
                 return true;
             });
             running = false;
+        }
+
+        /// <summary>
+        /// 플레이어가 농장에서 그 단계를 해낼 때까지 기다린다: 닭에게 먹이를 주고, 사료 공장을 놓고, 사료를 만들고,
+        /// 밭을 더하고, 오븐을 놓아 굽는다. 이름 입력은 입력 창이 이름을 받고 닫힐 때까지.
+        /// </summary>
+        IEnumerator WaitForPlayer(TutorialStep step)
+        {
+            if (step == TutorialStep.InputName)
+            {
+                UIManager.Instance.Open<TutorialInputNameUI>();
+                while (UIManager.Instance.IsOpened<TutorialInputNameUI>())
+                {
+                    yield return null;
+                }
+                yield break;
+            }
+
+            int fields = Count(Define.FieldId, false);
+            waiting = true;
+            while (paused || !IsDoneByPlayer(step, fields))
+            {
+                yield return null;
+            }
+            waiting = false;
+        }
+
+        bool IsDoneByPlayer(TutorialStep step, int fields)
+        {
+            switch (step)
+            {
+                case TutorialStep.FeedingChickens: return Count(Define.ChickenId, true) > 0;
+                case TutorialStep.BuildingFeedMill: return Count(Define.FeedFactoryId, false) > 0;
+                case TutorialStep.ProduceChickenFeed: return Count(Define.FeedFactoryId, true) > 0;
+                case TutorialStep.AddingFields: return Count(Define.FieldId, false) > fields;
+                case TutorialStep.BuildingOven: return Count(Define.OvenId, true) > 0;
+                default: return true;
+            }
+        }
+
+        /// <summary>
+        /// 내 농장에 있는 그 시설의 수. producing 이면 생산 중인 것만 센다.
+        /// </summary>
+        int Count(string dataId, bool producing)
+        {
+            return User.Instance.Facility.Values.Count(f => f.DataId == dataId && (!producing || f.Producing.Count > 0));
         }
     }
 }

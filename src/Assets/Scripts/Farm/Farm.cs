@@ -676,6 +676,7 @@ namespace Melvator.Farm
 				}
 
 				FarmUI.Instance.InitCashDiscount();
+				CheckLoginReward();
 				Farm.EventBoard.TryToShowEventBoardAll();
 				PushConfirmChecker.OnInitFarm();
 				

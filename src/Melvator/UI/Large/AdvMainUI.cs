@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using Melvator.Data;
 using Melvator.Farm;
 using Melvator.Struct;
+using Melvator.UI.Medium;
 using Melvator.UI.small;
 using Melvator.Util;
 using UnityEngine;
@@ -56,6 +57,11 @@ namespace Melvator.UI.Large
 
         private AdvMainUIHelper helper;
         private AdvInfo info;
+
+        // The reward shown, handed to AdvRewardUI when the quest is completed.
+        private int rewardExp, rewardGameMoney, rewardMelvatorPoint, earnedLevel;
+        private CountData rewardSpecial;
+        private string rewardMelvatorPointId;
 
         void Start()
         {
@@ -162,9 +168,12 @@ namespace Melvator.UI.Large
             CheckHelpStatus();
         }
 
+        /// <summary>
+        /// Complete takes every order filled; with none filled it gives the quest up.
+        /// </summary>
         public void CheckCompleteStatus()
         {
-            BtnComplete.isEnabled = info.Orders != null && info.Orders.Exists(x => x.IsCompleted);
+            BtnComplete.isEnabled = info.Orders != null && (info.IsCompletedAll() || !info.Orders.Exists(x => x.IsCompleted));
         }
 
         public void CheckHelpStatus()
@@ -208,6 +217,11 @@ namespace Melvator.UI.Large
 
         public void SetRewardInfo(int exp, int gameMoney, int melvatorPoint, CountData special, string melvatorPointId)
         {
+            rewardExp = exp;
+            rewardGameMoney = gameMoney;
+            rewardMelvatorPoint = melvatorPoint;
+            rewardSpecial = special;
+            rewardMelvatorPointId = melvatorPointId;
             LabelRewardExp.text = exp.ToString();
             LabelRewardGameMoney.text = gameMoney.ToString();
             LabelRewardMelvatorPoint.text = melvatorPoint.ToString();
@@ -234,12 +248,13 @@ namespace Melvator.UI.Large
 
         public void SetEarnedLevel(int earnedLevel)
         {
+            this.earnedLevel = earnedLevel;
             LabelEarnedLevel.gameObject.SetActive(earnedLevel > 0);
             LabelEarnedLevel.text = earnedLevel.ToString();
         }
 
         /// <summary>
-        /// Shows how the quest ended: completed, or given up for a new one.
+        /// Shows how the quest ended: completed, with its reward window, or given up for a new one.
         /// </summary>
         public void PlayTweenComplete(bool isCompleted)
         {
@@ -247,6 +262,11 @@ namespace Melvator.UI.Large
             SetBtnActive(false);
             ContainerComplete.SetActive(true);
             LabelComplete.text = L.Get(isCompleted ? "Adv.Complete" : "Adv.Rescan.Title");
+            AdvRewardUI rewardUI = isCompleted ? UIManager.Instance.Open<AdvRewardUI>() : null;
+            if (rewardUI != null)
+            {
+                rewardUI.Init(rewardExp, earnedLevel, rewardGameMoney, rewardMelvatorPoint, rewardSpecial, rewardMelvatorPointId);
+            }
         }
     }
 }
