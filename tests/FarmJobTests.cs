@@ -156,7 +156,7 @@ namespace Tests
         }
 
         // A finger put down on the object and lifted, as the player's tap command does.
-        static void Tap(GameObject target)
+        internal static void Tap(GameObject target)
         {
             UICamera.selectedObject = target;
             StandIn.Touch(ScreenPoint(target), true);
@@ -169,7 +169,7 @@ namespace Tests
         }
 
         // A finger pressed on the object, moved to the screen point and lifted there, as the player's drag command does.
-        static void Drag(GameObject source, GameObject target) { Drag(source, ScreenPoint(target)); }
+        internal static void Drag(GameObject source, GameObject target) { Drag(source, ScreenPoint(target)); }
 
         internal static void Drag(GameObject source, Vector3 to)
         {

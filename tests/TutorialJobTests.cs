@@ -28,20 +28,20 @@ namespace Tests
                 Story(TutorialStep.Intro_2);
                 Story(TutorialStep.Intro_3);
                 Story(TutorialStep.FeedingChickens);
-                Tap(Game.RunUntilFound("Farm/06000001"));
-                FarmJobTests.Drag(MenuItem("20400002"), ScreenPoint(StandIn.AllObjects.First(g => g.activeInHierarchy && Game.PathOf(g) == "Farm/06100001")));
+                FarmJobTests.Tap(Game.RunUntilFound("Farm/06000001"));
+                FarmJobTests.Drag(MenuItem("20400002"), StandIn.AllObjects.First(g => g.activeInHierarchy && Game.PathOf(g) == "Farm/06100001"));
                 Game.Click("BuyResourceUI/btnOk");
                 Story(TutorialStep.BuildingFeedMill);
                 Buy("04000001", 27, 36);
                 Story(TutorialStep.ProduceChickenFeed);
-                Tap(Game.RunUntilFound("Farm/04000001"));
-                FarmJobTests.Drag(MenuItem("20400002"), ScreenPoint(Game.Find("Farm/04000001")));
+                FarmJobTests.Tap(Game.RunUntilFound("Farm/04000001"));
+                FarmJobTests.Drag(MenuItem("20400002"), Game.Find("Farm/04000001"));
                 Story(TutorialStep.AddingFields);
                 Buy("03000001", 26, 40);
                 Story(TutorialStep.BuildingOven);
                 Buy("04000002", 36, 34);
-                Tap(Game.RunUntilFound("Farm/04000002"));
-                FarmJobTests.Drag(MenuItem("20701001"), ScreenPoint(Game.Find("Farm/04000002")));
+                FarmJobTests.Tap(Game.RunUntilFound("Farm/04000002"));
+                FarmJobTests.Drag(MenuItem("20701001"), Game.Find("Farm/04000002"));
                 Story(TutorialStep.InputName);
 
                 var user = server.Users.All.Single();
@@ -112,23 +112,6 @@ namespace Tests
         static GameObject MenuItem(string id)
         {
             return Object.FindObjectsOfType<FloatingMenuItem>().Single(i => i.gameObject.activeInHierarchy && i.ItemId == id).gameObject;
-        }
-
-        static void Tap(GameObject target)
-        {
-            UICamera.selectedObject = target;
-            StandIn.Touch(ScreenPoint(target), true);
-            UICamera.Notify(target, "OnPress", true);
-            Game.Run(0.1f);
-            StandIn.Touch(ScreenPoint(target), false);
-            UICamera.Notify(target, "OnPress", false);
-            UICamera.Notify(target, "OnClick", null);
-            Game.Run(0.5f);
-        }
-
-        static Vector3 ScreenPoint(GameObject go)
-        {
-            return Camera.main.WorldToScreenPoint(go.transform.position);
         }
     }
 }

@@ -279,21 +279,27 @@ namespace Tests
                 Assert.Null(Game.Find("Farm/" + Define.TreasureId));
             });
         }
+        // A free draw's decoration, from storage, given to the landmark for its exp.
+        static void GiveTheLandmarkAFreeDrawnDecoration()
+        {
+            Draw("BtnByFree");
+            Game.Click("GachaResultUI/BtnFarm");
+            Game.Run(2f);
+            Game.Click("Farm/90100001");
+            Game.Click("DecoInfo/BtnLandmark");
+            Game.Click("LandmarkInfoUI/BtnExpUp");
+            Game.Click("LandmarkExpUpUI/list/scrollView/item index:0");
+            Game.Click("LandmarkExpUpUI/BtnExpUp");
+            Game.Click("LandmarkExpUpConfirmUI/BtnOk");
+        }
+
         [Fact]
         public void ALandmarkTakesADecorationFromStorageForItsExpAndGameMoney()
         {
             Game.Start(server =>
             {
                 Game.LoginAsNewGuest();
-                Draw("BtnByFree");
-                Game.Click("GachaResultUI/BtnFarm");
-                Game.Run(2f);
-                Game.Click("Farm/90100001");
-                Game.Click("DecoInfo/BtnLandmark");
-                Game.Click("LandmarkInfoUI/BtnExpUp");
-                Game.Click("LandmarkExpUpUI/list/scrollView/item index:0");
-                Game.Click("LandmarkExpUpUI/BtnExpUp");
-                Game.Click("LandmarkExpUpConfirmUI/BtnOk");
+                GiveTheLandmarkAFreeDrawnDecoration();
                 var exp = Game.RunUntilFound("LandmarkExpUpResultUI/LabelRightExp", 30f).GetComponent<UILabel>().text;
 
                 var user = server.Users.All.Single();
@@ -315,15 +321,7 @@ namespace Tests
             Game.Start(server =>
             {
                 Game.LoginAsNewGuest();
-                Draw("BtnByFree");
-                Game.Click("GachaResultUI/BtnFarm");
-                Game.Run(2f);
-                Game.Click("Farm/90100001");
-                Game.Click("DecoInfo/BtnLandmark");
-                Game.Click("LandmarkInfoUI/BtnExpUp");
-                Game.Click("LandmarkExpUpUI/list/scrollView/item index:0");
-                Game.Click("LandmarkExpUpUI/BtnExpUp");
-                Game.Click("LandmarkExpUpConfirmUI/BtnOk");
+                GiveTheLandmarkAFreeDrawnDecoration();
                 var level = Game.RunUntilFound("LandmarkLevelUpUI/LabelRightLevel", 30f).GetComponent<UILabel>().text;
 
                 var landmark = server.Users.All.Single().Facility.Values.Single(f => f.DataId == "90100001");
