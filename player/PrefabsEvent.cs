@@ -118,6 +118,29 @@ namespace Player
                 case "PopupTeaserUI":
                     Wire(Child(prefab, "BtnClose"), ui, "Close");
                     break;
+                // The pamphlet: a book whose left and right page templates each hold a panel and two ads; close, refresh, and the page turns.
+                case "PamphletUI":
+                    var book = (Component)Get(ui, "book");
+                    foreach (var side in new[] { "leftPage", "rightPage" })
+                    {
+                        var page = ((Component)Get(book, side)).gameObject;
+                        page.AddComponent<UIPanel>();
+                        for (int i = 0; i < 2; i++)
+                        {
+                            var ad = Add(Child(page, "Slot" + i), "Melvator.UI.Slot.PamphletSlot");
+                            Wire(ad.gameObject, ad, "OnClick");
+                        }
+                    }
+                    Wire(((Component)Get(ui, "CloseBtn")).gameObject, ui, "Close");
+                    Wire((GameObject)Get(ui, "PrevBtn"), ui, "GoPrevPage");
+                    Wire((GameObject)Get(ui, "NextBtn"), ui, "GoNextPage");
+                    Wire(Child(prefab, "BtnRefresh"), ui, "OnRefreshClick");
+                    break;
+                // The paid refresh's question.
+                case "PamphletRefreshUI":
+                    Wire(Child(prefab, "BtnOk"), ui, "OnOk");
+                    Wire(Child(prefab, "BtnClose"), ui, "OnClose");
+                    break;
                 default: return false;
             }
             return true;

@@ -122,6 +122,8 @@ namespace Player
                 SetFacility(board, "BoardQuest");
                 // The ad board: a tap asks for a rewarded video.
                 SetFacility(Child(farm, "Ads"), "Ads");
+                // The pamphlet box: a tap opens the other players' ads.
+                SetFacility(Child(farm, "Pamphlet"), "Pamphlet");
                 // The NPC orders' place: a tap opens the orders.
                 SetFacility(((Component)Get(farmScript, "NpcQuestManager")).gameObject, "NpcQuest");
                 BuildAdvPlace(farmScript);

@@ -208,5 +208,60 @@ namespace Tests
                 Assert.True((int)toucher.Info.GameMoney == money + 100 || (int)toucher.Info.FreeCash == cash + 5);
             }, data);
         }
+
+        [Fact]
+        public void ThePamphletShowsANeighboursAdvertisedListingRefreshesForCashAndVisitsItsRoadsideShop()
+        {
+            Game.Start(server =>
+            {
+                Login();
+                var user = server.Users.All.Single();
+                long now = Melvator.Util.Timer.GetTimestamp();
+                server.Users.Shop("npc01")[0] = new Melvator.Model.UserShopModel { ItemID = "20100001", Quantity = 3, Price = 6, SlotIndex = 0, EntryAt = now, AdvertiseId = now, AdvertiseExpiredAt = now + 300 };
+                // The first look is the roadside shop ads tutorial: it gives a crop and loads no ads.
+                FarmJobTests.Tap(Game.RunUntilFound("Farm/Pamphlet"));
+                Game.Run(2f);
+                Assert.Equal(1, user.GetItemCount("20100020"));
+                Game.Click(Windows + "PamphletUI/CloseBtn");
+
+                FarmJobTests.Tap(Game.RunUntilFound("Farm/Pamphlet"));
+                Assert.Equal("x3", LabelOnceSet(Windows + "PamphletUI/book/0/Slot0/LabelQuantity", "x3"));
+                Assert.Null(Game.Find(Windows + "PamphletUI/book/0/Slot1"));
+                Game.Click(Windows + "PamphletUI/BtnRefresh");
+                Game.Click(Windows + "PamphletRefreshUI/BtnOk");
+                Assert.Equal("18", LabelOnceSet(Farm + "userState/labelCash", "18"));
+                Assert.Equal(18, (int)user.Info.Cash);
+
+                Game.Click(Windows + "PamphletUI/book/0/Slot0");
+                Game.RunUntilFound(Windows + "RoadSideShopUI/btnReturnHome", 20f);
+            });
+        }
+
+        [Fact]
+        public void ALockedBuildingAndAHarvestBeforeItsStartShowTheirTeasers()
+        {
+            var data = Game.DataCopy();
+            var facilities = Path.Combine(data, "tables", "FacilityData.qlt");
+            File.WriteAllText(facilities, File.ReadAllText(facilities).Replace("\"Id\": \"17000004\", \"Type\": \"BasicObj\", \"ColSize\": 3, \"RowSize\": 3, \"Height\": 1, \"IntParams\": [ 0, 1 ]",
+                "\"Id\": \"17000004\", \"Type\": \"BasicObj\", \"ColSize\": 3, \"RowSize\": 3, \"Height\": 1, \"IntParams\": [ 0, 3 ]"));
+            var harvest = Path.Combine(data, "tables", "HarvestSettingData.qlt");
+            File.WriteAllText(harvest, File.ReadAllText(harvest).Replace("2020-01-02", "2099-12-01"));
+            Game.Start(server =>
+            {
+                Login();
+                // Before its start the harvest has no button; its teaser opens once by itself, then from the farm's event board.
+                Assert.Null(Game.Find(Farm + "EventModule"));
+                Game.Click(Windows + "HarvestTeaserUI/BtnClose");
+                Game.Run(1f);
+                FarmJobTests.Tap(Game.RunUntilFound("Farm/EventBoard"));
+                Game.RunUntilFound(Windows + "HarvestTeaserUI/BtnClose", 10f);
+                Game.Click(Windows + "HarvestTeaserUI/BtnClose");
+
+                // The laboratory opens at level 3.
+                FarmJobTests.Tap(Game.RunUntilFound("Farm/17000004"));
+                Assert.Equal("Facility.17000004", Game.Label(Windows + "PopupTeaserUI/Title"));
+                Game.Click(Windows + "PopupTeaserUI/BtnClose");
+            }, data);
+        }
     }
 }
