@@ -126,5 +126,28 @@ namespace Tests
                 Assert.Equal(new[] { a.UserId }, server.Users.Follows(b.UserId));
             });
         }
+
+        [Fact]
+        public void APictureFromTheGalleryIsUploadedToTheProfileAsAPng()
+        {
+            Game.Start(server =>
+            {
+                Game.LoginAsNewGuest();
+                var user = server.Users.All.Single();
+                Game.Click("userState/BtnProfile");
+                // What the guest has earned leaves out its starting money.
+                Assert.Equal("0", Game.Label("ProfileUI/labelTotalGameMoneys"));
+                Game.Click("ProfileUI/BtnPicture");
+                // The storage permission's notice, then the gallery hands back its picture.
+                Game.Click("CommonUI/btnOK");
+                Game.RunUntilFound("ProfileUI/ProfileObject/UITexture", 10f);
+                Assert.True(user.Info.IsProfileCustomized);
+                var picture = server.Users.Pictures[user.UserId];
+                Assert.Equal(new byte[] { 0x89, 0x50, 0x4E, 0x47 }, picture.Take(4));
+                var size = new Texture2D(2, 2);
+                Assert.True(size.LoadImage(picture));
+                Assert.Equal(110, size.width);
+            });
+        }
     }
 }

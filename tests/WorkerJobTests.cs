@@ -272,7 +272,7 @@ namespace Tests
                 Game.Click("TreasureBoxResultUI/BtnOk");
 
                 var user = server.Users.All.Single();
-                var reward = ConstData.Instance.RandomBoxReward.Select(r => r.Value).Single(r => "x" + r.RewardCount == count);
+                var reward = ConstData.Instance.RandomBoxReward.Select(r => r.Value).Single(r => r.SubType == Melvator.Types.SubType.Treasure && "x" + r.RewardCount == count);
                 Assert.True(user.Facility.Values.Single(f => f.DataId == Define.TreasureId).IsStored);
                 Assert.Equal(1, user.TreasureBoxTryOnToday);
                 Assert.Equal(20 - 1 + (reward.RewardType == Melvator.Types.ObjectType.Cash ? reward.RewardCount : 0), (int)user.Info.Cash);

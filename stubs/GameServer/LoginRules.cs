@@ -96,6 +96,8 @@ namespace GameServer
             {
                 user.Info.Level = init.Level;
                 user.Info.GameMoney = init.GameMoney;
+                // The total earned counts the starting money, which the profile leaves out.
+                user.Status.TotalGameMoney = init.GameMoney;
                 user.Info.FreeCash = init.Cash;
                 if (init.Items != null)
                     foreach (var item in init.Items)

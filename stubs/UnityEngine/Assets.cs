@@ -67,7 +67,58 @@ namespace UnityEngine
         }
         public void Apply() { }
         public void Apply(bool updateMipmaps) { }
-        public byte[] EncodeToPNG() { return new byte[0]; }
+        // A PNG of the pixels, 8-bit RGBA; PNG keeps the top row first, a texture the bottom one.
+        public byte[] EncodeToPNG()
+        {
+            var raw = new System.IO.MemoryStream();
+            for (var y = height - 1; y >= 0; y--)
+            {
+                raw.WriteByte(0);
+                for (var x = 0; x < width; x++)
+                {
+                    var c = GetPixel(x, y);
+                    foreach (var v in new[] { c.r, c.g, c.b, c.a }) raw.WriteByte((byte)Math.Max(0, Math.Min(255, Math.Round(v * 255f))));
+                }
+            }
+            var data = raw.ToArray();
+            var zlib = new System.IO.MemoryStream();
+            zlib.Write(new byte[] { 0x78, 0x01 }, 0, 2);
+            using (var deflate = new System.IO.Compression.DeflateStream(zlib, System.IO.Compression.CompressionMode.Compress, true)) deflate.Write(data, 0, data.Length);
+            uint a = 1, b = 0;
+            foreach (var v in data) { a = (a + v) % 65521; b = (b + a) % 65521; }
+            BigEndian(zlib, (b << 16) | a);
+            var png = new System.IO.MemoryStream();
+            png.Write(new byte[] { 0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A }, 0, 8);
+            var header = new System.IO.MemoryStream();
+            BigEndian(header, (uint)width);
+            BigEndian(header, (uint)height);
+            header.Write(new byte[] { 8, 6, 0, 0, 0 }, 0, 5);
+            Chunk(png, "IHDR", header.ToArray());
+            Chunk(png, "IDAT", zlib.ToArray());
+            Chunk(png, "IEND", new byte[0]);
+            return png.ToArray();
+        }
+
+        static void BigEndian(System.IO.Stream to, uint value)
+        {
+            for (var shift = 24; shift >= 0; shift -= 8) to.WriteByte((byte)(value >> shift));
+        }
+
+        static void Chunk(System.IO.Stream png, string type, byte[] data)
+        {
+            BigEndian(png, (uint)data.Length);
+            var typed = Encoding.ASCII.GetBytes(type);
+            png.Write(typed, 0, 4);
+            png.Write(data, 0, data.Length);
+            uint crc = 0xFFFFFFFF;
+            foreach (var part in new[] { typed, data })
+                foreach (var v in part)
+                {
+                    crc ^= v;
+                    for (var k = 0; k < 8; k++) crc = (crc & 1) != 0 ? 0xEDB88320 ^ (crc >> 1) : crc >> 1;
+                }
+            BigEndian(png, ~crc);
+        }
         public byte[] EncodeToJPG() { return new byte[0]; }
         public void ReadPixels(Rect source, int destX, int destY) { }
 
