@@ -23,6 +23,7 @@ namespace Player
                     Wire(((Component)Get(profile, "inputComment")).gameObject, profile, "OnClickComment");
                     Wire((GameObject)Get(profile, "BtnPicture"), profile, "OnPicture");
                     Wire(Child(prefab, "BtnClose"), profile, "OnClose");
+                    Wire(Child(prefab, "BtnSticker"), profile, "OnStickerInfo");
                     ((GameObject)Get(profile, "ProfileObject")).AddComponent<UISprite>();
                     break;
                 // Sending a gift from a visited farm: a tab for the decos and each storage, a list of what can be given, the message and the send button.

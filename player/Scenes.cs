@@ -42,7 +42,7 @@ namespace Player
                 case "ExpandStorageIndicator": ((GameObject)Get(prefab.GetComponent("ExpandStorageIndicator"), "Icon")).AddComponent<UISprite>(); break;
                 // The other windows and objects, each area's in its own file (Prefabs*.cs).
                 default:
-                    foreach (var build in new Func<GameObject, bool>[] { BuildHudPrefab, BuildFarmPrefab, BuildShopPrefab, BuildQuestPrefab, BuildFriendPrefab, BuildWorkerPrefab, BuildEventPrefab, BuildOptionPrefab, BuildAdvPrefab, BuildMonthlyQuestPrefab })
+                    foreach (var build in new Func<GameObject, bool>[] { BuildHudPrefab, BuildFarmPrefab, BuildShopPrefab, BuildQuestPrefab, BuildFriendPrefab, BuildWorkerPrefab, BuildEventPrefab, BuildOptionPrefab, BuildAdvPrefab, BuildMonthlyQuestPrefab, BuildStickerPrefab })
                         if (build(prefab)) break;
                     break;
             }

@@ -145,6 +145,7 @@ namespace GameServer
             int score;
             scores.TryGetValue(user.UserId, out score);
             scores[user.UserId] = score + 1;
+            SeveralRankRules.Count(user, SeveralRankType.AdvScore, 1);
 
             user.AdvQuest = Next(user, true);
             response.AdvQuest = user.AdvQuest;

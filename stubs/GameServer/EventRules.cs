@@ -430,6 +430,7 @@ namespace GameServer
             user.HappySecondsTouchCountOnToday[owner.UserId] = touched + 1;
             user.HappySecondsRemainCountOnToday = touched == 0 ? visits - 1 : visits;
             user.CheckMission(MissionType.HappySecondTouch, null, 1);
+            SeveralRankRules.Count(user, SeveralRankType.GetHappySeconds, seconds);
 
             var response = new ResponseHappySeconds
             {

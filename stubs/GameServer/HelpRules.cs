@@ -95,6 +95,7 @@ namespace GameServer
             request.UserLevel = helper.Info.Level;
             request.UserProfileUrl = helper.Info.ProfileUrl;
             request.IsProvideUserInfo = true;
+            SeveralRankRules.Count(helper, SeveralRankType.Help, 1);
         }
     }
 }

@@ -76,6 +76,7 @@ namespace GameServer
                 // No asset bundles: the engine stand-in loads Resources and blank placeholders.
                 Assets = "{}",
                 SearchCode = user.UserId,
+                SeveralRankHasNewSticker = SeveralRankRules.HasNewSticker(call.Server.Users, user),
                 GiftBox = GiftRules.All(call.Server.Users, user),
                 HarvestInfo = HarvestEvent(),
                 EventCoworkInfo = CoworkEvent(),

@@ -145,6 +145,7 @@ namespace GameServer
                 return ResultType.NotEnoughGameMoney;
             user.EarnItem(slot.ItemID, slot.Quantity);
             slot.BuyerUserId = user.UserId;
+            SeveralRankRules.Count(owner, SeveralRankType.UserShopSell, 1);
 
             var response = Answer(call, owner, slot);
             response.SetSpendCurrency("10100000", slot.Price);
