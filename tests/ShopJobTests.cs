@@ -178,6 +178,8 @@ namespace Tests
                 listed.EntryAt -= GameServer.UserShopRules.NpcBuySeconds;
                 Game.Run(3f);
                 Assert.Equal("npc01", (string)listed.BuyerUserId);
+                // The sale counts toward the week's roadside shop ranking.
+                Assert.Equal(1, GameServer.SeveralRankRules.Of(user).Scores[(int)Melvator.Types.SeveralRankType.UserShopSell]);
                 Game.Click(Shop + "/BtnClose");
                 Tap(Game.RunUntilFound("Farm/RoadsideShop"));
                 Assert.True(ShopSlot(0).transform.Find("ContainerItem/Sold").gameObject.activeSelf);

@@ -224,6 +224,7 @@ namespace GameServer
                     if (pick < 0)
                     {
                         slot.BuyerUserId = buyer.Id;
+                        SeveralRankRules.Count(call.User, SeveralRankType.UserShopSell, 1);
                         break;
                     }
                 }
