@@ -100,7 +100,7 @@ namespace GameServer
             order.HelpedUserInfo = new UserPartInfo(user, false);
             response.UserInfo = order.HelpedUserInfo;
             if (owner != user)
-                Helped(call.Server.Users, owner, string.Format("{0}:{1}", quest.AdvId, action.Index), user);
+                HelpRules.Helped(call.Server.Users, owner, HelpRequestType.Adventure, string.Format("{0}:{1}", quest.AdvId, action.Index), user);
             user.EarnCurrency("10100000", order.RewardGameMoney);
             response.SetEarnCurrency("10100000", order.RewardGameMoney);
             response.EarnedLevel = user.EarnExp(order.RewardExp, call.Context, response);
@@ -217,19 +217,6 @@ namespace GameServer
             response.MyRank = mine + 1;
             response.MyScore = mine < 0 ? 0 : scores[call.User.UserId];
             return response;
-        }
-
-        /// <summary>The owner's open request for that order is helped by the helper.</summary>
-        static void Helped(UserStore users, UserSchema owner, string param, UserSchema helper)
-        {
-            var request = users.HelpRequests(owner.UserId).FirstOrDefault(r => r.HelpRequestType == HelpRequestType.Adventure && r.HelpParamValue == param && string.IsNullOrEmpty(r.UserId));
-            if (request == null)
-                return;
-            request.UserId = helper.UserId;
-            request.UserName = helper.Info.Name;
-            request.UserLevel = helper.Info.Level;
-            request.UserProfileUrl = helper.Info.ProfileUrl;
-            request.IsProvideUserInfo = true;
         }
 
         /// <summary>The next quest, whose airship comes after AdvWaitTime; it tells how the last one ended.</summary>

@@ -84,18 +84,18 @@ namespace GameServer
             return users.Follows(call.User.UserId).ToDictionary(id => id, id => NeedsHelp(users, id));
         }
 
-        /// <summary>The owner's open request for that NPC order box is helped by the helper.</summary>
-        public static void Helped(UserStore users, UserSchema owner, string param, UserSchema helper)
+        /// <summary>The owner's open request of that type for that order is helped by the helper; false when none is open.</summary>
+        public static bool Helped(UserStore users, UserSchema owner, HelpRequestType type, string param, UserSchema helper)
         {
-            var request = users.HelpRequests(owner.UserId).FirstOrDefault(r => r.HelpRequestType == HelpRequestType.NpcQuest && r.HelpParamValue == param && string.IsNullOrEmpty(r.UserId));
+            var request = users.HelpRequests(owner.UserId).FirstOrDefault(r => r.HelpRequestType == type && r.HelpParamValue == param && string.IsNullOrEmpty(r.UserId));
             if (request == null)
-                return;
+                return false;
             request.UserId = helper.UserId;
             request.UserName = helper.Info.Name;
             request.UserLevel = helper.Info.Level;
             request.UserProfileUrl = helper.Info.ProfileUrl;
             request.IsProvideUserInfo = true;
-            SeveralRankRules.Count(helper, SeveralRankType.Help, 1);
+            return true;
         }
     }
 }

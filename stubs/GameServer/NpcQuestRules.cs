@@ -59,7 +59,8 @@ namespace GameServer
             if (owner != user)
             {
                 response.UserInfo = new UserPartInfo(user, false);
-                HelpRules.Helped(call.Server.Users, owner, string.Format("{0}:{1}:{2}", quest.Id, action.Index, action.BoxIndex), user);
+                if (HelpRules.Helped(call.Server.Users, owner, HelpRequestType.NpcQuest, string.Format("{0}:{1}:{2}", quest.Id, action.Index, action.BoxIndex), user))
+                    SeveralRankRules.Count(user, SeveralRankType.Help, 1);
             }
             response.Result = ResultType.OK;
             return response;
