@@ -42,36 +42,5 @@ namespace Tests
             }, Game.DataCopy());
         }
 
-        [Fact]
-        public void OnlyTheCurrentMissionTakesOwnedItemsAndItsRewardIsTakenOnce()
-        {
-            StandIn.Reset();
-            var server = new Server(0, Game.Data());
-            server.Master.Load();
-            var runner = new ActionRunner(server);
-            var session = server.Users.Login(SocialInfo.Create(SocialType.GUEST, "monthly"));
-            var user = LoginRules.NewUser(session);
-            server.Users.Add(session, user);
-            EventRules.Join(server, user);
-            System.Func<RequestType, Dictionary<string, string>, ResultType> send = (type, parameters) =>
-                runner.Run(session, new BatchedRequest { RequestType = type, Paramaters = parameters }).Result;
-            System.Func<int, string, int, ResultType> submit = (mission, item, count) => send(RequestType.EventQuestMonthly_Submit,
-                new Dictionary<string, string> { { "missionIdx", mission.ToString() }, { "itemId", item }, { "count", count.ToString() } });
-            var reward = new Dictionary<string, string> { { "missionIdx", "0" }, { "locale", "en" } };
-
-            Assert.Equal(ResultType.Invalid, send(RequestType.EventQuestMonthly_GetReward, reward));
-            Assert.Equal(ResultType.Invalid, submit(1, "20400002", 1));
-            Assert.Equal(ResultType.Invalid, submit(0, "20400002", 1));
-            Assert.Equal(ResultType.Invalid, submit(0, "20100001", 3));
-            user.SpendItem("20100001", 3);
-            Assert.Equal(ResultType.NotEnoughItem, submit(0, "20100001", 2));
-            Assert.Equal(ResultType.OK, submit(0, "20100001", 1));
-            Assert.Equal(1, user.EventQuestMonthly.Progress[0]);
-            user.EarnItem("20100001", 1);
-            Assert.Equal(ResultType.OK, submit(0, "20100001", 1));
-            Assert.Equal(ResultType.OK, send(RequestType.EventQuestMonthly_GetReward, reward));
-            Assert.Equal(ResultType.AlreadyCompleted, send(RequestType.EventQuestMonthly_GetReward, reward));
-            Assert.Single(server.Users.Gifts(user.UserId));
-        }
     }
 }

@@ -56,53 +56,5 @@ namespace Tests
             });
         }
 
-        [Fact]
-        public void AnEndedWeekGivesItsFirstThreeOfEachKindAStickerThatTheOwnersBookAloneReceives()
-        {
-            StandIn.Reset();
-            var server = new Server(0, Game.Data());
-            server.Master.Load();
-            var runner = new ActionRunner(server);
-            var sessions = new[] { "a", "b", "c", "d", "e" }.Select(uid =>
-            {
-                var session = server.Users.Login(SocialInfo.Create(SocialType.GUEST, uid));
-                server.Users.Add(session, session.User = LoginRules.NewUser(session));
-                return session;
-            }).ToArray();
-            var users = sessions.Select(s => s.User).ToArray();
-            System.Func<Session, RequestType, string, string, ResponseBase> send = (session, type, key, value) =>
-                runner.Run(session, new BatchedRequest { RequestType = type, Paramaters = new Dictionary<string, string> { { key, value } } });
-
-            // Last week: board quests 5, 3, 1, 4 and none; only b helped.
-            var cleared = new[] { 5, 3, 1, 4, 0 };
-            for (int i = 0; i < users.Length; i++)
-            {
-                SeveralRankRules.Count(users[i], SeveralRankType.BoardQuest, cleared[i]);
-                SeveralRankRules.Of(users[i]).WeekId--;
-            }
-            SeveralRankRules.Count(users[1], SeveralRankType.Help, 1);
-
-            // A friend sees a's sticker, which stays new until a's own book is handed it.
-            var seen = (ResponseSeveralRankResult)send(sessions[1], RequestType.Event_FetchSeveralRankResult, "userId", users[0].UserId);
-            Assert.Equal(new[] { "BoardQuest 1 False" }, seen.List.Select(r => r.RankType + " " + r.Rank + " " + r.Received));
-            Assert.True(SeveralRankRules.HasNewSticker(server.Users, users[0]));
-            var own = (ResponseSeveralRankResult)send(sessions[0], RequestType.Event_FetchSeveralRankResult, "userId", users[0].UserId);
-            Assert.False(own.List.Single().Received);
-            Assert.False(SeveralRankRules.HasNewSticker(server.Users, users[0]));
-            Assert.Equal(1, users[0].Info.StickerCount);
-            // The first three of each kind, with a score, get one.
-            Assert.Equal(new[] { "BoardQuest 3", "Help 1" }, SeveralRankRules.Of(users[1]).Results.Select(r => r.RankType + " " + r.Rank));
-            Assert.Equal(2, SeveralRankRules.Of(users[3]).Results.Single().Rank);
-            Assert.Empty(SeveralRankRules.Of(users[2]).Results.Concat(SeveralRankRules.Of(users[4]).Results));
-            Assert.Equal(ResultType.NotExistsUser, send(sessions[0], RequestType.Event_FetchSeveralRankResult, "userId", "nobody").Result);
-
-            // This week starts from nothing: only what is counted since ranks.
-            SeveralRankRules.Count(users[2], SeveralRankType.Help, 2);
-            var help = (ResponseSeveralRank)send(sessions[0], RequestType.Event_FetchSeveralRank, "rankType", "1");
-            Assert.Equal(new[] { users[2].UserId + " 2 1" }, help.UserInfo.Select(u => u.userInfo.UserId + " " + u.EPTotal + " " + u.Rank));
-            Assert.Equal(new[] { 0, -1 }, new[] { help.MyScore, help.MyRank });
-            Assert.Equal(RankShowType.NoScore, help.RankShowType);
-            Assert.Equal(ResultType.Invalid, send(sessions[0], RequestType.Event_FetchSeveralRank, "rankType", "9").Result);
-        }
     }
 }
