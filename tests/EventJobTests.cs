@@ -193,7 +193,7 @@ namespace Tests
                 Game.RunUntilFound("UI Root/WhiteDayDropItem(Clone)", 5f);
                 Game.Run(2f);
                 // The landmark's seconds and the touches left show on the visited farm's bar.
-                Assert.Equal("60Time.Sec", Game.Label("friendState/labelSeconds"));
+                Assert.Equal("60s", Game.Label("friendState/labelSeconds"));
                 Assert.Equal("2", Game.Label("friendState/labelTouchCount"));
                 Assert.Equal("19100000", server.Users.Gifts(toucher.UserId).Values.Single().GiftData.DataId);
 

@@ -48,6 +48,20 @@ namespace Tests
         }
 
         [Fact]
+        public void FormattedTextsShowTheBarnsCountAndCapacityAndTheMarketsCountdown()
+        {
+            Game.Start(server =>
+            {
+                Game.LoginAsNewGuest();
+                UIManager.Instance.CloseAll();
+                var barn = server.Users.FindUser(User.Instance.UserId).Warehouse[Melvator.Define.StorageId];
+                Assert.Equal(barn.GetTotalCount() + "/50", Game.Label("UI Root/FarmUI/storageGauge/labelCountWare"));
+                FarmJobTests.Tap(Game.RunUntilFound("Farm/17000006"));
+                Assert.Matches(@"^Refreshes in \d+h( \d+m)?$", Game.Label(Windows + "MarketUI/LabelTimer"));
+            });
+        }
+
+        [Fact]
         public void EachHudButtonOpensItsWindow()
         {
             Game.Start(server =>

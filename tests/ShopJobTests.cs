@@ -136,7 +136,7 @@ namespace Tests
                 Assert.Equal("+5", Game.Label("UI Root/UIManager/CashShopUI/Slot1/labelBonus"));
                 Game.Click("UI Root/UIManager/CashShopUI/Slot1");
                 Game.Run(1f);
-                Assert.Equal("IAP.Failed", Game.Label("UI Root/UIManager/AlertUI/labelText"));
+                Assert.Equal("The purchase failed (3).", Game.Label("UI Root/UIManager/AlertUI/labelText"));
                 Game.Click("UI Root/UIManager/AlertUI/btnOk");
                 Game.Click("UI Root/UIManager/CashShopUI/BtnClose");
 
@@ -144,7 +144,7 @@ namespace Tests
                 Assert.Equal("1000", Game.Label("UI Root/UIManager/GameMoneyShopUI/Slot0/labelCount"));
                 Game.Click("UI Root/UIManager/GameMoneyShopUI/Slot0");
                 Game.Run(1f);
-                Assert.Equal("IAP.Failed", Game.Label("UI Root/UIManager/AlertUI/labelText"));
+                Assert.Equal("The purchase failed (3).", Game.Label("UI Root/UIManager/AlertUI/labelText"));
                 Assert.Equal(new[] { 20, 500 }, new[] { (int)user.Info.Cash, (int)user.Info.GameMoney });
                 Assert.Equal(new[] { "20", "500" }, new[] { Game.Label("UI Root/FarmUI/userState/labelCash"), Game.Label("UI Root/FarmUI/userState/labelGameMoney") });
             });
