@@ -27,6 +27,13 @@ namespace Player
                     slot.SetActive(false);
                     Wire(((Component)Get(levelUp, "labelBtn")).gameObject, levelUp, "Close");
                     break;
+                // The last-item warning: its high-level text shows, the low-level one waits hidden; OK runs the caller's callback and closes it.
+                case "ResourcesWarningUI":
+                    BuildPopup(prefab);
+                    var warning = prefab.GetComponent("ResourcesWarningUI");
+                    ((GameObject)Get(warning, "LowlevelWidget")).SetActive(false);
+                    Wire(((Component)Get(warning, "Btnok")).gameObject, warning, "Close");
+                    break;
                 // The tip over the farm's guide: its fade out, when tapped, ends by closing it.
                 case "TipDialogIndicator":
                     var tip = prefab.GetComponent("TipDialogIndicator");
@@ -53,6 +60,9 @@ namespace Player
             var menu = (UIToggle)Get(farmUI, "menu");
             var subMenu = Child(menu.gameObject, "SubMenu");
             menu.onChange.Add(Call(farmUI, "OnToggleMenu"));
+            // The sub-menu shows only while the toggle is on.
+            menu.gameObject.AddComponent<UIToggledObjects>().activate.Add(subMenu);
+            subMenu.SetActive(false);
             foreach (var button in new[] { "Settings", "Memo", "Friends", "Board", "Gift", "Cheat", "CheatDeco" })
                 Wire(Child(subMenu, "Btn" + button), farmUI, "OnMenu" + button);
             Wire(Child(subMenu, "BtnGrid"), farmUI, "OnToggleFarmGrid");
@@ -76,6 +86,8 @@ namespace Player
                 new[] { "EventArborDay", "OnClickEventArborDay" }, new[] { "EventWeekly", "OpenEventQuestWeekly" }, new[] { "EventNewbie", "OpenNewbieQuest" },
                 new[] { "BtnEditModeOff", "OnToggleEditMode" }, new[] { "BtnDecoStoreAll", "OnDecoStoreAll" }, new[] { "BtnIOSTemp", "OnIOSTemp" } })
                 Wire((GameObject)Get(farmUI, pair[0]), farmUI, pair[1]);
+            // The cash discount's button waits hidden until a discount's product is known.
+            ((GameObject)Get(farmUI, "cashDiscountIcon")).SetActive(false);
             Wire(((Component)Get(farmUI, "HomeButton")).gameObject, farmUI, "OnClickHome");
             // The edit mode's buttons show only while it is on.
             foreach (var name in new[] { "EditModeIndicator", "BtnEditModeOff", "BtnDecoStoreAll", "BtnLandScapeMode", "BtnLandScapeModeUp", "BtnFloorMode", "BtnFloorModeUp" })

@@ -24,6 +24,14 @@ namespace Tests
             return data;
         }
 
+        static string TwoWheatData()
+        {
+            var data = Game.DataCopy();
+            var init = Path.Combine(data, "tables", "UserInitData.qlt");
+            File.WriteAllText(init, File.ReadAllText(init).Replace("\"Count\": 4", "\"Count\": 2"));
+            return data;
+        }
+
         static UserSchema StoredUser(GameServer.Server server) { return server.Users.All.Single(); }
 
         [Fact]
@@ -88,12 +96,7 @@ namespace Tests
         {
             Game.Start(server =>
             {
-                Game.LoginAsNewGuest();
-                CloseWindows();
-                Game.Click("UI Root/FarmUI/homeContainer/BtnShop");
-                var slot = StandIn.AllObjects.Single(g => g.activeInHierarchy && g.GetComponent<FarmShopSlot>() != null && g.GetComponentsInChildren<UILabel>().Any(l => l.name == "LabelName" && l.text == L.Facility("04000001")));
-                Drag(slot, Camera.main.WorldToScreenPoint(new Vector3(30, 0, 38)));
-                var factory = FarmObjects("04000001").Single();
+                var factory = BuyFeedMill();
                 var model = StoredUser(server).Facility.Values.Single(f => f.DataId == "04000001");
                 Assert.Equal(30, model.Col);
                 Assert.Equal(38, model.Row);
@@ -110,6 +113,36 @@ namespace Tests
                 Assert.Equal(3, StoredUser(server).GetItemCount("20400002"));
                 Assert.Equal(1, (int)StoredUser(server).Info.Exp);
             }, QuickData());
+        }
+
+        static GameObject BuyFeedMill()
+        {
+            Game.LoginAsNewGuest();
+            CloseWindows();
+            Game.Click("UI Root/FarmUI/homeContainer/BtnShop");
+            var slot = StandIn.AllObjects.Single(g => g.activeInHierarchy && g.GetComponent<FarmShopSlot>() != null && g.GetComponentsInChildren<UILabel>().Any(l => l.name == "LabelName" && l.text == L.Facility("04000001")));
+            Drag(slot, Camera.main.WorldToScreenPoint(new Vector3(30, 0, 38)));
+            return FarmObjects("04000001").Single();
+        }
+
+        [Fact]
+        public void ProducingWithTheLastOfACropAsksFirstAndTheWarningsOkProducesAndClosesIt()
+        {
+            Game.Start(server =>
+            {
+                var factory = BuyFeedMill();
+                var model = StoredUser(server).Facility.Values.Single(f => f.DataId == "04000001");
+                // A new farm with two wheat makes two feeds; the second asks first.
+                for (int i = 0; i < 2; i++)
+                {
+                    Tap(factory);
+                    Drag(MenuItem("20400002"), factory);
+                }
+                Assert.Single(model.Producing);
+                Game.Click("ResourcesWarningUI/Btnok");
+                Assert.Equal(2, model.Producing.Count);
+                Assert.Null(Game.Find("ResourcesWarningUI"));
+            }, TwoWheatData());
         }
 
         [Fact]

@@ -74,10 +74,14 @@ namespace Tests
                     { "WorldBtn", "FriendsUI" }, { "userState/GoldContainer/BtnAdd", "GameMoneyShopUI" }, { "userState/CashAddBtn", "CashShopUI" },
                     { "userState/BtnProfile", "ProfileUI" }, { "LoginRewardUIBtn", "LoginMonthlyRewardUI" },
                 };
+                // A new farm has no cash discount; the menu's buttons show only while it is open.
+                Assert.Null(Game.Find("UI Root/FarmUI/cashDiscountIcon"));
+                Assert.Null(Game.Find("UI Root/FarmUI/menu/SubMenu"));
                 for (int i = 0; i < buttons.GetLength(0); i++)
                 {
                     UIManager.Instance.CloseAll();
                     Game.Run(0.2f);
+                    if (buttons[i, 0].StartsWith("menu/") && Game.Find("UI Root/FarmUI/menu/SubMenu") == null) Game.Click("UI Root/FarmUI/menu");
                     Game.Click("UI Root/FarmUI/" + buttons[i, 0]);
                     Assert.True(Game.RunUntilFound(Windows + buttons[i, 1], 5f, false) != null, buttons[i, 0] + " opens no " + buttons[i, 1]);
                 }
@@ -99,6 +103,7 @@ namespace Tests
                 Game.LoginAsNewGuest();
                 UIManager.Instance.CloseAll();
                 Game.Run(0.2f);
+                Game.Click("UI Root/FarmUI/menu");
                 Game.Click("UI Root/FarmUI/menu/SubMenu/BtnSettings");
                 Game.Click("UI Root/FarmUI/WorldBtn");
                 var friends = Game.RunUntilFound(Windows + "FriendsUI");

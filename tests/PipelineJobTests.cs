@@ -36,6 +36,7 @@ namespace Tests
 
                 for (int i = 0; i < 100 && Game.Find("UI Root/FarmUI/newMenu") == null; i++) Game.Run(0.1f);
                 Assert.Equal("1", Game.Label("UI Root/FarmUI/LabelNewGift"));
+                Game.Click("UI Root/FarmUI/menu");
                 Assert.NotNull(Game.Find("UI Root/FarmUI/menu/SubMenu/BtnGift/newGift"));
             }, data);
         }
