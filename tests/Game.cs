@@ -81,9 +81,10 @@ namespace Tests
             SceneManager.LoadScene(0);
         }
 
-        /// <summary>A new guest agrees to the policy, reaches the farm with its state shown, and answers the push question.</summary>
+        /// <summary>A new guest chooses English, agrees to the policy, reaches the farm with its state shown, and answers the push question.</summary>
         public static void LoginAsNewGuest()
         {
+            Click("UI Root/Title/LanguagePopup/Grid/English");
             Click("UI Root/Title/PolicyPopup/LabelBtnOk");
             var level = RunUntilFound("UI Root/FarmUI/userState/labelLevel").GetComponent<UILabel>();
             for (int i = 0; i < 600 && string.IsNullOrEmpty(level.text); i++) StandIn.Run(0.1f);

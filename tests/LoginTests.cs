@@ -26,6 +26,19 @@ namespace Tests
         }
 
         [Fact]
+        public void ANewPhoneChoosesItsLanguageFromTheAppInfosListBeforeThePolicy()
+        {
+            Game.Start(server =>
+            {
+                Game.RunUntilFound("UI Root/Title/LanguagePopup/Grid/Japanese");
+                Assert.Null(Game.Find("UI Root/Title/PolicyPopup"));
+                Game.Click("UI Root/Title/LanguagePopup/Grid/Japanese");
+                Game.RunUntilFound("UI Root/Title/PolicyPopup/LabelBtnOk");
+                Assert.Equal("Japanese", Melvator.UnityUtils.GameSettings.Locale);
+            });
+        }
+
+        [Fact]
         public void ASecondStartLogsTheSameGuestBackInWithoutAskingThePolicyAgain()
         {
             Game.Start(server =>

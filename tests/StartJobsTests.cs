@@ -23,6 +23,7 @@ namespace Tests
         {
             Game.Start(server =>
             {
+                Game.Click("UI Root/Title/LanguagePopup/Grid/English");
                 Game.Click(Game.RunUntilFound("UI Root/Title/PolicyPopup/LabelBtnOk"));
                 var level = Game.RunUntilFound("UI Root/FarmUI/userState/labelLevel").GetComponent<UILabel>();
                 for (int i = 0; i < 600 && string.IsNullOrEmpty(level.text); i++) StandIn.Run(0.1f);
@@ -46,6 +47,7 @@ namespace Tests
         {
             Game.Start(server =>
             {
+                Game.Click("UI Root/Title/LanguagePopup/Grid/English");
                 var agree = Game.RunUntilFound("UI Root/Title/PolicyPopup/LabelBtnOk");
                 server.Stop();
                 Game.Click(agree);

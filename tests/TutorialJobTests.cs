@@ -22,6 +22,7 @@ namespace Tests
         {
             Game.Start(server =>
             {
+                Game.Click("UI Root/Title/LanguagePopup/Grid/English");
                 Game.Click("UI Root/Title/PolicyPopup/LabelBtnOk");
                 Game.Click(Game.RunUntilFound("PushConfirmUI/BtnOk"));
                 Story(TutorialStep.Intro_1);

@@ -175,11 +175,14 @@ namespace Melvator.UI
 
             SoundManager.Instance.PlaySound("bgm_a002_titlepic.ogg", SoundType.E_BGM_TYPE, null, 1f, true, false);
             
-            CheckLanguage();
+            StartCoroutine(CheckLanguage());
         }
         
-        private void CheckLanguage()
+        private IEnumerator CheckLanguage()
         {
+            while(!isSystemOptionUpdateDone) {
+                yield return null;
+            }
             if (Melvator.Struct.SDKTypeUtil.GetSdkType() == Melvator.Struct.SDKType.GLOBAL && string.IsNullOrEmpty(GameSettings.Locale)) {
                 LanguagePopup.SetActive(true);
                 var popup = LanguagePopup.GetComponent<Melvator.UI.Large.LanguagePopupUI>();
