@@ -20,6 +20,12 @@ namespace Player
                 ((Component)Get(item, "labelCount")).gameObject.AddComponent<TweenPosition>();
                 return true;
             }
+            // The floating menus, made again from their prefab when the scene's are gone (after a language change).
+            if (prefab.name == "FloatingUI")
+            {
+                BuildFloatingUI(prefab.GetComponent("FloatingUI"));
+                return true;
+            }
             // A cage's products ready to gather, floating over it.
             if (prefab.name == "FloatingLivestockProductList")
                 return Add(prefab, "Melvator.UI.FloatingUI.FloatingProductList") != null;

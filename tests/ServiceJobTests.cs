@@ -13,7 +13,7 @@ namespace Tests
     public class ServiceJobTests
     {
         [Fact]
-        public void TheChosenLanguageAndTheDoubleTapSwitchStayAcrossARestart()
+        public void TheChosenLanguageRebuildsTheFarmScreenAndItsFloatingMenusAndStaysWithTheDoubleTapSwitchAcrossARestart()
         {
             Game.Start(server =>
             {
@@ -26,6 +26,9 @@ namespace Tests
                 // The farm screen is built again in the new language.
                 Assert.NotNull(Game.RunUntilFound("UI Root/FarmUI/userState/labelLevel"));
                 Assert.Null(Game.Find("UI Root/UIManager/LanguageLoadUI"));
+                // So are the floating menus: a tap on the cage opens its menu.
+                FarmJobTests.Tap(Game.RunUntilFound("Farm/06000001"));
+                Assert.NotNull(Game.RunUntilFound("UI Root/FloatingUI/menu/FloatingMenuItem(Clone)"));
 
                 Game.Reset();
                 Game.Boot(server.Url);

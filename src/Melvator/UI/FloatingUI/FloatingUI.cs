@@ -1,3 +1,4 @@
+using Melvator.Util;
 using UnityEngine;
 
 namespace Melvator.UI.FloatingUI
@@ -7,7 +8,29 @@ namespace Melvator.UI.FloatingUI
     /// </summary>
     public class FloatingUI : MonoBehaviour
     {
-        public static FloatingUI Instance { get; private set; }
+        private static FloatingUI _instance;
+        /// <summary>
+        /// 씬에 있는 것을 쓰고, 없어졌으면(언어 변경 등) 프리팹으로 UI 루트 아래에 다시 만든다.
+        /// </summary>
+        public static FloatingUI Instance
+        {
+            get
+            {
+                if (_instance == null)
+                {
+                    UIRoot root = StaticObjects.UIRoot;
+                    if (null != root)
+                    {
+                        GameObject ui = NGUITools.AddChild(root.gameObject, Assets.Load<GameObject>("UI/Prefab/UI/FloatingUI.prefab"));
+                        ui.name = "FloatingUI";
+                        _instance = ui.GetComponent<FloatingUI>();
+                        UIHelper.ChangeFont(ui);
+                    }
+                }
+                return _instance;
+            }
+            private set { _instance = value; }
+        }
 
         public FloatingProgress progress;
         public FloatingMenu menu;
