@@ -61,6 +61,17 @@ namespace Player
                     BuildPopup(prefab);
                     Wire(Child(prefab, "BtnClose"), prefab.GetComponent("OptionSuccessionUI"), "OnClose");
                     break;
+                // The screenshot menu: a button for each camera preset, and its close; the saved picture's preview closes too.
+                case "ScreenshotUI":
+                    BuildPopup(prefab);
+                    foreach (var preset in new[] { "Base", "Area1", "Area2", "Entire" })
+                        Wire(Child(prefab, "BtnPreset" + preset), prefab.GetComponent("ScreenshotUI"), "ScreenshotPreset" + preset);
+                    Wire(Child(prefab, "BtnClose"), prefab.GetComponent("ScreenshotUI"), "OnClose");
+                    break;
+                case "ScreenshotReviewUI":
+                    BuildPopup(prefab);
+                    Wire(Child(prefab, "BtnClose"), prefab.GetComponent("ScreenshotReviewUI"), "OnClose");
+                    break;
                 // The test menu: a button for each of its commands (BtnReconnect for OnReconnect, BtnCash1000 for OnCash1000...).
                 case "CheatUI":
                     BuildPopup(prefab);

@@ -101,6 +101,23 @@ namespace Tests
         }
 
         [Fact]
+        public void AScreenshotIsSavedAsAJpegUnderThePhonesPicturesAndShownForReview()
+        {
+            Game.Start(server =>
+            {
+                Game.LoginAsNewGuest();
+                Game.Click("UI Root/FarmUI/menu");
+                Game.Click("SubMenu/BtnScreenShot");
+                Game.Click("ScreenshotUI/BtnPresetEntire");
+                // The first save asks for the storage permission, which the phone grants.
+                Game.Click("CommonUI/btnOK");
+                Game.Click("ScreenshotReviewUI/BtnClose");
+                var picture = File.ReadAllBytes(Directory.GetFiles(Path.Combine(StandIn.DataPath, "Pictures"), "*.jpg", SearchOption.AllDirectories).Single());
+                Assert.Equal(new byte[] { 0xFF, 0xD8 }, picture.Take(2));
+            });
+        }
+
+        [Fact]
         public void AnalyticsReachTheAnalyticsStandInAndAnErrorTheServersClientErrorLog()
         {
             var captured = new StringWriter();

@@ -1,6 +1,6 @@
 // Part of the stand-in for the Unity engine: the phone's Java side. Calls do nothing and answer
-// defaults, except the billing store behind the activity, which always answers "not bought", and
-// the storage permission, which it grants.
+// defaults, except the billing store behind the activity, which always answers "not bought", the
+// storage permission, which it grants, and the picture folder, a folder under the phone's data folder.
 using System;
 
 namespace UnityEngine
@@ -14,7 +14,7 @@ namespace UnityEngine
         public void Call(string methodName, params object[] args) { BillingStore.Receive(className, methodName); }
         public T Call<T>(string methodName, params object[] args) { return default(T); }
         public void CallStatic(string methodName, params object[] args) { }
-        public T CallStatic<T>(string methodName, params object[] args) { return default(T); }
+        public T CallStatic<T>(string methodName, params object[] args) { return Gallery.Receive<T>(methodName, args); }
         public T Get<T>(string fieldName) { return default(T); }
         public void Set<T>(string fieldName, T val) { }
         public T GetStatic<T>(string fieldName)
@@ -55,6 +55,19 @@ namespace UnityEngine
         static void Answer(string method, string message)
         {
             Engine.NextFrame(() => GameObject.Find("IabPlugin")?.SendMessage(method, message, SendMessageOptions.DontRequireReceiver));
+        }
+    }
+
+    // The phone's pictures: the screenshot plug-in's folder is "Pictures" under the data folder, and a
+    // picture saved there is in the gallery.
+    internal static class Gallery
+    {
+        public static T Receive<T>(string methodName, object[] args)
+        {
+            object answer = null;
+            if (methodName == "GetPictureDirPath") answer = System.IO.Path.Combine(Application.persistentDataPath, "Pictures");
+            else if (methodName == "addImageToGallery") answer = System.IO.File.Exists((string)args[0]) ? 1 : 0;
+            return answer is T ? (T)answer : default(T);
         }
     }
 }

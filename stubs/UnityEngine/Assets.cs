@@ -119,7 +119,26 @@ namespace UnityEngine
                 }
             BigEndian(png, ~crc);
         }
-        public byte[] EncodeToJPG() { return new byte[0]; }
+        // A JPEG of the pixels, encoded by System.Drawing (libgdiplus under Mono); a texture keeps the bottom row first.
+        public byte[] EncodeToJPG()
+        {
+            using (var bitmap = new System.Drawing.Bitmap(width, height))
+            using (var jpg = new System.IO.MemoryStream())
+            {
+                var argb = new int[width * height];
+                for (var y = 0; y < height; y++)
+                    for (var x = 0; x < width; x++)
+                    {
+                        Color32 c = GetPixel(x, y);
+                        argb[(height - 1 - y) * width + x] = (c.a << 24) | (c.r << 16) | (c.g << 8) | c.b;
+                    }
+                var bits = bitmap.LockBits(new System.Drawing.Rectangle(0, 0, width, height), System.Drawing.Imaging.ImageLockMode.WriteOnly, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
+                System.Runtime.InteropServices.Marshal.Copy(argb, 0, bits.Scan0, argb.Length);
+                bitmap.UnlockBits(bits);
+                bitmap.Save(jpg, System.Drawing.Imaging.ImageFormat.Jpeg);
+                return jpg.ToArray();
+            }
+        }
         public void ReadPixels(Rect source, int destX, int destY) { }
 
         // Takes the image size from a PNG or JPEG header; the pixels stay blank.
