@@ -72,12 +72,12 @@ namespace Player
                     BuildPopup(prefab);
                     Wire(Child(prefab, "BtnClose"), prefab.GetComponent("ScreenshotReviewUI"), "OnClose");
                     break;
-                // The test menu: a button for each of its commands (BtnReconnect for OnReconnect, BtnCash1000 for OnCash1000...).
+                // The test menu: a button for each of its commands (BtnReconnect for OnReconnect, BtnCash1000 for OnCash1000, BtnAllItem10 for AllItem10...).
                 case "CheatUI":
                     BuildPopup(prefab);
                     var cheat = prefab.GetComponent("CheatUI");
-                    foreach (var command in cheat.GetType().GetMethods().Where(m => m.DeclaringType == cheat.GetType() && m.Name.StartsWith("On") && m.GetParameters().Length == 0))
-                        Wire(Child(prefab, "Btn" + command.Name.Substring(2)), cheat, command.Name);
+                    foreach (var command in cheat.GetType().GetMethods().Where(m => m.DeclaringType == cheat.GetType() && m.ReturnType == typeof(void) && m.GetParameters().Length == 0))
+                        Wire(Child(prefab, "Btn" + (command.Name.StartsWith("On") ? command.Name.Substring(2) : command.Name)), cheat, command.Name);
                     break;
                 default: return false;
             }

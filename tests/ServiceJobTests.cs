@@ -145,18 +145,22 @@ namespace Tests
         }
 
         [Fact]
-        public void TheTestMenusCashCheatIsRefusedByTheServerAndAReconnectBringsTheFarmScreenBack()
+        public void TheTestMenusCashAndLevelCheatsChangeTheStoredUserAndTheHudAndAReconnectBringsTheFarmScreenBack()
         {
             Game.Start(server =>
             {
                 Game.LoginAsNewGuest();
                 var user = server.Users.All.Single();
-                int cash = user.Info.Cash;
+                int cash = user.Info.Cash + 1000;
                 Game.Click("UI Root/FarmUI/menu");
                 Game.Click("SubMenu/BtnCheat");
                 Game.Click("CheatUI/BtnCash1000");
+                Game.Click("CheatUI/BtnLevelUp");
                 Game.Run(1f);
                 Assert.Equal(cash, user.Info.Cash);
+                Assert.Equal(cash.ToString(), Game.Label("UI Root/FarmUI/userState/labelCash"));
+                Assert.Equal(2, (int)user.Info.Level);
+                Assert.Equal("2", Game.Label("UI Root/FarmUI/userState/labelLevel"));
 
                 var session = Melvator.Network.NetworkBehaviour.Instance.SessionId;
                 Game.Click("CheatUI/BtnReconnect");
