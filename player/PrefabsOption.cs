@@ -79,6 +79,15 @@ namespace Player
                     foreach (var command in cheat.GetType().GetMethods().Where(m => m.DeclaringType == cheat.GetType() && m.ReturnType == typeof(void) && m.GetParameters().Length == 0))
                         Wire(Child(prefab, "Btn" + (command.Name.StartsWith("On") ? command.Name.Substring(2) : command.Name)), cheat, command.Name);
                     break;
+                // The decoration test menu: a row for each decoration (a click selects it), the earn button, the old way's switch, close.
+                case "CheatDecoUI":
+                    BuildPopup(prefab);
+                    var decoCheat = prefab.GetComponent("CheatDecoUI");
+                    ListTemplate((Component)Get(decoCheat, "list"), "Melvator.UI.Slot.CheatDecoSlot");
+                    Wire(Child(prefab, "BtnEarnDeco"), decoCheat, "EarnDeco");
+                    Wire(Child(prefab, "BtnOld"), decoCheat, "CheckOld");
+                    Wire(Child(prefab, "BtnClose"), decoCheat, "OnClose");
+                    break;
                 default: return false;
             }
             return true;

@@ -172,6 +172,26 @@ namespace Tests
             });
         }
 
+        [Fact]
+        public void TheDecorationTestMenuListsTheDecorationsAndEarnsTheChosenOne()
+        {
+            Game.Start(server =>
+            {
+                Game.LoginAsNewGuest();
+                Game.Click("UI Root/FarmUI/menu");
+                Game.Click("SubMenu/BtnCheatDeco");
+                var row = Game.RunUntilFound("CheatDecoUI/list/scrollView/item index:1");
+                var deco = row.GetComponent<Melvator.UI.Slot.CheatDecoSlot>().DecoId;
+                Assert.Equal(Melvator.Types.FacilityType.Deco, Melvator.Data.ConstData.Instance.Facility[deco].Type);
+                Game.Click(row);
+                Game.Click("CheatDecoUI/BtnEarnDeco");
+                Game.Run(1f);
+                Assert.Contains(server.Users.All.Single().Facility.Values, f => f.DataId == deco && f.IsStored);
+                Assert.Contains(Melvator.Farm.User.Instance.Facility.Values, f => f.DataId == deco && f.IsStored);
+                Assert.Null(Game.Find("CheatDecoUI"));
+            });
+        }
+
         static void OpenOptions()
         {
             Game.Click("UI Root/FarmUI/menu");

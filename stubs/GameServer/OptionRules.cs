@@ -82,6 +82,12 @@ namespace GameServer
                 case CheatAction.CheatType.ClearMainQuest: ClearQuest(call, "Main"); break;
                 case CheatAction.CheatType.ClearMain2Quest: ClearQuest(call, "Main2"); break;
                 case CheatAction.CheatType.ClearSocialQuest: ClearQuest(call, "Social"); break;
+                // The decoration test menu's: each chosen decoration, stored.
+                case CheatAction.CheatType.EarnDeco:
+                    foreach (var dataId in ((CheatAction)call.Action).DataIds ?? new string[0])
+                        user.EarnDeco(dataId, 1);
+                    call.Context.FullSync = true;
+                    break;
                 default: return ResultType.Invalid;
             }
             return response;
