@@ -84,6 +84,8 @@ namespace Player
             {
                 case "show": Show(rest); break;
                 case "click":
+                    // A button that a debug view draws with OnGUI: "click GUI/TEXT".
+                    if (rest.StartsWith("GUI/")) { StandIn.ClickGUI(rest.Substring(4)); break; }
                     var target = FindObject(rest);
                     if (target != null) UICamera.Notify(target, "OnClick", null);
                     break;
@@ -186,6 +188,9 @@ namespace Player
                 var text = string.Join(" | ", texts);
                 Console.WriteLine(path + button + (text.Length > 0 ? ": " + text : ""));
             }
+            // What the debug views drew with OnGUI in the last frame.
+            if (under.Length == 0 || under == "GUI")
+                foreach (var drawn in StandIn.GUIText) Console.WriteLine("GUI: " + drawn.Replace("\n", "\\n"));
             Console.WriteLine(".");
         }
 

@@ -192,6 +192,22 @@ namespace Tests
             });
         }
 
+        [Fact]
+        public void TheTestMenusProfilerSwitchDrawsTheFrameTimeAndMemoryWithOnGUI()
+        {
+            Game.Start(server =>
+            {
+                Game.LoginAsNewGuest();
+                Game.Click("UI Root/FarmUI/menu");
+                Game.Click("SubMenu/BtnCheat");
+                // The first tap makes the view and switches it off, the second on.
+                Game.Click("CheatUI/BtnOffProFiler");
+                Assert.DoesNotContain(StandIn.GUIText, t => t.Contains("fps"));
+                Game.Click("CheatUI/BtnOffProFiler");
+                Assert.Matches(@"^[0-9.]+ ms \([0-9]+ fps\)[0-9.-]+ MB$", Assert.Single(StandIn.GUIText));
+            });
+        }
+
         static void OpenOptions()
         {
             Game.Click("UI Root/FarmUI/menu");

@@ -153,6 +153,7 @@ namespace UnityEngine
             Broadcast("Update");
             foreach (var co in coroutines.ToList()) co.Resume(false);
             Broadcast("LateUpdate");
+            GUI.Frame(() => Broadcast("OnGUI"));
             foreach (var co in coroutines.ToList()) co.Resume(true);
             coroutines.RemoveAll(c => c.Done);
             foreach (var td in timedDestroys.Where(p => p.Value <= Time.realtimeSinceStartup).ToList())
@@ -211,6 +212,7 @@ namespace UnityEngine
             timedDestroys.Clear(); keptOnLoad.Clear();
             lock (nextFrame) nextFrame.Clear();
             TouchScreenKeyboard.open = null;
+            GUI.Frame(() => { });
             pendingScene = null;
         }
     }

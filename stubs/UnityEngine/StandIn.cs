@@ -65,6 +65,12 @@ namespace UnityEngine
             Input.mouseHeld = down;
         }
 
+        /// <summary>The text that OnGUI drew in the last frame, a line an item ("(button) Clear Log" for a button).</summary>
+        public static IList<string> GUIText { get { return GUI.drawn; } }
+
+        /// <summary>A tap on the button or toggle that OnGUI draws with this text: it answers true (a toggle flips) in the next frame.</summary>
+        public static void ClickGUI(string text) { GUI.clicked.Add(text); }
+
         /// <summary>True while the game has the phone's soft keyboard open.</summary>
         public static bool KeyboardOpen { get { return TouchScreenKeyboard.open != null; } }
 
