@@ -61,12 +61,32 @@ namespace Player
                     BuildPopup(prefab);
                     Wire(Child(prefab, "BtnClose"), prefab.GetComponent("OptionSuccessionUI"), "OnClose");
                     break;
-                // The test menu: a button for each of its commands (BtnReconnect for OnReconnect, BtnCash1000 for OnCash1000...).
+                // The screenshot menu: a button for each camera preset, and its close; the saved picture's preview closes too.
+                case "ScreenshotUI":
+                    BuildPopup(prefab);
+                    foreach (var preset in new[] { "Base", "Area1", "Area2", "Entire" })
+                        Wire(Child(prefab, "BtnPreset" + preset), prefab.GetComponent("ScreenshotUI"), "ScreenshotPreset" + preset);
+                    Wire(Child(prefab, "BtnClose"), prefab.GetComponent("ScreenshotUI"), "OnClose");
+                    break;
+                case "ScreenshotReviewUI":
+                    BuildPopup(prefab);
+                    Wire(Child(prefab, "BtnClose"), prefab.GetComponent("ScreenshotReviewUI"), "OnClose");
+                    break;
+                // The test menu: a button for each of its commands (BtnReconnect for OnReconnect, BtnCash1000 for OnCash1000, BtnAllItem10 for AllItem10...).
                 case "CheatUI":
                     BuildPopup(prefab);
                     var cheat = prefab.GetComponent("CheatUI");
-                    foreach (var command in cheat.GetType().GetMethods().Where(m => m.DeclaringType == cheat.GetType() && m.Name.StartsWith("On") && m.GetParameters().Length == 0))
-                        Wire(Child(prefab, "Btn" + command.Name.Substring(2)), cheat, command.Name);
+                    foreach (var command in cheat.GetType().GetMethods().Where(m => m.DeclaringType == cheat.GetType() && m.ReturnType == typeof(void) && m.GetParameters().Length == 0))
+                        Wire(Child(prefab, "Btn" + (command.Name.StartsWith("On") ? command.Name.Substring(2) : command.Name)), cheat, command.Name);
+                    break;
+                // The decoration test menu: a row for each decoration (a click selects it), the earn button, the old way's switch, close.
+                case "CheatDecoUI":
+                    BuildPopup(prefab);
+                    var decoCheat = prefab.GetComponent("CheatDecoUI");
+                    ListTemplate((Component)Get(decoCheat, "list"), "Melvator.UI.Slot.CheatDecoSlot");
+                    Wire(Child(prefab, "BtnEarnDeco"), decoCheat, "EarnDeco");
+                    Wire(Child(prefab, "BtnOld"), decoCheat, "CheckOld");
+                    Wire(Child(prefab, "BtnClose"), decoCheat, "OnClose");
                     break;
                 default: return false;
             }

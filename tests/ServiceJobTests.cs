@@ -13,7 +13,7 @@ namespace Tests
     public class ServiceJobTests
     {
         [Fact]
-        public void TheChosenLanguageAndTheDoubleTapSwitchStayAcrossARestart()
+        public void TheChosenLanguageRebuildsTheFarmScreenAndItsFloatingMenusAndStaysWithTheDoubleTapSwitchAcrossARestart()
         {
             Game.Start(server =>
             {
@@ -26,6 +26,9 @@ namespace Tests
                 // The farm screen is built again in the new language.
                 Assert.NotNull(Game.RunUntilFound("UI Root/FarmUI/userState/labelLevel"));
                 Assert.Null(Game.Find("UI Root/UIManager/LanguageLoadUI"));
+                // So are the floating menus: a tap on the cage opens its menu.
+                FarmJobTests.Tap(Game.RunUntilFound("Farm/06000001"));
+                Assert.NotNull(Game.RunUntilFound("UI Root/FloatingUI/menu/FloatingMenuItem(Clone)"));
 
                 Game.Reset();
                 Game.Boot(server.Url);
@@ -98,6 +101,23 @@ namespace Tests
         }
 
         [Fact]
+        public void AScreenshotIsSavedAsAJpegUnderThePhonesPicturesAndShownForReview()
+        {
+            Game.Start(server =>
+            {
+                Game.LoginAsNewGuest();
+                Game.Click("UI Root/FarmUI/menu");
+                Game.Click("SubMenu/BtnScreenShot");
+                Game.Click("ScreenshotUI/BtnPresetEntire");
+                // The first save asks for the storage permission, which the phone grants.
+                Game.Click("CommonUI/btnOK");
+                Game.Click("ScreenshotReviewUI/BtnClose");
+                var picture = File.ReadAllBytes(Directory.GetFiles(Path.Combine(StandIn.DataPath, "Pictures"), "*.jpg", SearchOption.AllDirectories).Single());
+                Assert.Equal(new byte[] { 0xFF, 0xD8 }, picture.Take(2));
+            });
+        }
+
+        [Fact]
         public void AnalyticsReachTheAnalyticsStandInAndAnErrorTheServersClientErrorLog()
         {
             var captured = new StringWriter();
@@ -125,18 +145,22 @@ namespace Tests
         }
 
         [Fact]
-        public void TheTestMenusCashCheatIsRefusedByTheServerAndAReconnectBringsTheFarmScreenBack()
+        public void TheTestMenusCashAndLevelCheatsChangeTheStoredUserAndTheHudAndAReconnectBringsTheFarmScreenBack()
         {
             Game.Start(server =>
             {
                 Game.LoginAsNewGuest();
                 var user = server.Users.All.Single();
-                int cash = user.Info.Cash;
+                int cash = user.Info.Cash + 1000;
                 Game.Click("UI Root/FarmUI/menu");
                 Game.Click("SubMenu/BtnCheat");
                 Game.Click("CheatUI/BtnCash1000");
+                Game.Click("CheatUI/BtnLevelUp");
                 Game.Run(1f);
                 Assert.Equal(cash, user.Info.Cash);
+                Assert.Equal(cash.ToString(), Game.Label("UI Root/FarmUI/userState/labelCash"));
+                Assert.Equal(2, (int)user.Info.Level);
+                Assert.Equal("2", Game.Label("UI Root/FarmUI/userState/labelLevel"));
 
                 var session = Melvator.Network.NetworkBehaviour.Instance.SessionId;
                 Game.Click("CheatUI/BtnReconnect");
@@ -145,6 +169,42 @@ namespace Tests
                 Assert.Equal(cash.ToString(), label.text);
                 Assert.NotEqual(session, Melvator.Network.NetworkBehaviour.Instance.SessionId);
                 Assert.Null(Game.Find("CheatUI"));
+            });
+        }
+
+        [Fact]
+        public void TheDecorationTestMenuListsTheDecorationsAndEarnsTheChosenOne()
+        {
+            Game.Start(server =>
+            {
+                Game.LoginAsNewGuest();
+                Game.Click("UI Root/FarmUI/menu");
+                Game.Click("SubMenu/BtnCheatDeco");
+                var row = Game.RunUntilFound("CheatDecoUI/list/scrollView/item index:1");
+                var deco = row.GetComponent<Melvator.UI.Slot.CheatDecoSlot>().DecoId;
+                Assert.Equal(Melvator.Types.FacilityType.Deco, Melvator.Data.ConstData.Instance.Facility[deco].Type);
+                Game.Click(row);
+                Game.Click("CheatDecoUI/BtnEarnDeco");
+                Game.Run(1f);
+                Assert.Contains(server.Users.All.Single().Facility.Values, f => f.DataId == deco && f.IsStored);
+                Assert.Contains(Melvator.Farm.User.Instance.Facility.Values, f => f.DataId == deco && f.IsStored);
+                Assert.Null(Game.Find("CheatDecoUI"));
+            });
+        }
+
+        [Fact]
+        public void TheTestMenusProfilerSwitchDrawsTheFrameTimeAndMemoryWithOnGUI()
+        {
+            Game.Start(server =>
+            {
+                Game.LoginAsNewGuest();
+                Game.Click("UI Root/FarmUI/menu");
+                Game.Click("SubMenu/BtnCheat");
+                // The first tap makes the view and switches it off, the second on.
+                Game.Click("CheatUI/BtnOffProFiler");
+                Assert.DoesNotContain(StandIn.GUIText, t => t.Contains("fps"));
+                Game.Click("CheatUI/BtnOffProFiler");
+                Assert.Matches(@"^[0-9.]+ ms \([0-9]+ fps\)[0-9.-]+ MB$", Assert.Single(StandIn.GUIText));
             });
         }
 
