@@ -59,6 +59,17 @@ namespace Player
                     crop.AddComponent<MeshRenderer>();
                     crop.AddComponent<MeshFilter>();
                     break;
+                // A cage: the spots its animals stand on and walk between, and the corners of the area a bought animal is dropped in.
+                case FacilityType.Cage:
+                    foreach (var spot in new[] { new Vector3(-0.8f, 0f, 0.8f), new Vector3(0.8f, 0f, 0.8f), new Vector3(0.8f, 0f, -0.8f), new Vector3(-0.8f, 0f, -0.8f) })
+                    {
+                        var point = new GameObject("Point");
+                        point.transform.SetParent(prefab.transform, false);
+                        point.transform.localPosition = spot;
+                    }
+                    Child(prefab, "DropAcceptSpaceLB").transform.localPosition = new Vector3(-1.5f, 0f, 1.5f);
+                    Child(prefab, "DropAcceptSpaceRT").transform.localPosition = new Vector3(1.5f, 0f, -1.5f);
+                    break;
             }
             return true;
         }

@@ -55,6 +55,30 @@ namespace Tests
             }, QuickData());
         }
 
+        [Fact]
+        public void EachChickenOfTheCageTakesTheFeedDraggedOntoItAndBothEggsAreGathered()
+        {
+            Game.Start(server =>
+            {
+                Game.LoginAsNewGuest();
+                CloseWindows();
+                var cage = FarmObjects("06000001").Single();
+                foreach (var chicken in FarmObjects("06100001"))
+                {
+                    Tap(cage);
+                    Drag(MenuItem("20400002"), chicken);
+                    Game.Click("UI Root/UIManager/BuyResourceUI/btnOk");
+                    Game.Run(1f);
+                }
+                Assert.Equal(2, StoredUser(server).Facility.Values.Count(f => f.DataId == "06100001" && f.Producing.Count > 0));
+                Game.Run(2f);
+                Tap(cage);
+                Tap(cage);
+                Game.Run(1f);
+                Assert.Equal(2, StoredUser(server).GetItemCount("20501001"));
+            }, QuickData());
+        }
+
         // The farm's objects of the data id, in the order the player's `show` lists them.
         static GameObject[] FarmObjects(string dataId)
         {
