@@ -114,10 +114,7 @@ namespace Tests
             {
                 Game.LoginAsNewGuest();
                 CloseWindows();
-                Game.Click("UI Root/FarmUI/homeContainer/BtnShop");
-                var slot = StandIn.AllObjects.Single(g => g.activeInHierarchy && g.GetComponent<FarmShopSlot>() != null && g.GetComponentsInChildren<UILabel>().Any(l => l.name == "LabelName" && l.text == L.Facility("04000001")));
-                Drag(slot, Camera.main.WorldToScreenPoint(new Vector3(30, 0, 38)));
-                var factory = FarmObjects("04000001").Single();
+                var factory = BuyFeedMill();
                 var model = StoredUser(server).Facility.Values.Single(f => f.DataId == "04000001");
                 Assert.Equal(30, model.Col);
                 Assert.Equal(38, model.Row);
@@ -134,6 +131,45 @@ namespace Tests
                 Assert.Equal(3, StoredUser(server).GetItemCount("20400002"));
                 Assert.Equal(1, (int)StoredUser(server).Info.Exp);
             }, QuickData());
+        }
+
+        // The feed mill, bought from the shop and placed at 30,38.
+        static GameObject BuyFeedMill()
+        {
+            Game.Click("UI Root/FarmUI/homeContainer/BtnShop");
+            var slot = StandIn.AllObjects.Single(g => g.activeInHierarchy && g.GetComponent<FarmShopSlot>() != null && g.GetComponentsInChildren<UILabel>().Any(l => l.name == "LabelName" && l.text == L.Facility("04000001")));
+            Drag(slot, Camera.main.WorldToScreenPoint(new Vector3(30, 0, 38)));
+            return FarmObjects("04000001").Single();
+        }
+
+        [Fact]
+        public void AFactorysLockedSlotIsBoughtForCashAndItsTicketSlotOpensForASlotTicket()
+        {
+            // The treasure box gives the slot ticket.
+            var data = Game.DataCopy();
+            var rewards = Path.Combine(data, "tables", "RandomBoxRewardData.qlt");
+            File.WriteAllText(rewards, string.Join("\n", File.ReadAllLines(rewards).Select(l => l.Contains("Treasure") && !l.Contains("10600000") ? System.Text.RegularExpressions.Regex.Replace(l, "\"Weight\": \\d+", "\"Weight\": 0") : l)));
+            Game.Start(server =>
+            {
+                Game.LoginAsNewGuest();
+                CloseWindows();
+                Game.Click("Farm/18000001");
+                Game.Click("TreasureBoxUI/BtnOpen");
+                Game.Click("TreasureBoxResultUI/BtnOk");
+                Tap(BuyFeedMill());
+                var model = StoredUser(server).Facility.Values.Single(f => f.DataId == "04000001");
+                int slots = model.SlotCount;
+                Assert.Equal("10", Game.Label("UI Root/FloatingUI/slot/labelSlotCash"));
+                Game.Click("UI Root/FloatingUI/slot/btnBuySlot");
+                Game.Run(1f);
+                Assert.Equal(slots + 1, model.SlotCount);
+                Assert.Equal(20 - 1 - 10, (int)StoredUser(server).Info.Cash);
+                Game.Click("UI Root/FloatingUI/slot/btnDisposableSlot");
+                Game.Run(1f);
+                Assert.Equal(1, model.DisposableSlotCount);
+                Assert.Equal(0, StoredUser(server).Info.SlotTicket);
+                Assert.True(Game.RunUntilFound("UI Root/FloatingUI/slot/slots[" + (slots + 1) + "]").activeSelf);
+            }, data);
         }
 
         [Fact]

@@ -1,6 +1,12 @@
+using System.Collections;
 using System.Collections.Generic;
+using Melvator.Action;
+using Melvator.Data;
 using Melvator.Farm;
+using Melvator.GameAction;
+using Melvator.GameAction.Factory;
 using Melvator.Model;
+using Melvator.Response;
 using Melvator.Util;
 using UnityEngine;
 
@@ -16,6 +22,15 @@ namespace Melvator.UI.FloatingUI
         public UILabel labelTime;
         public UILabel labelCash;
         public UIButton btnComplete;
+        /// <summary>
+        /// 잠긴 칸: 캐시로 칸을 늘린다. 가격은 labelSlotCash 에 보인다.
+        /// </summary>
+        public UIButton btnBuySlot;
+        public UILabel labelSlotCash;
+        /// <summary>
+        /// 슬롯 확장권으로 한 번 쓰고 사라지는 칸을 연다.
+        /// </summary>
+        public UIButton btnDisposableSlot;
 
         /// <summary>
         /// 즉시 완료 버튼을 누르면 실행된다.
@@ -40,6 +55,8 @@ namespace Melvator.UI.FloatingUI
         private void Awake()
         {
             EventDelegate.Add(btnComplete.onClick, OnBtnComplete);
+            EventDelegate.Add(btnBuySlot.onClick, () => StartCoroutine(BuySlot(new FactoryBuySlotAction(User.Instance.Context, objectId))));
+            EventDelegate.Add(btnDisposableSlot.onClick, () => StartCoroutine(BuySlot(new FactoryBuyDisposableSlotAction(User.Instance.Context, objectId))));
         }
 
         public void Show(GameObject obj, string objectId)
@@ -89,6 +106,25 @@ namespace Melvator.UI.FloatingUI
             }
 
             btnComplete.gameObject.SetActive(waiting.Count > (string.IsNullOrEmpty(previewId) ? 0 : 1));
+
+            // 잠긴 칸은 최대 칸 수까지, 가격은 기본 칸 수를 넘은 만큼의 순번으로 정한다.
+            string[] prices = SettingData.GetSettingValue("FacilitySlotCashPriceList", string.Empty).Replace(" ", string.Empty).Split(',');
+            int priceIndex = model.SlotCount - SettingData.GetSettingValueAsInteger("FacilitySlotDefaultCount", 2);
+            btnBuySlot.gameObject.SetActive(model.SlotCount < Define.FactoryMaxSlotCount && priceIndex < prices.Length);
+            labelSlotCash.text = priceIndex < prices.Length ? prices[priceIndex] : string.Empty;
+        }
+
+        /// <summary>
+        /// 칸을 늘리는 액션을 보내고, 늘어난 칸을 다시 보인다. 실패하면 ActionHelper 가 알린다.
+        /// </summary>
+        private IEnumerator BuySlot(ActionBase action)
+        {
+            action.GameObject = _currentObject;
+            var helper = new ActionHelper<ResponseFacility>(action);
+            yield return helper.StartCoroutine(response => {
+                Refresh(null);
+                return true;
+            });
         }
 
         public override void Hide()
