@@ -36,6 +36,17 @@ namespace Player
                 prefab.AddComponent<EllipsoidParticleEmitter>().minEnergy = 1f;
                 return true;
             }
+            // The window that picks the factory whose production a decoration shortens: a slot a factory, the apply and close buttons.
+            if (prefab.name == "FacilityTimeReduceSelectUI")
+            {
+                var select = prefab.GetComponent("FacilityTimeReduceSelectUI");
+                var slot = (GameObject)Get(select, "Slot");
+                slot.SetActive(false);
+                Add(slot, "Melvator.UI.Slot.FacilityTimeReduceSlot");
+                Wire((GameObject)Get(select, "BtnApply"), select, "OnApply");
+                Wire(Child(prefab, "BtnClose"), select, "OnClose");
+                return true;
+            }
             // A farm object's prefab is named after its facility data id ("03000001", a landmark "05000001_2").
             FacilityData data;
             var facilities = ConstData.Instance == null ? null : ConstData.Instance.Facility;
@@ -103,9 +114,10 @@ namespace Player
                 go.AddComponent<UISprite>();
                 Wire(go, editMode, button.Split(':')[1]);
             }
-            // A landmark's name carries the button to its exp up.
+            // A landmark's name carries the buttons to its exp up and to the factory its production time cut goes to.
             var decoInfo = (Component)Get(floating, "DecoInfo");
             Wire((GameObject)Get(decoInfo, "BtnLandmark"), decoInfo, "OnClickLandmark");
+            Wire((GameObject)Get(decoInfo, "BtnTimeReduce"), decoInfo, "OnClickTimeReduce");
             foreach (var part in new[] { "progress", "menu", "slot", "tooltip", "building", "EditMode", "arrow", "DecoInfo" })
                 ((Component)Get(floating, part)).gameObject.SetActive(false);
         }

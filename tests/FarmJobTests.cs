@@ -173,6 +173,29 @@ namespace Tests
         }
 
         [Fact]
+        public void ALandmarksTimeReduceWindowListsTheFactoriesAndAppliesItsCutToThePickedOne()
+        {
+            Game.Start(server =>
+            {
+                Game.LoginAsNewGuest();
+                CloseWindows();
+                BuyFeedMill();
+                Game.Click("Farm/90100001");
+                Game.Click("UI Root/FloatingUI/DecoInfo/BtnTimeReduce");
+                // The landmark's own 1% and its first level's 5%.
+                Assert.Equal("Production time -6%", Game.Label("FacilityTimeReduceSelectUI/LabelTimeReduceNoSelect"));
+                Game.Click("FacilityTimeReduceSelectUI/Grid/Slot(Clone)");
+                Game.Click("FacilityTimeReduceSelectUI/BtnApply");
+                Game.Run(1f);
+                var factory = StoredUser(server).Facility.Values.Single(f => f.DataId == "04000001");
+                var landmark = StoredUser(server).Facility.Single(f => f.Value.DataId == "90100001");
+                Assert.Equal(landmark.Key, factory.TimeReduceDecoObjectId);
+                Assert.Equal(60 - 4, factory.CalcProductionTime(StoredUser(server), "20400002"));
+                Assert.NotNull(Game.Find("UI Root/UIManager/AlertUI"));
+            });
+        }
+
+        [Fact]
         public void ADecoBoughtFromTheShopIsPlacedAndMovedInEditModeByDraggingIt()
         {
             Game.Start(server =>

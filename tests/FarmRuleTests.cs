@@ -386,7 +386,7 @@ namespace Tests
         }
 
         [Fact]
-        public void TimeReduceLinksARareDecorationToAnIdleSecondTrackFactoryAndShortensItsProduction()
+        public void TimeReduceLinksARareDecorationToAnIdleFirstTrackFactoryAndShortensItsProduction()
         {
             var user = RuleWorld.NewUser();
             string first = NewFactory(user);
@@ -396,22 +396,22 @@ namespace Tests
             string second = RuleWorld.Place(user, "04000009", 20, 10);
             string plain = RuleWorld.Place(user, "05000001", 10, 20), rare = RuleWorld.Place(user, "05000002", 12, 20);
 
-            Assert.Equal(ResultType.NotExistsData, new FactorySetTimeReduceAction(user.Context, plain, second).Execute().Result);
-            Assert.Equal(ResultType.NotFactory, new FactorySetTimeReduceAction(user.Context, rare, first).Execute().Result);
-            user.Facility[second].Producing.Add(Food);
-            user.Facility[second].ProducingFactoryAt.Add(Timer.GetTimestamp());
-            Assert.Equal(ResultType.NotEmpty, new FactorySetTimeReduceAction(user.Context, rare, second).Execute().Result);
+            Assert.Equal(ResultType.NotExistsData, new FactorySetTimeReduceAction(user.Context, plain, first).Execute().Result);
+            Assert.Equal(ResultType.NotFactory, new FactorySetTimeReduceAction(user.Context, rare, second).Execute().Result);
+            user.Facility[first].Producing.Add(Food);
+            user.Facility[first].ProducingFactoryAt.Add(Timer.GetTimestamp());
+            Assert.Equal(ResultType.NotEmpty, new FactorySetTimeReduceAction(user.Context, rare, first).Execute().Result);
 
-            user.Facility[second].Producing.Clear();
-            user.Facility[second].ProducingFactoryAt.Clear();
-            Assert.Equal(ResultType.OK, new FactorySetTimeReduceAction(user.Context, rare, second).Execute().Result);
-            Assert.Equal(20, user.Facility[second].TimeReducePercent);
-            Assert.Equal(rare, user.Facility[second].TimeReduceDecoObjectId);
-            Assert.Equal(second, user.Facility[rare].TimeReduceFacilityObjectId);
-            Assert.Equal(24, user.Facility[second].CalcProductionTime(user, Food));
+            user.Facility[first].Producing.Clear();
+            user.Facility[first].ProducingFactoryAt.Clear();
+            Assert.Equal(ResultType.OK, new FactorySetTimeReduceAction(user.Context, rare, first).Execute().Result);
+            Assert.Equal(20, user.Facility[first].TimeReducePercent);
+            Assert.Equal(rare, user.Facility[first].TimeReduceDecoObjectId);
+            Assert.Equal(first, user.Facility[rare].TimeReduceFacilityObjectId);
+            Assert.Equal(24, user.Facility[first].CalcProductionTime(user, Food));
 
             Assert.Equal(ResultType.OK, new FactorySetTimeReduceAction(user.Context, rare, null).Execute().Result);
-            Assert.Equal(0, user.Facility[second].TimeReducePercent);
+            Assert.Equal(0, user.Facility[first].TimeReducePercent);
             Assert.Null(user.Facility[rare].TimeReduceFacilityObjectId);
         }
     }

@@ -79,11 +79,11 @@ namespace Melvator.GameAction.Factory
                 }
 
                 FacilityData factoryData;
-                // The second track requirement is enforced only when the factory's data is found;
-                // when the data is missing, the factory is let through.
+                // Only a first-track factory takes the link, as the select window lists them; a
+                // second-track one is refused only when its data is found.
                 if (ConstData.Instance.Facility.TryGetValue(factory.DataId, out factoryData))
                 {
-                    if (factoryData.Track != Types.FactoryTrackType.Second)
+                    if (factoryData.Track == Types.FactoryTrackType.Second)
                     {
                         return ResultType.NotFactory;
                     }
