@@ -42,6 +42,17 @@ namespace Player
                 prefab.AddComponent<EllipsoidParticleEmitter>().minEnergy = 1f;
                 return true;
             }
+            // The window that picks the factory whose production a decoration shortens: a slot a factory, the apply and close buttons.
+            if (prefab.name == "FacilityTimeReduceSelectUI")
+            {
+                var select = prefab.GetComponent("FacilityTimeReduceSelectUI");
+                var slot = (GameObject)Get(select, "Slot");
+                slot.SetActive(false);
+                Add(slot, "Melvator.UI.Slot.FacilityTimeReduceSlot");
+                Wire((GameObject)Get(select, "BtnApply"), select, "OnApply");
+                Wire(Child(prefab, "BtnClose"), select, "OnClose");
+                return true;
+            }
             // A farm object's prefab is named after its facility data id ("03000001", a landmark "05000001_2").
             FacilityData data;
             var facilities = ConstData.Instance == null ? null : ConstData.Instance.Facility;
@@ -64,6 +75,17 @@ namespace Player
                     var crop = Child(prefab, "Crop");
                     crop.AddComponent<MeshRenderer>();
                     crop.AddComponent<MeshFilter>();
+                    break;
+                // A cage: the spots its animals stand on and walk between, and the corners of the area a bought animal is dropped in.
+                case FacilityType.Cage:
+                    foreach (var spot in new[] { new Vector3(-0.8f, 0f, 0.8f), new Vector3(0.8f, 0f, 0.8f), new Vector3(0.8f, 0f, -0.8f), new Vector3(-0.8f, 0f, -0.8f) })
+                    {
+                        var point = new GameObject("Point");
+                        point.transform.SetParent(prefab.transform, false);
+                        point.transform.localPosition = spot;
+                    }
+                    Child(prefab, "DropAcceptSpaceLB").transform.localPosition = new Vector3(-1.5f, 0f, 1.5f);
+                    Child(prefab, "DropAcceptSpaceRT").transform.localPosition = new Vector3(1.5f, 0f, -1.5f);
                     break;
             }
             return true;
@@ -98,9 +120,10 @@ namespace Player
                 go.AddComponent<UISprite>();
                 Wire(go, editMode, button.Split(':')[1]);
             }
-            // A landmark's name carries the button to its exp up.
+            // A landmark's name carries the buttons to its exp up and to the factory its production time cut goes to.
             var decoInfo = (Component)Get(floating, "DecoInfo");
             Wire((GameObject)Get(decoInfo, "BtnLandmark"), decoInfo, "OnClickLandmark");
+            Wire((GameObject)Get(decoInfo, "BtnTimeReduce"), decoInfo, "OnClickTimeReduce");
             foreach (var part in new[] { "progress", "menu", "slot", "tooltip", "building", "EditMode", "arrow", "DecoInfo" })
                 ((Component)Get(floating, part)).gameObject.SetActive(false);
         }

@@ -63,6 +63,30 @@ namespace Tests
             }, QuickData());
         }
 
+        [Fact]
+        public void EachChickenOfTheCageTakesTheFeedDraggedOntoItAndBothEggsAreGathered()
+        {
+            Game.Start(server =>
+            {
+                Game.LoginAsNewGuest();
+                CloseWindows();
+                var cage = FarmObjects("06000001").Single();
+                foreach (var chicken in FarmObjects("06100001"))
+                {
+                    Tap(cage);
+                    Drag(MenuItem("20400002"), chicken);
+                    Game.Click("UI Root/UIManager/BuyResourceUI/btnOk");
+                    Game.Run(1f);
+                }
+                Assert.Equal(2, StoredUser(server).Facility.Values.Count(f => f.DataId == "06100001" && f.Producing.Count > 0));
+                Game.Run(2f);
+                Tap(cage);
+                Tap(cage);
+                Game.Run(1f);
+                Assert.Equal(2, StoredUser(server).GetItemCount("20501001"));
+            }, QuickData());
+        }
+
         // The farm's objects of the data id, in the order the player's `show` lists them.
         static GameObject[] FarmObjects(string dataId)
         {
@@ -96,6 +120,8 @@ namespace Tests
         {
             Game.Start(server =>
             {
+                Game.LoginAsNewGuest();
+                CloseWindows();
                 var factory = BuyFeedMill();
                 var model = StoredUser(server).Facility.Values.Single(f => f.DataId == "04000001");
                 Assert.Equal(30, model.Col);
@@ -115,10 +141,9 @@ namespace Tests
             }, QuickData());
         }
 
+        // The feed mill, bought from the shop and placed at 30,38.
         static GameObject BuyFeedMill()
         {
-            Game.LoginAsNewGuest();
-            CloseWindows();
             Game.Click("UI Root/FarmUI/homeContainer/BtnShop");
             var slot = StandIn.AllObjects.Single(g => g.activeInHierarchy && g.GetComponent<FarmShopSlot>() != null && g.GetComponentsInChildren<UILabel>().Any(l => l.name == "LabelName" && l.text == L.Facility("04000001")));
             Drag(slot, Camera.main.WorldToScreenPoint(new Vector3(30, 0, 38)));
@@ -130,6 +155,8 @@ namespace Tests
         {
             Game.Start(server =>
             {
+                Game.LoginAsNewGuest();
+                CloseWindows();
                 var factory = BuyFeedMill();
                 var model = StoredUser(server).Facility.Values.Single(f => f.DataId == "04000001");
                 // A new farm with two wheat makes two feeds; the second asks first.
@@ -143,6 +170,59 @@ namespace Tests
                 Assert.Equal(2, model.Producing.Count);
                 Assert.Null(Game.Find("ResourcesWarningUI"));
             }, TwoWheatData());
+        }
+
+        [Fact]
+        public void AFactorysLockedSlotIsBoughtForCashAndItsTicketSlotOpensForASlotTicket()
+        {
+            // The treasure box gives the slot ticket.
+            var data = Game.DataCopy();
+            var rewards = Path.Combine(data, "tables", "RandomBoxRewardData.qlt");
+            File.WriteAllText(rewards, string.Join("\n", File.ReadAllLines(rewards).Select(l => l.Contains("Treasure") && !l.Contains("10600000") ? System.Text.RegularExpressions.Regex.Replace(l, "\"Weight\": \\d+", "\"Weight\": 0") : l)));
+            Game.Start(server =>
+            {
+                Game.LoginAsNewGuest();
+                CloseWindows();
+                Game.Click("Farm/18000001");
+                Game.Click("TreasureBoxUI/BtnOpen");
+                Game.Click("TreasureBoxResultUI/BtnOk");
+                Tap(BuyFeedMill());
+                var model = StoredUser(server).Facility.Values.Single(f => f.DataId == "04000001");
+                int slots = model.SlotCount;
+                Assert.Equal("10", Game.Label("UI Root/FloatingUI/slot/labelSlotCash"));
+                Game.Click("UI Root/FloatingUI/slot/btnBuySlot");
+                Game.Run(1f);
+                Assert.Equal(slots + 1, model.SlotCount);
+                Assert.Equal(20 - 1 - 10, (int)StoredUser(server).Info.Cash);
+                Game.Click("UI Root/FloatingUI/slot/btnDisposableSlot");
+                Game.Run(1f);
+                Assert.Equal(1, model.DisposableSlotCount);
+                Assert.Equal(0, StoredUser(server).Info.SlotTicket);
+                Assert.True(Game.RunUntilFound("UI Root/FloatingUI/slot/slots[" + (slots + 1) + "]").activeSelf);
+            }, data);
+        }
+
+        [Fact]
+        public void ALandmarksTimeReduceWindowListsTheFactoriesAndAppliesItsCutToThePickedOne()
+        {
+            Game.Start(server =>
+            {
+                Game.LoginAsNewGuest();
+                CloseWindows();
+                BuyFeedMill();
+                Game.Click("Farm/90100001");
+                Game.Click("UI Root/FloatingUI/DecoInfo/BtnTimeReduce");
+                // The landmark's own 1% and its first level's 5%.
+                Assert.Equal("Production time -6%", Game.Label("FacilityTimeReduceSelectUI/LabelTimeReduceNoSelect"));
+                Game.Click("FacilityTimeReduceSelectUI/Grid/Slot(Clone)");
+                Game.Click("FacilityTimeReduceSelectUI/BtnApply");
+                Game.Run(1f);
+                var factory = StoredUser(server).Facility.Values.Single(f => f.DataId == "04000001");
+                var landmark = StoredUser(server).Facility.Single(f => f.Value.DataId == "90100001");
+                Assert.Equal(landmark.Key, factory.TimeReduceDecoObjectId);
+                Assert.Equal(60 - 4, factory.CalcProductionTime(StoredUser(server), "20400002"));
+                Assert.NotNull(Game.Find("UI Root/UIManager/AlertUI"));
+            });
         }
 
         [Fact]
