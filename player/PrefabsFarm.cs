@@ -20,6 +20,15 @@ namespace Player
                 ((Component)Get(item, "labelCount")).gameObject.AddComponent<TweenPosition>();
                 return true;
             }
+            // A broken building's repair question: repair, its guide, close.
+            if (prefab.name == "RepairUI")
+            {
+                var repair = prefab.GetComponent("RepairUI");
+                Wire(Child(prefab, "BtnOk"), repair, "OnOk");
+                Wire((GameObject)Get(repair, "BtnInfo"), repair, "OnInfo");
+                Wire(Child(prefab, "BtnClose"), repair, "OnClose");
+                return true;
+            }
             // A cage's products ready to gather, floating over it.
             if (prefab.name == "FloatingLivestockProductList")
                 return Add(prefab, "Melvator.UI.FloatingUI.FloatingProductList") != null;

@@ -99,6 +99,15 @@ namespace Tests
                 Assert.Equal(38, model.Row);
                 Assert.Equal("400", Game.Label("UI Root/FarmUI/userState/labelGameMoney"));
 
+                // Its build of 5 minutes finished at once for a cash (the second tap confirms the spend).
+                Assert.Equal(0, model.Level);
+                Tap(factory);
+                Game.Click("UI Root/FloatingUI/progress/btnComplete");
+                Game.Click("UI Root/FloatingUI/progress/btnComplete");
+                Game.Run(1f);
+                Assert.Equal(1, model.Level);
+                Assert.Equal("19", Game.Label("UI Root/FarmUI/userState/labelCash"));
+
                 Tap(factory);
                 Drag(MenuItem("20400002"), factory);
                 Assert.Equal(new[] { "20400002" }, model.Producing);
@@ -108,7 +117,7 @@ namespace Tests
                 Game.Run(2f);
                 Assert.Empty(model.Producing);
                 Assert.Equal(3, StoredUser(server).GetItemCount("20400002"));
-                Assert.Equal(1, (int)StoredUser(server).Info.Exp);
+                Assert.Equal(1 + 1, (int)StoredUser(server).Info.Exp); // the build's and the gather's
             }, QuickData());
         }
 
@@ -137,6 +146,29 @@ namespace Tests
                 Assert.Equal(34f, deco.transform.position.x);
                 Game.Click("UI Root/FarmUI/BtnEditModeOff");
             }, QuickData());
+        }
+
+        [Fact]
+        public void TheNewFarmsBrokenMineIsRepairedForGameMoneyAndItsRepairFinishedAtOnceForCash()
+        {
+            Game.Start(server =>
+            {
+                Game.LoginAsNewGuest();
+                CloseWindows();
+                var model = StoredUser(server).Facility.Values.Single(f => f.DataId == "17000003");
+                Assert.Equal(0, model.Level);
+                Tap(Game.RunUntilFound("Farm/17000003"));
+                Assert.Equal("100", Game.Label("RepairUI/LabelPrice"));
+                Game.Click("RepairUI/BtnOk");
+                Assert.True(model.ProducingAt > 0);
+                Assert.Equal("400", Game.Label("UI Root/FarmUI/userState/labelGameMoney"));
+
+                Tap(Game.RunUntilFound("Farm/17000003"));
+                Game.Click("UI Root/FloatingUI/progress/btnComplete");
+                Game.Run(1f);
+                Assert.Equal(1, model.Level);
+                Assert.Equal(18, StoredUser(server).Info.Cash);
+            });
         }
 
         // The windows that opened over the farm (event notices), closed by the back button.

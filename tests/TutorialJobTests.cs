@@ -34,12 +34,19 @@ namespace Tests
                 Story(TutorialStep.BuildingFeedMill);
                 Buy("04000001", 27, 36);
                 Story(TutorialStep.ProduceChickenFeed);
+                // The intro has built the feed mill: a first tap starts it, then it produces.
+                FarmJobTests.Tap(Game.RunUntilFound("Farm/04000001"));
                 FarmJobTests.Tap(Game.RunUntilFound("Farm/04000001"));
                 FarmJobTests.Drag(MenuItem("20400002"), Game.Find("Farm/04000001"));
                 Story(TutorialStep.AddingFields);
                 Buy("03000001", 26, 40);
                 Story(TutorialStep.BuildingOven);
                 Buy("04000002", 36, 34);
+                // The oven's build is finished at once for cash.
+                FarmJobTests.Tap(Game.RunUntilFound("Farm/04000002"));
+                Game.Click("UI Root/FloatingUI/progress/btnComplete");
+                Game.Click("UI Root/FloatingUI/progress/btnComplete");
+                Game.Run(1f);
                 FarmJobTests.Tap(Game.RunUntilFound("Farm/04000002"));
                 FarmJobTests.Drag(MenuItem("20701001"), Game.Find("Farm/04000002"));
                 Story(TutorialStep.InputName);

@@ -34,6 +34,15 @@ namespace Tests
             FarmJobTests.Drag(slot, Camera.main.WorldToScreenPoint(new Vector3(col, 0, row)));
         }
 
+        /// <summary>A data copy (or the given one) whose factories are built at once.</summary>
+        static string FactoriesBuiltAtOnce(string data = null)
+        {
+            data = data ?? Game.DataCopy();
+            var facilities = System.IO.Path.Combine(data, "tables", "FacilityData.qlt");
+            System.IO.File.WriteAllText(facilities, System.IO.File.ReadAllText(facilities).Replace("\"BuildTime\": 300", "\"BuildTime\": 0"));
+            return data;
+        }
+
         [Fact]
         public void ALaboratoryUpgradeOfAFactoryBuysTheJewelItLacksForCashAndSpendsIt()
         {
@@ -53,7 +62,7 @@ namespace Tests
                 Assert.Equal(2, factory.UpgradeInfo.TotalLevel);
                 Assert.Equal(0, user.GetItemCount("20602000"));
                 Assert.Equal(20 - ConstData.Instance.Item["20602000"].InstantCash, (int)user.Info.Cash);
-            });
+            }, FactoriesBuiltAtOnce());
         }
 
         /// <summary>The farm's first object of the data id, tapped as a finger does, and a floating menu's item dragged onto it.</summary>
@@ -81,6 +90,7 @@ namespace Tests
             var data = Game.DataCopy();
             var items = System.IO.Path.Combine(data, "tables", "ItemData.qlt");
             System.IO.File.WriteAllText(items, System.IO.File.ReadAllText(items).Replace("\"ProductionTime\": 60", "\"ProductionTime\": 2"));
+            FactoriesBuiltAtOnce(data);
             Game.Start(server =>
             {
                 Game.LoginAsNewGuest();

@@ -119,7 +119,9 @@ namespace GameServer
                     }
                     var model = new FacilityModel { DataId = facility.Key, Rotate = position.Rotate, CreateAt = user.Info.JoinAt };
                     model.SetColRow(position.Col, position.Row);
-                    model.Activate();
+                    // A basic building with a repair time begins broken (level 0), to be repaired.
+                    var data = ConstData.Instance.Facility[facility.Key];
+                    if (data.Type != FacilityType.BasicObj || data.BuildTime == 0) model.Activate();
                     user.Facility[user.NewFacilityObjectId()] = model;
                 }
             }

@@ -33,6 +33,13 @@ namespace Melvator.GameAction.Facility
                 return ResultType.NotExistsModel;
             }
 
+            // Finished at once: FacilityInstantCompleteAction has activated it and given its exp.
+            if (facility.Level > 0)
+            {
+                response.Result = ResultType.OK;
+                return response;
+            }
+
             if (facility.GetBuildState() != FacilityState.Complete)
             {
                 return ResultType.Invalid;
