@@ -95,6 +95,7 @@ namespace Player
             // A landmark's name carries the button to its exp up.
             var decoInfo = (Component)Get(floating, "DecoInfo");
             Wire((GameObject)Get(decoInfo, "BtnLandmark"), decoInfo, "OnClickLandmark");
+            BuildTooltipShop(floating);
             foreach (var part in new[] { "progress", "menu", "slot", "tooltip", "building", "EditMode", "arrow", "DecoInfo" })
                 ((Component)Get(floating, part)).gameObject.SetActive(false);
         }

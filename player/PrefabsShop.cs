@@ -62,12 +62,13 @@ namespace Player
                     Wire((GameObject)Get(select, "BtnAdvertiseCash"), select, "OnAdvertiseByCash");
                     Wire(Child(prefab, "BtnClose"), select, "OnBackBtn");
                     break;
-                // The storage: a slot to copy for each item it holds; the materials the next level needs, each with its buy button; extend and info.
+                // The storage: a slot to copy for each item it holds, tapped to sell it; the materials the next level needs, each with its buy button; extend and info.
                 case "StorageUI":
                     BuildPopup(prefab);
                     var storage = prefab.GetComponent("StorageUI");
                     var itemSlot = (GameObject)Get(storage, "SlotPrefab");
-                    Add(itemSlot, "Melvator.UI.Slot.RoadSideItemSlot");
+                    var item = Add(itemSlot, "Melvator.UI.Slot.RoadSideItemSlot");
+                    Wire(itemSlot, storage, "OnSelectItem", ((Component)Get(item, "Icon")).gameObject);
                     itemSlot.SetActive(false);
                     var material = Add(Child((GameObject)Get(storage, "materials"), "Material"), "Melvator.UI.Slot.MaterialSlot");
                     var buy = (UIButton)Get(material, "btnBuy");
@@ -119,6 +120,28 @@ namespace Player
                 default: return false;
             }
             return true;
+        }
+
+        // The barn's item sale, in the tooltip so that it closes with it: the amount's - and + buttons, held down to count on, and the sell button.
+        static void BuildTooltipShop(Component floating)
+        {
+            var sale = (Component)Get(floating, "tooltipShop");
+            sale.transform.SetParent(((Component)Get(floating, "tooltip")).transform, false);
+            var buttons = (System.Collections.Generic.List<UIButton>)Get(sale, "Btns");
+            for (int i = buttons.Count - 1; i >= 2; i--) { Object.DestroyImmediate(buttons[i].gameObject); buttons.RemoveAt(i); }
+            buttons[0].name = "AmountBtnMinus";
+            buttons[1].name = "AmountBtnPlus";
+            foreach (var button in buttons) WirePress(button.gameObject, sale);
+            Wire(((Component)Get(sale, "BtnSell")).gameObject, sale, "OnBtnSell");
+            sale.gameObject.SetActive(false);
+        }
+
+        /// <summary>A finger put down on the button starts changing the value, lifted stops it, as the prefab's event trigger does.</summary>
+        static void WirePress(GameObject button, Component target)
+        {
+            var trigger = button.AddComponent<UIEventTrigger>();
+            trigger.onPress.Add(Call(target, "OnChangeValuePress", button));
+            trigger.onRelease.Add(Call(target, "OnChangeValueRelease"));
         }
 
         /// <summary>A click runs the handler with the button itself, as a prefab's delegate keeps it, so a copy's button hands on itself.</summary>

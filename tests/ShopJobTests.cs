@@ -126,6 +126,32 @@ namespace Tests
         }
 
         [Fact]
+        public void AnItemTappedInTheStorageIsSoldFromTheTooltipByTheAmountChosen()
+        {
+            Game.Start(server =>
+            {
+                LoginAsNewGuest();
+                var user = StoredUser(server);
+                Tap(Game.RunUntilFound("Farm/02000001"));
+                Game.Click(Child(Storage + "/Grid", 0));
+                const string Sale = "UI Root/FloatingUI/tooltip/tooltipShop";
+                Assert.Equal("x2", Game.Label(Sale + "/LabelAmountCount"));
+                // A short press counts one on.
+                var plus = Game.RunUntilFound(Sale + "/AmountBtnPlus");
+                UICamera.Notify(plus, "OnPress", true);
+                Game.Run(0.1f);
+                UICamera.Notify(plus, "OnPress", false);
+                Assert.Equal("3", Game.Label(Sale + "/LabelPriceCount"));
+                Game.Click(Sale + "/BtnSell");
+                Game.Run(1f);
+                Assert.Equal(new[] { 1, 503 }, new[] { user.GetItemCount("20100001"), (int)user.Info.GameMoney });
+                Assert.Null(Game.Find(Sale));
+                Assert.Equal("1", Child(Storage + "/Grid", 0).transform.Find("Label").GetComponent<UILabel>().text);
+                Assert.Equal("503", Game.Label("UI Root/FarmUI/userState/labelGameMoney"));
+            });
+        }
+
+        [Fact]
         public void APurchaseInTheCashShopOrTheGameMoneyShopEndsUnpaidAndGivesNothing()
         {
             Game.Start(server =>

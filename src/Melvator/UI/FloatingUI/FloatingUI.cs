@@ -13,6 +13,10 @@ namespace Melvator.UI.FloatingUI
         public FloatingMenu menu;
         public FloatingSlot slot;
         public FloatingTooltip tooltip;
+        /// <summary>
+        /// 창고 아이템의 판매 툴팁. 툴팁 안에 있어 판매하면 툴팁과 함께 닫힌다.
+        /// </summary>
+        public FloatingTooltipShop tooltipShop;
         public FloatingBuilding building;
         public FloatingEditMode EditMode;
         public FloatingArrow arrow;

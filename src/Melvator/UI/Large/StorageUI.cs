@@ -250,6 +250,8 @@ namespace Melvator.UI.Large
         {
             GameEvent.GameEvent.ItemEarn -= this.OnItemEarn;
             GameEvent.GameEvent.ItemSpend -= this.OnItemSpend;
+            FloatingUI.FloatingUI.Instance.tooltipShop.gameObject.SetActive(false);
+            FloatingUI.FloatingUI.Instance.tooltip.Hide();
 
             for (int i = 0; i < this.Grid.transform.childCount; i++)
             {
@@ -723,6 +725,19 @@ namespace Melvator.UI.Large
                     buyResource.SetInfo(warehouseId, SetStorageInfo);
                 }
 
+            }
+        }
+
+        //  アイテムを押すと、その上に売却ツールチップを出す（スプライト名がアイテムID）
+        public void OnSelectItem(GameObject go)
+        {
+            UISprite sprite = go.GetComponent<UISprite>();
+            if (sprite != null)
+            {
+                var floating = FloatingUI.FloatingUI.Instance;
+                floating.tooltip.ShowText(go, string.Empty, string.Empty);
+                floating.tooltipShop.gameObject.SetActive(true);
+                floating.tooltipShop.Show(this.gameObject, sprite.spriteName);
             }
         }
 
