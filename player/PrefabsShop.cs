@@ -78,6 +78,15 @@ namespace Player
                     Wire((GameObject)Get(storage, "InfoButton"), storage, "OpenExtendMaterialInfoUI");
                     Wire(Child(prefab, "BtnClose"), storage, "Close");
                     break;
+                // The special storage: a slot to copy for each material it holds; close.
+                case "StorageSpecialUI":
+                    BuildPopup(prefab);
+                    var special = prefab.GetComponent("StorageSpecialUI");
+                    var specialSlot = (GameObject)Get(special, "SlotPrefab");
+                    Add(specialSlot, "Melvator.UI.Slot.RoadSideItemSlot");
+                    specialSlot.SetActive(false);
+                    Wire(Child(prefab, "BtnClose"), special, "Close");
+                    break;
                 // Where expansion materials come from: the fields and the happy seconds.
                 case "ExtendMaterialInfoUI":
                     BuildPopup(prefab);

@@ -152,6 +152,21 @@ namespace Tests
         }
 
         [Fact]
+        public void TheSpecialStorageShowsTheMaterialsItHoldsAndCloses()
+        {
+            Game.Start(server =>
+            {
+                LoginAsNewGuest();
+                Tap(Game.RunUntilFound("Farm/02000002"));
+                const string Special = "UI Root/UIManager/StorageSpecialUI";
+                Assert.Equal("2/50", Game.Label(Special + "/LabelCount"));
+                Assert.Equal("2", Child(Special + "/Grid", 0).transform.Find("Label").GetComponent<UILabel>().text);
+                Game.Click(Special + "/BtnClose");
+                Assert.Null(Game.Find(Special));
+            }, DataWith("UserInitData.qlt", "\"Count\": 4 }", "\"Count\": 4 }, { \"DataId\": \"20500001\", \"Count\": 2 }"));
+        }
+
+        [Fact]
         public void APurchaseInTheCashShopOrTheGameMoneyShopEndsUnpaidAndGivesNothing()
         {
             Game.Start(server =>
