@@ -104,6 +104,10 @@ namespace Player
                     Wire(((Component)Get(full, "LabelBtn")).gameObject, full, "OnClickBtn");
                     Wire(Child(prefab, "BtnClose"), full, "Close");
                     break;
+                // The second set of factories asks before the buy; its buttons are wired by the window itself.
+                case "BuySpecialFacilityUI":
+                    BuildPopup(prefab);
+                    break;
                 // The small windows with a close button: the market's guide, the cash held, and the green points lacking (with the way to the shop).
                 case "MarketGuideUI":
                 case "OptionCashInfoUI":

@@ -167,6 +167,24 @@ namespace Tests
         }
 
         [Fact]
+        public void AFactoryOfTheSecondSetIsBoughtFromTheFarmShopAfterItsWindowAsks()
+        {
+            Game.Start(server =>
+            {
+                LoginAsNewGuest();
+                Game.Click("UI Root/FarmUI/homeContainer/BtnShop");
+                FarmJobTests.Drag(Game.RunUntilFound("UI Root/FarmUI/bottom/shop/list/scrollView/item index:3"), Camera.main.WorldToScreenPoint(new Vector3(30, 0, 38)));
+                Assert.Empty(StoredUser(server).Facility.Values.Where(f => f.DataId == "04000003"));
+                Game.Click("UI Root/UIManager/BuySpecialFacilityUI/btnOk");
+                Game.Run(1f);
+                Assert.Null(Game.Find("UI Root/UIManager/BuySpecialFacilityUI"));
+                var factory = StoredUser(server).Facility.Values.Single(f => f.DataId == "04000003");
+                Assert.Equal(new[] { 30, 38, 1 }, new[] { factory.Col, factory.Row, factory.SlotCount });
+                Assert.Equal("400", Game.Label("UI Root/FarmUI/userState/labelGameMoney"));
+            });
+        }
+
+        [Fact]
         public void APurchaseInTheCashShopOrTheGameMoneyShopEndsUnpaidAndGivesNothing()
         {
             Game.Start(server =>
