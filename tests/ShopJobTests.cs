@@ -185,6 +185,21 @@ namespace Tests
         }
 
         [Fact]
+        public void TheProfileShowsTheCashHeldPaidAndFree()
+        {
+            Game.Start(server =>
+            {
+                LoginAsNewGuest();
+                Game.Click("userState/BtnProfile");
+                Game.Click("ProfileUI/BtnCashInfo");
+                const string Info = "UI Root/UIManager/OptionCashInfoUI";
+                Assert.Equal(new[] { "0", "20", "20" }, new[] { "PaidCash", "FreeCash", "Total" }.Select(l => Game.Label(Info + "/LabelCount" + l)));
+                Game.Click(Info + "/BtnClose");
+                Assert.Null(Game.Find(Info));
+            });
+        }
+
+        [Fact]
         public void APurchaseInTheCashShopOrTheGameMoneyShopEndsUnpaidAndGivesNothing()
         {
             Game.Start(server =>
