@@ -108,6 +108,16 @@ namespace Player
                 case "BuySpecialFacilityUI":
                     BuildPopup(prefab);
                     break;
+                // The green points: a deco that adds them beside a facility that uses them, each with the way to its shop; close.
+                case "DPGreenPointInfoUI":
+                    BuildPopup(prefab);
+                    var points = prefab.GetComponent("DPGreenPointInfoUI");
+                    Set(points, "DecoId", "90000001");
+                    Set(points, "FacilityId", "04000004");
+                    Wire((GameObject)Get(points, "BtnMoveLeft"), points, "OnMove");
+                    Wire((GameObject)Get(points, "BtnMoveRight"), points, "OnMoveBuy");
+                    Wire(Child(prefab, "BtnClose"), points, "Close");
+                    break;
                 // The small windows with a close button: the market's guide, the cash held, and the green points lacking (with the way to the shop).
                 case "MarketGuideUI":
                 case "OptionCashInfoUI":

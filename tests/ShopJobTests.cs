@@ -200,6 +200,31 @@ namespace Tests
         }
 
         [Fact]
+        public void TheGreenPointsShowWhatAddsAndUsesThemAndAFacilityLackingThemSendsToTheDecos()
+        {
+            Game.Start(server =>
+            {
+                LoginAsNewGuest();
+                Game.Click("UI Root/FarmUI/homeContainer/BtnShop");
+                Game.Click("UI Root/FarmUI/bottom/shop/tabs[5]");
+                Game.Click("UI Root/FarmUI/bottom/DPContainer");
+                const string Info = "UI Root/UIManager/DPGreenPointInfoUI";
+                Assert.Equal(new[] { "1", "15", "10", "0" }, new[] { "DecoDP1", "FacilityDP1", "TotalDP1", "UsingDP1" }.Select(l => Game.Label(Info + "/Label" + l)));
+                Game.Click(Info + "/BtnClose");
+                Assert.Null(Game.Find(Info));
+
+                // The factory uses 15 of the landmark's 10 points.
+                Game.Click("UI Root/FarmUI/bottom/shop/tabs[0]");
+                FarmJobTests.Drag(Game.RunUntilFound("UI Root/FarmUI/bottom/shop/list/scrollView/item index:4"), Camera.main.WorldToScreenPoint(new Vector3(30, 0, 38)));
+                Assert.Equal("5", Game.Label("UI Root/UIManager/DPConfirmUI/LabelDPLack"));
+                Game.Click("UI Root/UIManager/DPConfirmUI/BtnShop");
+                Assert.Null(Game.Find("UI Root/UIManager/DPConfirmUI"));
+                Assert.Empty(StoredUser(server).Facility.Values.Where(f => f.DataId == "04000004"));
+                Assert.Equal("500", Game.Label("UI Root/FarmUI/userState/labelGameMoney"));
+            }, DataWith("SettingData.qlt", "  \"AdvUnlockLevel\"", "  \"ShowGreenPointContainerLevel\": { \"Id\": \"ShowGreenPointContainerLevel\", \"Value\": \"1\" },\n  \"AdvUnlockLevel\""));
+        }
+
+        [Fact]
         public void APurchaseInTheCashShopOrTheGameMoneyShopEndsUnpaidAndGivesNothing()
         {
             Game.Start(server =>
