@@ -133,6 +133,7 @@ namespace Player
             var decoInfo = (Component)Get(floating, "DecoInfo");
             Wire((GameObject)Get(decoInfo, "BtnLandmark"), decoInfo, "OnClickLandmark");
             Wire((GameObject)Get(decoInfo, "BtnTimeReduce"), decoInfo, "OnClickTimeReduce");
+            BuildTooltipShop(floating);
             foreach (var part in new[] { "progress", "menu", "slot", "tooltip", "building", "EditMode", "arrow", "DecoInfo" })
                 ((Component)Get(floating, part)).gameObject.SetActive(false);
         }

@@ -62,12 +62,13 @@ namespace Player
                     Wire((GameObject)Get(select, "BtnAdvertiseCash"), select, "OnAdvertiseByCash");
                     Wire(Child(prefab, "BtnClose"), select, "OnBackBtn");
                     break;
-                // The storage: a slot to copy for each item it holds; the materials the next level needs, each with its buy button; extend and info.
+                // The storage: a slot to copy for each item it holds, tapped to sell it; the materials the next level needs, each with its buy button; extend and info.
                 case "StorageUI":
                     BuildPopup(prefab);
                     var storage = prefab.GetComponent("StorageUI");
                     var itemSlot = (GameObject)Get(storage, "SlotPrefab");
-                    Add(itemSlot, "Melvator.UI.Slot.RoadSideItemSlot");
+                    var item = Add(itemSlot, "Melvator.UI.Slot.RoadSideItemSlot");
+                    Wire(itemSlot, storage, "OnSelectItem", ((Component)Get(item, "Icon")).gameObject);
                     itemSlot.SetActive(false);
                     var material = Add(Child((GameObject)Get(storage, "materials"), "Material"), "Melvator.UI.Slot.MaterialSlot");
                     var buy = (UIButton)Get(material, "btnBuy");
@@ -76,6 +77,15 @@ namespace Player
                     Wire(((Component)Get(storage, "btnExtend")).gameObject, storage, "OnBtn");
                     Wire((GameObject)Get(storage, "InfoButton"), storage, "OpenExtendMaterialInfoUI");
                     Wire(Child(prefab, "BtnClose"), storage, "Close");
+                    break;
+                // The special storage: a slot to copy for each material it holds; close.
+                case "StorageSpecialUI":
+                    BuildPopup(prefab);
+                    var special = prefab.GetComponent("StorageSpecialUI");
+                    var specialSlot = (GameObject)Get(special, "SlotPrefab");
+                    Add(specialSlot, "Melvator.UI.Slot.RoadSideItemSlot");
+                    specialSlot.SetActive(false);
+                    Wire(Child(prefab, "BtnClose"), special, "Close");
                     break;
                 // Where expansion materials come from: the fields and the happy seconds.
                 case "ExtendMaterialInfoUI":
@@ -93,6 +103,20 @@ namespace Player
                         Wire(((Component)Get(full, "Goto" + way + "Btn")).gameObject, full, way == "RoadSide" ? "GotoRoadsideShop" : way == "StorageSell" ? "GotoStorage" : "Goto" + way);
                     Wire(((Component)Get(full, "LabelBtn")).gameObject, full, "OnClickBtn");
                     Wire(Child(prefab, "BtnClose"), full, "Close");
+                    break;
+                // The second set of factories asks before the buy; its buttons are wired by the window itself.
+                case "BuySpecialFacilityUI":
+                    BuildPopup(prefab);
+                    break;
+                // The green points: a deco that adds them beside a facility that uses them, each with the way to its shop; close.
+                case "DPGreenPointInfoUI":
+                    BuildPopup(prefab);
+                    var points = prefab.GetComponent("DPGreenPointInfoUI");
+                    Set(points, "DecoId", "90000001");
+                    Set(points, "FacilityId", "04000004");
+                    Wire((GameObject)Get(points, "BtnMoveLeft"), points, "OnMove");
+                    Wire((GameObject)Get(points, "BtnMoveRight"), points, "OnMoveBuy");
+                    Wire(Child(prefab, "BtnClose"), points, "Close");
                     break;
                 // The small windows with a close button: the market's guide, the cash held, and the green points lacking (with the way to the shop).
                 case "MarketGuideUI":
@@ -119,6 +143,28 @@ namespace Player
                 default: return false;
             }
             return true;
+        }
+
+        // The barn's item sale, in the tooltip so that it closes with it: the amount's - and + buttons, held down to count on, and the sell button.
+        static void BuildTooltipShop(Component floating)
+        {
+            var sale = (Component)Get(floating, "tooltipShop");
+            sale.transform.SetParent(((Component)Get(floating, "tooltip")).transform, false);
+            var buttons = (System.Collections.Generic.List<UIButton>)Get(sale, "Btns");
+            for (int i = buttons.Count - 1; i >= 2; i--) { Object.DestroyImmediate(buttons[i].gameObject); buttons.RemoveAt(i); }
+            buttons[0].name = "AmountBtnMinus";
+            buttons[1].name = "AmountBtnPlus";
+            foreach (var button in buttons) WirePress(button.gameObject, sale);
+            Wire(((Component)Get(sale, "BtnSell")).gameObject, sale, "OnBtnSell");
+            sale.gameObject.SetActive(false);
+        }
+
+        /// <summary>A finger put down on the button starts changing the value, lifted stops it, as the prefab's event trigger does.</summary>
+        static void WirePress(GameObject button, Component target)
+        {
+            var trigger = button.AddComponent<UIEventTrigger>();
+            trigger.onPress.Add(Call(target, "OnChangeValuePress", button));
+            trigger.onRelease.Add(Call(target, "OnChangeValueRelease"));
         }
 
         /// <summary>A click runs the handler with the button itself, as a prefab's delegate keeps it, so a copy's button hands on itself.</summary>

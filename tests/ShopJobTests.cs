@@ -126,6 +126,105 @@ namespace Tests
         }
 
         [Fact]
+        public void AnItemTappedInTheStorageIsSoldFromTheTooltipByTheAmountChosen()
+        {
+            Game.Start(server =>
+            {
+                LoginAsNewGuest();
+                var user = StoredUser(server);
+                Tap(Game.RunUntilFound("Farm/02000001"));
+                Game.Click(Child(Storage + "/Grid", 0));
+                const string Sale = "UI Root/FloatingUI/tooltip/tooltipShop";
+                Assert.Equal("x2", Game.Label(Sale + "/LabelAmountCount"));
+                // A short press counts one on.
+                var plus = Game.RunUntilFound(Sale + "/AmountBtnPlus");
+                UICamera.Notify(plus, "OnPress", true);
+                Game.Run(0.1f);
+                UICamera.Notify(plus, "OnPress", false);
+                Assert.Equal("3", Game.Label(Sale + "/LabelPriceCount"));
+                Game.Click(Sale + "/BtnSell");
+                Game.Run(1f);
+                Assert.Equal(new[] { 1, 503 }, new[] { user.GetItemCount("20100001"), (int)user.Info.GameMoney });
+                Assert.Null(Game.Find(Sale));
+                Assert.Equal("1", Child(Storage + "/Grid", 0).transform.Find("Label").GetComponent<UILabel>().text);
+                Assert.Equal("503", Game.Label("UI Root/FarmUI/userState/labelGameMoney"));
+            });
+        }
+
+        [Fact]
+        public void TheSpecialStorageShowsTheMaterialsItHoldsAndCloses()
+        {
+            Game.Start(server =>
+            {
+                LoginAsNewGuest();
+                Tap(Game.RunUntilFound("Farm/02000002"));
+                const string Special = "UI Root/UIManager/StorageSpecialUI";
+                Assert.Equal("2/50", Game.Label(Special + "/LabelCount"));
+                Assert.Equal("2", Child(Special + "/Grid", 0).transform.Find("Label").GetComponent<UILabel>().text);
+                Game.Click(Special + "/BtnClose");
+                Assert.Null(Game.Find(Special));
+            }, DataWith("UserInitData.qlt", "\"Count\": 4 }", "\"Count\": 4 }, { \"DataId\": \"20500001\", \"Count\": 2 }"));
+        }
+
+        [Fact]
+        public void AFactoryOfTheSecondSetIsBoughtFromTheFarmShopAfterItsWindowAsks()
+        {
+            Game.Start(server =>
+            {
+                LoginAsNewGuest();
+                Game.Click("UI Root/FarmUI/homeContainer/BtnShop");
+                FarmJobTests.Drag(Game.RunUntilFound("UI Root/FarmUI/bottom/shop/list/scrollView/item index:3"), Camera.main.WorldToScreenPoint(new Vector3(30, 0, 38)));
+                Assert.Empty(StoredUser(server).Facility.Values.Where(f => f.DataId == "04000003"));
+                Game.Click("UI Root/UIManager/BuySpecialFacilityUI/btnOk");
+                Game.Run(1f);
+                Assert.Null(Game.Find("UI Root/UIManager/BuySpecialFacilityUI"));
+                var factory = StoredUser(server).Facility.Values.Single(f => f.DataId == "04000003");
+                Assert.Equal(new[] { 30, 38, 1 }, new[] { factory.Col, factory.Row, factory.SlotCount });
+                Assert.Equal("400", Game.Label("UI Root/FarmUI/userState/labelGameMoney"));
+            });
+        }
+
+        [Fact]
+        public void TheProfileShowsTheCashHeldPaidAndFree()
+        {
+            Game.Start(server =>
+            {
+                LoginAsNewGuest();
+                Game.Click("userState/BtnProfile");
+                Game.Click("ProfileUI/BtnCashInfo");
+                const string Info = "UI Root/UIManager/OptionCashInfoUI";
+                Assert.Equal(new[] { "0", "20", "20" }, new[] { "PaidCash", "FreeCash", "Total" }.Select(l => Game.Label(Info + "/LabelCount" + l)));
+                Game.Click(Info + "/BtnClose");
+                Assert.Null(Game.Find(Info));
+            });
+        }
+
+        [Fact]
+        public void TheGreenPointsShowWhatAddsAndUsesThemAndAFacilityLackingThemSendsToTheDecos()
+        {
+            Game.Start(server =>
+            {
+                LoginAsNewGuest();
+                Game.Click("UI Root/FarmUI/homeContainer/BtnShop");
+                Game.Click("UI Root/FarmUI/bottom/shop/tabs[5]");
+                Game.Click("UI Root/FarmUI/bottom/DPContainer");
+                const string Info = "UI Root/UIManager/DPGreenPointInfoUI";
+                Assert.Equal(new[] { "1", "15", "10", "0" }, new[] { "DecoDP1", "FacilityDP1", "TotalDP1", "UsingDP1" }.Select(l => Game.Label(Info + "/Label" + l)));
+                Game.Click(Info + "/BtnClose");
+                Assert.Null(Game.Find(Info));
+
+                // The factory uses 15 of the landmark's 10 points.
+                Game.Click("UI Root/FarmUI/bottom/shop/tabs[0]");
+                FarmJobTests.Drag(Game.RunUntilFound("UI Root/FarmUI/bottom/shop/list/scrollView/item index:4"), Camera.main.WorldToScreenPoint(new Vector3(30, 0, 38)));
+                Assert.Equal("5", Game.Label("UI Root/UIManager/DPConfirmUI/LabelDPLack"));
+                Game.Click("UI Root/UIManager/DPConfirmUI/BtnShop");
+                Assert.Null(Game.Find("UI Root/UIManager/DPConfirmUI"));
+                Assert.Empty(StoredUser(server).Facility.Values.Where(f => f.DataId == "04000004"));
+                Assert.Equal("500", Game.Label("UI Root/FarmUI/userState/labelGameMoney"));
+            }, DataWith("SettingData.qlt", "  \"AdvUnlockLevel\"", "  \"ShowGreenPointContainerLevel\": { \"Id\": \"ShowGreenPointContainerLevel\", \"Value\": \"1\" },\n  \"AdvUnlockLevel\""));
+        }
+
+        [Fact]
         public void APurchaseInTheCashShopOrTheGameMoneyShopEndsUnpaidAndGivesNothing()
         {
             Game.Start(server =>
