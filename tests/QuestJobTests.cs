@@ -30,6 +30,38 @@ namespace Tests
         }
 
         [Fact]
+        public void TheQuestListMarksAQuestItsHarvestFillsAndShowsTheQuestANewLevelTakesOn()
+        {
+            // Quick crops, a second quest that three wheat fill, and a quest of level 2.
+            var data = FarmJobTests.QuickData();
+            var quests = System.IO.Path.Combine(data, "tables", "QuestData.qlt");
+            System.IO.File.WriteAllText(quests, System.IO.File.ReadAllText(quests).Replace("\"Count\": 10 }", "\"Count\": 3 }").TrimEnd().TrimEnd('}')
+                + ",\"3001\": { \"Id\": \"3001\", \"Type\": \"Sub\", \"UnlockLevel\": 2, \"Missions\": [ { \"Type\": \"ItemRequest\", \"ParamId\": \"20100001\", \"Count\": 1 } ], \"RewardGameMoney\": 0, \"RewardExp\": 0, \"Portrait\": \"npc01\" } }");
+            Game.Start(server =>
+            {
+                Game.LoginAsNewGuest();
+                Game.Click("Quest Main2");
+                Game.Click("UI Root/UIManager/QuestUI/btnOk");
+                Game.Run(1f);
+                Assert.Null(Game.Find("Quest Main2/Complete"));
+                var field = FarmJobTests.FarmObjects("03000001").First();
+                FarmJobTests.Tap(field);
+                FarmJobTests.Drag(FarmJobTests.MenuItem("20100001"), field);
+                Game.Run(3f);
+                FarmJobTests.Tap(field);
+                FarmJobTests.Drag(FarmJobTests.MenuItem("03000001"), field);
+                Assert.NotNull(Game.Find("Quest Main2/Complete"));
+                // Its experience is a level up: once the level up's window closes, the level's quest is listed.
+                FarmJobTests.CloseWindows();
+                Game.Click("Quest Main2");
+                Game.Click("UI Root/UIManager/QuestUI/btnOk");
+                Game.Click("LevelUpUI/labelBtn");
+                Game.Run(2f);
+                Assert.Equal("Quest.3001.Title", Game.Label("Quest Sub/Title"));
+            }, data);
+        }
+
+        [Fact]
         public void TheLoginRewardButtonGivesTodaysMonthlyAndNewUserRewardsOnceAndShowsTheMonth()
         {
             Game.Start(server =>

@@ -33,7 +33,19 @@ namespace Melvator.UI.Screen
         void Start()
         {
             QuestButtonTemplate.SetActive(false);
+            GameEvent.GameEvent.Quest += OnQuest;
             IsLoaded = true;
+        }
+
+        void OnDestroy()
+        {
+            GameEvent.GameEvent.Quest -= OnQuest;
+        }
+
+        /// <summary>A quest taken on or a mission's progress: the buttons and their marks follow.</summary>
+        void OnQuest(object sender, GameEvent.QuestEventArgs e)
+        {
+            UpdateQuest();
         }
 
         public void Init()
