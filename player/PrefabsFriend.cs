@@ -105,7 +105,7 @@ namespace Player
             // The search tab: the field for a friend's code and its button.
             var search = (UILabel)Get(ui, "labelSearch");
             var input = search.gameObject.AddComponent<UIInput>();
-            input.onChange.Add(new EventDelegate(() => search.text = input.value));
+            input.label = search;
             input.onSubmit.Add(Call(ui, "OnSearchFriends"));
             Wire(Child(Child(contents, "Search"), "BtnSearch"), ui, "OnSearchFriends");
             Wire(Child(prefab, "BtnClose"), ui, "Close");

@@ -199,7 +199,7 @@ namespace Player
             }
             var uidLabel = (UILabel)Get(setting, "uidLabel");
             var uidInput = uidLabel.gameObject.AddComponent<UIInput>();
-            uidInput.onChange.Add(new EventDelegate(() => uidLabel.text = uidInput.value));
+            uidInput.label = uidLabel;
             uidInput.onSubmit.Add(Call(setting, "OnChangeUid"));
             Wire(((Component)Get(setting, "UidNewBtn")).gameObject, setting, "OnNewUid");
             Wire(Child(go, "BtnCleanPlayerPrefs"), setting, "CleanPlayerPrefs");

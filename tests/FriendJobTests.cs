@@ -128,6 +128,29 @@ namespace Tests
         }
 
         [Fact]
+        public void AGuestFindsAnotherByItsCodeAndFollowsIt()
+        {
+            Game.Start(server =>
+            {
+                Game.LoginAsNewGuest();
+                UserSchema b = server.Users.All.Single();
+                StartPhone(server, NewPhone());
+                Game.LoginAsNewGuest();
+                UserSchema a = server.Users.All.Single(u => u != b);
+                Game.Click("UI Root/FarmUI/WorldBtn");
+                Game.Click("tabGrid/Search");
+                Game.RunUntilFound("FriendsUI/labelSearch").GetComponent<UIInput>().value = b.UserId;
+                Game.Click("Search/BtnSearch");
+                Game.Run(1f);
+                Game.Click("Search/scrollView/item index:0/Left/btn");
+                Game.Click("friendState/BtnFollowUnfollow");
+                Game.Click("ConfirmUI2/btnOk");
+                Game.Run(2f);
+                Assert.Equal(new[] { b.UserId }, server.Users.Follows(a.UserId));
+            });
+        }
+
+        [Fact]
         public void APictureFromTheGalleryIsUploadedToTheProfileAsAPng()
         {
             Game.Start(server =>

@@ -1,4 +1,4 @@
-// Stand-in for NGUI's UIInput: a text field that keeps its value and runs onChange when it changes and onSubmit when it is submitted.
+// Stand-in for NGUI's UIInput: a text field that keeps its value, writes it on its label and runs onChange when it changes, and onSubmit when it is submitted.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -8,6 +8,8 @@ public class UIInput : MonoBehaviour
     public List<EventDelegate> onSubmit = new List<EventDelegate>();
     /// Longest text the field takes; 0 for no limit.
     public int characterLimit;
+    /// The label that shows the text.
+    public UILabel label;
 
     [SerializeField] string mValue = "";
     [SerializeField] string mDefaultText = "";
@@ -24,6 +26,7 @@ public class UIInput : MonoBehaviour
             if (characterLimit > 0 && text.Length > characterLimit) text = text.Substring(0, characterLimit);
             if (mValue == text) return;
             mValue = text;
+            if (label != null) label.text = text;
             EventDelegate.Execute(onChange);
         }
     }
