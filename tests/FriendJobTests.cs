@@ -128,16 +128,26 @@ namespace Tests
         }
 
         [Fact]
-        public void AGuestFindsAnotherByItsCodeAndFollowsIt()
+        public void AGuestRecommendedAnotherStillFindsItAtItsSecondStartAndFindsItByItsCodeToFollowIt()
         {
             Game.Start(server =>
             {
                 Game.LoginAsNewGuest();
                 UserSchema b = server.Users.All.Single();
-                StartPhone(server, NewPhone());
+                string phoneA = NewPhone();
+                StartPhone(server, phoneA);
                 Game.LoginAsNewGuest();
                 UserSchema a = server.Users.All.Single(u => u != b);
                 Game.Click("UI Root/FarmUI/WorldBtn");
+                Game.Click("tabGrid/Recommend");
+                Game.RunUntilFound("Recommend/scrollView/item index:0/Right/btn");
+
+                // The phone keeps whom it was recommended: at its next start B is listed again, there being no one else.
+                StartPhone(server, phoneA);
+                WaitForFarm();
+                Game.Click("UI Root/FarmUI/WorldBtn");
+                Game.Click("tabGrid/Recommend");
+                Assert.Equal("1", Game.Label("Recommend/scrollView/item index:0/Right/labelLevel"));
                 Game.Click("tabGrid/Search");
                 Game.RunUntilFound("FriendsUI/labelSearch").GetComponent<UIInput>().value = b.UserId;
                 Game.Click("Search/BtnSearch");

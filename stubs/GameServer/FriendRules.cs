@@ -75,8 +75,8 @@ namespace GameServer
         }
 
         /// <summary>
-        /// The user's social friends who play, then the other users, leaving out the user, those it
-        /// follows and those recommended before: RecommendCount at the most.
+        /// The user's social friends who play, then the other users, leaving out the user and those it
+        /// follows, those recommended before last: RecommendCount at the most.
         /// </summary>
         static ResponseBase Recommend(Call call)
         {
@@ -86,8 +86,9 @@ namespace GameServer
             var recommended = action.RecommendedList ?? new string[0];
             var friendUids = action.FriendUids ?? new List<string>();
             var list = users.All
-                .Where(u => u != call.User && u.SocialInfo != null && !follows.Contains(u.UserId) && !recommended.Contains(u.UserId))
-                .OrderByDescending(u => u.SocialInfo.SocialType == action.SocialType && friendUids.Contains(u.SocialInfo.Uid))
+                .Where(u => u != call.User && u.SocialInfo != null && !follows.Contains(u.UserId))
+                .OrderBy(u => recommended.Contains(u.UserId))
+                .ThenByDescending(u => u.SocialInfo.SocialType == action.SocialType && friendUids.Contains(u.SocialInfo.Uid))
                 .Take(RecommendCount)
                 .Select(u => new UserPartInfo(u, true))
                 .ToList();
