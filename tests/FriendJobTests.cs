@@ -128,6 +128,39 @@ namespace Tests
         }
 
         [Fact]
+        public void AGuestRecommendedAnotherStillFindsItAtItsSecondStartAndFindsItByItsCodeToFollowIt()
+        {
+            Game.Start(server =>
+            {
+                Game.LoginAsNewGuest();
+                UserSchema b = server.Users.All.Single();
+                string phoneA = NewPhone();
+                StartPhone(server, phoneA);
+                Game.LoginAsNewGuest();
+                UserSchema a = server.Users.All.Single(u => u != b);
+                Game.Click("UI Root/FarmUI/WorldBtn");
+                Game.Click("tabGrid/Recommend");
+                Game.RunUntilFound("Recommend/scrollView/item index:0/Right/btn");
+
+                // The phone keeps whom it was recommended: at its next start B is listed again, there being no one else.
+                StartPhone(server, phoneA);
+                WaitForFarm();
+                Game.Click("UI Root/FarmUI/WorldBtn");
+                Game.Click("tabGrid/Recommend");
+                Assert.Equal("1", Game.Label("Recommend/scrollView/item index:0/Right/labelLevel"));
+                Game.Click("tabGrid/Search");
+                Game.RunUntilFound("FriendsUI/labelSearch").GetComponent<UIInput>().value = b.UserId;
+                Game.Click("Search/BtnSearch");
+                Game.Run(1f);
+                Game.Click("Search/scrollView/item index:0/Left/btn");
+                Game.Click("friendState/BtnFollowUnfollow");
+                Game.Click("ConfirmUI2/btnOk");
+                Game.Run(2f);
+                Assert.Equal(new[] { b.UserId }, server.Users.Follows(a.UserId));
+            });
+        }
+
+        [Fact]
         public void APictureFromTheGalleryIsUploadedToTheProfileAsAPng()
         {
             Game.Start(server =>
