@@ -14,7 +14,7 @@ namespace Player
             var ui = prefab.GetComponent(prefab.name);
             switch (prefab.name)
             {
-                // The harvest festival: four tabs (each with its label), the ranking's group and world tabs, the reward lists' rows, and the buttons to submit, story, gacha and shop.
+                // The harvest festival: four tabs (each with its label), the ranking's group and world tabs, the reward lists' rows (a rank row's widget grows with its rewards), and the buttons to submit, story, gacha and shop.
                 case "HarvestInfoUI":
                     EventTabs(prefab, ui, "Tabs", "OnToggleTab", "Information", "Reward", "Ranking", "LastResult");
                     Set(ui, "LabelTabs", new[] { "Information", "Reward", "Ranking", "LastResult" }.Select(t => Child(prefab, "Label" + t)).ToList());
@@ -27,7 +27,7 @@ namespace Player
                     var reward = (Component)Get(ui, "RewardUI");
                     EventTabs(reward.gameObject, reward, null, "OnToggleTab", "TabEP", "TabGroup", "TabWorld");
                     EventTemplate((GameObject)Get(reward, "SlotEP"), "HarvestEPRewardSlot");
-                    EventTemplate((GameObject)Get(reward, "SlotRank"), "HarvestRankRewardSlot");
+                    EventTemplate((GameObject)Get(reward, "SlotRank"), "HarvestRankRewardSlot").gameObject.AddComponent<UIWidget>();
                     break;
                 // The teaser before the festival opens.
                 case "HarvestTeaserUI":
@@ -70,7 +70,7 @@ namespace Player
                     var coworkReward = (Component)Get(ui, "RewardUI");
                     EventTabs(coworkReward.gameObject, coworkReward, null, "OnToggleTab", "TabPersonal", "TabGlobal");
                     EventTemplate((GameObject)Get(coworkReward, "SlotPersonal"), "HarvestEPRewardSlot");
-                    EventTemplate((GameObject)Get(coworkReward, "SlotGlobal"), "CoworkGlobalRewardSlot");
+                    EventTemplate((GameObject)Get(coworkReward, "SlotGlobal"), "CoworkGlobalRewardSlot").gameObject.AddComponent<UIWidget>();
                     EventTemplate((GameObject)Get((Component)Get((Component)Get(ui, "RankingUI"), "ListUser"), "TemplatePrefab"), "HarvestRankingSlot");
                     break;
                 // The new year event: an icon and a count for each character, and the button that trades them for the reward.

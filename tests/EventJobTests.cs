@@ -67,6 +67,26 @@ namespace Tests
             });
         }
 
+        /// <summary>The texts of the active labels at the path, one for each row that holds it.</summary>
+        static string[] Labels(string path)
+        {
+            return StandIn.AllObjects.Where(g => g.activeInHierarchy && Game.PathOf(g) == path).Select(g => g.GetComponent<UILabel>().text).ToArray();
+        }
+
+        [Fact]
+        public void TheHarvestsRewardTabListsEveryRankRewardRow()
+        {
+            Game.Start(server =>
+            {
+                Login();
+                Game.Click(Farm + "EventModule");
+                Game.Click(Windows + "HarvestInfoUI/Reward");
+                Game.Click(Windows + "HarvestInfoUI/RewardUI/TabWorld");
+                Game.Run(1f);
+                Assert.Equal(new[] { "Gems x 30", "Gems x 10" }, Labels(Windows + "HarvestInfoUI/RewardUI/TableContent/SlotRank(Clone)/LabelCashNumber"));
+            });
+        }
+
         [Fact]
         public void EachEventsScreenOpensFromItsButtonWhileTheEventIsOn()
         {
