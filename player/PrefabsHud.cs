@@ -71,7 +71,7 @@ namespace Player
 
             foreach (var pair in new[] {
                 new[] { "WorldBtn", "OnClickWorld" }, new[] { "BtnCashShopEvent", "OnCashShopEventBtn" }, new[] { "cashDiscountIcon", "OnCashDiscountBtn" },
-                new[] { "LoginRewardUIBtn", "OpenLoginRewardUI" }, new[] { "EventModule", "OnClickEvent" }, new[] { "EventCowork", "OnClickEvent" },
+                new[] { "LoginRewardUIBtn", "OpenLoginRewardUI" }, new[] { "EventModule", "OnClickEvent" }, new[] { "EventCowork", "OnClickEventCowork" },
                 new[] { "EventNewYearModule", "OnClickEventNewYear" }, new[] { "EventFriendInviteModule", "OnClickEventFriendInvite" },
                 new[] { "EventArborDay", "OnClickEventArborDay" }, new[] { "EventWeekly", "OpenEventQuestWeekly" }, new[] { "EventNewbie", "OpenNewbieQuest" },
                 new[] { "BtnEditModeOff", "OnToggleEditMode" }, new[] { "BtnDecoStoreAll", "OnDecoStoreAll" }, new[] { "BtnIOSTemp", "OnIOSTemp" } })

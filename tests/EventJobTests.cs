@@ -130,6 +130,46 @@ namespace Tests
         }
 
         [Fact]
+        public void ABoardQuestsMoneyCountsAsCoworkPointsTowardThePercentAndTheRankingOfTheBoardTheCoworkButtonOpens()
+        {
+            var data = Game.DataCopy();
+            var cowork = Path.Combine(data, "tables", "CoworkSettingData.qlt");
+            File.WriteAllText(cowork, File.ReadAllText(cowork).Replace("\"AchieveGlobalEP\": 10000", "\"AchieveGlobalEP\": 100"));
+            var settings = Path.Combine(data, "tables", "SettingData.qlt");
+            File.WriteAllText(settings, File.ReadAllText(settings).Replace("\"PollingInterval\", \"Value\": \"45\"", "\"PollingInterval\", \"Value\": \"2\""));
+            Game.Start(server =>
+            {
+                Login();
+                // Both quests done level the farm up, which puts the board's first order up; its items are at hand.
+                var user = QuestJobTests.EarnEveryCrop(server, 20);
+                for (int i = 0; i < 2; i++)
+                {
+                    Game.Click("Quest Main2");
+                    Game.Click(Windows + "QuestUI/btnOk");
+                    Game.Run(1f);
+                }
+                var order = user.BoardQuest["0"];
+                foreach (var item in order.Orders)
+                    QuestJobTests.Earn(user, item.DataId, item.Count);
+                FarmJobTests.Tap(Game.RunUntilFound("Farm/Board"));
+                Game.Click("BoardQuestUI/btnComplete");
+                Game.Click(Windows + "BoardQuestUI/BtnClose");
+                Assert.Equal(order.RewardGameMoney, user.CurrentCowork.EP);
+                Assert.Equal(order.RewardGameMoney + "%", LabelOnceSet(Farm + "LabelEventCowork", order.RewardGameMoney + "%"));
+
+                Game.Click(Farm + "EventCowork");
+                Game.Click(Windows + "CoworkInfoUI/Ranking");
+                Assert.Equal(order.RewardGameMoney + " point", Game.Label(Windows + "CoworkInfoUI/RankingUI/ListUser/scrollView/item index:0/LabelEPTotal"));
+                Game.Click(Windows + "CoworkInfoUI/Reward");
+                Game.Click(Windows + "CoworkInfoUI/RewardUI/TabGlobal");
+                Game.Run(1f);
+                // Both global reward rows: the goal's gems, then the coins after it.
+                Assert.Equal(2, Labels(Windows + "CoworkInfoUI/RewardUI/TableGlobal/SlotGlobal(Clone)/LabelTitle").Length);
+                Assert.Contains("Coins x 50", Labels(Windows + "CoworkInfoUI/RewardUI/TableGlobal/SlotGlobal(Clone)/LabelGameMoneyNumber"));
+            }, data);
+        }
+
+        [Fact]
         public void TheNewbieMissionFilledBySubmittingSendsTheNewbieRewardsToTheGiftBox()
         {
             Game.Start(server =>

@@ -291,7 +291,7 @@ namespace Tests
         }
 
         /// <summary>Enough of every crop an order may ask, on the phone's copy and the server's alike; the server's copy is returned.</summary>
-        static Melvator.Schema.UserSchema EarnEveryCrop(GameServer.Server server, int count)
+        internal static Melvator.Schema.UserSchema EarnEveryCrop(GameServer.Server server, int count)
         {
             var stored = server.Users.FindUser(User.Instance.UserId);
             foreach (var crop in ConstData.Instance.Item.Values.Where(i => i.Type == ItemType.Vegetable))
@@ -299,7 +299,7 @@ namespace Tests
             return stored;
         }
 
-        static void Earn(Melvator.Schema.UserSchema stored, string item, int count)
+        internal static void Earn(Melvator.Schema.UserSchema stored, string item, int count)
         {
             User.Instance.EarnItem(item, count, true);
             stored.EarnItem(item, count, true);

@@ -168,6 +168,8 @@ namespace GameServer
                 CurrentEventHarvest = user.CurrentHarvest,
                 CoworkInfo = CoworkEvent(),
                 CurrentEventCowork = user.CurrentCowork,
+                // The cowork's points of all its users, toward its global goal.
+                EventCoworkGlobalTotalEP = user.CurrentCowork == null ? 0 : call.Server.Users.All.Where(u => u.CurrentCowork != null && u.CurrentCowork.EventNumber == user.CurrentCowork.EventNumber).Sum(u => (long)u.CurrentCowork.EP),
                 UserShop = UserShopRules.Due(call),
                 ReceivedHelpRequests = call.Server.Users.HelpRequests(user.UserId),
                 NpcQuest = user.NpcQuest,

@@ -9,6 +9,7 @@ namespace Melvator.GameAction.BoardQuest
     using Melvator.Network;
     using Melvator.Response;
     using Melvator.Schema;
+    using Melvator.Struct;
     using Melvator.Types;
     using Melvator.Util;
 
@@ -92,6 +93,16 @@ namespace Melvator.GameAction.BoardQuest
                         reward.RewardMelvatorPoint[point.Key] = before + point.Value;
                     }
                 }
+            }
+
+            // 協力イベントの本番中は、クエストのゲームマネーが協力ポイントになる (BoardQuestSlot の LabelEP)
+            var cowork = new EventInfo();
+            int latest = 0;
+            if (user.CurrentCowork != null && Event.GetLatestCoworkState(Context, Timer.GetTimestamp(), ref cowork, ref latest) != null
+                && cowork.State == EventState.Main && cowork.Number == user.CurrentCowork.EventNumber)
+            {
+                user.CurrentCowork.EP += quest.RewardGameMoney;
+                user.CurrentCowork.SubmitCount++;
             }
 
             user.BoardQuestClearCount++;

@@ -564,6 +564,14 @@ using Melvator.Action; using Melvator.GameAction; using Melvator.GameAction.Faci
 		
 			Farm.Instance.EventBoard.OnClick ();
 		}		
+
+		// The cowork button opens the cowork board, which the event board's click leaves to the harvest while one runs.
+		public void OnClickEventCowork() {
+			if (!Tutorial.Tutorial.Instance.IsEnable(this)) {
+				return;
+			}
+			UIManager.Instance.Open<CoworkInfoUI>();
+		}
 	
 		public void OnClickEventNewYear() {
 			if (!Tutorial.Tutorial.Instance.IsEnable(this)) {
