@@ -13,7 +13,7 @@ namespace Player
             var ui = prefab.GetComponent(prefab.name);
             switch (prefab.name)
             {
-                // The quest: a slot for each order (its icon, count, filled and helped marks), and the help, fill, complete and close buttons.
+                // The quest: a slot for each order (its icon, count, filled and helped marks), and the help, fill, complete, worker and close buttons.
                 case "AdvMainUI":
                     var slots = Enumerable.Range(0, 4).Select(i => Child(prefab, "Slot" + i)).ToList();
                     AdvList(ui, "ItemIcons", slots.Select(s => (Object)s.AddComponent<UISprite>()));
@@ -24,6 +24,7 @@ namespace Player
                     foreach (var button in new[] { "Help", "Fill", "Complete" })
                         Wire(((Component)Get(ui, "Btn" + button)).gameObject, ui, "On" + button);
                     ((GameObject)Get(ui, "ContainerComplete")).SetActive(false);
+                    Wire(Child(prefab, "BtnMelvator"), ui, "OnSelectMelvator");
                     Wire(Child(prefab, "BtnClose"), ui, "OnClose");
                     break;
                 // The wait for the next airship: the next quest's items, and the button that calls it at once.

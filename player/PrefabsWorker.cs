@@ -72,6 +72,7 @@ namespace Player
                     return true;
                 // A worker on the farm: its body, named after its kind, and its animation.
                 case "30001": Child(prefab, "Red1").AddComponent<Animator>(); return true;
+                case "30002": Child(prefab, "Wing1").AddComponent<Animator>(); return true;
                 // The worker's panel over the farm, its info (feed, reward, finish at once, level up) and its level up.
                 case "MelvatorUI":
                     var panel = prefab.GetComponent("MelvatorUI");
@@ -121,6 +122,14 @@ namespace Player
                     Wire(((Component)Get(row, "IconSkill")).gameObject, row, "OnShowSkill");
                     Wire((GameObject)Get(row, "ContainerEmpty"), row, "OnShowShopMelvator");
                     Wire(Child(prefab, "BtnClose"), list, "Close");
+                    return true;
+                // The workers who can go on an adventure: a row per worker picks it; none, the way to the workers' home or the shop.
+                case "MelvatorSelectUI":
+                    var select = prefab.GetComponent("MelvatorSelectUI");
+                    var pick = Template((Component)Get(select, "List"), "Melvator.UI.Slot.MelvatorSelectSlot");
+                    Wire(pick.gameObject, pick, "OnSelect");
+                    foreach (var pair in new[] { "BtnHome:OnShowMelvatorHome", "BtnShop:OnShowShop", "BtnClose:Close" })
+                        Wire(Child(prefab, pair.Split(':')[0]), select, pair.Split(':')[1]);
                     return true;
                 case "MelvatorSkillInfoUI": Wire(Child(prefab, "BtnClose"), prefab.GetComponent("MelvatorSkillInfoUI"), "OnClose"); return true;
                 case "MelvatorWorkResultUI": Wire(Child(prefab, "BtnOk"), prefab.GetComponent("MelvatorWorkResultUI"), "OnClose"); return true;

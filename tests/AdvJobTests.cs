@@ -155,5 +155,35 @@ namespace Tests
                 Assert.Null(Game.Find(Main + "Slot0"));
             }, OneWheatOrder(99));
         }
+
+        [Fact]
+        public void AWorkerOfTheAdventureSkillPickedForTheQuestDoesItsAdventureWorkOnCompletion()
+        {
+            Game.Start(server =>
+            {
+                Game.LoginAsNewGuest();
+                WorkerJobTests.BuyFromShop(3, "30002", 27, 28);
+                Tap(Dock);
+                Game.Run(3.5f);
+                Tap(Dock);
+                Game.Click(Main + "Slot0");
+                Game.Click(Main + "BtnFill");
+                Game.Run(2f);
+                Game.Click(Main + "BtnMelvator");
+                Game.Click(Windows + "MelvatorSelectUI/List/scrollView/item index:0");
+                Game.Click(Main + "BtnComplete");
+                Game.Run(2f);
+
+                // Its work spends its energy, earns its exp and gives its reward, on the server and on the phone alike.
+                var user = server.Users.All.Single();
+                var worker = user.Qltons.Values.Single();
+                var phone = Melvator.Farm.User.Instance;
+                Assert.Equal(10 - 4, (int)worker.Energy);
+                Assert.Equal(worker.Exp.ToString(), Game.Label(Main + "LabelMelvatorExp"));
+                Assert.Equal((int)user.Info.GameMoney, (int)phone.Info.GameMoney);
+                Assert.Equal(user.GetCurrency("10700000"), phone.GetCurrency("10700000"));
+                Assert.Equal(user.GetItemCount("20100001"), phone.GetItemCount("20100001"));
+            }, OneWheatOrder(1));
+        }
     }
 }

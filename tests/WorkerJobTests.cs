@@ -26,7 +26,7 @@ namespace Tests
         }
 
         /// <summary>The shop's tab's facility dragged onto the farm cell, as the player buys it.</summary>
-        static void BuyFromShop(int tab, string dataId, int col, int row)
+        internal static void BuyFromShop(int tab, string dataId, int col, int row)
         {
             Game.Click("UI Root/FarmUI/homeContainer/BtnShop");
             Game.Click("UI Root/FarmUI/bottom/shop/tabs[" + tab + "]");

@@ -4,7 +4,8 @@
 // food, fruit or livestock product unlocked at that level whose kind has a max count (1 to that count),
 // rewarding its production exp and default price; the quest gives the orders' exp, MinReward to MaxReward
 // game money, one point of a melvator point (picked by MelvatorPointWeight over the MelvatorPoint currencies)
-// per order, and an AdvRewardData item by weight. The airship stays AdvQuestTime seconds; the next one
+// per order, and an AdvRewardData item by weight; a worker that goes along does its adventure work (its reward
+// by MelvatorRewardData, as its work's reward gives it). The airship stays AdvQuestTime seconds; the next one
 // comes AdvWaitTime seconds after a quest is completed, given up or has run out, or at once for the cash
 // of the time left. The dock counts as repaired from the first quest on. The ranking counts each user's
 // completed adventures.
@@ -13,6 +14,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Melvator.Data;
 using Melvator.GameAction.Adv;
+using Melvator.GameAction.ShopMelvator;
 using Melvator.GameAction.User;
 using Melvator.Network;
 using Melvator.Response;
@@ -128,7 +130,21 @@ namespace GameServer
             {
                 if (user.Qltons == null || !user.Qltons.ContainsKey(action.MelvatorObjectId))
                     return ResultType.NotExistsModel;
+                // The worker's adventure work, as its work's reward gives it: its kind's reward, energy spent and exp earned.
+                var work = new MelvatorActionRewardAction(call.Context, action.MelvatorObjectId).Execute();
+                if (work.IsError())
+                    return work.Result;
+                var done = (ResponseMelvatorReward)work;
                 response.Melvator = user.Qltons[action.MelvatorObjectId];
+                response.Exp = done.Exp;
+                response.Energy = done.Energy;
+                response.Reward = done.Reward;
+                if (done.Reward != null && done.Reward.ObjectType == ObjectType.Item)
+                    response.SetEarnItem(done.Reward.DataId, done.Reward.Count);
+                else if (done.Reward != null && done.Reward.ObjectType == ObjectType.Exp)
+                    response.IncrExp = done.Reward.Count;
+                else if (done.Reward != null)
+                    response.SetEarnCurrency(done.Reward.ObjectType == ObjectType.Cash ? "10200000" : done.Reward.DataId, done.Reward.Count);
             }
 
             user.EarnCurrency("10100000", quest.RewardGameMoney);
@@ -141,7 +157,7 @@ namespace GameServer
                 response.SetEarnItem(quest.RewardSpecial.DataId, quest.RewardSpecial.Count);
             }
             response.EarnedLevel = user.EarnExp(quest.RewardExp, call.Context, response);
-            response.IncrExp = quest.RewardExp;
+            response.IncrExp += quest.RewardExp;
             int score;
             scores.TryGetValue(user.UserId, out score);
             scores[user.UserId] = score + 1;

@@ -47,6 +47,7 @@ namespace Melvator.UI.Large
         public UIButton BtnHelp;
         public UIButton BtnFill;
         public UIButton BtnComplete;
+        public UILabel LabelSelectedMelvator;
 
         public int SelectedIndex { get; private set; }
 
@@ -119,6 +120,22 @@ namespace Melvator.UI.Large
             {
                 buyResourceUI.SetInfoWithoutAction(material, helper.onPartlyCompleteCallback);
                 buyResourceUI.Show(material, string.Empty, string.Empty);
+            }
+        }
+
+        /// <summary>
+        /// Lists the workers of the adventure skill; the one picked goes along on completion.
+        /// </summary>
+        public void OnSelectMelvator()
+        {
+            MelvatorSelectUI selectUI = UIManager.Instance.Open<MelvatorSelectUI>();
+            if (selectUI != null)
+            {
+                selectUI.Show(SkillType.Adv, objectId =>
+                {
+                    SelectedMelvator = objectId;
+                    LabelSelectedMelvator.text = User.Instance.Qltons[objectId].Name;
+                }, ui => UIManager.Instance.Close(ui));
             }
         }
 
