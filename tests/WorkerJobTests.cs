@@ -35,24 +35,28 @@ namespace Tests
         }
 
         [Fact]
-        public void ALaboratoryUpgradeOfAFactoryBuysTheJewelItLacksForCashAndSpendsIt()
+        public void ALaboratoryUpgradeOfAFactoryBuysTheJewelsItLacksForCashAndSpendsThemUpToItsFourthLevel()
         {
             Game.Start(server =>
             {
                 Game.LoginAsNewGuest();
                 BuyFromShop(0, "04000001", 30, 38);
                 Game.Click("Farm/" + Define.LaboratoryId);
-                Game.Click("LaboratoryUI/list/scrollView/item index:0");
-                Game.Click(Game.RunUntilFound("LaboratoryUpgradeUI/EffectGrid").transform.GetChild(0).Find("BtnUpgrade").gameObject);
-                Game.Click("LaboratoryUpgradeConfirmUI/BtnUpgrade");
-                Game.Click("UI Root/UIManager/BuyResourceUI/btnOk");
-                Game.Run(5f);
+                // Three upgrades: the third's cost (FacilityUpgradeCostData level 3) adds the second jewel.
+                for (int i = 0; i < 3; i++)
+                {
+                    Game.Click("LaboratoryUI/list/scrollView/item index:0");
+                    Game.Click(Game.RunUntilFound("LaboratoryUpgradeUI/EffectGrid").transform.GetChild(0).Find("BtnUpgrade").gameObject);
+                    Game.Click("LaboratoryUpgradeConfirmUI/BtnUpgrade");
+                    Game.Click("UI Root/UIManager/BuyResourceUI/btnOk");
+                    Game.Run(3f);
+                }
 
                 var user = server.Users.All.Single();
                 var factory = user.Facility.Values.Single(f => f.DataId == "04000001");
-                Assert.Equal(2, factory.UpgradeInfo.TotalLevel);
-                Assert.Equal(0, user.GetItemCount("20602000"));
-                Assert.Equal(20 - ConstData.Instance.Item["20602000"].InstantCash, (int)user.Info.Cash);
+                Assert.Equal(4, factory.UpgradeInfo.TotalLevel);
+                Assert.Equal(0, user.GetItemCount("20602000") + user.GetItemCount("20602010"));
+                Assert.Equal(20 - 5 * ConstData.Instance.Item["20602000"].InstantCash - ConstData.Instance.Item["20602010"].InstantCash, (int)user.Info.Cash);
             });
         }
 
