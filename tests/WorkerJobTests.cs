@@ -60,6 +60,33 @@ namespace Tests
             });
         }
 
+        [Fact]
+        public void ALaboratoryUpgradesAFactorysTimeAndSlotOnceItsLevelOpensThemAndShowsEachEffect()
+        {
+            Game.Start(server =>
+            {
+                Game.LoginAsNewGuest();
+                BuyFromShop(0, "04000002", 36, 34);
+                Game.Click("Farm/" + Define.LaboratoryId);
+                // Its effects: coins, exp, time, slot; time and slot open at the second level (the unlock levels' settings).
+                foreach (int effect in new[] { 0, 2, 3 })
+                {
+                    Game.Click("LaboratoryUI/list/scrollView/item index:0");
+                    Game.Click(Game.RunUntilFound("LaboratoryUpgradeUI/EffectGrid").transform.GetChild(effect).Find("BtnUpgrade").gameObject);
+                    Game.Click("LaboratoryUpgradeConfirmUI/BtnUpgrade");
+                    Game.Click("UI Root/UIManager/BuyResourceUI/btnOk");
+                    Game.Run(3f);
+                }
+                Game.Click("LaboratoryUI/list/scrollView/item index:0");
+                var effects = Game.RunUntilFound("LaboratoryUpgradeUI/EffectGrid").transform;
+                Assert.Equal(new[] { "3%", "0%", "2%", "1" }, Enumerable.Range(0, 4).Select(i => effects.GetChild(i).Find("LabelEffect").GetComponent<UILabel>().text));
+                var upgrade = server.Users.All.Single().Facility.Values.Single(f => f.DataId == "04000002").UpgradeInfo;
+                Assert.Equal(4, upgrade.TotalLevel);
+                Assert.Equal(1, upgrade.ReduceTimeLevel);
+                Assert.Equal(1, upgrade.IncreaseSlotLevel);
+            });
+        }
+
         /// <summary>The farm's first object of the data id, tapped as a finger does, and a floating menu's item dragged onto it.</summary>
         static void TapAndDrag(string dataId, string menuItem)
         {
