@@ -26,7 +26,7 @@ namespace Tests
         }
 
         /// <summary>The shop's tab's facility dragged onto the farm cell, as the player buys it.</summary>
-        static void BuyFromShop(int tab, string dataId, int col, int row)
+        internal static void BuyFromShop(int tab, string dataId, int col, int row)
         {
             Game.Click("UI Root/FarmUI/homeContainer/BtnShop");
             Game.Click("UI Root/FarmUI/bottom/shop/tabs[" + tab + "]");
@@ -44,24 +44,55 @@ namespace Tests
         }
 
         [Fact]
-        public void ALaboratoryUpgradeOfAFactoryBuysTheJewelItLacksForCashAndSpendsIt()
+        public void ALaboratoryUpgradeOfAFactoryBuysTheJewelsItLacksForCashAndSpendsThemUpToItsFourthLevel()
         {
             Game.Start(server =>
             {
                 Game.LoginAsNewGuest();
                 BuyFromShop(0, "04000001", 30, 38);
                 Game.Click("Farm/" + Define.LaboratoryId);
-                Game.Click("LaboratoryUI/list/scrollView/item index:0");
-                Game.Click(Game.RunUntilFound("LaboratoryUpgradeUI/EffectGrid").transform.GetChild(0).Find("BtnUpgrade").gameObject);
-                Game.Click("LaboratoryUpgradeConfirmUI/BtnUpgrade");
-                Game.Click("UI Root/UIManager/BuyResourceUI/btnOk");
-                Game.Run(5f);
+                // Three upgrades: the third's cost (FacilityUpgradeCostData level 3) adds the second jewel.
+                for (int i = 0; i < 3; i++)
+                {
+                    Game.Click("LaboratoryUI/list/scrollView/item index:0");
+                    Game.Click(Game.RunUntilFound("LaboratoryUpgradeUI/EffectGrid").transform.GetChild(0).Find("BtnUpgrade").gameObject);
+                    Game.Click("LaboratoryUpgradeConfirmUI/BtnUpgrade");
+                    Game.Click("UI Root/UIManager/BuyResourceUI/btnOk");
+                    Game.Run(3f);
+                }
 
                 var user = server.Users.All.Single();
                 var factory = user.Facility.Values.Single(f => f.DataId == "04000001");
-                Assert.Equal(2, factory.UpgradeInfo.TotalLevel);
-                Assert.Equal(0, user.GetItemCount("20602000"));
-                Assert.Equal(20 - ConstData.Instance.Item["20602000"].InstantCash, (int)user.Info.Cash);
+                Assert.Equal(4, factory.UpgradeInfo.TotalLevel);
+                Assert.Equal(0, user.GetItemCount("20602000") + user.GetItemCount("20602010"));
+                Assert.Equal(20 - 5 * ConstData.Instance.Item["20602000"].InstantCash - ConstData.Instance.Item["20602010"].InstantCash, (int)user.Info.Cash);
+            }, FactoriesBuiltAtOnce());
+        }
+
+        [Fact]
+        public void ALaboratoryUpgradesAFactorysTimeAndSlotOnceItsLevelOpensThemAndShowsEachEffect()
+        {
+            Game.Start(server =>
+            {
+                Game.LoginAsNewGuest();
+                BuyFromShop(0, "04000002", 36, 34);
+                Game.Click("Farm/" + Define.LaboratoryId);
+                // Its effects: coins, exp, time, slot; time and slot open at the second level (the unlock levels' settings).
+                foreach (int effect in new[] { 0, 2, 3 })
+                {
+                    Game.Click("LaboratoryUI/list/scrollView/item index:0");
+                    Game.Click(Game.RunUntilFound("LaboratoryUpgradeUI/EffectGrid").transform.GetChild(effect).Find("BtnUpgrade").gameObject);
+                    Game.Click("LaboratoryUpgradeConfirmUI/BtnUpgrade");
+                    Game.Click("UI Root/UIManager/BuyResourceUI/btnOk");
+                    Game.Run(3f);
+                }
+                Game.Click("LaboratoryUI/list/scrollView/item index:0");
+                var effects = Game.RunUntilFound("LaboratoryUpgradeUI/EffectGrid").transform;
+                Assert.Equal(new[] { "3%", "0%", "2%", "1" }, Enumerable.Range(0, 4).Select(i => effects.GetChild(i).Find("LabelEffect").GetComponent<UILabel>().text));
+                var upgrade = server.Users.All.Single().Facility.Values.Single(f => f.DataId == "04000002").UpgradeInfo;
+                Assert.Equal(4, upgrade.TotalLevel);
+                Assert.Equal(1, upgrade.ReduceTimeLevel);
+                Assert.Equal(1, upgrade.IncreaseSlotLevel);
             }, FactoriesBuiltAtOnce());
         }
 
