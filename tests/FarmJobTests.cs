@@ -24,9 +24,18 @@ namespace Tests
             return data;
         }
 
+        /// <summary>A data copy (or the given one) whose factories are built at once.</summary>
+        internal static string FactoriesBuiltAtOnce(string data = null)
+        {
+            data = data ?? Game.DataCopy();
+            var facilities = Path.Combine(data, "tables", "FacilityData.qlt");
+            File.WriteAllText(facilities, File.ReadAllText(facilities).Replace("\"BuildTime\": 300", "\"BuildTime\": 0"));
+            return data;
+        }
+
         static string TwoWheatData()
         {
-            var data = Game.DataCopy();
+            var data = FactoriesBuiltAtOnce();
             var init = Path.Combine(data, "tables", "UserInitData.qlt");
             File.WriteAllText(init, File.ReadAllText(init).Replace("\"Count\": 4", "\"Count\": 2"));
             return data;
@@ -208,7 +217,7 @@ namespace Tests
                 Assert.Equal(1, model.DisposableSlotCount);
                 Assert.Equal(0, StoredUser(server).Info.SlotTicket);
                 Assert.True(Game.RunUntilFound("UI Root/FloatingUI/slot/slots[" + (slots + 1) + "]").activeSelf);
-            }, data);
+            }, FactoriesBuiltAtOnce(data));
         }
 
         [Fact]
@@ -231,7 +240,7 @@ namespace Tests
                 Assert.Equal(landmark.Key, factory.TimeReduceDecoObjectId);
                 Assert.Equal(60 - 4, factory.CalcProductionTime(StoredUser(server), "20400002"));
                 Assert.NotNull(Game.Find("UI Root/UIManager/AlertUI"));
-            });
+            }, FactoriesBuiltAtOnce());
         }
 
         [Fact]

@@ -34,15 +34,6 @@ namespace Tests
             FarmJobTests.Drag(slot, Camera.main.WorldToScreenPoint(new Vector3(col, 0, row)));
         }
 
-        /// <summary>A data copy (or the given one) whose factories are built at once.</summary>
-        static string FactoriesBuiltAtOnce(string data = null)
-        {
-            data = data ?? Game.DataCopy();
-            var facilities = System.IO.Path.Combine(data, "tables", "FacilityData.qlt");
-            System.IO.File.WriteAllText(facilities, System.IO.File.ReadAllText(facilities).Replace("\"BuildTime\": 300", "\"BuildTime\": 0"));
-            return data;
-        }
-
         [Fact]
         public void ALaboratoryUpgradeOfAFactoryBuysTheJewelsItLacksForCashAndSpendsThemUpToItsFourthLevel()
         {
@@ -66,7 +57,7 @@ namespace Tests
                 Assert.Equal(4, factory.UpgradeInfo.TotalLevel);
                 Assert.Equal(0, user.GetItemCount("20602000") + user.GetItemCount("20602010"));
                 Assert.Equal(20 - 5 * ConstData.Instance.Item["20602000"].InstantCash - ConstData.Instance.Item["20602010"].InstantCash, (int)user.Info.Cash);
-            }, FactoriesBuiltAtOnce());
+            }, FarmJobTests.FactoriesBuiltAtOnce());
         }
 
         [Fact]
@@ -93,7 +84,7 @@ namespace Tests
                 Assert.Equal(4, upgrade.TotalLevel);
                 Assert.Equal(1, upgrade.ReduceTimeLevel);
                 Assert.Equal(1, upgrade.IncreaseSlotLevel);
-            }, FactoriesBuiltAtOnce());
+            }, FarmJobTests.FactoriesBuiltAtOnce());
         }
 
         /// <summary>The farm's first object of the data id, tapped as a finger does, and a floating menu's item dragged onto it.</summary>
@@ -121,7 +112,7 @@ namespace Tests
             var data = Game.DataCopy();
             var items = System.IO.Path.Combine(data, "tables", "ItemData.qlt");
             System.IO.File.WriteAllText(items, System.IO.File.ReadAllText(items).Replace("\"ProductionTime\": 60", "\"ProductionTime\": 2"));
-            FactoriesBuiltAtOnce(data);
+            FarmJobTests.FactoriesBuiltAtOnce(data);
             Game.Start(server =>
             {
                 Game.LoginAsNewGuest();
