@@ -67,7 +67,8 @@ namespace Melvator.UnityUtils
         public static bool IsNoticeFactoryItem { get { return GetBool("IsNoticeFactoryItem", true); } }
         public static bool IsNoticeEvent { get { return GetBool("IsNoticeEvent", true); } }
         public static bool IsNoticeMidnight { get { return GetBool("IsNoticeMidnight", true); } }
-        public static bool IsNoticeEtc { get { return GetBool("IsNoticeEtc", true); } }
+        // 기타 알림 (보물상자, 종료 후 알림)은 푸시 질문이 General 로 저장한다.
+        public static bool IsNoticeEtc { get { return GetBool("IsNoticeGeneral", true); } }
 
         public static string GetZendeskLocale()
         {
