@@ -12,11 +12,12 @@ namespace Player
         /// <summary>Completes the prefab when it is one of this area's; false when it is not.</summary>
         static bool BuildFarmPrefab(GameObject prefab)
         {
-            // A menu item: it shows how many of a seed or feed the user has, in a label that slides out as the menu opens.
+            // A menu item: it shows how many of a seed or feed the user has, in a label that slides out as the menu opens, and pressed, what making it takes.
             if (prefab.name == "FloatingMenuItem")
             {
                 var item = prefab.GetComponent("FloatingMenuItem");
                 Set(item, "showCount", true);
+                Set(item, "useTooltip", true);
                 ((Component)Get(item, "labelCount")).gameObject.AddComponent<TweenPosition>();
                 return true;
             }

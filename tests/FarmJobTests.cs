@@ -24,6 +24,15 @@ namespace Tests
             return data;
         }
 
+        // The master data with an egg laid in eight seconds, time enough to feed both chickens first.
+        static string EggData()
+        {
+            var data = Game.DataCopy();
+            var items = Path.Combine(data, "tables", "ItemData.qlt");
+            File.WriteAllLines(items, File.ReadAllLines(items).Select(l => l.Contains("\"20501001\": {") ? l.Replace("\"ProductionTime\": 60", "\"ProductionTime\": 8") : l));
+            return data;
+        }
+
         static UserSchema StoredUser(GameServer.Server server) { return server.Users.All.Single(); }
 
         [Fact]
@@ -71,12 +80,12 @@ namespace Tests
                     Game.Run(1f);
                 }
                 Assert.Equal(2, StoredUser(server).Facility.Values.Count(f => f.DataId == "06100001" && f.Producing.Count > 0));
-                Game.Run(2f);
+                Game.Run(8f);
                 Tap(cage);
                 Tap(cage);
                 Game.Run(1f);
                 Assert.Equal(2, StoredUser(server).GetItemCount("20501001"));
-            }, QuickData());
+            }, EggData());
         }
 
         // The farm's objects of the data id, in the order the player's `show` lists them.
@@ -192,6 +201,22 @@ namespace Tests
                 Assert.Equal(landmark.Key, factory.TimeReduceDecoObjectId);
                 Assert.Equal(60 - 4, factory.CalcProductionTime(StoredUser(server), "20400002"));
                 Assert.NotNull(Game.Find("UI Root/UIManager/AlertUI"));
+            });
+        }
+
+        [Fact]
+        public void APressedMenuItemShowsWhatMakingItTakesAgainstWhatTheUserHas()
+        {
+            Game.Start(server =>
+            {
+                Game.LoginAsNewGuest();
+                CloseWindows();
+                Tap(FarmObjects("06000001").Single());
+                UICamera.Notify(MenuItem("20400002"), "OnPress", true);
+                Game.Run(0.2f);
+                Assert.Equal(L.Item("20400002"), Game.Label("UI Root/FloatingUI/tooltip/labelTitle"));
+                // A feed takes one wheat; the new farm has four.
+                Assert.Equal("4/1", Game.Label("UI Root/FloatingUI/tooltip/materialCounts[0]"));
             });
         }
 
