@@ -48,6 +48,13 @@ namespace Player
                 Wire(Child(prefab, "BtnClose"), select, "OnClose");
                 return true;
             }
+            // The notice that a crop the user lacks is planted free (below the free crop level): a window its OK button closes.
+            if (prefab.name == "FreeCropsUI")
+            {
+                BuildPopup(prefab);
+                Wire(Child(prefab, "BtnOk"), Add(prefab, "Melvator.UI.UIBase", false), "OnBackBtn");
+                return true;
+            }
             // A farm object's prefab is named after its facility data id ("03000001", a landmark "05000001_2").
             FacilityData data;
             var facilities = ConstData.Instance == null ? null : ConstData.Instance.Facility;

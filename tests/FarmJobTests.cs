@@ -221,6 +221,22 @@ namespace Tests
         }
 
         [Fact]
+        public void ACropTheUserLacksIsPlantedFreeAndTheFreeCropWindowSaysSo()
+        {
+            Game.Start(server =>
+            {
+                Game.LoginAsNewGuest();
+                CloseWindows();
+                var field = FarmObjects("03000001").First();
+                Tap(field);
+                Drag(MenuItem("20100002"), field);
+                Assert.Contains(StoredUser(server).Facility.Values, f => f.Producing.Contains("20100002"));
+                Game.Click("UI Root/UIManager/FreeCropsUI/BtnOk");
+                Assert.Null(Game.Find("UI Root/UIManager/FreeCropsUI"));
+            });
+        }
+
+        [Fact]
         public void ADecoBoughtFromTheShopIsPlacedAndMovedInEditModeByDraggingIt()
         {
             Game.Start(server =>
