@@ -12,11 +12,12 @@ namespace Player
         /// <summary>Completes the prefab when it is one of this area's; false when it is not.</summary>
         static bool BuildFarmPrefab(GameObject prefab)
         {
-            // A menu item: it shows how many of a seed or feed the user has, in a label that slides out as the menu opens.
+            // A menu item: it shows how many of a seed or feed the user has, in a label that slides out as the menu opens, and pressed, what making it takes.
             if (prefab.name == "FloatingMenuItem")
             {
                 var item = prefab.GetComponent("FloatingMenuItem");
                 Set(item, "showCount", true);
+                Set(item, "useTooltip", true);
                 ((Component)Get(item, "labelCount")).gameObject.AddComponent<TweenPosition>();
                 return true;
             }
@@ -60,6 +61,13 @@ namespace Player
                 Add(slot, "Melvator.UI.Slot.FacilityTimeReduceSlot");
                 Wire((GameObject)Get(select, "BtnApply"), select, "OnApply");
                 Wire(Child(prefab, "BtnClose"), select, "OnClose");
+                return true;
+            }
+            // The notice that a crop the user lacks is planted free (below the free crop level): a window its OK button closes.
+            if (prefab.name == "FreeCropsUI")
+            {
+                BuildPopup(prefab);
+                Wire(Child(prefab, "BtnOk"), Add(prefab, "Melvator.UI.UIBase", false), "OnBackBtn");
                 return true;
             }
             // A farm object's prefab is named after its facility data id ("03000001", a landmark "05000001_2").
