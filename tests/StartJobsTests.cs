@@ -43,7 +43,7 @@ namespace Tests
         }
 
         [Fact]
-        public void WhenTheLoginCannotReachTheServerTheTesterPanelSavesTheChosenServerForTheNextLogin()
+        public void WhenTheLoginCannotReachTheServerTheTitleSaysSoAndTheTesterPanelSavesTheChosenServerForTheNextLogin()
         {
             Game.Start(server =>
             {
@@ -52,6 +52,10 @@ namespace Tests
                 server.Stop();
                 Game.Click(agree);
                 StandIn.Run(1f);
+                // The refused guest login shows the title's own popup, and no farm screen or its popup over the title.
+                Assert.NotNull(Game.RunUntilFound("UI Root/Title/PrefabPopup/btnFirst"));
+                Assert.Null(Game.Find("UI Root/UIManager/CommonUI"));
+                Assert.Null(Game.Find("UI Root/FarmUI"));
                 Game.Click(Game.RunUntilFound("UI Root/Title/settingBtn"));
                 StandIn.Frame();
                 Game.Click(Game.RunUntilFound("UI Root/Title/OptionUI/ServerAutoBtn"));

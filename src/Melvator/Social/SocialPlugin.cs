@@ -341,7 +341,8 @@ namespace Melvator.Social
         /// <summary>
         /// Asks the server for a guest access key and stores it as the guest uid, which also
         /// refreshes SocialInfo, then passes it to successCallback. On failure, errorCallback gets
-        /// the numeric result code and its enum name.
+        /// the numeric result code and its enum name and shows the failure itself; without one the
+        /// action's own error popup shows it.
         /// </summary>
         public IEnumerator GetGuestUid(Action<string> successCallback = null, Action<string, string> errorCallback = null)
         {
@@ -362,7 +363,7 @@ namespace Melvator.Social
                 {
                     errorCallback(((int)response.Result).ToString(), response.Result.ToString());
                 }
-                return false;
+                return errorCallback != null;
             }, false);
         }
     }
