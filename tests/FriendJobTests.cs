@@ -128,8 +128,11 @@ namespace Tests
         }
 
         [Fact]
-        public void AGuestRecommendedAnotherStillFindsItAtItsSecondStartAndFindsItByItsCodeToFollowIt()
+        public void AGuestRecommendedAnotherStillFindsItAtItsSecondStartFollowsItFoundByItsCodeAndIsToldOfAFollowBackWhileItPlays()
         {
+            var data = Game.DataCopy();
+            var settings = Path.Combine(data, "tables", "SettingData.qlt");
+            File.WriteAllText(settings, File.ReadAllText(settings).Replace("\"PollingInterval\", \"Value\": \"45\"", "\"PollingInterval\", \"Value\": \"2\""));
             Game.Start(server =>
             {
                 Game.LoginAsNewGuest();
@@ -157,7 +160,14 @@ namespace Tests
                 Game.Click("ConfirmUI2/btnOk");
                 Game.Run(2f);
                 Assert.Equal(new[] { b.UserId }, server.Users.Follows(a.UserId));
-            });
+
+                // B, on its own phone meanwhile, follows A: polling tells A of its new follower.
+                Game.Click("UI Root/FarmUI/HomeButton");
+                server.Users.Follows(b.UserId).Add(a.UserId);
+                var count = Game.RunUntilFound("UI Root/FarmUI/LabelNewFriend").GetComponent<UILabel>();
+                for (int i = 0; i < 100 && count.text != "1"; i++) Game.Run(0.1f);
+                Assert.Equal("1", count.text);
+            }, data);
         }
 
         [Fact]

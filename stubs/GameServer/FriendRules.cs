@@ -1,6 +1,7 @@
 // Stand-in for the game server: following other users and visiting their farms. Who follows whom
 // is kept by the server (UserStore); a neighbour of the FarmNpc table has a farm the master data
 // starts, at its own level.
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using Melvator.Data;
@@ -156,13 +157,26 @@ namespace GameServer
         {
             var users = call.Server.Users;
             var follows = users.Follows(call.User.UserId);
-            var followers = users.Followers(call.User.UserId);
+            var numbered = users.NumberedFollowers(call.User.UserId);
+            var followers = numbered.Keys.ToList();
             response.Follows = follows.ToList();
             response.Followers = followers;
             response.FollowerCount = followers.Count;
+            response.FollowerMaxId = call.User.FollowerMaxId = Math.Max(call.User.FollowerMaxId, numbered.Values.DefaultIfEmpty().Max());
             response.UserInfo = follows.Concat(followers).Distinct()
                 .Select(users.FindUser).Where(u => u != null)
                 .ToDictionary(u => u.UserId, u => new UserPartInfo(u, true));
+        }
+
+        /// <summary>What polling tells of the user's followers: those who followed it since it was last told, and their count.</summary>
+        public static void Fill(Call call, ResponsePolling response)
+        {
+            var users = call.Server.Users;
+            var numbered = users.NumberedFollowers(call.User.UserId);
+            response.FollowersNew = numbered.Where(f => f.Value > call.User.FollowerMaxId).Select(f => users.FindUser(f.Key)).Where(u => u != null)
+                .ToDictionary(u => u.UserId, u => new UserPartInfo(u, true));
+            response.FollowerCount = numbered.Count;
+            response.FollowerMaxId = call.User.FollowerMaxId = Math.Max(call.User.FollowerMaxId, numbered.Values.DefaultIfEmpty().Max());
         }
     }
 }

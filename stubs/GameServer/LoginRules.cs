@@ -157,7 +157,7 @@ namespace GameServer
             var action = (PollingAction)call.Action;
             var user = call.User;
             EventRules.Join(call.Server, user);
-            return new ResponsePolling
+            var response = new ResponsePolling
             {
                 Result = ResultType.OK,
                 ServerTime = Timer.GetTimestamp(),
@@ -177,6 +177,8 @@ namespace GameServer
                 GiftBoxListMaxId = user.GiftBoxListMaxId,
                 OpenEventStatus = EventRules.OpenEvents(call.Server),
             };
+            FriendRules.Fill(call, response);
+            return response;
         }
 
         static ResponseBase Reconnect(Call call)

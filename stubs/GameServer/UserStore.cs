@@ -31,7 +31,9 @@ namespace GameServer
         readonly Dictionary<string, List<UserHelpRequestInfo>> helpRequests = new Dictionary<string, List<UserHelpRequestInfo>>();
         readonly Dictionary<string, Dictionary<int, UserShopModel>> shops = new Dictionary<string, Dictionary<int, UserShopModel>>();
         readonly Dictionary<string, Dictionary<long, GiftInfo>> gifts = new Dictionary<string, Dictionary<long, GiftInfo>>();
+        readonly Dictionary<string, long> followNumbers = new Dictionary<string, long>();
         int lastUserId = 10000;
+        long lastFollowNumber;
 
         /// <summary>The profile pictures users uploaded, by user id.</summary>
         public readonly Dictionary<string, byte[]> Pictures = new Dictionary<string, byte[]>();
@@ -103,6 +105,26 @@ namespace GameServer
         public List<string> Followers(string userId)
         {
             return follows.Where(f => f.Value.Contains(userId)).Select(f => f.Key).ToList();
+        }
+
+        /// <summary>
+        /// The user's followers, each with its follow's number: follows are numbered in the order the
+        /// server first sees them, so one the user was not told of has a number above its FollowerMaxId.
+        /// </summary>
+        public Dictionary<string, long> NumberedFollowers(string userId)
+        {
+            var numbered = new Dictionary<string, long>();
+            foreach (var follower in Followers(userId))
+            {
+                long number;
+                if (!followNumbers.TryGetValue(follower + ">" + userId, out number))
+                    followNumbers[follower + ">" + userId] = number = ++lastFollowNumber;
+                numbered[follower] = number;
+            }
+            // An ended follow loses its number: a new follow by the same user is told again.
+            foreach (var ended in followNumbers.Keys.Where(k => k.EndsWith(">" + userId) && !numbered.ContainsKey(k.Substring(0, k.IndexOf('>')))).ToList())
+                followNumbers.Remove(ended);
+            return numbered;
         }
 
         public IEnumerable<KeyValuePair<string, Dictionary<int, UserShopModel>>> Shops { get { return shops; } }
