@@ -26,7 +26,8 @@ namespace Player
                     Wire(Child(prefab, "BtnSticker"), profile, "OnStickerInfo");
                     ((GameObject)Get(profile, "ProfileObject")).AddComponent<UISprite>();
                     break;
-                // Sending a gift from a visited farm: a tab for the decos and each storage, a list of what can be given, the message and the send button.
+                // Sending a gift from a visited farm: a tab for the decos and each storage, a list of what can be given, the count's
+                // buttons, which step it while held, the message and the send button.
                 case "GiftSendUI":
                     prefab.AddComponent<UIPanel>();
                     prefab.AddComponent<TweenScale>();
@@ -39,6 +40,12 @@ namespace Player
                     WireWith(((Component)Get(giftSlot, "btn")).gameObject, send, "OnSlotClick", giftSlot);
                     foreach (var tab in new[] { "Deco", "01000002", "02000001" })
                         WireWith(Child(prefab, tab), send, "OnTabClick", Child(prefab, tab));
+                    foreach (var step in new[] { "BtnPlus", "BtnMinus" })
+                    {
+                        var trigger = ((Component)Get(send, step)).gameObject.AddComponent<UIEventTrigger>();
+                        trigger.onPress.Add(new EventDelegate((MonoBehaviour)send, "OnChangeValuePress", trigger.gameObject));
+                        trigger.onRelease.Add(new EventDelegate((MonoBehaviour)send, "OnChangeValueRelease"));
+                    }
                     Wire((GameObject)Get(send, "BtnSend"), send, "OnSendBtnClick");
                     Wire(Child(prefab, "BtnClose"), send, "Close");
                     break;

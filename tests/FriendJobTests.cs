@@ -128,7 +128,7 @@ namespace Tests
         }
 
         [Fact]
-        public void AGuestRecommendedAnotherStillFindsItAtItsSecondStartFollowsItFoundByItsCodeAndIsToldOfAFollowBackWhileItPlays()
+        public void AGuestRecommendedAnotherStillFindsItAtItsSecondStartFollowsItFoundByItsCodeSendsItAGiftOfThreeAndIsToldOfAFollowBack()
         {
             var data = Game.DataCopy();
             var settings = Path.Combine(data, "tables", "SettingData.qlt");
@@ -160,6 +160,24 @@ namespace Tests
                 Game.Click("ConfirmUI2/btnOk");
                 Game.Run(2f);
                 Assert.Equal(new[] { b.UserId }, server.Users.Follows(a.UserId));
+                // The gift's count goes up a step for each press of its plus button.
+                int wheat = a.GetItemCount(Wheat);
+                Game.Click("friendState/BtnGift");
+                Game.Click("GiftSendUI/02000001");
+                Game.Click("GiftSendUI/list/scrollView/item index:0/btn");
+                var plus = Game.Find("GiftSendUI/BtnPlus");
+                for (int i = 0; i < 2; i++)
+                {
+                    UICamera.Notify(plus, "OnPress", true);
+                    Game.Run(0.1f);
+                    UICamera.Notify(plus, "OnPress", false);
+                }
+                Assert.Equal("x3", Game.Label("GiftSendUI/LabelCountSelected"));
+                Game.Click("GiftSendUI/BtnSend");
+                Game.Run(2f);
+                Assert.Equal(wheat - 3, a.GetItemCount(Wheat));
+                Assert.Equal(3, server.Users.Gifts(b.UserId).Values.Single().GiftData.Count);
+                Game.Click("AlertUI/btnOk");
 
                 // B, on its own phone meanwhile, follows A: polling tells A of its new follower.
                 Game.Click("UI Root/FarmUI/HomeButton");
