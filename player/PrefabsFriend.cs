@@ -26,6 +26,13 @@ namespace Player
                     Wire(Child(prefab, "BtnSticker"), profile, "OnStickerInfo");
                     ((GameObject)Get(profile, "ProfileObject")).AddComponent<UISprite>();
                     break;
+                // Another player's card: a visit to its farm, its sticker book and the close button.
+                case "PlayerInfoUI":
+                    var card = prefab.GetComponent("PlayerInfoUI");
+                    Wire((GameObject)Get(card, "BtnVisit"), card, "OnVisit");
+                    Wire(Child(prefab, "BtnStickerBook"), card, "OnStickerBook");
+                    Wire(Child(prefab, "BtnClose"), card, "OnClose");
+                    break;
                 // Sending a gift from a visited farm: a tab for the decos and each storage, a list of what can be given, the count's
                 // buttons, which step it while held, the message and the send button.
                 case "GiftSendUI":
@@ -49,7 +56,8 @@ namespace Player
                     Wire((GameObject)Get(send, "BtnSend"), send, "OnSendBtnClick");
                     Wire(Child(prefab, "BtnClose"), send, "Close");
                     break;
-                // The gift box: its tabs (all, from users, from the game), a row for each gift with its button to take it, and the button that takes all.
+                // The gift box: its tabs (all, from users, from the game), a row for each gift with its button to take it and its sender's
+                // card on a tap, and the button that takes all.
                 case "GiftBoxUI":
                     prefab.AddComponent<UIPanel>();
                     prefab.AddComponent<TweenScale>();
@@ -63,6 +71,7 @@ namespace Player
                     }
                     var boxSlot = ListTemplate((Component)Get(box, "scrollList"), "Melvator.UI.Slot.GiftBoxSlot");
                     WireWith(Child((GameObject)Get(boxSlot, "BtnContainer"), "BtnGet"), box, "OnClickGet", boxSlot.gameObject);
+                    Wire(boxSlot.gameObject, boxSlot, "OnClickPlayerInfo");
                     Wire((GameObject)Get(box, "BtnGetAll"), box, "OnClickGetAll");
                     Wire(Child(prefab, "BtnClose"), box, "OnClose");
                     break;

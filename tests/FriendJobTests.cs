@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using GameServer;
+using Melvator.Farm;
 using Melvator.Schema;
 using UnityEngine;
 using Xunit;
@@ -47,7 +48,7 @@ namespace Tests
         }
 
         [Fact]
-        public void TwoGuestsSeeACommentFollowEachOtherHelpWithAnOrderAndAGiftSentByOneIsAcceptedByTheOther()
+        public void TwoGuestsSeeACommentFollowEachOtherHelpWithAnOrderAndAGiftSentByOneIsAcceptedByTheOtherWhoOpensTheSendersCard()
         {
             Game.Start(server =>
             {
@@ -111,7 +112,19 @@ namespace Tests
                 Game.Run(2f);
                 Assert.Equal(wheatB + 1, b.GetItemCount(Wheat));
                 Assert.True(server.Users.Gifts(b.UserId).Single().Value.IsReceived);
-                Game.Click("GiftBoxUI/BtnClose");
+                // The gift's row opens its sender's card: its sticker book, a close, and a visit to its farm.
+                Game.Click("GiftBoxUI/scrollList/scrollView/item index:0");
+                Game.Click("PlayerInfoUI/BtnStickerBook");
+                Assert.Equal(L.Format("Title.StickerBook", a.Info.Name), Game.Label("StickerBookUI/LabelTitle"));
+                Game.Click("StickerBookUI/BtnClose");
+                Game.Click("PlayerInfoUI/BtnClose");
+                Assert.Null(Game.Find("PlayerInfoUI"));
+                Game.Click("GiftBoxUI/scrollList/scrollView/item index:0");
+                Game.Click("PlayerInfoUI/BtnVisit");
+                Game.RunUntilFound("friendState/BtnGift");
+                Assert.Equal(a.UserId, User.Instance.CurrentFarmUser.UserId);
+                Game.Click("UI Root/FarmUI/HomeButton");
+                Game.Run(2f);
                 OpenOrders();
                 Game.Click("Slot[0]/ContainerBox/Box[0]");
                 Game.Run(1f);
