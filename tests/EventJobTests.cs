@@ -68,7 +68,7 @@ namespace Tests
         }
 
         [Fact]
-        public void EachEventsScreenOpensFromItsButtonWhileTheEventIsOn()
+        public void EachEventsScreenOpensFromItsButtonWhileTheEventIsOnAndTheFriendInvitesApplyOpensItsPage()
         {
             Game.Start(server =>
             {
@@ -81,6 +81,14 @@ namespace Tests
                     Game.Click(Windows + pair[1] + "/BtnClose");
                     Game.Run(2f);
                 }
+                string opened = null;
+                Application.LogCallback browser = (message, trace, type) => { if (message.StartsWith("OpenURL ")) opened = message.Substring(8); };
+                Application.logMessageReceived += browser;
+                Game.Click(Farm + "EventFriendInviteModule");
+                Game.Click(Windows + "EventFriendInviteUI/BtnApply");
+                Application.logMessageReceived -= browser;
+                Assert.StartsWith(server.Url + "/invite/apply.html?user_id=" + server.Users.All.Single().UserId + "&", opened);
+                Assert.Contains("Friend invite", new System.Net.WebClient().DownloadString(opened));
             });
         }
 

@@ -76,6 +76,8 @@ namespace GameServer
                 // No asset bundles: the engine stand-in loads Resources and blank placeholders.
                 Assets = "{}",
                 SearchCode = user.UserId,
+                // The friend invite event's apply page is a plain page of this server (data/invite/apply.html).
+                systemOptionUpdate = new Dictionary<string, object> { { "FriendInviteApplyURL", call.Server.Url + "/invite/apply.html" } },
                 SeveralRankHasNewSticker = SeveralRankRules.HasNewSticker(call.Server.Users, user),
                 GiftBox = GiftRules.All(call.Server.Users, user),
                 HarvestInfo = HarvestEvent(),
