@@ -27,7 +27,15 @@ namespace Player
                     Wire(Child(prefab, "BtnCashInfo"), profile, "OnCashInfo");
                     ((GameObject)Get(profile, "ProfileObject")).AddComponent<UISprite>();
                     break;
-                // Sending a gift from a visited farm: a tab for the decos and each storage, a list of what can be given, the message and the send button.
+                // Another player's card: a visit to its farm, its sticker book and the close button.
+                case "PlayerInfoUI":
+                    var card = prefab.GetComponent("PlayerInfoUI");
+                    Wire((GameObject)Get(card, "BtnVisit"), card, "OnVisit");
+                    Wire(Child(prefab, "BtnStickerBook"), card, "OnStickerBook");
+                    Wire(Child(prefab, "BtnClose"), card, "OnClose");
+                    break;
+                // Sending a gift from a visited farm: a tab for the decos and each storage, a list of what can be given, the count's
+                // buttons, which step it while held, the message and the send button.
                 case "GiftSendUI":
                     prefab.AddComponent<UIPanel>();
                     prefab.AddComponent<TweenScale>();
@@ -40,10 +48,17 @@ namespace Player
                     WireWith(((Component)Get(giftSlot, "btn")).gameObject, send, "OnSlotClick", giftSlot);
                     foreach (var tab in new[] { "Deco", "01000002", "02000001" })
                         WireWith(Child(prefab, tab), send, "OnTabClick", Child(prefab, tab));
+                    foreach (var step in new[] { "BtnPlus", "BtnMinus" })
+                    {
+                        var trigger = ((Component)Get(send, step)).gameObject.AddComponent<UIEventTrigger>();
+                        trigger.onPress.Add(new EventDelegate((MonoBehaviour)send, "OnChangeValuePress", trigger.gameObject));
+                        trigger.onRelease.Add(new EventDelegate((MonoBehaviour)send, "OnChangeValueRelease"));
+                    }
                     Wire((GameObject)Get(send, "BtnSend"), send, "OnSendBtnClick");
                     Wire(Child(prefab, "BtnClose"), send, "Close");
                     break;
-                // The gift box: its tabs (all, from users, from the game), a row for each gift with its button to take it, and the button that takes all.
+                // The gift box: its tabs (all, from users, from the game), a row for each gift with its button to take it and its sender's
+                // card on a tap, and the button that takes all.
                 case "GiftBoxUI":
                     prefab.AddComponent<UIPanel>();
                     prefab.AddComponent<TweenScale>();
@@ -57,6 +72,7 @@ namespace Player
                     }
                     var boxSlot = ListTemplate((Component)Get(box, "scrollList"), "Melvator.UI.Slot.GiftBoxSlot");
                     WireWith(Child((GameObject)Get(boxSlot, "BtnContainer"), "BtnGet"), box, "OnClickGet", boxSlot.gameObject);
+                    Wire(boxSlot.gameObject, boxSlot, "OnClickPlayerInfo");
                     Wire((GameObject)Get(box, "BtnGetAll"), box, "OnClickGetAll");
                     Wire(Child(prefab, "BtnClose"), box, "OnClose");
                     break;

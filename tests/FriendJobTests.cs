@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using GameServer;
+using Melvator.Farm;
 using Melvator.Schema;
 using UnityEngine;
 using Xunit;
@@ -47,7 +48,7 @@ namespace Tests
         }
 
         [Fact]
-        public void TwoGuestsSeeACommentFollowEachOtherHelpWithAnOrderAndAGiftSentByOneIsAcceptedByTheOther()
+        public void TwoGuestsSeeACommentFollowEachOtherHelpWithAnOrderAndAGiftSentByOneIsAcceptedByTheOtherWhoOpensTheSendersCard()
         {
             Game.Start(server =>
             {
@@ -111,7 +112,19 @@ namespace Tests
                 Game.Run(2f);
                 Assert.Equal(wheatB + 1, b.GetItemCount(Wheat));
                 Assert.True(server.Users.Gifts(b.UserId).Single().Value.IsReceived);
-                Game.Click("GiftBoxUI/BtnClose");
+                // The gift's row opens its sender's card: its sticker book, a close, and a visit to its farm.
+                Game.Click("GiftBoxUI/scrollList/scrollView/item index:0");
+                Game.Click("PlayerInfoUI/BtnStickerBook");
+                Assert.Equal(L.Format("Title.StickerBook", a.Info.Name), Game.Label("StickerBookUI/LabelTitle"));
+                Game.Click("StickerBookUI/BtnClose");
+                Game.Click("PlayerInfoUI/BtnClose");
+                Assert.Null(Game.Find("PlayerInfoUI"));
+                Game.Click("GiftBoxUI/scrollList/scrollView/item index:0");
+                Game.Click("PlayerInfoUI/BtnVisit");
+                Game.RunUntilFound("friendState/BtnGift");
+                Assert.Equal(a.UserId, User.Instance.CurrentFarmUser.UserId);
+                Game.Click("UI Root/FarmUI/HomeButton");
+                Game.Run(2f);
                 OpenOrders();
                 Game.Click("Slot[0]/ContainerBox/Box[0]");
                 Game.Run(1f);
@@ -128,8 +141,11 @@ namespace Tests
         }
 
         [Fact]
-        public void AGuestRecommendedAnotherStillFindsItAtItsSecondStartAndFindsItByItsCodeToFollowIt()
+        public void AGuestRecommendedAnotherStillFindsItAtItsSecondStartFollowsItFoundByItsCodeSendsItAGiftOfThreeAndIsToldOfAFollowBack()
         {
+            var data = Game.DataCopy();
+            var settings = Path.Combine(data, "tables", "SettingData.qlt");
+            File.WriteAllText(settings, File.ReadAllText(settings).Replace("\"PollingInterval\", \"Value\": \"45\"", "\"PollingInterval\", \"Value\": \"2\""));
             Game.Start(server =>
             {
                 Game.LoginAsNewGuest();
@@ -157,7 +173,32 @@ namespace Tests
                 Game.Click("ConfirmUI2/btnOk");
                 Game.Run(2f);
                 Assert.Equal(new[] { b.UserId }, server.Users.Follows(a.UserId));
-            });
+                // The gift's count goes up a step for each press of its plus button.
+                int wheat = a.GetItemCount(Wheat);
+                Game.Click("friendState/BtnGift");
+                Game.Click("GiftSendUI/02000001");
+                Game.Click("GiftSendUI/list/scrollView/item index:0/btn");
+                var plus = Game.Find("GiftSendUI/BtnPlus");
+                for (int i = 0; i < 2; i++)
+                {
+                    UICamera.Notify(plus, "OnPress", true);
+                    Game.Run(0.1f);
+                    UICamera.Notify(plus, "OnPress", false);
+                }
+                Assert.Equal("x3", Game.Label("GiftSendUI/LabelCountSelected"));
+                Game.Click("GiftSendUI/BtnSend");
+                Game.Run(2f);
+                Assert.Equal(wheat - 3, a.GetItemCount(Wheat));
+                Assert.Equal(3, server.Users.Gifts(b.UserId).Values.Single().GiftData.Count);
+                Game.Click("AlertUI/btnOk");
+
+                // B, on its own phone meanwhile, follows A: polling tells A of its new follower.
+                Game.Click("UI Root/FarmUI/HomeButton");
+                server.Users.Follows(b.UserId).Add(a.UserId);
+                var count = Game.RunUntilFound("UI Root/FarmUI/LabelNewFriend").GetComponent<UILabel>();
+                for (int i = 0; i < 100 && count.text != "1"; i++) Game.Run(0.1f);
+                Assert.Equal("1", count.text);
+            }, data);
         }
 
         [Fact]
