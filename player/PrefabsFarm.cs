@@ -55,6 +55,13 @@ namespace Player
                 Add(prefab, "Melvator.Effect.DelayedDestroy", false);
                 return true;
             }
+            // The mine: its plate, where the ore shows, and its drill, whose animation plays while it mines.
+            if (data.Id == "17000003")
+            {
+                var mine = Add(Child(prefab, "Plate"), "Melvator.Farm.Mine", false);
+                Set(mine, "Anim", new System.Collections.Generic.List<Animator> { Child(prefab, "drill").AddComponent<Animator>() });
+                return true;
+            }
             switch (data.Type)
             {
                 // The basic buildings and the workers: each area's file completes its own.

@@ -149,7 +149,7 @@ namespace Tests
         }
 
         [Fact]
-        public void TheNewFarmsBrokenMineIsRepairedForGameMoneyAndItsRepairFinishedAtOnceForCash()
+        public void TheNewFarmsBrokenMineIsRepairedThenMinesJewelsWithAPickaxeBoughtForCashWhichATapGathers()
         {
             Game.Start(server =>
             {
@@ -168,6 +168,18 @@ namespace Tests
                 Game.Run(1f);
                 Assert.Equal(1, model.Level);
                 Assert.Equal(18, StoredUser(server).Info.Cash);
+
+                // A pickaxe worth 10 mines two jewels worth 5; each tap gathers one.
+                Tap(Game.RunUntilFound("Farm/17000003"));
+                Drag(MenuItem("30300002"), Game.RunUntilFound("Farm/17000003"));
+                Game.Click("UI Root/UIManager/BuyResourceUI/btnOk");
+                Game.Run(4f);
+                Assert.Equal(new[] { "20602000", "20602000" }, model.Producing);
+                Assert.Equal(16, StoredUser(server).Info.Cash);
+                Tap(Game.RunUntilFound("Farm/17000003"));
+                Tap(Game.RunUntilFound("Farm/17000003"));
+                Assert.Empty(model.Producing);
+                Assert.Equal(2, StoredUser(server).GetItemCount("20602000"));
             });
         }
 
