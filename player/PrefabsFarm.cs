@@ -75,6 +75,14 @@ namespace Player
                     crop.AddComponent<MeshRenderer>();
                     crop.AddComponent<MeshFilter>();
                     break;
+                // A fruit tree: the tree while its fruit grows, the ripe fruit (one model a fruit), and the tree felled.
+                case FacilityType.FruitTree:
+                case FacilityType.FruitBush:
+                    Child(prefab, "tree");
+                    var slot = Add(Child(prefab, "fruit"), "Melvator.Farm.FruitTreeSlot", false);
+                    for (int i = 0; i < 3; i++) ((System.Collections.Generic.List<GameObject>)Get(slot, "Fruits")).Add(Child(slot.gameObject, "fruit" + i));
+                    Child(prefab, "destroy");
+                    break;
             }
             return true;
         }

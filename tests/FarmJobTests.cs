@@ -183,6 +183,30 @@ namespace Tests
             });
         }
 
+        [Fact]
+        public void AFruitTreeBoughtFromTheShopRipensAndItsFruitIsHarvestedWithTheBasket()
+        {
+            Game.Start(server =>
+            {
+                Game.LoginAsNewGuest();
+                CloseWindows();
+                Game.Click("UI Root/FarmUI/homeContainer/BtnShop");
+                Game.Click("UI Root/FarmUI/bottom/shop/tabs[2]");
+                Drag(Game.RunUntilFound("UI Root/FarmUI/bottom/shop/list/scrollView/item index:0"), Camera.main.WorldToScreenPoint(new Vector3(30, 0, 38)));
+                var model = StoredUser(server).Facility.Values.Single(f => f.DataId == "05000001");
+                Assert.Equal(new[] { "20200001" }, model.Producing);
+                Assert.Equal("450", Game.Label("UI Root/FarmUI/userState/labelGameMoney"));
+
+                Game.Run(3f);
+                var tree = FarmObjects("05000001").Single();
+                Tap(tree);
+                Drag(MenuItem("6101"), tree);
+                Assert.Equal(1, StoredUser(server).GetItemCount("20200001"));
+                Assert.Equal(1, model.Level);
+                Assert.Equal(new[] { "20200001" }, model.Producing);
+            }, QuickData());
+        }
+
         // The windows that opened over the farm (event notices), closed by the back button.
         static void CloseWindows()
         {
