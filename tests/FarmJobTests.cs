@@ -207,6 +207,35 @@ namespace Tests
             }, QuickData());
         }
 
+        [Fact]
+        public void ABeeBoughtIntoABoughtHiveIsFedACropAndItsHoneyGatheredFromTheHive()
+        {
+            Game.Start(server =>
+            {
+                Game.LoginAsNewGuest();
+                CloseWindows();
+                Game.Click("UI Root/FarmUI/homeContainer/BtnShop");
+                Game.Click("UI Root/FarmUI/bottom/shop/tabs[1]");
+                Drag(Game.RunUntilFound("UI Root/FarmUI/bottom/shop/list/scrollView/item index:1"), Camera.main.WorldToScreenPoint(new Vector3(30, 0, 38)));
+                var hive = FarmObjects("06000004").Single();
+                // The empty hive opens the livestock shop, whose bee is dropped onto it.
+                Tap(hive);
+                Drag(Game.RunUntilFound("UI Root/FarmUI/bottom/shop/list/scrollView/item index:2"), hive);
+                var bee = StoredUser(server).Facility.Values.Single(f => f.DataId == "06100004");
+                Assert.Equal(new[] { StoredUser(server).Facility.Single(f => f.Value.DataId == "06100004").Key }, StoredUser(server).Facility.Values.Single(f => f.DataId == "06000004").Livestocks);
+                Assert.Equal("380", Game.Label("UI Root/FarmUI/userState/labelGameMoney"));
+
+                Tap(hive);
+                Drag(MenuItem("20100001"), FarmObjects("06100004").Single());
+                Assert.Equal(new[] { "20501004" }, bee.Producing);
+                Assert.Equal(3, StoredUser(server).GetItemCount("20100001"));
+                Game.Run(3f);
+                Tap(hive);
+                Assert.Empty(bee.Producing);
+                Assert.Equal(1, StoredUser(server).GetItemCount("20501004"));
+            }, QuickData());
+        }
+
         // The windows that opened over the farm (event notices), closed by the back button.
         static void CloseWindows()
         {
