@@ -98,6 +98,14 @@ namespace Player
                 obstacle.transform.localPosition = new Vector3(cell.y, 0f, cell.x);
                 Add(obstacle, "Melvator.Farm.Obstacle", false);
             }
+            // The pelican flies off with a bought gift box: its fly animation's events open the post box and end the delivery.
+            var pelican = (Component)Get(farm, "pelican");
+            var animator = pelican.gameObject.AddComponent<Animator>();
+            animator.runtimeAnimatorController.animationClips = new[] { new AnimationClip { name = "fly", events = new[] {
+                new AnimationEvent { functionName = "SetPostBox", time = 1f }, new AnimationEvent { functionName = "EndOfDelivering", time = 2f } } } };
+            Set(pelican, "animator", animator);
+            // The box it brings stands by the post until a tap takes it in.
+            Add((GameObject)Get(farm, "PostBox"), "Melvator.Farm.UIPostBox", false);
         }
 
         // The menus, progress bars and tooltips that float over farm objects: hidden until a tap shows one.

@@ -236,6 +236,29 @@ namespace Tests
             }, QuickData());
         }
 
+        [Fact]
+        public void AGiftBoxBoughtAtThePostIsDeliveredByThePelicanAndTakenInFromThePostBox()
+        {
+            // The box priced at no gift coins, which a new user has none of.
+            var data = Game.DataCopy();
+            var settings = Path.Combine(data, "tables", "SettingData.qlt");
+            File.WriteAllText(settings, File.ReadAllText(settings).Replace("{\n", "{\n  \"GiftBoxExchangeRequiredCoin\": {\"Id\": \"GiftBoxExchangeRequiredCoin\", \"Value\": \"0\"},\n"));
+            Game.Start(server =>
+            {
+                Game.LoginAsNewGuest();
+                CloseWindows();
+                Tap(Game.RunUntilFound("Farm/PostMail"));
+                Game.Click("PostUI/BtnBuyGiftBox");
+                Game.Run(1f);
+                Assert.False(Melvator.Farm.Farm.Instance.pelican.IsDelivering);
+                Assert.Single(StoredUser(server).GiftBoxItem);
+                Tap(Game.RunUntilFound("Farm/PostBox"));
+                Assert.Null(StoredUser(server).GiftBoxItem);
+                Assert.NotNull(Game.RunUntilFound("UI Root/UIManager/RewardReceiveUI"));
+                Assert.Null(Game.Find("Farm/PostBox"));
+            }, data);
+        }
+
         // The windows that opened over the farm (event notices), closed by the back button.
         static void CloseWindows()
         {

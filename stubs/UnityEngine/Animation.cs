@@ -1,5 +1,6 @@
 // Part of the stand-in for the Unity engine: animators. No clip data exists, so a state that is played
-// is reached at once and its parameters are only kept.
+// is reached at once and its parameters are only kept. A trigger plays the controller's clip of its
+// name: the clip's events call their functions on the animator's object, in their order, the next frame.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -7,6 +8,13 @@ namespace UnityEngine
     public sealed class AnimationClip : Object
     {
         public float length { get; set; }
+        public AnimationEvent[] events { get; set; } = new AnimationEvent[0];
+    }
+
+    public sealed class AnimationEvent
+    {
+        public string functionName { get; set; }
+        public float time { get; set; }
     }
 
     public class RuntimeAnimatorController : Object
@@ -34,7 +42,14 @@ namespace UnityEngine
         public void Play(string stateName, int layer) { Play(stateName, layer, 0f); }
         public void Play(string stateName, int layer, float normalizedTime) { state = stateName; }
         public void PlayInFixedTime(string stateName, int layer = -1, float fixedTime = 0f) { state = stateName; }
-        public void SetTrigger(string name) { parameters[name] = true; }
+        public void SetTrigger(string name)
+        {
+            parameters[name] = true;
+            foreach (var clip in runtimeAnimatorController.animationClips)
+                if (clip.name == name)
+                    foreach (var e in System.Linq.Enumerable.OrderBy(clip.events, e => e.time))
+                        Engine.NextFrame(() => { if (this) gameObject.SendMessage(e.functionName, SendMessageOptions.DontRequireReceiver); });
+        }
         public void SetBool(string name, bool value) { parameters[name] = value; }
         public bool GetBool(string name) { object v; return parameters.TryGetValue(name, out v) && v is bool b && b; }
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo { stateName = state, normalizedTime = 1f }; }
