@@ -16,7 +16,7 @@ namespace Tests
     public class FarmJobTests
     {
         // The master data with the crop and the factory's product ready within seconds.
-        static string QuickData()
+        internal static string QuickData()
         {
             var data = Game.DataCopy();
             var items = Path.Combine(data, "tables", "ItemData.qlt");
@@ -56,7 +56,7 @@ namespace Tests
         }
 
         // The farm's objects of the data id, in the order the player's `show` lists them.
-        static GameObject[] FarmObjects(string dataId)
+        internal static GameObject[] FarmObjects(string dataId)
         {
             Func<GameObject[]> find = () => StandIn.AllObjects.Where(g => g.activeInHierarchy && g.name == dataId && g.transform.parent != null && g.transform.parent.name == "Farm").ToArray();
             for (int i = 0; i < 100 && find().Length == 0; i++) Game.Run(0.1f);
@@ -260,7 +260,7 @@ namespace Tests
         }
 
         // The windows that opened over the farm (event notices), closed by the back button.
-        static void CloseWindows()
+        internal static void CloseWindows()
         {
             for (int i = 0; i < 5 && Melvator.UI.UIManager.Instance.GetOpenUICount() > 0; i++)
             {
@@ -270,7 +270,7 @@ namespace Tests
         }
 
         // The floating menu's item of the item (or, to harvest, the facility) id.
-        static GameObject MenuItem(string id)
+        internal static GameObject MenuItem(string id)
         {
             return UnityEngine.Object.FindObjectsOfType<FloatingMenuItem>().Single(i => i.gameObject.activeInHierarchy && i.ItemId == id).gameObject;
         }

@@ -149,5 +149,45 @@ namespace Tests
                 Assert.Equal(110, size.width);
             });
         }
+        [Fact]
+        public void AFriendsWiltedFruitTreeIsHelpedOnAVisitAndTheHelpCountedForTheHelper()
+        {
+            Game.Start(server =>
+            {
+                // A's fruit tree wilts after its second harvest; A asks its friends' help with it.
+                Game.LoginAsNewGuest();
+                FarmJobTests.CloseWindows();
+                Game.Click("UI Root/FarmUI/homeContainer/BtnShop");
+                Game.Click("UI Root/FarmUI/bottom/shop/tabs[2]");
+                FarmJobTests.Drag(Game.RunUntilFound("UI Root/FarmUI/bottom/shop/list/scrollView/item index:0"), Camera.main.WorldToScreenPoint(new Vector3(30, 0, 38)));
+                // Each harvest makes the tree anew, a model of its level.
+                for (int i = 0; i < 2; i++)
+                {
+                    Game.Run(3f);
+                    FarmJobTests.Tap(FarmJobTests.FarmObjects("05000001").Single());
+                    FarmJobTests.Drag(FarmJobTests.MenuItem("6101"), FarmJobTests.FarmObjects("05000001").Single());
+                }
+                var tree = FarmJobTests.FarmObjects("05000001").Single();
+                FarmJobTests.Tap(tree);
+                FarmJobTests.Drag(FarmJobTests.MenuItem("20900000"), tree);
+                UserSchema a = server.Users.All.Single();
+                var model = a.Facility.Values.Single(f => f.DataId == "05000001");
+                Assert.Equal(2, model.Level);
+
+                // B visits A from its recommendations and taps the wilted tree.
+                StartPhone(server, NewPhone());
+                Game.LoginAsNewGuest();
+                UserSchema b = server.Users.All.Single(u => u != a);
+                Game.Click("UI Root/FarmUI/WorldBtn");
+                Game.Click("tabGrid/Recommend");
+                Game.Click("Recommend/scrollView/item index:0/Right/btn");
+                FarmJobTests.Tap(Game.RunUntilFound("Farm/05000001"));
+                Game.Run(2f);
+                Assert.Equal(1, model.HelpReceived);
+                Assert.Equal(b.UserId, model.HelperUid);
+                Assert.Equal(b.UserId, server.Users.HelpRequests(a.UserId).Single().UserId);
+                Assert.Equal(1, SeveralRankRules.Of(b).Scores[(int)Melvator.Types.SeveralRankType.Help]);
+            }, FarmJobTests.QuickData());
+        }
     }
 }

@@ -1,13 +1,15 @@
 // Stand-in for the game server: help requests between friends. A user asks for help with a fruit
 // tree (Friend_HelpRequest) or an NPC order box (NpcQuest_HelpRequest); the server keeps the open
 // requests, tells the user's followers who needs help (polling, Friend_FetchHelpRequest, a visit),
-// and marks a request helped when a friend fills that box (NpcQuestRules). The two request actions
-// only keep the client's own list in their Execute (User.Instance), so the server's rule stands in
-// for it.
+// and marks a request helped when a friend fills that box (NpcQuestRules) or helps that wilted
+// tree (FruitTree_Help). The two request actions only keep the client's own list in their Execute
+// (User.Instance), so the server's rule stands in for it.
 using System.Collections.Generic;
 using System.Linq;
 using Melvator.GameAction.Friend;
+using Melvator.GameAction.FruitTree;
 using Melvator.GameAction.NpcQuest;
+using Melvator.Model;
 using Melvator.Network;
 using Melvator.Response;
 using Melvator.Schema;
@@ -26,6 +28,28 @@ namespace GameServer
             rules[RequestType.Friend_HelpRequest] = TreeHelpRequest;
             rules[RequestType.NpcQuest_HelpRequest] = NpcQuestHelpRequest;
             rules[RequestType.Friend_FetchHelpRequest] = FetchHelpRequest;
+            rules[RequestType.FruitTree_Help] = TreeHelp;
+        }
+
+        /// <summary>A visitor helps the owner's wilted fruit tree: the tree is marked helped for its owner to revive, and its request helped and counted as an order box's is.</summary>
+        static ResponseBase TreeHelp(Call call)
+        {
+            var action = (FruitTreeHelpAction)call.Action;
+            var owner = call.Server.Users.FindUser(action.FriendUserId ?? string.Empty);
+            FacilityModel tree;
+            if (owner == null || owner == call.User)
+                return ResultType.NotExistsUser;
+            if (action.ObjectId == null || !owner.Facility.TryGetValue(action.ObjectId, out tree))
+                return ResultType.NotExistsModel;
+            if (tree.Level < tree.GetFruitTreeMaxLevel())
+                return ResultType.Invalid;
+            if (tree.HelpReceived > 0)
+                return ResultType.AlreadyHelped;
+            tree.HelpReceived = 1;
+            tree.HelperUid = call.User.UserId;
+            if (Helped(call.Server.Users, owner, HelpRequestType.FruitTree, action.ObjectId, call.User))
+                SeveralRankRules.Count(call.User, SeveralRankType.Help, 1);
+            return new ResponseFruitTreeHelp { Result = ResultType.OK };
         }
 
         static ResponseBase TreeHelpRequest(Call call)
