@@ -80,6 +80,13 @@ namespace Player
                 Add(prefab, "Melvator.Effect.DelayedDestroy", false);
                 return true;
             }
+            // The mine: its plate, where the ore shows, and its drill, whose animation plays while it mines.
+            if (data.Id == "17000003")
+            {
+                var mine = Add(Child(prefab, "Plate"), "Melvator.Farm.Mine", false);
+                Set(mine, "Anim", new System.Collections.Generic.List<Animator> { Child(prefab, "drill").AddComponent<Animator>() });
+                return true;
+            }
             switch (data.Type)
             {
                 // The basic buildings and the workers: each area's file completes its own.
@@ -104,6 +111,14 @@ namespace Player
                     Child(prefab, "DropAcceptSpaceLB").transform.localPosition = new Vector3(-1.5f, 0f, 1.5f);
                     Child(prefab, "DropAcceptSpaceRT").transform.localPosition = new Vector3(1.5f, 0f, -1.5f);
                     break;
+                // A fruit tree: the tree while its fruit grows, the ripe fruit (one model a fruit), and the tree felled.
+                case FacilityType.FruitTree:
+                case FacilityType.FruitBush:
+                    Child(prefab, "tree");
+                    var slot = Add(Child(prefab, "fruit"), "Melvator.Farm.FruitTreeSlot", false);
+                    for (int i = 0; i < 3; i++) ((System.Collections.Generic.List<GameObject>)Get(slot, "Fruits")).Add(Child(slot.gameObject, "fruit" + i));
+                    Child(prefab, "destroy");
+                    break;
             }
             return true;
         }
@@ -119,6 +134,14 @@ namespace Player
                 obstacle.transform.localPosition = new Vector3(cell.y, 0f, cell.x);
                 Add(obstacle, "Melvator.Farm.Obstacle", false);
             }
+            // The pelican flies off with a bought gift box: its fly animation's events open the post box and end the delivery.
+            var pelican = (Component)Get(farm, "pelican");
+            var animator = pelican.gameObject.AddComponent<Animator>();
+            animator.runtimeAnimatorController.animationClips = new[] { new AnimationClip { name = "fly", events = new[] {
+                new AnimationEvent { functionName = "SetPostBox", time = 1f }, new AnimationEvent { functionName = "EndOfDelivering", time = 2f } } } };
+            Set(pelican, "animator", animator);
+            // The box it brings stands by the post until a tap takes it in.
+            Add((GameObject)Get(farm, "PostBox"), "Melvator.Farm.UIPostBox", false);
         }
 
         // The menus, progress bars and tooltips that float over farm objects: hidden until a tap shows one.

@@ -312,7 +312,7 @@ namespace Tests
         }
 
         [Fact]
-        public void TheNewFarmsBrokenMineIsRepairedForGameMoneyAndItsRepairFinishedAtOnceForCash()
+        public void TheNewFarmsBrokenMineIsRepairedThenMinesJewelsWithAPickaxeBoughtForCashWhichATapGathers()
         {
             Game.Start(server =>
             {
@@ -331,7 +331,95 @@ namespace Tests
                 Game.Run(1f);
                 Assert.Equal(1, model.Level);
                 Assert.Equal(18, StoredUser(server).Info.Cash);
+
+                // A pickaxe worth 10 mines two jewels worth 5; each tap gathers one.
+                Tap(Game.RunUntilFound("Farm/17000003"));
+                Drag(MenuItem("30300002"), Game.RunUntilFound("Farm/17000003"));
+                Game.Click("UI Root/UIManager/BuyResourceUI/btnOk");
+                Game.Run(4f);
+                Assert.Equal(new[] { "20602000", "20602000" }, model.Producing);
+                Assert.Equal(16, StoredUser(server).Info.Cash);
+                Tap(Game.RunUntilFound("Farm/17000003"));
+                Tap(Game.RunUntilFound("Farm/17000003"));
+                Assert.Empty(model.Producing);
+                Assert.Equal(2, StoredUser(server).GetItemCount("20602000"));
             });
+        }
+
+        [Fact]
+        public void AFruitTreeBoughtFromTheShopRipensAndItsFruitIsHarvestedWithTheBasket()
+        {
+            Game.Start(server =>
+            {
+                Game.LoginAsNewGuest();
+                CloseWindows();
+                Game.Click("UI Root/FarmUI/homeContainer/BtnShop");
+                Game.Click("UI Root/FarmUI/bottom/shop/tabs[2]");
+                Drag(Game.RunUntilFound("UI Root/FarmUI/bottom/shop/list/scrollView/item index:0"), Camera.main.WorldToScreenPoint(new Vector3(30, 0, 38)));
+                var model = StoredUser(server).Facility.Values.Single(f => f.DataId == "05000001");
+                Assert.Equal(new[] { "20200001" }, model.Producing);
+                Assert.Equal("450", Game.Label("UI Root/FarmUI/userState/labelGameMoney"));
+
+                Game.Run(3f);
+                var tree = FarmObjects("05000001").Single();
+                Tap(tree);
+                Drag(MenuItem("6101"), tree);
+                Assert.Equal(1, StoredUser(server).GetItemCount("20200001"));
+                Assert.Equal(1, model.Level);
+                Assert.Equal(new[] { "20200001" }, model.Producing);
+            }, QuickData());
+        }
+
+        [Fact]
+        public void ABeeBoughtIntoABoughtHiveIsFedACropAndItsHoneyGatheredFromTheHive()
+        {
+            Game.Start(server =>
+            {
+                Game.LoginAsNewGuest();
+                CloseWindows();
+                Game.Click("UI Root/FarmUI/homeContainer/BtnShop");
+                Game.Click("UI Root/FarmUI/bottom/shop/tabs[1]");
+                Drag(Game.RunUntilFound("UI Root/FarmUI/bottom/shop/list/scrollView/item index:1"), Camera.main.WorldToScreenPoint(new Vector3(30, 0, 38)));
+                var hive = FarmObjects("06000004").Single();
+                // The empty hive opens the livestock shop, whose bee is dropped onto it.
+                Tap(hive);
+                Drag(Game.RunUntilFound("UI Root/FarmUI/bottom/shop/list/scrollView/item index:2"), hive);
+                var bee = StoredUser(server).Facility.Values.Single(f => f.DataId == "06100004");
+                Assert.Equal(new[] { StoredUser(server).Facility.Single(f => f.Value.DataId == "06100004").Key }, StoredUser(server).Facility.Values.Single(f => f.DataId == "06000004").Livestocks);
+                Assert.Equal("380", Game.Label("UI Root/FarmUI/userState/labelGameMoney"));
+
+                Tap(hive);
+                Drag(MenuItem("20100001"), FarmObjects("06100004").Single());
+                Assert.Equal(new[] { "20501004" }, bee.Producing);
+                Assert.Equal(3, StoredUser(server).GetItemCount("20100001"));
+                Game.Run(3f);
+                Tap(hive);
+                Assert.Empty(bee.Producing);
+                Assert.Equal(1, StoredUser(server).GetItemCount("20501004"));
+            }, QuickData());
+        }
+
+        [Fact]
+        public void AGiftBoxBoughtAtThePostIsDeliveredByThePelicanAndTakenInFromThePostBox()
+        {
+            // The box priced at no gift coins, which a new user has none of.
+            var data = Game.DataCopy();
+            var settings = Path.Combine(data, "tables", "SettingData.qlt");
+            File.WriteAllText(settings, File.ReadAllText(settings).Replace("{\n", "{\n  \"GiftBoxExchangeRequiredCoin\": {\"Id\": \"GiftBoxExchangeRequiredCoin\", \"Value\": \"0\"},\n"));
+            Game.Start(server =>
+            {
+                Game.LoginAsNewGuest();
+                CloseWindows();
+                Tap(Game.RunUntilFound("Farm/PostMail"));
+                Game.Click("PostUI/BtnBuyGiftBox");
+                Game.Run(1f);
+                Assert.False(Melvator.Farm.Farm.Instance.pelican.IsDelivering);
+                Assert.Single(StoredUser(server).GiftBoxItem);
+                Tap(Game.RunUntilFound("Farm/PostBox"));
+                Assert.Null(StoredUser(server).GiftBoxItem);
+                Assert.NotNull(Game.RunUntilFound("UI Root/UIManager/RewardReceiveUI"));
+                Assert.Null(Game.Find("Farm/PostBox"));
+            }, data);
         }
 
         // The windows that opened over the farm (event notices), closed by the back button.
