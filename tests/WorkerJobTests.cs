@@ -291,7 +291,7 @@ namespace Tests
         }
 
         [Fact]
-        public void ATreasureBoxOpensForOneCashPerLevelAndGivesOneOfItsRewards()
+        public void ATreasureBoxOpensForOneCashPerLevelAndGivesOneOfItsRewardsAndComesBackOnALaterDay()
         {
             Game.Start(server =>
             {
@@ -308,6 +308,13 @@ namespace Tests
                 Assert.Equal(1, user.TreasureBoxTryOnToday);
                 Assert.Equal(20 - 1 + (reward.RewardType == Melvator.Types.ObjectType.Cash ? reward.RewardCount : 0), (int)user.Info.Cash);
                 Assert.Null(Game.Find("Farm/" + Define.TreasureId));
+
+                // A later day's login brings the box back.
+                user.LastLoginTime -= 86400L;
+                Game.Reset();
+                Game.Boot(server.Url);
+                Game.RunUntilFound("Farm/" + Define.TreasureId, 90f);
+                Assert.Equal(0, user.TreasureBoxTryOnToday);
             });
         }
         // A free draw's decoration, from storage, given to the landmark for its exp.

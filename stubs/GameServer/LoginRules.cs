@@ -2,7 +2,8 @@
 // Login, FirstSync, DataCheckInfo, FirstPolling, Polling, Reconnect). A new user is built from the
 // master data's initial values: the warehouses, the starting level, money, cash and items
 // (UserInitData "0"), the farm's starting facilities (FarmInitData, by facility id, which
-// ConstData declares but leaves unloaded: only the server reads it) and the quests of its level.
+// ConstData declares but leaves unloaded: only the server reads it) and the quests of its level. A day's
+// first login brings an opened treasure box back and starts the day's count of boxes again.
 using System.Collections.Generic;
 using System.Linq;
 using Melvator;
@@ -64,6 +65,8 @@ namespace GameServer
                 user.Info.ProfileUrl = action.ProfileUrl;
             long now = Timer.GetTimestamp();
             user.LoginCountToday = Timer.GetDayCount(user.LastLoginTime) == Timer.GetDayCount(now) ? user.LoginCountToday + 1 : 1;
+            if (user.LoginCountToday == 1)
+                NewTreasureBox(user);
             user.LoginCount++;
             LoginRewardRules.AtLogin(call, user, now);
             user.LastLoginTime = now;
@@ -82,6 +85,16 @@ namespace GameServer
                 EventCoworkInfo = CoworkEvent(),
                 DecoIds = ConstData.Instance.Facility.Values.Where(f => f.Type == FacilityType.Deco).Select(f => f.Id).ToList(),
             };
+        }
+
+        /// <summary>A new day's first login: the day's treasure box count starts again, and an opened box is back on the cell it
+        /// stood on, when that cell is still free.</summary>
+        static void NewTreasureBox(UserSchema user)
+        {
+            user.TreasureBoxTryOnToday = 0;
+            var data = ConstData.Instance.Facility[Define.TreasureId];
+            foreach (var box in user.Facility.Where(f => f.Value.DataId == Define.TreasureId && f.Value.IsStored).ToList())
+                box.Value.IsStored = !user.IsLandable(box.Value.Col, box.Value.Row, data.ColSize, data.RowSize, box.Key, null);
         }
 
         /// <summary>A user as the master data starts one.</summary>
