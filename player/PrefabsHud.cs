@@ -92,8 +92,9 @@ namespace Player
                 }));
             }
 
-            // While visiting: follow, the friend's board and a gift.
+            // While visiting: follow, the friend's board, a gift and the way home.
             var friend = (GameObject)Get(farmUI, "friendContainer");
+            ((Component)Get(farmUI, "HomeButton")).transform.SetParent(friend.transform, false);
             Wire(Child(friend, "BtnFollow"), farmUI, "OnFriendToggleFollow");
             Wire(Child(friend, "BtnBoard"), farmUI, "OnFriendWorld");
             Wire(Child(friend, "BtnGift"), farmUI, "OnFriendGift");

@@ -37,6 +37,8 @@ namespace Player
                         if (Field(result, button) != null) Wire((GameObject)Get(result, button), result, "OnGacha");
                     Wire(Child(prefab, "BtnFarm"), result, "OnFarm");
                     if (prefab.name == "GachaResultUI") Wire(Child(prefab, "BtnInstall"), result, "OnInstall");
+                    // A slot for each decoration a many draw gives.
+                    else Keep((System.Collections.IList)Get(result, "Slot"), Melvator.Data.ConstData.Instance.Gacha.Max(g => g.Value.ManyCount));
                     return true;
                 case "GachaAnim": BuildGachaAnimation(prefab); return true;
                 // The treasure box: the question to open it for cash, and its reward.
@@ -162,16 +164,22 @@ namespace Player
                 case "MelvatorPointShopUI":
                     var pointShop = prefab.GetComponent("MelvatorPointShopUI");
                     var slots = (System.Collections.IList)Get(pointShop, "Slot");
-                    while (slots.Count > 4)
-                    {
-                        Object.DestroyImmediate(((Component)slots[4]).gameObject);
-                        slots.RemoveAt(4);
-                    }
+                    Keep(slots, 4);
                     foreach (Component pointSlot in slots) Wire((GameObject)Get(pointSlot, "Open"), pointSlot, "OnBuy");
                     Wire(Child(prefab, "BtnClose"), pointShop, "OnClose");
                     Wire(Child(prefab, "BtnGuide"), pointShop, "OnShowGuide");
                     return true;
                 default: return false;
+            }
+        }
+
+        /// <summary>Keeps the list's first entries, the placeholders past them destroyed.</summary>
+        static void Keep(System.Collections.IList slots, int count)
+        {
+            while (slots.Count > count)
+            {
+                Object.DestroyImmediate(((Component)slots[count]).gameObject);
+                slots.RemoveAt(count);
             }
         }
 

@@ -198,7 +198,7 @@ namespace Tests
                 Assert.Equal("19100000", server.Users.Gifts(toucher.UserId).Values.Single().GiftData.DataId);
 
                 // Back home, the box waits in the gift box and opens to one of its rewards.
-                Game.Click(Farm + "HomeButton");
+                Game.Click(Farm + "friendContainer/HomeButton");
                 Game.Run(6f);
                 int money = (int)toucher.Info.GameMoney, cash = (int)toucher.Info.FreeCash;
                 Game.Click(Farm + "menu");

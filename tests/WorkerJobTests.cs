@@ -263,6 +263,28 @@ namespace Tests
                 Assert.Equal(20 - gacha.CashMany, (int)user.Info.Cash);
                 Assert.Equal((20 - gacha.CashMany).ToString(), Game.Label("UI Root/FarmUI/userState/labelCash"));
                 Assert.Equal(1 + gacha.ManyCount, user.GachaDecoBuyCount["1"].Values.Sum());
+                Assert.Equal(gacha.ManyCount, Object.FindObjectsOfType<Melvator.UI.Slot.GachaResultManySlot>().Count(s => s.gameObject.activeInHierarchy));
+            });
+        }
+
+        [Fact]
+        public void ADrawnDecorationIsInstalledFromItsResultOnTheFarmAndEditModeIsLeftAfter()
+        {
+            Game.Start(server =>
+            {
+                Game.LoginAsNewGuest();
+                Draw("BtnByFree");
+                Game.Click(Game.RunUntilFound("GachaResultUI/BtnInstall", 30f));
+                FarmJobTests.Drag(Game.RunUntilFound("UI Root/FarmUI/bottom/deco/list/scrollView/item index:0"), Camera.main.WorldToScreenPoint(new Vector3(32, 0, 38)));
+                Game.Run(2f);
+                // The decorations' list closes; then edit mode's off button shows.
+                Game.Click("UI Root/FarmUI/bottom/btnDeco");
+                Game.Click("UI Root/FarmUI/BtnEditModeOff");
+
+                var placed = server.Users.All.Single().Facility.Values.Single(f => f.Col == 32 && f.Row == 38);
+                Assert.False(placed.IsStored);
+                Assert.False(Melvator.Farm.Farm.Instance.EditModeMgr.IsOnEditMode());
+                Assert.NotNull(Game.Find("UI Root/FarmUI/userState/labelLevel"));
             });
         }
 
