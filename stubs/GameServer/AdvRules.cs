@@ -29,9 +29,6 @@ namespace GameServer
     {
         static readonly Random random = new Random();
 
-        /// <summary>Completed adventures by user id.</summary>
-        static readonly Dictionary<string, int> scores = new Dictionary<string, int>();
-
         public static void Register(Dictionary<RequestType, Rule> rules)
         {
             rules[RequestType.Adv_FirstCreate] = FirstCreate;
@@ -159,6 +156,7 @@ namespace GameServer
             response.EarnedLevel = user.EarnExp(quest.RewardExp, call.Context, response);
             response.IncrExp += quest.RewardExp;
             int score;
+            var scores = call.Server.Users.AdvScores;
             scores.TryGetValue(user.UserId, out score);
             scores[user.UserId] = score + 1;
             SeveralRankRules.Count(user, SeveralRankType.AdvScore, 1);
@@ -223,6 +221,7 @@ namespace GameServer
         /// <summary>The users by completed adventures, most first.</summary>
         static ResponseBase FetchRank(Call call)
         {
+            var scores = call.Server.Users.AdvScores;
             var ranked = call.Server.Users.All.Where(u => scores.ContainsKey(u.UserId)).OrderByDescending(u => scores[u.UserId]).ToList();
             var response = new ResponseAdvRank
             {

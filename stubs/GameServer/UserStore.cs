@@ -36,6 +36,9 @@ namespace GameServer
         /// <summary>The profile pictures users uploaded, by user id.</summary>
         public readonly Dictionary<string, byte[]> Pictures = new Dictionary<string, byte[]>();
 
+        /// <summary>Completed adventures by user id, the adventure ranking's scores.</summary>
+        public readonly Dictionary<string, int> AdvScores = new Dictionary<string, int>();
+
         public string NewGuestAccessKey()
         {
             return Guid.NewGuid().ToString("N");
