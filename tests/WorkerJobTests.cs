@@ -34,23 +34,29 @@ namespace Tests
             FarmJobTests.Drag(slot, Camera.main.WorldToScreenPoint(new Vector3(col, 0, row)));
         }
 
+        /// <summary>A factory bought and upgraded in the laboratory in each effect given (its index in the list), the jewels it lacks bought for cash.</summary>
+        static void Upgrade(string factory, int col, int row, params int[] effects)
+        {
+            BuyFromShop(0, factory, col, row);
+            Game.Click("Farm/" + Define.LaboratoryId);
+            foreach (int effect in effects)
+            {
+                Game.Click("LaboratoryUI/list/scrollView/item index:0");
+                Game.Click(Game.RunUntilFound("LaboratoryUpgradeUI/EffectGrid").transform.GetChild(effect).Find("BtnUpgrade").gameObject);
+                Game.Click("LaboratoryUpgradeConfirmUI/BtnUpgrade");
+                Game.Click("UI Root/UIManager/BuyResourceUI/btnOk");
+                Game.Run(3f);
+            }
+        }
+
         [Fact]
         public void ALaboratoryUpgradeOfAFactoryBuysTheJewelsItLacksForCashAndSpendsThemUpToItsFourthLevel()
         {
             Game.Start(server =>
             {
                 Game.LoginAsNewGuest();
-                BuyFromShop(0, "04000001", 30, 38);
-                Game.Click("Farm/" + Define.LaboratoryId);
                 // Three upgrades: the third's cost (FacilityUpgradeCostData level 3) adds the second jewel.
-                for (int i = 0; i < 3; i++)
-                {
-                    Game.Click("LaboratoryUI/list/scrollView/item index:0");
-                    Game.Click(Game.RunUntilFound("LaboratoryUpgradeUI/EffectGrid").transform.GetChild(0).Find("BtnUpgrade").gameObject);
-                    Game.Click("LaboratoryUpgradeConfirmUI/BtnUpgrade");
-                    Game.Click("UI Root/UIManager/BuyResourceUI/btnOk");
-                    Game.Run(3f);
-                }
+                Upgrade("04000001", 30, 38, 0, 0, 0);
 
                 var user = server.Users.All.Single();
                 var factory = user.Facility.Values.Single(f => f.DataId == "04000001");
@@ -66,17 +72,8 @@ namespace Tests
             Game.Start(server =>
             {
                 Game.LoginAsNewGuest();
-                BuyFromShop(0, "04000002", 36, 34);
-                Game.Click("Farm/" + Define.LaboratoryId);
                 // Its effects: coins, exp, time, slot; time and slot open at the second level (the unlock levels' settings).
-                foreach (int effect in new[] { 0, 2, 3 })
-                {
-                    Game.Click("LaboratoryUI/list/scrollView/item index:0");
-                    Game.Click(Game.RunUntilFound("LaboratoryUpgradeUI/EffectGrid").transform.GetChild(effect).Find("BtnUpgrade").gameObject);
-                    Game.Click("LaboratoryUpgradeConfirmUI/BtnUpgrade");
-                    Game.Click("UI Root/UIManager/BuyResourceUI/btnOk");
-                    Game.Run(3f);
-                }
+                Upgrade("04000002", 36, 34, 0, 2, 3);
                 Game.Click("LaboratoryUI/list/scrollView/item index:0");
                 var effects = Game.RunUntilFound("LaboratoryUpgradeUI/EffectGrid").transform;
                 Assert.Equal(new[] { "3%", "0%", "2%", "1" }, Enumerable.Range(0, 4).Select(i => effects.GetChild(i).Find("LabelEffect").GetComponent<UILabel>().text));
