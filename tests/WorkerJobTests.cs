@@ -34,23 +34,29 @@ namespace Tests
             FarmJobTests.Drag(slot, Camera.main.WorldToScreenPoint(new Vector3(col, 0, row)));
         }
 
+        /// <summary>A factory bought and upgraded in the laboratory in each effect given (its index in the list), the jewels it lacks bought for cash.</summary>
+        static void Upgrade(string factory, int col, int row, params int[] effects)
+        {
+            BuyFromShop(0, factory, col, row);
+            Game.Click("Farm/" + Define.LaboratoryId);
+            foreach (int effect in effects)
+            {
+                Game.Click("LaboratoryUI/list/scrollView/item index:0");
+                Game.Click(Game.RunUntilFound("LaboratoryUpgradeUI/EffectGrid").transform.GetChild(effect).Find("BtnUpgrade").gameObject);
+                Game.Click("LaboratoryUpgradeConfirmUI/BtnUpgrade");
+                Game.Click("UI Root/UIManager/BuyResourceUI/btnOk");
+                Game.Run(3f);
+            }
+        }
+
         [Fact]
         public void ALaboratoryUpgradeOfAFactoryBuysTheJewelsItLacksForCashAndSpendsThemUpToItsFourthLevel()
         {
             Game.Start(server =>
             {
                 Game.LoginAsNewGuest();
-                BuyFromShop(0, "04000001", 30, 38);
-                Game.Click("Farm/" + Define.LaboratoryId);
                 // Three upgrades: the third's cost (FacilityUpgradeCostData level 3) adds the second jewel.
-                for (int i = 0; i < 3; i++)
-                {
-                    Game.Click("LaboratoryUI/list/scrollView/item index:0");
-                    Game.Click(Game.RunUntilFound("LaboratoryUpgradeUI/EffectGrid").transform.GetChild(0).Find("BtnUpgrade").gameObject);
-                    Game.Click("LaboratoryUpgradeConfirmUI/BtnUpgrade");
-                    Game.Click("UI Root/UIManager/BuyResourceUI/btnOk");
-                    Game.Run(3f);
-                }
+                Upgrade("04000001", 30, 38, 0, 0, 0);
 
                 var user = server.Users.All.Single();
                 var factory = user.Facility.Values.Single(f => f.DataId == "04000001");
@@ -66,17 +72,8 @@ namespace Tests
             Game.Start(server =>
             {
                 Game.LoginAsNewGuest();
-                BuyFromShop(0, "04000002", 36, 34);
-                Game.Click("Farm/" + Define.LaboratoryId);
                 // Its effects: coins, exp, time, slot; time and slot open at the second level (the unlock levels' settings).
-                foreach (int effect in new[] { 0, 2, 3 })
-                {
-                    Game.Click("LaboratoryUI/list/scrollView/item index:0");
-                    Game.Click(Game.RunUntilFound("LaboratoryUpgradeUI/EffectGrid").transform.GetChild(effect).Find("BtnUpgrade").gameObject);
-                    Game.Click("LaboratoryUpgradeConfirmUI/BtnUpgrade");
-                    Game.Click("UI Root/UIManager/BuyResourceUI/btnOk");
-                    Game.Run(3f);
-                }
+                Upgrade("04000002", 36, 34, 0, 2, 3);
                 Game.Click("LaboratoryUI/list/scrollView/item index:0");
                 var effects = Game.RunUntilFound("LaboratoryUpgradeUI/EffectGrid").transform;
                 Assert.Equal(new[] { "3%", "0%", "2%", "1" }, Enumerable.Range(0, 4).Select(i => effects.GetChild(i).Find("LabelEffect").GetComponent<UILabel>().text));
@@ -264,6 +261,28 @@ namespace Tests
                 Assert.Equal(20 - gacha.CashMany, (int)user.Info.Cash);
                 Assert.Equal((20 - gacha.CashMany).ToString(), Game.Label("UI Root/FarmUI/userState/labelCash"));
                 Assert.Equal(1 + gacha.ManyCount, user.GachaDecoBuyCount["1"].Values.Sum());
+                Assert.Equal(gacha.ManyCount, Object.FindObjectsOfType<Melvator.UI.Slot.GachaResultManySlot>().Count(s => s.gameObject.activeInHierarchy));
+            });
+        }
+
+        [Fact]
+        public void ADrawnDecorationIsInstalledFromItsResultOnTheFarmAndEditModeIsLeftAfter()
+        {
+            Game.Start(server =>
+            {
+                Game.LoginAsNewGuest();
+                Draw("BtnByFree");
+                Game.Click(Game.RunUntilFound("GachaResultUI/BtnInstall", 30f));
+                FarmJobTests.Drag(Game.RunUntilFound("UI Root/FarmUI/bottom/deco/list/scrollView/item index:0"), Camera.main.WorldToScreenPoint(new Vector3(32, 0, 38)));
+                Game.Run(2f);
+                // The decorations' list closes; then edit mode's off button shows.
+                Game.Click("UI Root/FarmUI/bottom/btnDeco");
+                Game.Click("UI Root/FarmUI/BtnEditModeOff");
+
+                var placed = server.Users.All.Single().Facility.Values.Single(f => f.Col == 32 && f.Row == 38);
+                Assert.False(placed.IsStored);
+                Assert.False(Melvator.Farm.Farm.Instance.EditModeMgr.IsOnEditMode());
+                Assert.NotNull(Game.Find("UI Root/FarmUI/userState/labelLevel"));
             });
         }
 
@@ -292,7 +311,7 @@ namespace Tests
         }
 
         [Fact]
-        public void ATreasureBoxOpensForOneCashPerLevelAndGivesOneOfItsRewards()
+        public void ATreasureBoxOpensForOneCashPerLevelAndGivesOneOfItsRewardsAndComesBackOnALaterDay()
         {
             Game.Start(server =>
             {
@@ -309,6 +328,13 @@ namespace Tests
                 Assert.Equal(1, user.TreasureBoxTryOnToday);
                 Assert.Equal(20 - 1 + (reward.RewardType == Melvator.Types.ObjectType.Cash ? reward.RewardCount : 0), (int)user.Info.Cash);
                 Assert.Null(Game.Find("Farm/" + Define.TreasureId));
+
+                // A later day's login brings the box back.
+                user.LastLoginTime -= 86400L;
+                Game.Reset();
+                Game.Boot(server.Url);
+                Game.RunUntilFound("Farm/" + Define.TreasureId, 90f);
+                Assert.Equal(0, user.TreasureBoxTryOnToday);
             });
         }
         // A free draw's decoration, from storage, given to the landmark for its exp.

@@ -155,8 +155,8 @@ namespace GameServer
             }
             response.EarnedLevel = user.EarnExp(quest.RewardExp, call.Context, response);
             response.IncrExp += quest.RewardExp;
-            var scores = call.Server.Users.AdvScores;
             int score;
+            var scores = call.Server.Users.AdvScores;
             scores.TryGetValue(user.UserId, out score);
             scores[user.UserId] = score + 1;
             SeveralRankRules.Count(user, SeveralRankType.AdvScore, 1);
