@@ -139,6 +139,21 @@ namespace Player
                         product.gameObject.AddComponent<UIButton>().onClick.Add(new EventDelegate((MonoBehaviour)products, "OnSlotClick", product.gameObject));
                     }
                     Wire(Child(prefab, "BtnClose"), products, "OnClose");
+                    // The event's shop: its info button, enabled once the window has scaled in, opens the special bonus.
+                    if (prefab.name != "CashShopEventUI") break;
+                    Wire(((Component)Get(products, "BtnInfo")).gameObject, products, "OnInfo");
+                    prefab.GetComponent<TweenScale>().onFinished.Add(Call(products, "OnShowTweenScaleFinished"));
+                    break;
+                // The cash shop event's special bonus: a slot to copy for each reward; its shop button, enabled once the window has scaled in, and close.
+                case "SpecialBonusUI":
+                    BuildPopup(prefab);
+                    var bonus = prefab.GetComponent("SpecialBonusUI");
+                    var bonusSlot = (GameObject)Get(bonus, "slotPrefab");
+                    Add(bonusSlot, "Melvator.UI.Slot.SpecialBonusSlot");
+                    bonusSlot.SetActive(false);
+                    prefab.GetComponent<TweenScale>().onFinished.Add(Call(bonus, "OnShowTweenScaleFinished"));
+                    Wire(((Component)Get(bonus, "BtnOpenShop")).gameObject, bonus, "OpenCashShop");
+                    Wire(Child(prefab, "BtnClose"), bonus, "Close");
                     break;
                 default: return false;
             }

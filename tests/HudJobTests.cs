@@ -71,7 +71,7 @@ namespace Tests
                 {
                     { "menu/SubMenu/BtnSettings", "OptionUI" }, { "menu/SubMenu/BtnFriends", "FriendsUI" }, { "menu/SubMenu/BtnBoard", "BoardUI" },
                     { "menu/SubMenu/BtnGift", "GiftBoxUI" }, { "menu/SubMenu/BtnCheat", "CheatUI" }, { "menu/SubMenu/BtnScreenShot", "ScreenshotUI" },
-                    { "WorldBtn", "FriendsUI" }, { "userState/GoldContainer/BtnAdd", "GameMoneyShopUI" }, { "userState/CashAddBtn", "CashShopUI" },
+                    { "WorldBtn", "FriendsUI" }, { "userState/GoldContainer/BtnAdd", "GameMoneyShopUI" }, { "userState/CashAddBtn", "CashShopEventUI" },
                     { "userState/BtnProfile", "ProfileUI" }, { "LoginRewardUIBtn", "LoginMonthlyRewardUI" },
                 };
                 for (int i = 0; i < buttons.GetLength(0); i++)

@@ -92,7 +92,7 @@ namespace Tests
                 Assert.Equal((50 - cost).ToString(), Game.Label("UI Root/FarmUI/userState/labelCash"));
 
                 Game.Click(Child(Market + "/Grid", 7).transform.Find("BtnBox").gameObject);
-                Assert.NotNull(Game.RunUntilFound("UI Root/UIManager/CashShopUI", 5f));
+                Assert.NotNull(Game.RunUntilFound("UI Root/UIManager/CashShopEventUI", 5f));
                 Assert.Equal(7, user.Market.Count);
             }, DataWith("UserInitData.qlt", "\"Cash\": 20", "\"Cash\": 60"));
         }
@@ -225,6 +225,24 @@ namespace Tests
         }
 
         [Fact]
+        public void TheCashShopEventsSpecialBonusOpensFromTheFarmAndFromTheEventsShop()
+        {
+            Game.Start(server =>
+            {
+                LoginAsNewGuest();
+                const string Bonus = "UI Root/UIManager/SpecialBonusUI";
+                Game.Click("UI Root/FarmUI/BtnCashShopEvent");
+                Assert.Equal("20602000", Game.RunUntilFound(Bonus + "/grid/slotPrefab(Clone)/iconItem").GetComponent<UISprite>().spriteName);
+                Game.Click(Bonus + "/BtnOpenShop");
+                Assert.Null(Game.Find(Bonus));
+                Game.Click("UI Root/UIManager/CashShopEventUI/BtnInfo");
+                Assert.Null(Game.Find("UI Root/UIManager/CashShopEventUI"));
+                Game.Click(Bonus + "/BtnClose");
+                Assert.Null(Game.Find(Bonus));
+            });
+        }
+
+        [Fact]
         public void APurchaseInTheCashShopOrTheGameMoneyShopEndsUnpaidAndGivesNothing()
         {
             Game.Start(server =>
@@ -232,12 +250,12 @@ namespace Tests
                 LoginAsNewGuest();
                 var user = StoredUser(server);
                 Game.Click("UI Root/FarmUI/userState/CashAddBtn");
-                Assert.Equal("+5", Game.Label("UI Root/UIManager/CashShopUI/Slot1/labelBonus"));
-                Game.Click("UI Root/UIManager/CashShopUI/Slot1");
+                Assert.Equal("+5", Game.Label("UI Root/UIManager/CashShopEventUI/Slot1/labelBonus"));
+                Game.Click("UI Root/UIManager/CashShopEventUI/Slot1");
                 Game.Run(1f);
                 Assert.Equal("The purchase failed (3).", Game.Label("UI Root/UIManager/AlertUI/labelText"));
                 Game.Click("UI Root/UIManager/AlertUI/btnOk");
-                Game.Click("UI Root/UIManager/CashShopUI/BtnClose");
+                Game.Click("UI Root/UIManager/CashShopEventUI/BtnClose");
 
                 Game.Click("UI Root/FarmUI/userState/GoldContainer/BtnAdd");
                 Assert.Equal("1000", Game.Label("UI Root/UIManager/GameMoneyShopUI/Slot0/labelCount"));
