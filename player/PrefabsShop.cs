@@ -45,7 +45,7 @@ namespace Player
                     Wire(((Component)Get(shop, "btnRightFriend")).gameObject, shop, "OnClickRightFriend");
                     Wire(Child(prefab, "BtnClose"), shop, "OnBackBtn");
                     break;
-                // Listing an item: a tab per storage (named by its id), the rows of what it holds, the advertisement and entry buttons.
+                // Listing an item: a tab per storage (named by its id), the rows of what it holds, the amount's and the price's - and +, the advertisement and entry buttons.
                 case "RoadSideShopSelectUI":
                     BuildPopup(prefab);
                     var select = prefab.GetComponent("RoadSideShopSelectUI");
@@ -57,6 +57,7 @@ namespace Player
                     Add(row, "Melvator.UI.Slot.RoadSideItemSlot");
                     WireWith(row, select, "OnClickItem");
                     row.SetActive(false);
+                    BuildChangeButtons(select, "AmountBtnMinus", "AmountBtnPlus", "PriceBtnMinus", "PriceBtnPlus");
                     Wire(((Component)Get(select, "BtnEntry")).gameObject, select, "OnEntry");
                     Wire((GameObject)Get(select, "BtnAdvertise"), select, "OnAdvertiseClick");
                     Wire((GameObject)Get(select, "BtnAdvertiseCash"), select, "OnAdvertiseByCash");
@@ -165,21 +166,27 @@ namespace Player
         {
             var sale = (Component)Get(floating, "tooltipShop");
             sale.transform.SetParent(((Component)Get(floating, "tooltip")).transform, false);
-            var buttons = (System.Collections.Generic.List<UIButton>)Get(sale, "Btns");
-            for (int i = buttons.Count - 1; i >= 2; i--) { Object.DestroyImmediate(buttons[i].gameObject); buttons.RemoveAt(i); }
-            buttons[0].name = "AmountBtnMinus";
-            buttons[1].name = "AmountBtnPlus";
-            foreach (var button in buttons) WirePress(button.gameObject, sale);
+            BuildChangeButtons(sale, "AmountBtnMinus", "AmountBtnPlus");
             Wire(((Component)Get(sale, "BtnSell")).gameObject, sale, "OnBtnSell");
             sale.gameObject.SetActive(false);
         }
 
-        /// <summary>A finger put down on the button starts changing the value, lifted stops it, as the prefab's event trigger does.</summary>
-        static void WirePress(GameObject button, Component target)
+        /// <summary>
+        /// The window's - and + buttons (its Btns), named as its handler tells them apart: a finger put down on one starts
+        /// changing the value, lifted stops it, as the prefab's event trigger does.
+        /// </summary>
+        static void BuildChangeButtons(Component target, params string[] names)
         {
-            var trigger = button.AddComponent<UIEventTrigger>();
-            trigger.onPress.Add(Call(target, "OnChangeValuePress", button));
-            trigger.onRelease.Add(Call(target, "OnChangeValueRelease"));
+            var buttons = (System.Collections.Generic.List<UIButton>)Get(target, "Btns");
+            for (int i = buttons.Count - 1; i >= names.Length; i--) { Object.DestroyImmediate(buttons[i].gameObject); buttons.RemoveAt(i); }
+            for (int i = 0; i < names.Length; i++)
+            {
+                var button = buttons[i].gameObject;
+                button.name = names[i];
+                var trigger = button.AddComponent<UIEventTrigger>();
+                trigger.onPress.Add(Call(target, "OnChangeValuePress", button));
+                trigger.onRelease.Add(Call(target, "OnChangeValueRelease"));
+            }
         }
 
         /// <summary>A click runs the handler with the button itself, as a prefab's delegate keeps it, so a copy's button hands on itself.</summary>

@@ -36,6 +36,16 @@ namespace Tests
             Game.Run(0.5f);
         }
 
+        // A finger put down on the button and lifted at once, as the player's tap command does: a - or + counts one step.
+        static void Press(string path)
+        {
+            var button = Game.RunUntilFound(path);
+            UICamera.Notify(button, "OnPress", true);
+            Game.Run(0.1f);
+            UICamera.Notify(button, "OnPress", false);
+            Game.Run(0.1f);
+        }
+
         // A new guest on the farm, with the windows the farm opens at the first login (the events' news) closed by the back button.
         static void LoginAsNewGuest()
         {
@@ -136,11 +146,7 @@ namespace Tests
                 Game.Click(Child(Storage + "/Grid", 0));
                 const string Sale = "UI Root/FloatingUI/tooltip/tooltipShop";
                 Assert.Equal("x2", Game.Label(Sale + "/LabelAmountCount"));
-                // A short press counts one on.
-                var plus = Game.RunUntilFound(Sale + "/AmountBtnPlus");
-                UICamera.Notify(plus, "OnPress", true);
-                Game.Run(0.1f);
-                UICamera.Notify(plus, "OnPress", false);
+                Press(Sale + "/AmountBtnPlus");
                 Assert.Equal("3", Game.Label(Sale + "/LabelPriceCount"));
                 Game.Click(Sale + "/BtnSell");
                 Game.Run(1f);
@@ -287,9 +293,17 @@ namespace Tests
             {
                 LoginAsNewGuest();
                 var user = StoredUser(server);
-                ListWheat(user);
+                // Half the wheat (2 for 2 coins each) and one more, its price following; then a coin more.
+                Tap(Game.RunUntilFound("Farm/RoadsideShop"));
+                Game.Click(ShopSlot(0));
+                Game.Click(Select + "/List/scrollView/item index:0");
+                Press(Select + "/AmountBtnPlus");
+                Assert.Equal("x6", Game.Label(Select + "/LabelPriceCount"));
+                Press(Select + "/PriceBtnPlus");
+                Game.Click(Select + "/BtnEntry");
+                Game.Run(1f);
                 var listed = server.Users.Shop(user.UserId)[0];
-                Assert.Equal(new[] { 2, 4 }, new[] { (int)listed.Quantity, (int)listed.Price });
+                Assert.Equal(new[] { 3, 7, 1 }, new[] { (int)listed.Quantity, (int)listed.Price, user.GetItemCount("20100001") });
 
                 // A minute later a neighbour who takes vegetables buys it, as polling tells.
                 listed.EntryAt -= GameServer.UserShopRules.NpcBuySeconds;
@@ -303,9 +317,9 @@ namespace Tests
 
                 Game.Click(ShopSlot(0));
                 Game.Run(1f);
-                Assert.Equal(504, (int)user.Info.GameMoney);
-                Assert.Equal(504, (int)Melvator.Farm.User.Instance.Info.GameMoney);
-                Assert.Equal("504", Game.Label("UI Root/FarmUI/userState/labelGameMoney"));
+                Assert.Equal(507, (int)user.Info.GameMoney);
+                Assert.Equal(507, (int)Melvator.Farm.User.Instance.Info.GameMoney);
+                Assert.Equal("507", Game.Label("UI Root/FarmUI/userState/labelGameMoney"));
                 Assert.True(listed.IsEmpty);
                 Assert.True(ShopSlot(0).transform.Find("ContainerEmpty").gameObject.activeSelf);
             }, DataWith("SettingData.qlt", "\"Value\": \"45\"", "\"Value\": \"1\""));
