@@ -314,6 +314,7 @@ namespace Tests
                 Game.Click(Shop + "/BtnClose");
                 Tap(Game.RunUntilFound("Farm/RoadsideShop"));
                 Assert.True(ShopSlot(0).transform.Find("ContainerItem/Sold").gameObject.activeSelf);
+                Assert.Equal("Greg", ShopSlot(0).transform.Find("ContainerItem/LabelBuyer").GetComponent<UILabel>().text);
 
                 Game.Click(ShopSlot(0));
                 Game.Run(1f);

@@ -63,6 +63,7 @@ namespace GameServer
             Version = ResourceHelper.GetMd5Hash(hashed.ToString());
             ConstData.ReloadInstance(true);
             EventConstData.ReloadInstance();
+            L.InitLocalScript();
         }
 
         /// <summary>The bytes served at that path, or null.</summary>

@@ -245,10 +245,11 @@ namespace GameServer
                 string id = slot.BuyerUserId;
                 var buyer = call.Server.Users.FindUser(id);
                 FarmNpcData npc;
-                if (buyer != null)
+                // A neighbour goes by the name the texts give its id, as the client names its neighbours.
+                if (ConstData.Instance.FarmNpc.TryGetValue(id, out npc))
+                    buyers[id] = new UserPartInfo { UserId = id, Name = L.Get(id + ".Name", true), Level = npc.Level, ProfileUrl = npc.ProfileUrl };
+                else if (buyer != null)
                     buyers[id] = new UserPartInfo(buyer, false);
-                else if (ConstData.Instance.FarmNpc.TryGetValue(id, out npc))
-                    buyers[id] = new UserPartInfo { UserId = id, Level = npc.Level, ProfileUrl = npc.ProfileUrl };
             }
             return new ResponseUserShopList
             {
