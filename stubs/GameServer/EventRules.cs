@@ -1,6 +1,6 @@
 // Stand-in for the game server: the events. Which events are on comes from the master data's dates
 // (HarvestSetting, CoworkSetting: teaser, main, result) and, for the events that the server alone
-// opens (new year, friend invite, white day are shipped), from its schedule, data/events.json: one
+// opens (new year, friend invite, white day and the cash shop event are shipped), from its schedule, data/events.json: one
 // {EventType, EventParam, StartDate, EndDate} a row, polling hands the client those open now
 // (EventStatus). A user takes part in the harvest and cowork events that run at its level, and in
 // the newbie event while its level lies between EventNewbieMinLevel and EventNewbieMaxLevel. The
