@@ -36,6 +36,16 @@ namespace Tests
             Game.Run(0.5f);
         }
 
+        // A finger put down on the button and lifted at once, as the player's tap command does: a - or + counts one step.
+        static void Press(string path)
+        {
+            var button = Game.RunUntilFound(path);
+            UICamera.Notify(button, "OnPress", true);
+            Game.Run(0.1f);
+            UICamera.Notify(button, "OnPress", false);
+            Game.Run(0.1f);
+        }
+
         // A new guest on the farm, with the windows the farm opens at the first login (the events' news) closed by the back button.
         static void LoginAsNewGuest()
         {
@@ -92,7 +102,7 @@ namespace Tests
                 Assert.Equal((50 - cost).ToString(), Game.Label("UI Root/FarmUI/userState/labelCash"));
 
                 Game.Click(Child(Market + "/Grid", 7).transform.Find("BtnBox").gameObject);
-                Assert.NotNull(Game.RunUntilFound("UI Root/UIManager/CashShopUI", 5f));
+                Assert.NotNull(Game.RunUntilFound("UI Root/UIManager/CashShopEventUI", 5f));
                 Assert.Equal(7, user.Market.Count);
             }, DataWith("UserInitData.qlt", "\"Cash\": 20", "\"Cash\": 60"));
         }
@@ -136,11 +146,7 @@ namespace Tests
                 Game.Click(Child(Storage + "/Grid", 0));
                 const string Sale = "UI Root/FloatingUI/tooltip/tooltipShop";
                 Assert.Equal("x2", Game.Label(Sale + "/LabelAmountCount"));
-                // A short press counts one on.
-                var plus = Game.RunUntilFound(Sale + "/AmountBtnPlus");
-                UICamera.Notify(plus, "OnPress", true);
-                Game.Run(0.1f);
-                UICamera.Notify(plus, "OnPress", false);
+                Press(Sale + "/AmountBtnPlus");
                 Assert.Equal("3", Game.Label(Sale + "/LabelPriceCount"));
                 Game.Click(Sale + "/BtnSell");
                 Game.Run(1f);
@@ -225,6 +231,24 @@ namespace Tests
         }
 
         [Fact]
+        public void TheCashShopEventsSpecialBonusOpensFromTheFarmAndFromTheEventsShop()
+        {
+            Game.Start(server =>
+            {
+                LoginAsNewGuest();
+                const string Bonus = "UI Root/UIManager/SpecialBonusUI";
+                Game.Click("UI Root/FarmUI/BtnCashShopEvent");
+                Assert.Equal("20602000", Game.RunUntilFound(Bonus + "/grid/slotPrefab(Clone)/iconItem").GetComponent<UISprite>().spriteName);
+                Game.Click(Bonus + "/BtnOpenShop");
+                Assert.Null(Game.Find(Bonus));
+                Game.Click("UI Root/UIManager/CashShopEventUI/BtnInfo");
+                Assert.Null(Game.Find("UI Root/UIManager/CashShopEventUI"));
+                Game.Click(Bonus + "/BtnClose");
+                Assert.Null(Game.Find(Bonus));
+            });
+        }
+
+        [Fact]
         public void APurchaseInTheCashShopOrTheGameMoneyShopEndsUnpaidAndGivesNothing()
         {
             Game.Start(server =>
@@ -232,12 +256,12 @@ namespace Tests
                 LoginAsNewGuest();
                 var user = StoredUser(server);
                 Game.Click("UI Root/FarmUI/userState/CashAddBtn");
-                Assert.Equal("+5", Game.Label("UI Root/UIManager/CashShopUI/Slot1/labelBonus"));
-                Game.Click("UI Root/UIManager/CashShopUI/Slot1");
+                Assert.Equal("+5", Game.Label("UI Root/UIManager/CashShopEventUI/Slot1/labelBonus"));
+                Game.Click("UI Root/UIManager/CashShopEventUI/Slot1");
                 Game.Run(1f);
                 Assert.Equal("The purchase failed (3).", Game.Label("UI Root/UIManager/AlertUI/labelText"));
                 Game.Click("UI Root/UIManager/AlertUI/btnOk");
-                Game.Click("UI Root/UIManager/CashShopUI/BtnClose");
+                Game.Click("UI Root/UIManager/CashShopEventUI/BtnClose");
 
                 Game.Click("UI Root/FarmUI/userState/GoldContainer/BtnAdd");
                 Assert.Equal("1000", Game.Label("UI Root/UIManager/GameMoneyShopUI/Slot0/labelCount"));
@@ -269,9 +293,17 @@ namespace Tests
             {
                 LoginAsNewGuest();
                 var user = StoredUser(server);
-                ListWheat(user);
+                // Half the wheat (2 for 2 coins each) and one more, its price following; then a coin more.
+                Tap(Game.RunUntilFound("Farm/RoadsideShop"));
+                Game.Click(ShopSlot(0));
+                Game.Click(Select + "/List/scrollView/item index:0");
+                Press(Select + "/AmountBtnPlus");
+                Assert.Equal("x6", Game.Label(Select + "/LabelPriceCount"));
+                Press(Select + "/PriceBtnPlus");
+                Game.Click(Select + "/BtnEntry");
+                Game.Run(1f);
                 var listed = server.Users.Shop(user.UserId)[0];
-                Assert.Equal(new[] { 2, 4 }, new[] { (int)listed.Quantity, (int)listed.Price });
+                Assert.Equal(new[] { 3, 7, 1 }, new[] { (int)listed.Quantity, (int)listed.Price, user.GetItemCount("20100001") });
 
                 // A minute later a neighbour who takes vegetables buys it, as polling tells.
                 listed.EntryAt -= GameServer.UserShopRules.NpcBuySeconds;
@@ -282,12 +314,13 @@ namespace Tests
                 Game.Click(Shop + "/BtnClose");
                 Tap(Game.RunUntilFound("Farm/RoadsideShop"));
                 Assert.True(ShopSlot(0).transform.Find("ContainerItem/Sold").gameObject.activeSelf);
+                Assert.Equal("Greg", ShopSlot(0).transform.Find("ContainerItem/LabelBuyer").GetComponent<UILabel>().text);
 
                 Game.Click(ShopSlot(0));
                 Game.Run(1f);
-                Assert.Equal(504, (int)user.Info.GameMoney);
-                Assert.Equal(504, (int)Melvator.Farm.User.Instance.Info.GameMoney);
-                Assert.Equal("504", Game.Label("UI Root/FarmUI/userState/labelGameMoney"));
+                Assert.Equal(507, (int)user.Info.GameMoney);
+                Assert.Equal(507, (int)Melvator.Farm.User.Instance.Info.GameMoney);
+                Assert.Equal("507", Game.Label("UI Root/FarmUI/userState/labelGameMoney"));
                 Assert.True(listed.IsEmpty);
                 Assert.True(ShopSlot(0).transform.Find("ContainerEmpty").gameObject.activeSelf);
             }, DataWith("SettingData.qlt", "\"Value\": \"45\"", "\"Value\": \"1\""));
