@@ -61,10 +61,12 @@ namespace Player
                     Wire(Child(prefab, "BtnRefresh"), board, "OnBoardRefresh");
                     Wire(Child(prefab, "BtnClose"), board, "OnClose");
                     break;
-                // Writing an article: the text field counts its letters, its button writes.
+                // Writing an article: the text field counts its letters, the secret check marks it secret, its button writes.
                 case "BoardWriteUI":
                     var write = prefab.GetComponent("BoardWriteUI");
                     ((UIInput)Get(write, "InputChat")).onChange.Add(Call(write, "OnChatChange"));
+                    var secret = (GameObject)Get(write, "CheckSecret");
+                    secret.AddComponent<UIToggle>().onChange.Add(Call(write, "OnCheckSecretChanged", secret));
                     Wire(((Component)Get(write, "LabelBtnWrite")).gameObject, write, "OnWrite");
                     Wire(Child(prefab, "BtnClose"), write, "OnClose");
                     break;

@@ -125,6 +125,28 @@ namespace Tests
         }
 
         [Fact]
+        public void AnArticleWrittenSecretOnAVisitedFarmsBoardComesBackMarkedSecret()
+        {
+            Game.Start(server =>
+            {
+                var owner = server.Users.Login(Melvator.SocialInfo.Create(SocialType.GUEST, "owner"));
+                server.Users.Add(owner, GameServer.LoginRules.NewUser(owner));
+                Game.LoginAsNewGuest();
+                Game.Click("UI Root/FarmUI/WorldBtn");
+                Game.Click("tabGrid/Recommend");
+                Game.Click("Recommend/scrollView/item index:0/Right/btn");
+                Game.Click("friendContainer/BtnBoard");
+                Game.Click("UI Root/UIManager/BoardUI/BtnWrite");
+                Game.RunUntilFound("BoardWriteUI/InputChat").GetComponent<UIInput>().value = "For you";
+                Game.Click("BoardWriteUI/CheckSecret");
+                Game.Click("BoardWriteUI/LabelBtnWrite");
+                Game.Run(2f);
+                Assert.Equal("For you", Game.Label("BoardUI/list/scrollView/item index:0/labelText"));
+                Assert.NotNull(Game.Find("BoardUI/list/scrollView/item index:0/SecretIcon"));
+            });
+        }
+
+        [Fact]
         public void TheCoinsOfACompletedQuestCountTowardsTheAchievementTheHouseShows()
         {
             Game.Start(server =>
