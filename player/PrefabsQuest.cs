@@ -83,6 +83,14 @@ namespace Player
                     Add(goal, "Melvator.UI.Slot.AchievementSlot");
                     Wire(Child(prefab, "BtnClose"), achievement, "Close");
                     break;
+                // An achievement's popup: a tap opens the achievements, the end of its tween takes it away.
+                case "AchievementCompleteUI":
+                    var popup = prefab.GetComponent("AchievementCompleteUI");
+                    Wire(prefab, popup, "OpenUI");
+                    var shown = prefab.AddComponent<TweenScale>();
+                    Set(popup, "tweenScale", shown);
+                    shown.onFinished.Add(Call(popup, "OnFinish"));
+                    break;
                 // The NPC orders: a slot to each order with its boxes to fill and its rewards, the popup of a chosen box
                 // with its fill and help buttons, and each slot's repair and instant call buttons.
                 case "NpcQuestUI":

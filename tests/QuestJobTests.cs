@@ -195,6 +195,38 @@ namespace Tests
         }
 
         [Fact]
+        public void CollectingTheDailiesCompletesTheAllDailiesAchievementAndEachCompletionsPopupCloses()
+        {
+            // Quick crops, and a daily that one harvest completes.
+            var data = FarmJobTests.QuickData();
+            var dailies = System.IO.Path.Combine(data, "tables", "AchievementDailyData.qlt");
+            System.IO.File.WriteAllText(dailies, System.IO.File.ReadAllText(dailies).Replace("\"Count\": 5", "\"Count\": 1"));
+            Game.Start(server =>
+            {
+                Game.LoginAsNewGuest();
+                var field = FarmJobTests.FarmObjects("03000001").First();
+                FarmJobTests.Tap(field);
+                FarmJobTests.Drag(FarmJobTests.MenuItem("20100001"), field);
+                Game.Run(3f);
+                FarmJobTests.Tap(field);
+                FarmJobTests.Drag(FarmJobTests.MenuItem("03000001"), field);
+                Assert.Equal(1, User.Instance.AchievementDaily["1"].Level);
+                Assert.Null(Game.Find("UI Root/UIManager/AchievementCompleteUI"));
+                FarmJobTests.CloseWindows();
+                FarmJobTests.Tap(Game.Find("Farm/01000001"));
+                Game.Click("AchievementUI/tabs[0]");
+                Game.Click("AchievementUI/ScrollList/scrollView/item index:0/btnCollect");
+                Game.Run(1f);
+                var stored = server.Users.FindUser(User.Instance.UserId);
+                Assert.Equal(1, stored.AchievementDaily["2"].Level);
+                // The list puts what can be collected first.
+                Assert.Equal("AchievementDaily.Title.2", Game.Label("AchievementUI/ScrollList/scrollView/item index:0/labelTitle"));
+                Assert.NotNull(Game.Find("AchievementUI/ScrollList/scrollView/item index:0/btnCollect"));
+                Assert.Null(Game.Find("UI Root/UIManager/AchievementCompleteUI"));
+            }, data);
+        }
+
+        [Fact]
         public void AnNpcOrderIsRepairedFilledCalledAtOnceAndItsRewardsTaken()
         {
             Game.Start(server =>

@@ -57,6 +57,11 @@ namespace Melvator.GameAction.User
             ResponseBase response = new ResponseBase();
             AchievementLevelData level = data.Levels[index];
             model.Collected[index] = true;
+            // Each daily collected counts toward the daily achievement, which counts the others.
+            if (AchievementType == AchievementType.Daily && data.Type != MissionType.DailyAchievement)
+            {
+                user.CheckMission(MissionType.DailyAchievement, string.Empty);
+            }
 
             if (level.GameMoney > 0)
             {
