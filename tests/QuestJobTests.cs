@@ -74,8 +74,9 @@ namespace Tests
                 Assert.True(days.GetChild(0).Find("IconGet").gameObject.activeSelf);
                 Assert.Null(Game.Find("UI Root/FarmUI/LoginRewardUIBtn"));
                 var stored = server.Users.FindUser(User.Instance.UserId);
-                // 100 coins of the month's first day, 200 of a new user's first day.
+                // 100 coins of the month's first day, 200 of a new user's first day, shown on the HUD at once.
                 Assert.Equal(800, (int)stored.Info.GameMoney);
+                Assert.Equal("800", Game.Label("UI Root/FarmUI/userState/labelGameMoney"));
                 Assert.Equal(1, stored.LoginMonthlyRewardCount);
                 Assert.Equal(1, stored.LoginRewardDay);
             });
@@ -262,6 +263,32 @@ namespace Tests
                 Assert.Equal(money + rewards.Where(r => r.DataId == "10100000").Sum(r => r.Count), (int)stored.Info.GameMoney);
                 Assert.Equal(19, (int)stored.Info.FreeCash);
             });
+        }
+
+        [Fact]
+        public void TheCashThatBuysAnOrderBoxsItemsLeavesTheHudAtOnce()
+        {
+            // No starting crops: whatever the box asks is bought with cash.
+            var data = Game.DataCopy();
+            var init = System.IO.Path.Combine(data, "tables", "UserInitData.qlt");
+            System.IO.File.WriteAllText(init, System.IO.File.ReadAllText(init).Replace("{ \"DataId\": \"20100001\", \"Count\": 4 }", ""));
+            Game.Start(server =>
+            {
+                Game.LoginAsNewGuest();
+                var place = Game.Find("Farm/NpcQuestManager");
+                UICamera.Notify(place, "OnPress", true);
+                Game.Click(place);
+                Game.Click("Slot[0]/ContainerLocked/BtnRepair");
+                Game.Click("ConfirmUI/btnOk");
+                Game.Click("Slot[0]/ContainerBox/Box[0]");
+                Game.Click("BtnPartlyComplete");
+                Game.Click("BuyResourceUI/btnOk");
+                Game.Run(1f);
+                var stored = server.Users.FindUser(User.Instance.UserId);
+                Assert.True(stored.NpcQuest[0].Box[0].Completed);
+                Assert.True(stored.Info.Cash < 20);
+                Assert.Equal(stored.Info.Cash.ToString(), Game.Label("UI Root/FarmUI/userState/labelCash"));
+            }, data);
         }
 
         [Fact]

@@ -37,7 +37,7 @@ namespace GameServer
                 user.HasLoginReward = false;
             }
             Refresh(user);
-            Weekly(call, user);
+            Weekly(call, user, new ResponseBase());
         }
 
         static void Refresh(UserSchema user)
@@ -54,6 +54,7 @@ namespace GameServer
         static ResponseBase Get(Call call)
         {
             var user = call.User;
+            var response = new ResponseBase { Result = ResultType.OK };
             int today = Timer.GetDayCount(Timer.GetTimestamp());
             Refresh(user);
 
@@ -69,16 +70,16 @@ namespace GameServer
                 user.LoginMonthlyRewardCount++;
                 var reward = month.FirstOrDefault(x => x.Day == user.LoginMonthlyRewardCount);
                 if (reward != null)
-                    Earn(call, reward.RewardType, reward.RewardId, reward.RewardCount);
+                    Earn(call, response, reward.RewardType, reward.RewardId, reward.RewardCount);
                 user.HasLoginMonthlyReward = true;
             }
 
-            Weekly(call, user);
+            Weekly(call, user, response);
             call.Context.FullSync = true;
-            return ResultType.OK;
+            return response;
         }
 
-        static void Weekly(Call call, UserSchema user)
+        static void Weekly(Call call, UserSchema user, ResponseBase response)
         {
             if (!user.HasLoginReward && user.LoginRewardType != LoginRewardType.Normal)
             {
@@ -91,14 +92,20 @@ namespace GameServer
                     user.LoginRewardDay++;
                     var reward = ConstData.Instance.LoginReward.Find(x => x.LoginRewardType == user.LoginRewardType && x.Day == user.LoginRewardDay);
                     if (reward != null)
-                        Earn(call, reward.RewardType, reward.RewardId, reward.RewardCount);
+                        Earn(call, response, reward.RewardType, reward.RewardId, reward.RewardCount);
                     user.HasLoginReward = true;
                 }
             }
         }
 
-        static void Earn(Call call, ObjectType type, string id, int count)
+        /// <summary>The reward goes to the user; money and cash come in the response too, with the event that shows them on the HUD.</summary>
+        static void Earn(Call call, ResponseBase response, ObjectType type, string id, int count)
         {
+            if (type == ObjectType.Cash || type == ObjectType.Currency)
+            {
+                response.SetEarnCurrency(type == ObjectType.Cash ? "10200000" : id, count);
+                response.SetEventEarnCurrency(type == ObjectType.Cash ? "10200000" : id, count);
+            }
             switch (type)
             {
                 case ObjectType.Item: call.User.EarnItem(id, count, true); break;

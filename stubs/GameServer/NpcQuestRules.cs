@@ -50,6 +50,7 @@ namespace GameServer
                 if (bought.IsError())
                     return bought.Result;
                 response.SetSpendCurrency("10200000", bought.SpendCash);
+                response.SetEventSpendCurrency("10200000", bought.SpendCash);
             }
             user.SpendItem(box.DataId, box.Count);
             if (box.Count > lack)
