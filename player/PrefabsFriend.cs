@@ -14,7 +14,7 @@ namespace Player
             switch (prefab.name)
             {
                 case "FriendsUI": BuildFriendsUI(prefab); break;
-                // The profile: a tap on the name or the comment opens the keyboard, whose text is submitted; the picture button picks one from the gallery.
+                // The profile: a tap on the name or the comment opens the keyboard, whose text is submitted; the picture button picks one from the gallery; the login rewards' buttons reopen their windows.
                 case "ProfileUI":
                     prefab.AddComponent<UIPanel>();
                     prefab.AddComponent<TweenScale>();
@@ -24,6 +24,8 @@ namespace Player
                     Wire((GameObject)Get(profile, "BtnPicture"), profile, "OnPicture");
                     Wire(Child(prefab, "BtnClose"), profile, "OnClose");
                     Wire(Child(prefab, "BtnSticker"), profile, "OnStickerInfo");
+                    Wire(Child(prefab, "BtnLoginMonthlyReward"), profile, "OnLoginMonthlyRewardInfo");
+                    Wire(Child(prefab, "BtnLoginWeeklyReward"), profile, "OnLoginWeeklyRewardInfo");
                     ((GameObject)Get(profile, "ProfileObject")).AddComponent<UISprite>();
                     break;
                 // Sending a gift from a visited farm: a tab for the decos and each storage, a list of what can be given, the message and the send button.

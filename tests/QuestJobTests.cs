@@ -83,6 +83,24 @@ namespace Tests
         }
 
         [Fact]
+        public void TheProfilesLoginRewardButtonsReopenTheMonthsAndTheWeeksRewards()
+        {
+            Game.Start(server =>
+            {
+                Game.LoginAsNewGuest();
+                Game.Click("userState/BtnProfile");
+                Game.Click("ProfileUI/BtnLoginMonthlyReward");
+                Game.Run(1f);
+                Assert.Equal(7, Game.RunUntilFound("UI Root/UIManager/LoginMonthlyRewardUI/Grid").transform.childCount);
+                Assert.Null(Game.Find("UI Root/UIManager/ProfileUI"));
+                FarmJobTests.CloseWindows();
+                Game.Click("userState/BtnProfile");
+                Game.Click("ProfileUI/BtnLoginWeeklyReward");
+                Assert.NotNull(Game.RunUntilFound("UI Root/UIManager/LoginRewardForNewReturnedUserUI"));
+            });
+        }
+
+        [Fact]
         public void AReturningUsersLoginGivesItsWeeksFirstDayAndTheFarmShowsIt()
         {
             Game.Start(server =>
