@@ -103,6 +103,8 @@ namespace Player
                         {
                             box.transform.SetParent(boxes.transform, false);
                             Wire(box.gameObject, box, "OnSelectBox");
+                            // Only the owner's Show puts up the help to take in.
+                            ((GameObject)Get(box, "HelpReceiveObj")).SetActive(false);
                         }
                         var rewards = (GameObject)Get(order, "ContainerReward");
                         foreach (Component reward in Trim(order, "Reward", 5))

@@ -83,6 +83,7 @@ namespace Tests
                 Assert.Equal(new[] { b.UserId }, server.Users.Follows(a.UserId));
                 // A fills B's box (the order is drawn at random: A buys what it lacks, or confirms using its last).
                 Game.Click("friendState/BtnHelpNpcQuest");
+                Assert.DoesNotContain(StandIn.AllObjects, g => g.activeInHierarchy && g.name == "HelpReceiveObj");
                 Game.Click("Slot[0]/ContainerBox/Box[0]");
                 Game.Click("PopupHelp/BtnPartlyComplete");
                 var prompt = Game.RunUntilFound("BuyResourceUI/btnOk", 1f, false) ?? Game.RunUntilFound("ConfirmUI/btnOk", 1f, false);
