@@ -14,7 +14,7 @@ namespace Player
             switch (prefab.name)
             {
                 case "FriendsUI": BuildFriendsUI(prefab); break;
-                // The profile: a tap on the name or the comment opens the keyboard, whose text is submitted; the picture button picks one from the gallery; the stickers and the cash held.
+                // The profile: a tap on the name or the comment opens the keyboard, whose text is submitted; the picture button picks one from the gallery; the stickers, the cash held and the login rewards' windows.
                 case "ProfileUI":
                     prefab.AddComponent<UIPanel>();
                     prefab.AddComponent<TweenScale>();
@@ -25,6 +25,8 @@ namespace Player
                     Wire(Child(prefab, "BtnClose"), profile, "OnClose");
                     Wire(Child(prefab, "BtnSticker"), profile, "OnStickerInfo");
                     Wire(Child(prefab, "BtnCashInfo"), profile, "OnCashInfo");
+                    Wire(Child(prefab, "BtnLoginMonthlyReward"), profile, "OnLoginMonthlyRewardInfo");
+                    Wire(Child(prefab, "BtnLoginWeeklyReward"), profile, "OnLoginWeeklyRewardInfo");
                     ((GameObject)Get(profile, "ProfileObject")).AddComponent<UISprite>();
                     break;
                 // Another player's card: a visit to its farm, its sticker book and the close button.

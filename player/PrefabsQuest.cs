@@ -61,10 +61,12 @@ namespace Player
                     Wire(Child(prefab, "BtnRefresh"), board, "OnBoardRefresh");
                     Wire(Child(prefab, "BtnClose"), board, "OnClose");
                     break;
-                // Writing an article: the text field counts its letters, its button writes.
+                // Writing an article: the text field counts its letters, the secret check marks it secret, its button writes.
                 case "BoardWriteUI":
                     var write = prefab.GetComponent("BoardWriteUI");
                     ((UIInput)Get(write, "InputChat")).onChange.Add(Call(write, "OnChatChange"));
+                    var secret = (GameObject)Get(write, "CheckSecret");
+                    secret.AddComponent<UIToggle>().onChange.Add(Call(write, "OnCheckSecretChanged", secret));
                     Wire(((Component)Get(write, "LabelBtnWrite")).gameObject, write, "OnWrite");
                     Wire(Child(prefab, "BtnClose"), write, "OnClose");
                     break;
@@ -81,6 +83,14 @@ namespace Player
                     Add(goal, "Melvator.UI.Slot.AchievementSlot");
                     Wire(Child(prefab, "BtnClose"), achievement, "Close");
                     break;
+                // An achievement's popup: a tap opens the achievements, the end of its tween takes it away.
+                case "AchievementCompleteUI":
+                    var popup = prefab.GetComponent("AchievementCompleteUI");
+                    Wire(prefab, popup, "OpenUI");
+                    var shown = prefab.AddComponent<TweenScale>();
+                    Set(popup, "tweenScale", shown);
+                    shown.onFinished.Add(Call(popup, "OnFinish"));
+                    break;
                 // The NPC orders: a slot to each order with its boxes to fill and its rewards, the popup of a chosen box
                 // with its fill and help buttons, and each slot's repair and instant call buttons.
                 case "NpcQuestUI":
@@ -93,6 +103,8 @@ namespace Player
                         {
                             box.transform.SetParent(boxes.transform, false);
                             Wire(box.gameObject, box, "OnSelectBox");
+                            // Only the owner's Show puts up the help to take in.
+                            ((GameObject)Get(box, "HelpReceiveObj")).SetActive(false);
                         }
                         var rewards = (GameObject)Get(order, "ContainerReward");
                         foreach (Component reward in Trim(order, "Reward", 5))

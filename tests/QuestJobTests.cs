@@ -74,10 +74,29 @@ namespace Tests
                 Assert.True(days.GetChild(0).Find("IconGet").gameObject.activeSelf);
                 Assert.Null(Game.Find("UI Root/FarmUI/LoginRewardUIBtn"));
                 var stored = server.Users.FindUser(User.Instance.UserId);
-                // 100 coins of the month's first day, 200 of a new user's first day.
+                // 100 coins of the month's first day, 200 of a new user's first day, shown on the HUD at once.
                 Assert.Equal(800, (int)stored.Info.GameMoney);
+                Assert.Equal("800", Game.Label("UI Root/FarmUI/userState/labelGameMoney"));
                 Assert.Equal(1, stored.LoginMonthlyRewardCount);
                 Assert.Equal(1, stored.LoginRewardDay);
+            });
+        }
+
+        [Fact]
+        public void TheProfilesLoginRewardButtonsReopenTheMonthsAndTheWeeksRewards()
+        {
+            Game.Start(server =>
+            {
+                Game.LoginAsNewGuest();
+                Game.Click("userState/BtnProfile");
+                Game.Click("ProfileUI/BtnLoginMonthlyReward");
+                Game.Run(1f);
+                Assert.Equal(7, Game.RunUntilFound("UI Root/UIManager/LoginMonthlyRewardUI/Grid").transform.childCount);
+                Assert.Null(Game.Find("UI Root/UIManager/ProfileUI"));
+                FarmJobTests.CloseWindows();
+                Game.Click("userState/BtnProfile");
+                Game.Click("ProfileUI/BtnLoginWeeklyReward");
+                Assert.NotNull(Game.RunUntilFound("UI Root/UIManager/LoginRewardForNewReturnedUserUI"));
             });
         }
 
@@ -121,6 +140,28 @@ namespace Tests
                 Game.Run(2f);
                 Assert.Equal("Hello farm", Game.Label("BoardUI/list/scrollView/item index:0/labelText"));
                 Assert.Null(Game.Find("UI Root/UIManager/BoardWriteUI"));
+            });
+        }
+
+        [Fact]
+        public void AnArticleWrittenSecretOnAVisitedFarmsBoardComesBackMarkedSecret()
+        {
+            Game.Start(server =>
+            {
+                var owner = server.Users.Login(Melvator.SocialInfo.Create(SocialType.GUEST, "owner"));
+                server.Users.Add(owner, GameServer.LoginRules.NewUser(owner));
+                Game.LoginAsNewGuest();
+                Game.Click("UI Root/FarmUI/WorldBtn");
+                Game.Click("tabGrid/Recommend");
+                Game.Click("Recommend/scrollView/item index:0/Right/btn");
+                Game.Click("friendContainer/BtnBoard");
+                Game.Click("UI Root/UIManager/BoardUI/BtnWrite");
+                Game.RunUntilFound("BoardWriteUI/InputChat").GetComponent<UIInput>().value = "For you";
+                Game.Click("BoardWriteUI/CheckSecret");
+                Game.Click("BoardWriteUI/LabelBtnWrite");
+                Game.Run(2f);
+                Assert.Equal("For you", Game.Label("BoardUI/list/scrollView/item index:0/labelText"));
+                Assert.NotNull(Game.Find("BoardUI/list/scrollView/item index:0/SecretIcon"));
             });
         }
 
@@ -173,6 +214,38 @@ namespace Tests
         }
 
         [Fact]
+        public void CollectingTheDailiesCompletesTheAllDailiesAchievementAndEachCompletionsPopupCloses()
+        {
+            // Quick crops, and a daily that one harvest completes.
+            var data = FarmJobTests.QuickData();
+            var dailies = System.IO.Path.Combine(data, "tables", "AchievementDailyData.qlt");
+            System.IO.File.WriteAllText(dailies, System.IO.File.ReadAllText(dailies).Replace("\"Count\": 5", "\"Count\": 1"));
+            Game.Start(server =>
+            {
+                Game.LoginAsNewGuest();
+                var field = FarmJobTests.FarmObjects("03000001").First();
+                FarmJobTests.Tap(field);
+                FarmJobTests.Drag(FarmJobTests.MenuItem("20100001"), field);
+                Game.Run(3f);
+                FarmJobTests.Tap(field);
+                FarmJobTests.Drag(FarmJobTests.MenuItem("03000001"), field);
+                Assert.Equal(1, User.Instance.AchievementDaily["1"].Level);
+                Assert.Null(Game.Find("UI Root/UIManager/AchievementCompleteUI"));
+                FarmJobTests.CloseWindows();
+                FarmJobTests.Tap(Game.Find("Farm/01000001"));
+                Game.Click("AchievementUI/tabs[0]");
+                Game.Click("AchievementUI/ScrollList/scrollView/item index:0/btnCollect");
+                Game.Run(1f);
+                var stored = server.Users.FindUser(User.Instance.UserId);
+                Assert.Equal(1, stored.AchievementDaily["2"].Level);
+                // The list puts what can be collected first.
+                Assert.Equal("AchievementDaily.Title.2", Game.Label("AchievementUI/ScrollList/scrollView/item index:0/labelTitle"));
+                Assert.NotNull(Game.Find("AchievementUI/ScrollList/scrollView/item index:0/btnCollect"));
+                Assert.Null(Game.Find("UI Root/UIManager/AchievementCompleteUI"));
+            }, data);
+        }
+
+        [Fact]
         public void AnNpcOrderIsRepairedFilledCalledAtOnceAndItsRewardsTaken()
         {
             Game.Start(server =>
@@ -208,6 +281,32 @@ namespace Tests
                 Assert.Equal(money + rewards.Where(r => r.DataId == "10100000").Sum(r => r.Count), (int)stored.Info.GameMoney);
                 Assert.Equal(19, (int)stored.Info.FreeCash);
             });
+        }
+
+        [Fact]
+        public void TheCashThatBuysAnOrderBoxsItemsLeavesTheHudAtOnce()
+        {
+            // No starting crops: whatever the box asks is bought with cash.
+            var data = Game.DataCopy();
+            var init = System.IO.Path.Combine(data, "tables", "UserInitData.qlt");
+            System.IO.File.WriteAllText(init, System.IO.File.ReadAllText(init).Replace("{ \"DataId\": \"20100001\", \"Count\": 4 }", ""));
+            Game.Start(server =>
+            {
+                Game.LoginAsNewGuest();
+                var place = Game.Find("Farm/NpcQuestManager");
+                UICamera.Notify(place, "OnPress", true);
+                Game.Click(place);
+                Game.Click("Slot[0]/ContainerLocked/BtnRepair");
+                Game.Click("ConfirmUI/btnOk");
+                Game.Click("Slot[0]/ContainerBox/Box[0]");
+                Game.Click("BtnPartlyComplete");
+                Game.Click("BuyResourceUI/btnOk");
+                Game.Run(1f);
+                var stored = server.Users.FindUser(User.Instance.UserId);
+                Assert.True(stored.NpcQuest[0].Box[0].Completed);
+                Assert.True(stored.Info.Cash < 20);
+                Assert.Equal(stored.Info.Cash.ToString(), Game.Label("UI Root/FarmUI/userState/labelCash"));
+            }, data);
         }
 
         [Fact]
