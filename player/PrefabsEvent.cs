@@ -115,6 +115,13 @@ namespace Player
                 case "WhiteDayDropItem":
                     Add(prefab, "Melvator.UI.Screen.EventWhiteDayDropItem");
                     break;
+                // Happy seconds: the button that receives them all, and each decoration's indicator, which fades with the farm screen.
+                case "HappySecondsReceiveAllButton":
+                    Wire(prefab, ui, "ReceiveAll");
+                    break;
+                case "HappySecondsIndicator":
+                    prefab.AddComponent<TweenAlpha>();
+                    break;
                 case "PopupTeaserUI":
                     Wire(Child(prefab, "BtnClose"), ui, "Close");
                     break;

@@ -270,6 +270,47 @@ namespace Tests
         }
 
         [Fact]
+        public void ReceiveAllTakesEveryHappySecondsRewardWaitingOnTheFarmWhoseIndicatorsFadeWithTheFarmScreen()
+        {
+            var data = Game.DataCopy();
+            var settings = Path.Combine(data, "tables", "SettingData.qlt");
+            File.WriteAllText(settings, File.ReadAllText(settings).Replace("\"HappySecondsUnlockLevel\", \"Value\": \"5\"", "\"HappySecondsUnlockLevel\", \"Value\": \"1\"")
+                .TrimEnd().TrimEnd('}') + ",\n  \"HappySecondsReceiveAllCount\": {\"Id\": \"HappySecondsReceiveAllCount\", \"Value\": \"1\"}\n}\n");
+            Game.Start(server =>
+            {
+                string ownersPhone = StandIn.DataPath;
+                Login();
+                var owner = server.Users.All.Single();
+                // A second guest follows the first from the recommended users and touches its decoration.
+                FriendJobTests.StartPhone(server, FriendJobTests.NewPhone());
+                Login();
+                Game.Click(Farm + "WorldBtn");
+                Game.Click("tabGrid/Recommend");
+                Game.Click("Recommend/scrollView/item index:0/Right/btn");
+                Game.Click("friendState/BtnFollowUnfollow");
+                Game.Click("ConfirmUI2/btnOk");
+                Game.Run(2f);
+                Game.Click("Farm/90100001");
+                Game.Run(2f);
+
+                // Back home, the owner's decoration shows the waiting rewards; the farm screen fades out and in with them.
+                FriendJobTests.StartPhone(server, ownersPhone);
+                FriendJobTests.WaitForFarm();
+                Game.RunUntilFound("UI Root/HappySecondsIndicator(Clone)", 10f);
+                Melvator.UI.Screen.FarmUI.Instance.Activation(false);
+                Melvator.UI.Screen.FarmUI.Instance.Activation(true);
+                Game.Click(Farm + "HappySecondsReceiveAllButton(Clone)");
+                Game.Click(Windows + "AlertUI/btnOk");
+                for (int i = 0; i < 100 && Melvator.Farm.User.Instance.Info.GiftCoin == 0; i++) Game.Run(0.1f);
+                Game.Run(1f);
+                Assert.Null(Game.Find("UI Root/HappySecondsIndicator(Clone)"));
+                Assert.Null(Game.Find(Farm + "HappySecondsReceiveAllButton(Clone)"));
+                Assert.Equal(1, owner.Info.GiftCoin);
+                Assert.Equal(1, Melvator.Farm.User.Instance.Info.GiftCoin);
+            }, data);
+        }
+
+        [Fact]
         public void ThePamphletShowsANeighboursAdvertisedListingRefreshesForCashAndVisitsItsRoadsideShop()
         {
             Game.Start(server =>

@@ -15,7 +15,7 @@ namespace Tests
         const string Wheat = "20100001";
 
         /// <summary>The game started again on the phone of that data folder, against the same server, up to its farm.</summary>
-        static void StartPhone(Server server, string phone)
+        internal static void StartPhone(Server server, string phone)
         {
             // What the last phone had asked of the server is answered first.
             Game.Run(2f);
@@ -26,12 +26,12 @@ namespace Tests
             Game.Boot(server.Url);
         }
 
-        static string NewPhone()
+        internal static string NewPhone()
         {
             return Path.Combine(Path.GetTempPath(), "phone-" + Guid.NewGuid().ToString("N"));
         }
 
-        static void WaitForFarm()
+        internal static void WaitForFarm()
         {
             var level = Game.RunUntilFound("UI Root/FarmUI/userState/labelLevel").GetComponent<UILabel>();
             for (int i = 0; i < 600 && string.IsNullOrEmpty(level.text); i++) Game.Run(0.1f);

@@ -467,7 +467,7 @@ namespace GameServer
             return new ResponseHappySeconds { Result = ResultType.OK, ReduceTime = reduce, UpdateHappySeconds = unused, EventNewYearCharacter = -1 };
         }
 
-        /// <summary>Receives the touches waiting on the user's farm, a gift coin each (the client counts its own coins as it takes them).</summary>
+        /// <summary>Receives the touches waiting on the user's farm, a gift coin each, which the answer hands the client.</summary>
         static ResponseBase HappySecondsReceiveAll(Call call)
         {
             long now = Timer.GetTimestamp();
@@ -478,7 +478,9 @@ namespace GameServer
                 info.ReceivedAt = now;
                 call.User.EarnCurrency(HappySecondsReceiveAction.GiftCoinId, 1, "happyseconds_receive");
             }
-            return new ResponseHappySeconds { Result = ResultType.OK, UpdateHappySeconds = waiting, EventNewYearCharacter = -1 };
+            var response = new ResponseHappySeconds { Result = ResultType.OK, UpdateHappySeconds = waiting, EventNewYearCharacter = -1 };
+            response.SetEarnCurrency(HappySecondsReceiveAction.GiftCoinId, waiting.Count);
+            return response;
         }
     }
 }
