@@ -155,5 +155,30 @@ namespace Tests
                 Assert.Null(Game.Find(Main + "Slot0"));
             }, OneWheatOrder(99));
         }
+
+        [Fact]
+        public void WhenTheWaitIsOverTheNextAirshipComesByItselfAndTheWaitWindowCloses()
+        {
+            var data = OneWheatOrder(1);
+            var settings = Path.Combine(data, "tables", "SettingData.qlt");
+            File.WriteAllText(settings, Regex.Replace(File.ReadAllText(settings), "\"AdvWaitTime\", \"Value\": \"\\d+\"", "\"AdvWaitTime\", \"Value\": \"8\""));
+            Game.Start(server =>
+            {
+                OpenFirstQuest();
+                Game.Click(Main + "BtnComplete");
+                Game.Click(Game.RunUntilFound(Windows + "CommonUI/btnOK", 10f));
+                Game.Run(1f);
+                Game.Click(Main + "BtnClose");
+                Tap(Dock);
+                Game.RunUntilFound(Windows + "AdvWaitUI/LabelRemainTime");
+                for (int i = 0; i < 150 && Game.Find(Windows + "AdvWaitUI") != null; i++) Game.Run(0.1f);
+                Assert.Null(Game.Find(Windows + "AdvWaitUI"));
+                Assert.True(Melvator.Farm.Farm.Instance.AdvManager.AdvAirship.IsMoving);
+                Game.Run(3.5f);
+                Tap(Dock);
+                Assert.Equal("4/1", Game.Label(Main + "Slot0/Count"));
+                Assert.Equal(2, server.Users.All.Single().AdvQuest.AdvId);
+            }, data);
+        }
     }
 }

@@ -54,14 +54,25 @@ namespace Melvator.Farm
             SetIndicator(helped);
         }
 
+        // Whether the quest was waiting for its airship at the last frame.
+        bool waiting;
+
         /// <summary>
         /// Keeps the time left that the adventure screens read: until the airship arrives while
-        /// the quest waits, until the quest's time runs out while it is in progress.
+        /// the quest waits, until the quest's time runs out while it is in progress; none while
+        /// the airship flies in. When the wait ends, the airship comes by itself (a call for cash
+        /// brings it from its own answer).
         /// </summary>
         void Update()
         {
             AdvInfo quest = User.Instance.AdvQuest;
-            long end = quest == null ? 0 : quest.IsInProgress() ? quest.EndAt : quest.StartedAt;
+            bool inProgress = quest != null && quest.IsInProgress();
+            if (waiting && inProgress && AdvAirship != null && !StaticObjects.Instance.IsAdvDoingAction)
+            {
+                AdvAirship.Come();
+            }
+            waiting = quest != null && !inProgress;
+            long end = quest == null || (AdvAirship != null && AdvAirship.IsMoving) ? 0 : inProgress ? quest.EndAt : quest.StartedAt;
             StaticObjects.Instance.AdvRemainTime = System.Math.Max(0, end - Timer.GetTimestamp());
         }
 
