@@ -144,6 +144,11 @@ namespace Tests
                 Game.Run(2f);
                 Assert.True(user.AdvQuest.IsInProgress());
                 Assert.True(user.Info.FreeCash < cash);
+                // The client takes the quest at once, the HUD its gems, and the airship lands with it.
+                Assert.Equal(((int)user.Info.Cash).ToString(), Game.Label("UI Root/FarmUI/userState/labelCash"));
+                Game.Run(2f);
+                Tap(Dock);
+                Game.RunUntilFound(Main + "Slot0");
             }, OneWheatOrder(1));
 
             Game.Start(server =>
