@@ -177,6 +177,9 @@ namespace Tests
                 Login();
                 var user = server.Users.All.Single();
                 Game.Click(Farm + "EventNewbie");
+                // The event's week from the server, on the window and the farm's button.
+                Assert.Equal("6d 23h", LabelOnceSet(Windows + "EventNewbieUI/LabelTimeLeft", "6d 23h"));
+                Assert.Equal("6d 23h", Game.Label(Farm + "NewbieTimeLabel"));
                 // The reward waits for the missions.
                 Game.Click(Windows + "EventNewbieUI/BtnReward");
                 Assert.False(user.EventNewbie.IsCompleted);

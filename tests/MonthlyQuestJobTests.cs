@@ -26,6 +26,7 @@ namespace Tests
                 var user = server.Users.All.Single();
                 Game.Click("Farm/MonthlyQuestObject");
                 Assert.Equal("0/2", Game.Label(Window + "Slots[0]/MissionSlot/LabelCount"));
+                Assert.Equal(Melvator.Util.Timer.ToString(user.EventQuestMonthly.EndAt - Melvator.Util.Timer.GetTimestamp()), Game.Label(Window + "LabelTimeLeft"));
                 Game.Click(Window + "Slots[0]/BtnSubmit");
                 Game.Click("EventQuestSubmitSelectUI/BtnMax");
                 Game.Click("EventQuestSubmitSelectUI/BtnOk");

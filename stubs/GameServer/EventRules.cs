@@ -3,7 +3,7 @@
 // opens (new year, friend invite, white day are shipped), from its schedule, data/events.json: one
 // {EventType, EventParam, StartDate, EndDate} a row, polling hands the client those open now
 // (EventStatus). A user takes part in the harvest and cowork events that run at its level, and in
-// the newbie event while its level lies between EventNewbieMinLevel and EventNewbieMaxLevel. The
+// the newbie event while its level lies between EventNewbieMinLevel and EventNewbieMaxLevel, for NewbieDays. The
 // answers to the event actions are computed from the stored users and the master data: points by
 // the game's own Event.GetEP, ranks among the stored users (a harvest group holds GroupMax users),
 // rewards drawn by weight or sent to the gift box. A happy seconds touch on a followed friend's decoration
@@ -37,6 +37,8 @@ namespace GameServer
         public const string ScheduleFile = "events.json";
         /// <summary>How many of the ranked users a ranking lists.</summary>
         const int RankingSize = 50;
+        /// <summary>How many days a user's newbie event lasts from when it takes part (the stand-in's choice: no master data says).</summary>
+        const int NewbieDays = 7;
 
         public static void Register(Dictionary<RequestType, Rule> rules)
         {
@@ -70,6 +72,8 @@ namespace GameServer
             int level = (int)user.Info.Level;
             if (user.EventNewbie == null && level >= SettingData.GetSettingValueAsInteger("EventNewbieMinLevel", 3) && level <= SettingData.GetSettingValueAsInteger("EventNewbieMaxLevel", 4))
                 user.EventNewbie = new EventNewbieInfo();
+            if (user.EventNewbie != null && user.EventNewbie.EndAt == 0)
+                user.EventNewbie.EndAt = now + NewbieDays * 86400L;
             MonthlyQuestRules.Give(server, user);
             var data = HappySecondsHelper.SelectData();
             user.HappySecondsTouchCountOnToday = TouchesToday(server, user.UserId).GroupBy(t => t.Owner).ToDictionary(g => g.Key, g => g.Count());

@@ -123,6 +123,28 @@ namespace Melvator.Util
 		public string EventQuestWeeklyRemainTimeStr = string.Empty;
 		public string EventQuestMonthlyRemainTimeStr = string.Empty;
 		public string EventNewbieRemainTimeStr = string.Empty;
+		private float eventRemainTimeAt = -1f;
+
+		/// <summary>
+		/// Each second, the time left of the weekly and monthly event quests and of the newbie
+		/// event, from their end times, as their labels show it; empty while there is none.
+		/// </summary>
+		void Update()
+		{
+			if (Time.time - eventRemainTimeAt < 1f) {
+				return;
+			}
+			eventRemainTimeAt = Time.time;
+			User user = User.Instance;
+			EventQuestWeeklyRemainTimeStr = RemainTimeStr(user.EventQuestWeekly == null ? 0 : user.EventQuestWeekly.EndAt);
+			EventQuestMonthlyRemainTimeStr = RemainTimeStr(user.EventQuestMonthly == null ? 0 : user.EventQuestMonthly.EndAt);
+			EventNewbieRemainTimeStr = RemainTimeStr(user.EventNewbie == null ? 0 : user.EventNewbie.EndAt);
+		}
+
+		static string RemainTimeStr(long endAt)
+		{
+			return endAt <= 0 ? string.Empty : Timer.ToString(System.Math.Max(0, endAt - Timer.GetTimestamp()));
+		}
 		#endregion
 
 		#region - Power -
