@@ -17,6 +17,11 @@ namespace Player
                 // The harvest festival: four tabs (each with its label), the ranking's group and world tabs, the reward lists' rows (a rank row's widget grows with its rewards), and the buttons to submit, story, gacha and shop.
                 case "HarvestInfoUI":
                     EventTabs(prefab, ui, "Tabs", "OnToggleTab", "Information", "Reward", "Ranking", "LastResult");
+                    // The tabs are one group whose information tab starts on, as its panel: the others start hidden.
+                    foreach (var tab in (List<GameObject>)Get(ui, "Tabs")) tab.GetComponent<UIToggle>().group = 1;
+                    Set(Child(prefab, "Information").GetComponent<UIToggle>(), "mIsActive", true);
+                    foreach (var panel in new[] { "RewardUI", "RankingUI", "LastResultUI" }) ((Component)Get(ui, panel)).gameObject.SetActive(false);
+                    foreach (var old in (List<GameObject>)Get(ui, "LabelTabs")) Object.DestroyImmediate(old);
                     Set(ui, "LabelTabs", new[] { "Information", "Reward", "Ranking", "LastResult" }.Select(t => Child(prefab, "Label" + t)).ToList());
                     Wire((GameObject)Get(ui, "BtnSubmit"), ui, "OnShowSubmit");
                     foreach (var button in new[] { "Close", "ShowStory", "ShowGacha", "ShowShop" })

@@ -74,13 +74,17 @@ namespace Tests
         }
 
         [Fact]
-        public void TheHarvestsRewardTabListsEveryRankRewardRow()
+        public void TheHarvestsTabsShowTheirPanelAtOneClickEachAndTheRewardTabListsEveryRankRewardRow()
         {
             Game.Start(server =>
             {
                 Login();
                 Game.Click(Farm + "EventModule");
-                Game.Click(Windows + "HarvestInfoUI/Reward");
+                Game.RunUntilFound(Windows + "HarvestInfoUI/InformationUI");
+                Assert.Null(Game.Find(Windows + "HarvestInfoUI/RewardUI"));
+                foreach (var tab in new[] { "Reward", "Information", "Reward" })
+                    Game.Click(Windows + "HarvestInfoUI/" + tab);
+                Assert.Null(Game.Find(Windows + "HarvestInfoUI/InformationUI"));
                 Game.Click(Windows + "HarvestInfoUI/RewardUI/TabWorld");
                 Game.Run(1f);
                 Assert.Equal(new[] { "Gems x 30", "Gems x 10" }, Labels(Windows + "HarvestInfoUI/RewardUI/TableContent/SlotRank(Clone)/LabelCashNumber"));
