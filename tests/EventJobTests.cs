@@ -74,13 +74,17 @@ namespace Tests
         }
 
         [Fact]
-        public void TheHarvestsRewardTabListsEveryRankRewardRow()
+        public void TheHarvestsTabsShowTheirPanelAtOneClickEachAndTheRewardTabListsEveryRankRewardRow()
         {
             Game.Start(server =>
             {
                 Login();
                 Game.Click(Farm + "EventModule");
-                Game.Click(Windows + "HarvestInfoUI/Reward");
+                Game.RunUntilFound(Windows + "HarvestInfoUI/InformationUI");
+                Assert.Null(Game.Find(Windows + "HarvestInfoUI/RewardUI"));
+                foreach (var tab in new[] { "Reward", "Information", "Reward" })
+                    Game.Click(Windows + "HarvestInfoUI/" + tab);
+                Assert.Null(Game.Find(Windows + "HarvestInfoUI/InformationUI"));
                 Game.Click(Windows + "HarvestInfoUI/RewardUI/TabWorld");
                 Game.Run(1f);
                 Assert.Equal(new[] { "Gems x 30", "Gems x 10" }, Labels(Windows + "HarvestInfoUI/RewardUI/TableContent/SlotRank(Clone)/LabelCashNumber"));
@@ -185,6 +189,9 @@ namespace Tests
                 Login();
                 var user = server.Users.All.Single();
                 Game.Click(Farm + "EventNewbie");
+                // The event's week from the server, on the window and the farm's button.
+                Assert.Equal("6d 23h", LabelOnceSet(Windows + "EventNewbieUI/LabelTimeLeft", "6d 23h"));
+                Assert.Equal("6d 23h", Game.Label(Farm + "NewbieTimeLabel"));
                 // The reward waits for the missions.
                 Game.Click(Windows + "EventNewbieUI/BtnReward");
                 Assert.False(user.EventNewbie.IsCompleted);
@@ -274,6 +281,47 @@ namespace Tests
                 Game.Click("GiftBoxUI/scrollList/scrollView/item index:0/BtnContainer/BtnGet");
                 Game.RunUntilFound(Windows + "RewardReceiveUI/BtnClose", 10f);
                 Assert.True((int)toucher.Info.GameMoney == money + 100 || (int)toucher.Info.FreeCash == cash + 5);
+            }, data);
+        }
+
+        [Fact]
+        public void ReceiveAllTakesEveryHappySecondsRewardWaitingOnTheFarmWhoseIndicatorsFadeWithTheFarmScreen()
+        {
+            var data = Game.DataCopy();
+            var settings = Path.Combine(data, "tables", "SettingData.qlt");
+            File.WriteAllText(settings, File.ReadAllText(settings).Replace("\"HappySecondsUnlockLevel\", \"Value\": \"5\"", "\"HappySecondsUnlockLevel\", \"Value\": \"1\"")
+                .TrimEnd().TrimEnd('}') + ",\n  \"HappySecondsReceiveAllCount\": {\"Id\": \"HappySecondsReceiveAllCount\", \"Value\": \"1\"}\n}\n");
+            Game.Start(server =>
+            {
+                string ownersPhone = StandIn.DataPath;
+                Login();
+                var owner = server.Users.All.Single();
+                // A second guest follows the first from the recommended users and touches its decoration.
+                FriendJobTests.StartPhone(server, FriendJobTests.NewPhone());
+                Login();
+                Game.Click(Farm + "WorldBtn");
+                Game.Click("tabGrid/Recommend");
+                Game.Click("Recommend/scrollView/item index:0/Right/btn");
+                Game.Click("friendState/BtnFollowUnfollow");
+                Game.Click("ConfirmUI2/btnOk");
+                Game.Run(2f);
+                Game.Click("Farm/90100001");
+                Game.Run(2f);
+
+                // Back home, the owner's decoration shows the waiting rewards; the farm screen fades out and in with them.
+                FriendJobTests.StartPhone(server, ownersPhone);
+                FriendJobTests.WaitForFarm();
+                Game.RunUntilFound("UI Root/HappySecondsIndicator(Clone)", 10f);
+                Melvator.UI.Screen.FarmUI.Instance.Activation(false);
+                Melvator.UI.Screen.FarmUI.Instance.Activation(true);
+                Game.Click(Farm + "HappySecondsReceiveAllButton(Clone)");
+                Game.Click(Windows + "AlertUI/btnOk");
+                for (int i = 0; i < 100 && Melvator.Farm.User.Instance.Info.GiftCoin == 0; i++) Game.Run(0.1f);
+                Game.Run(1f);
+                Assert.Null(Game.Find("UI Root/HappySecondsIndicator(Clone)"));
+                Assert.Null(Game.Find(Farm + "HappySecondsReceiveAllButton(Clone)"));
+                Assert.Equal(1, owner.Info.GiftCoin);
+                Assert.Equal(1, Melvator.Farm.User.Instance.Info.GiftCoin);
             }, data);
         }
 
