@@ -67,6 +67,20 @@ namespace Tests
             });
         }
 
+        /// <summary>A second guest, on its own phone, follows the first from the recommended users and touches its decoration.</summary>
+        static void SecondGuestFollowsTheFirstAndTouchesItsDecoration(GameServer.Server server)
+        {
+            FriendJobTests.StartPhone(server, FriendJobTests.NewPhone());
+            Login();
+            Game.Click(Farm + "WorldBtn");
+            Game.Click("tabGrid/Recommend");
+            Game.Click("Recommend/scrollView/item index:0/Right/btn");
+            Game.Click("friendState/BtnFollowUnfollow");
+            Game.Click("ConfirmUI2/btnOk");
+            Game.Run(2f);
+            Game.Click("Farm/90100001");
+        }
+
         /// <summary>The texts of the active labels at the path, one for each row that holds it.</summary>
         static string[] Labels(string path)
         {
@@ -242,21 +256,8 @@ namespace Tests
                 Login();
                 var owner = server.Users.All.Single();
                 // A second guest, on its own phone, visits the first from the recommended users and follows it.
-                Game.Run(2f);
-                Game.Reset();
-                StandIn.DataPath = Path.Combine(Path.GetTempPath(), "phone-" + System.Guid.NewGuid().ToString("N"));
-                server.Master.Load();
-                Game.Boot(server.Url);
-                Login();
+                SecondGuestFollowsTheFirstAndTouchesItsDecoration(server);
                 var toucher = server.Users.All.Single(u => u != owner);
-                Game.Click(Farm + "WorldBtn");
-                Game.Click("tabGrid/Recommend");
-                Game.Click("Recommend/scrollView/item index:0/Right/btn");
-                Game.Click("friendState/BtnFollowUnfollow");
-                Game.Click("ConfirmUI2/btnOk");
-                Game.Run(2f);
-
-                Game.Click("Farm/90100001");
                 Game.RunUntilFound("UI Root/WhiteDayDropItem(Clone)", 5f);
                 Game.Run(2f);
                 // The landmark's seconds and the touches left show on the visited farm's bar.
@@ -288,16 +289,7 @@ namespace Tests
                 string ownersPhone = StandIn.DataPath;
                 Login();
                 var owner = server.Users.All.Single();
-                // A second guest follows the first from the recommended users and touches its decoration.
-                FriendJobTests.StartPhone(server, FriendJobTests.NewPhone());
-                Login();
-                Game.Click(Farm + "WorldBtn");
-                Game.Click("tabGrid/Recommend");
-                Game.Click("Recommend/scrollView/item index:0/Right/btn");
-                Game.Click("friendState/BtnFollowUnfollow");
-                Game.Click("ConfirmUI2/btnOk");
-                Game.Run(2f);
-                Game.Click("Farm/90100001");
+                SecondGuestFollowsTheFirstAndTouchesItsDecoration(server);
                 Game.Run(2f);
 
                 // Back home, the owner's decoration shows the waiting rewards; the farm screen fades out and in with them.
