@@ -34,9 +34,8 @@ namespace Tests
         {
             // Quick crops, a second quest that three wheat fill, and a quest of level 2.
             var data = FarmJobTests.QuickData();
-            var quests = System.IO.Path.Combine(data, "tables", "QuestData.qlt");
-            System.IO.File.WriteAllText(quests, System.IO.File.ReadAllText(quests).Replace("\"Count\": 10 }", "\"Count\": 3 }").TrimEnd().TrimEnd('}')
-                + ",\"3001\": { \"Id\": \"3001\", \"Type\": \"Sub\", \"UnlockLevel\": 2, \"Missions\": [ { \"Type\": \"ItemRequest\", \"ParamId\": \"20100001\", \"Count\": 1 } ], \"RewardGameMoney\": 0, \"RewardExp\": 0, \"Portrait\": \"npc01\" } }");
+            Change(data, "QuestData", "\"Count\": 10 } ], \"RewardGameMoney\": 50, \"RewardExp\": 10, \"RewardItemId\": \"\", \"RewardItemCount\": 0, \"Portrait\": \"npc01\" }", "\"Count\": 3 } ], \"RewardGameMoney\": 50, \"RewardExp\": 10, \"Portrait\": \"npc01\" },"
+                + "\"3001\": { \"Id\": \"3001\", \"Type\": \"Sub\", \"UnlockLevel\": 2, \"Missions\": [ { \"Type\": \"ItemRequest\", \"ParamId\": \"20100001\", \"Count\": 1 } ], \"Portrait\": \"npc01\" }");
             Game.Start(server =>
             {
                 Game.LoginAsNewGuest();
@@ -44,12 +43,7 @@ namespace Tests
                 Game.Click("UI Root/UIManager/QuestUI/btnOk");
                 Game.Run(1f);
                 Assert.Null(Game.Find("Quest Main2/Complete"));
-                var field = FarmJobTests.FarmObjects("03000001").First();
-                FarmJobTests.Tap(field);
-                FarmJobTests.Drag(FarmJobTests.MenuItem("20100001"), field);
-                Game.Run(3f);
-                FarmJobTests.Tap(field);
-                FarmJobTests.Drag(FarmJobTests.MenuItem("03000001"), field);
+                HarvestWheat();
                 Assert.NotNull(Game.Find("Quest Main2/Complete"));
                 // Its experience is a level up: once the level up's window closes, the level's quest is listed.
                 FarmJobTests.CloseWindows();
@@ -218,17 +212,11 @@ namespace Tests
         {
             // Quick crops, and a daily that one harvest completes.
             var data = FarmJobTests.QuickData();
-            var dailies = System.IO.Path.Combine(data, "tables", "AchievementDailyData.qlt");
-            System.IO.File.WriteAllText(dailies, System.IO.File.ReadAllText(dailies).Replace("\"Count\": 5", "\"Count\": 1"));
+            Change(data, "AchievementDailyData", "\"Count\": 5", "\"Count\": 1");
             Game.Start(server =>
             {
                 Game.LoginAsNewGuest();
-                var field = FarmJobTests.FarmObjects("03000001").First();
-                FarmJobTests.Tap(field);
-                FarmJobTests.Drag(FarmJobTests.MenuItem("20100001"), field);
-                Game.Run(3f);
-                FarmJobTests.Tap(field);
-                FarmJobTests.Drag(FarmJobTests.MenuItem("03000001"), field);
+                HarvestWheat();
                 Assert.Equal(1, User.Instance.AchievementDaily["1"].Level);
                 Assert.Null(Game.Find("UI Root/UIManager/AchievementCompleteUI"));
                 FarmJobTests.CloseWindows();
@@ -288,16 +276,11 @@ namespace Tests
         {
             // No starting crops: whatever the box asks is bought with cash.
             var data = Game.DataCopy();
-            var init = System.IO.Path.Combine(data, "tables", "UserInitData.qlt");
-            System.IO.File.WriteAllText(init, System.IO.File.ReadAllText(init).Replace("{ \"DataId\": \"20100001\", \"Count\": 4 }", ""));
+            Change(data, "UserInitData", "{ \"DataId\": \"20100001\", \"Count\": 4 }", "");
             Game.Start(server =>
             {
                 Game.LoginAsNewGuest();
-                var place = Game.Find("Farm/NpcQuestManager");
-                UICamera.Notify(place, "OnPress", true);
-                Game.Click(place);
-                Game.Click("Slot[0]/ContainerLocked/BtnRepair");
-                Game.Click("ConfirmUI/btnOk");
+                RepairFirstOrder();
                 Game.Click("Slot[0]/ContainerBox/Box[0]");
                 Game.Click("BtnPartlyComplete");
                 Game.Click("BuyResourceUI/btnOk");
@@ -371,16 +354,11 @@ namespace Tests
         public void AFriendFillsTheBoxAnNpcOrderAskedHelpWithAndTheOwnerTakesTheHelpIn()
         {
             var data = Game.DataCopy();
-            var settings = System.IO.Path.Combine(data, "tables", "SettingData.qlt");
-            System.IO.File.WriteAllText(settings, System.IO.File.ReadAllText(settings).Replace("\"Value\": \"45\"", "\"Value\": \"2\""));
+            Change(data, "SettingData", "\"Value\": \"45\"", "\"Value\": \"2\"");
             Game.Start(server =>
             {
                 Game.LoginAsNewGuest();
-                var place = Game.Find("Farm/NpcQuestManager");
-                UICamera.Notify(place, "OnPress", true);
-                Game.Click(place);
-                Game.Click("Slot[0]/ContainerLocked/BtnRepair");
-                Game.Click("ConfirmUI/btnOk");
+                var place = RepairFirstOrder();
                 Game.Click("Slot[0]/ContainerBox/Box[0]");
                 Game.Click("BtnHelpEnabled");
                 Game.Run(1f);
@@ -434,6 +412,35 @@ namespace Tests
         {
             User.Instance.EarnItem(item, count, true);
             stored.EarnItem(item, count, true);
+        }
+
+        /// <summary>Wheat sown on a field and, grown in the quick data's seconds, harvested.</summary>
+        static void HarvestWheat()
+        {
+            var field = FarmJobTests.FarmObjects("03000001").First();
+            FarmJobTests.Tap(field);
+            FarmJobTests.Drag(FarmJobTests.MenuItem("20100001"), field);
+            Game.Run(3f);
+            FarmJobTests.Tap(field);
+            FarmJobTests.Drag(FarmJobTests.MenuItem("03000001"), field);
+        }
+
+        /// <summary>The NPC orders' window opened from their place, which is returned, and the first order repaired.</summary>
+        static UnityEngine.GameObject RepairFirstOrder()
+        {
+            var place = Game.Find("Farm/NpcQuestManager");
+            UICamera.Notify(place, "OnPress", true);
+            Game.Click(place);
+            Game.Click("Slot[0]/ContainerLocked/BtnRepair");
+            Game.Click("ConfirmUI/btnOk");
+            return place;
+        }
+
+        /// <summary>The data copy's table with the text changed.</summary>
+        static void Change(string data, string table, string text, string by)
+        {
+            var file = System.IO.Path.Combine(data, "tables", table + ".qlt");
+            System.IO.File.WriteAllText(file, System.IO.File.ReadAllText(file).Replace(text, by));
         }
 
         static void Fill(int box)
