@@ -40,7 +40,7 @@ namespace Player
                     var daySlot = (GameObject)Get(month, "Slot");
                     Add(daySlot, "Melvator.UI.Slot.LoginRewardSlot");
                     daySlot.SetActive(false);
-                    ((GameObject)Get(month, "Btn")).AddComponent<UIButton>();
+                    Wire((GameObject)Get(month, "Btn"), month, "OnClose");
                     break;
                 // A new or returning user's week of login rewards: a slot to each day, and the button that closes the window.
                 case "LoginRewardForNewReturnedUserUI":

@@ -124,7 +124,7 @@ namespace Tests
                 Game.Click("PlayerInfoUI/BtnVisit");
                 Game.RunUntilFound("friendState/BtnGift");
                 Assert.Equal(a.UserId, User.Instance.CurrentFarmUser.UserId);
-                Game.Click("UI Root/FarmUI/HomeButton");
+                Game.Click("UI Root/FarmUI/friendContainer/HomeButton");
                 Game.Run(2f);
                 OpenOrders();
                 Game.Click("Slot[0]/ContainerBox/Box[0]");
@@ -194,7 +194,7 @@ namespace Tests
                 Game.Click("AlertUI/btnOk");
 
                 // B, on its own phone meanwhile, follows A: polling tells A of its new follower.
-                Game.Click("UI Root/FarmUI/HomeButton");
+                Game.Click("UI Root/FarmUI/friendContainer/HomeButton");
                 server.Users.Follows(b.UserId).Add(a.UserId);
                 var count = Game.RunUntilFound("UI Root/FarmUI/LabelNewFriend").GetComponent<UILabel>();
                 for (int i = 0; i < 100 && count.text != "1"; i++) Game.Run(0.1f);

@@ -87,6 +87,10 @@ namespace Tests
                 Game.Run(1f);
                 Assert.Equal(7, Game.RunUntilFound("UI Root/UIManager/LoginMonthlyRewardUI/Grid").transform.childCount);
                 Assert.Null(Game.Find("UI Root/UIManager/ProfileUI"));
+                // The month's window stays until its button closes it.
+                Game.Run(5f);
+                Game.Click("LoginMonthlyRewardUI/Btn");
+                Assert.Null(Game.Find("UI Root/UIManager/LoginMonthlyRewardUI"));
                 FarmJobTests.CloseWindows();
                 Game.Click("userState/BtnProfile");
                 Game.Click("ProfileUI/BtnLoginWeeklyReward");
