@@ -83,11 +83,12 @@ namespace Player
                     Add(goal, "Melvator.UI.Slot.AchievementSlot");
                     Wire(Child(prefab, "BtnClose"), achievement, "Close");
                     break;
-                // An achievement's popup: a tap opens the achievements, the end of its tween takes it away.
+                // An achievement's popup: a tap opens the achievements, the end of its tween, a few seconds on, takes it away.
                 case "AchievementCompleteUI":
                     var popup = prefab.GetComponent("AchievementCompleteUI");
                     Wire(prefab, popup, "OpenUI");
                     var shown = prefab.AddComponent<TweenScale>();
+                    shown.delay = 4f;
                     Set(popup, "tweenScale", shown);
                     shown.onFinished.Add(Call(popup, "OnFinish"));
                     break;

@@ -137,7 +137,8 @@ namespace Player
 
         /// <summary>
         /// A finger pressed on PATH, moved onto TARGET (an object, or the farm's cell "COL,ROW") and lifted there, with the
-        /// messages NGUI's UICamera sends the pressed object: OnPress(true), OnDrag, OnDragEnd, OnPress(false).
+        /// messages NGUI's UICamera sends the pressed object: OnPress(true), OnDragStart, OnDrag, OnDragEnd, OnPress(false),
+        /// and then the object under the finger: OnDrop(the pressed object).
         /// </summary>
         static void Drag(string rest)
         {
@@ -147,10 +148,11 @@ namespace Player
             var cell = parts[1].Trim().Split(',');
             int col, row;
             Vector3 to;
+            GameObject target = null;
             if (cell.Length == 2 && int.TryParse(cell[0], out col) && int.TryParse(cell[1], out row)) to = Camera.main.WorldToScreenPoint(new Vector3(col, 0f, row));
             else
             {
-                var target = FindObject(parts[1].Trim());
+                target = FindObject(parts[1].Trim());
                 if (target == null) return;
                 to = ScreenPoint(target);
             }
@@ -158,6 +160,7 @@ namespace Player
             UICamera.selectedObject = source;
             StandIn.Touch(ScreenPoint(source), true);
             UICamera.Notify(source, "OnPress", true);
+            UICamera.Notify(source, "OnDragStart", null);
             StandIn.Run(0.2f);
             StandIn.Touch(to, true);
             UICamera.Notify(source, "OnDrag", Vector2.zero);
@@ -165,6 +168,7 @@ namespace Player
             UICamera.Notify(source, "OnDragEnd", null);
             StandIn.Touch(to, false);
             UICamera.Notify(source, "OnPress", false);
+            if (target != null) UICamera.Notify(target, "OnDrop", source);
         }
 
         /// <summary>Where the object shows on the screen: through the UI's camera for the UI's objects, else the main camera.</summary>

@@ -452,13 +452,14 @@ namespace Tests
         }
 
         // A finger pressed on the object, moved to the screen point and lifted there, as the player's drag command does.
-        internal static void Drag(GameObject source, GameObject target) { Drag(source, ScreenPoint(target)); }
+        internal static void Drag(GameObject source, GameObject target) { Drag(source, ScreenPoint(target), target); }
 
-        internal static void Drag(GameObject source, Vector3 to)
+        internal static void Drag(GameObject source, Vector3 to, GameObject target = null)
         {
             UICamera.selectedObject = source;
             StandIn.Touch(ScreenPoint(source), true);
             UICamera.Notify(source, "OnPress", true);
+            UICamera.Notify(source, "OnDragStart", null);
             Game.Run(0.2f);
             StandIn.Touch(to, true);
             UICamera.Notify(source, "OnDrag", Vector2.zero);
@@ -466,6 +467,7 @@ namespace Tests
             UICamera.Notify(source, "OnDragEnd", null);
             StandIn.Touch(to, false);
             UICamera.Notify(source, "OnPress", false);
+            if (target != null) UICamera.Notify(target, "OnDrop", source);
             Game.Run(1f);
         }
 

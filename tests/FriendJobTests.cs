@@ -225,11 +225,12 @@ namespace Tests
             });
         }
         [Fact]
-        public void AFriendsWiltedFruitTreeIsHelpedOnAVisitAndTheHelpCountedForTheHelper()
+        public void AFriendsWiltedFruitTreeIsHelpedOnAVisitAndTheHelpCountedForTheHelperAndTheRevivedTreeWiltsWithItsMenu()
         {
             Game.Start(server =>
             {
                 // A's fruit tree wilts after its second harvest; A asks its friends' help with it.
+                string phoneA = StandIn.DataPath;
                 Game.LoginAsNewGuest();
                 FarmJobTests.CloseWindows();
                 Game.Click("UI Root/FarmUI/homeContainer/BtnShop");
@@ -262,6 +263,21 @@ namespace Tests
                 Assert.Equal(b.UserId, model.HelperUid);
                 Assert.Equal(b.UserId, server.Users.HelpRequests(a.UserId).Single().UserId);
                 Assert.Equal(1, SeveralRankRules.Of(b).Scores[(int)Melvator.Types.SeveralRankType.Help]);
+
+                // A comes back and takes the help in from its helper's indicator: the tree is revived, and wilts again at
+                // its harvest. Its request is done with: the server's next answer brings no helper back, and the menu offers the axe and the help request.
+                StartPhone(server, phoneA);
+                WaitForFarm();
+                Game.Click(Game.RunUntilFound("UI Root/HelpRequestIndicator(Clone)"));
+                Game.Run(2f);
+                FarmJobTests.Tap(FarmJobTests.FarmObjects("05000001").Single());
+                FarmJobTests.Drag(FarmJobTests.MenuItem("6101"), FarmJobTests.FarmObjects("05000001").Single());
+                Assert.Empty(server.Users.HelpRequests(a.UserId));
+                StartPhone(server, phoneA);
+                WaitForFarm();
+                Assert.Null(Game.Find("UI Root/HelpRequestIndicator(Clone)"));
+                FarmJobTests.Tap(FarmJobTests.FarmObjects("05000001").Single());
+                Assert.NotNull(FarmJobTests.MenuItem("20900000"));
             }, FarmJobTests.QuickData());
         }
     }

@@ -212,7 +212,7 @@ namespace Tests
         }
 
         [Fact]
-        public void CollectingTheDailiesCompletesTheAllDailiesAchievementAndEachCompletionsPopupCloses()
+        public void CollectingTheDailiesCompletesTheAllDailiesAchievementAndEachCompletionsPopupOpensItOrGoesByItself()
         {
             // Quick crops, and a daily that one harvest completes.
             var data = FarmJobTests.QuickData();
@@ -222,10 +222,9 @@ namespace Tests
                 Game.LoginAsNewGuest();
                 HarvestWheat();
                 Assert.Equal(1, User.Instance.AchievementDaily["1"].Level);
-                Assert.Null(Game.Find("UI Root/UIManager/AchievementCompleteUI"));
-                FarmJobTests.CloseWindows();
-                FarmJobTests.Tap(Game.Find("Farm/01000001"));
-                Game.Click("AchievementUI/tabs[0]");
+                // The completion's popup, tapped, opens the daily achievements.
+                Assert.Equal("AchievementDaily.Title.1", Game.Label("UI Root/UIManager/AchievementCompleteUI/labelTitle"));
+                Game.Click("UI Root/UIManager/AchievementCompleteUI");
                 Game.Click("AchievementUI/ScrollList/scrollView/item index:0/btnCollect");
                 Game.Run(1f);
                 var stored = server.Users.FindUser(User.Instance.UserId);
@@ -233,6 +232,9 @@ namespace Tests
                 // The list puts what can be collected first.
                 Assert.Equal("AchievementDaily.Title.2", Game.Label("AchievementUI/ScrollList/scrollView/item index:0/labelTitle"));
                 Assert.NotNull(Game.Find("AchievementUI/ScrollList/scrollView/item index:0/btnCollect"));
+                // The next completion's popup, left alone, goes by itself after its time.
+                Assert.NotNull(Game.Find("UI Root/UIManager/AchievementCompleteUI"));
+                Game.Run(4.5f);
                 Assert.Null(Game.Find("UI Root/UIManager/AchievementCompleteUI"));
             }, data);
         }

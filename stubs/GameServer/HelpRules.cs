@@ -2,8 +2,9 @@
 // tree (Friend_HelpRequest) or an NPC order box (NpcQuest_HelpRequest); the server keeps the open
 // requests, tells the user's followers who needs help (polling, Friend_FetchHelpRequest, a visit),
 // and marks a request helped when a friend fills that box (NpcQuestRules) or helps that wilted
-// tree (FruitTree_Help). The two request actions only keep the client's own list in their Execute
-// (User.Instance), so the server's rule stands in for it.
+// tree (FruitTree_Help); the tree's request goes when its owner revives it (FruitTree_Revive). The
+// two request actions only keep the client's own list in their Execute (User.Instance), so the
+// server's rule stands in for it.
 using System.Collections.Generic;
 using System.Linq;
 using Melvator.GameAction.Friend;
@@ -20,8 +21,8 @@ namespace GameServer
 {
     public static class HelpRules
     {
-        /// <summary>The requests whose action's own Execute does only the client's bookkeeping.</summary>
-        public static readonly RequestType[] InsteadOfExecute = { RequestType.Friend_HelpRequest, RequestType.NpcQuest_HelpRequest };
+        /// <summary>The requests whose action's own Execute does only the client's bookkeeping, or is run by the rule.</summary>
+        public static readonly RequestType[] InsteadOfExecute = { RequestType.Friend_HelpRequest, RequestType.NpcQuest_HelpRequest, RequestType.FruitTree_Revive };
 
         public static void Register(Dictionary<RequestType, Rule> rules)
         {
@@ -29,6 +30,16 @@ namespace GameServer
             rules[RequestType.NpcQuest_HelpRequest] = NpcQuestHelpRequest;
             rules[RequestType.Friend_FetchHelpRequest] = FetchHelpRequest;
             rules[RequestType.FruitTree_Help] = TreeHelp;
+            rules[RequestType.FruitTree_Revive] = TreeRevive;
+        }
+
+        /// <summary>The owner revives a helped tree: its help request is done with, as the phone drops it from its own list.</summary>
+        static ResponseBase TreeRevive(Call call)
+        {
+            var response = call.Action.Execute();
+            if (response.Result == ResultType.OK)
+                call.Server.Users.HelpRequests(call.User.UserId).RemoveAll(r => r.HelpRequestType == HelpRequestType.FruitTree && r.HelpParamValue == ((FruitTreeReviveAction)call.Action).ObjectId);
+            return response;
         }
 
         /// <summary>A visitor helps the owner's wilted fruit tree: the tree is marked helped for its owner to revive, and its request helped and counted as an order box's is.</summary>

@@ -1,4 +1,4 @@
-// Stand-in for NGUI's UITweener: the base of the tweens; an enabled tween jumps to its end in the next frame's Update and then fires onFinished.
+// Stand-in for NGUI's UITweener: the base of the tweens; an enabled tween waits out its delay, jumps to its end in the next frame's Update and then fires onFinished.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -14,6 +14,8 @@ public abstract class UITweener : MonoBehaviour
 
     [SerializeField] bool mForward = true;
     [SerializeField] float mFactor;
+    bool mStarted;
+    float mStartTime;
 
     public void PlayForward() { Play(true); }
     public void PlayReverse() { Play(false); }
@@ -21,6 +23,7 @@ public abstract class UITweener : MonoBehaviour
     public void Play(bool forward)
     {
         mForward = forward;
+        mStarted = false;
         enabled = true;
     }
 
@@ -48,12 +51,15 @@ public abstract class UITweener : MonoBehaviour
 
     protected abstract void OnUpdate(float factor, bool isFinished);
 
-    /// Jumps to the end; a one-time tween then stops and fires onFinished, a looping one stays at its end.
+    /// After the delay jumps to the end; a one-time tween then stops and fires onFinished, a looping one stays at its end.
     void Update()
     {
+        if (!mStarted) { mStarted = true; mStartTime = Time.time + delay; }
+        if (Time.time < mStartTime) return;
         Sample(mForward ? 1f : 0f, true);
         if (style != Style.Once) return;
         enabled = false;
+        mStarted = false;
         EventDelegate.Execute(onFinished);
     }
 }
