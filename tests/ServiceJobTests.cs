@@ -23,9 +23,10 @@ namespace Tests
                 Assert.Equal(Vector3.zero, Game.Find("OptionUI/ToggleDoubleClickToUseCash/On").transform.localScale);
                 Game.Click("OptionUI/BtnLanguage");
                 Game.Click("OptionLanguageUI/Grid/Korean");
-                // The farm screen is built again in the new language.
-                Assert.NotNull(Game.RunUntilFound("UI Root/FarmUI/userState/labelLevel"));
+                // The farm screen is built again in the new language once its fonts are loaded.
+                for (int i = 0; i < 600 && Game.Find("UI Root/UIManager/LanguageLoadUI") != null; i++) Game.Run(0.1f);
                 Assert.Null(Game.Find("UI Root/UIManager/LanguageLoadUI"));
+                Assert.NotNull(Game.RunUntilFound("UI Root/FarmUI/userState/labelLevel"));
                 // So are the floating menus: a tap on the cage opens its menu.
                 FarmJobTests.Tap(Game.RunUntilFound("Farm/06000001"));
                 Assert.NotNull(Game.RunUntilFound("UI Root/FloatingUI/menu/FloatingMenuItem(Clone)"));
