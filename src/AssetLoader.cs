@@ -209,6 +209,7 @@ public class AssetLoader : MonoBehaviour
                 continue;
             }
 
+            concurrentDownloadCount++;
             yield return StartCoroutine(Downloading(assetItem, true, 0, true));
         }
         
@@ -407,6 +408,7 @@ public class AssetLoader : MonoBehaviour
         else
         {
             assetItem.loading = true;
+            concurrentDownloadCount++;
             yield return StartCoroutine(Downloading(assetItem, false, 0));
                 
             assetItem.loading = false;
@@ -539,6 +541,7 @@ public class AssetLoader : MonoBehaviour
     {
         if (assetItem == null || null != assetItem.bundle || isAssetDownloadFailed)
         {
+            concurrentDownloadCount--;
             yield break;
         }
 
@@ -573,6 +576,19 @@ public class AssetLoader : MonoBehaviour
             {
                 Melvator.Log.Logger.Instance.LogErrorFormat("AssetLoader_Downloading", "{0}", assetItem.www.error);
                 assetItem.www.Dispose();
+                assetItem.www = null;
+
+                concurrentDownloadCount--;
+
+                if (loadFromCacheOrDownload)
+                {
+                    LoadFromCacheOrDownloadCount--;
+                }
+
+                if (!isCached)
+                {
+                    Assets.DownloadedCount++;
+                }
 
                 if (monoTitle != null)
                 {
@@ -618,7 +634,8 @@ public class AssetLoader : MonoBehaviour
                 }
                 else
                 {
-                    StartCoroutine(Downloading(assetItem, isLazyLoadEnabled, retryCount + 1));
+                    concurrentDownloadCount++;
+                    yield return StartCoroutine(Downloading(assetItem, isLazyLoadEnabled, retryCount + 1, isCached));
                 }
             }
 
@@ -802,7 +819,10 @@ public class AssetLoader : MonoBehaviour
         }
 
         yield return StartCoroutine(DownloadFont(locale, assetItem.url, assetItem.hash, 0, callback));
-        CacheHelper.SaveFontInfo(locale, assetItem.url, assetItem.hash.Value);
+        if (assetItem.hash.HasValue && AssetFonts.ContainsKey(locale) && AssetFonts[locale] != null)
+        {
+            CacheHelper.SaveFontInfo(locale, assetItem.url, assetItem.hash.Value);
+        }
     }
 
     private IEnumerator DownloadFont(string locale, string url, Hash128? hash, int retryCount, Action<float> callback)
@@ -845,7 +865,7 @@ public class AssetLoader : MonoBehaviour
             www = null;
             if (retryCount < 2)
             {
-                StartCoroutine(DownloadFont(locale, url, hash, retryCount + 1, callback));
+                yield return StartCoroutine(DownloadFont(locale, url, hash, retryCount + 1, callback));
             }
             yield break;
         }
