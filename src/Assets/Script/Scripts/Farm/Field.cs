@@ -279,7 +279,7 @@ namespace Melvator.Farm
 				float subDuration = duration * 0.5f;
 				HOTween.To(this, subDuration, "tweenColor", color,
                            false, EaseType.Linear, 0.0f);
-				HOTween.To(this, subDuration, "tweenColor", color,
+				HOTween.To(this, subDuration, "tweenColor", Color.white,
 				           false, EaseType.Linear, subDuration);
             }
             else
@@ -1062,7 +1062,7 @@ namespace Melvator.Farm
 
             int earnCount = 2; // total count from Field = 2
 
-            if (StaticObjects.Instance.FirstProduce)
+            if (StaticObjects.Instance.FirstProduce && User.Instance.Warehouse[warehouseId] != null)
             {
                 StaticObjects.Instance.FieldLivestockUsingCount = User.Instance.Warehouse[warehouseId].GetTotalCount();
             }
