@@ -1009,6 +1009,12 @@ namespace Melvator.Farm
 					return;
 				}
 
+				if (this.listUI != null)
+				{
+					Destroy(this.listUI.gameObject);
+					this.listUI = null;
+				}
+
 				GameObject farmList = Instantiate(obj) as GameObject;
 
 				if (farmList == null)
