@@ -1515,6 +1515,8 @@ namespace Melvator.Farm
 
 			if (false == isReceivedNewSessionId)
 			{
+				IsReconnecting = false;
+				IsMovingToOtherFarm = false;
 				yield break;
 			}
 
