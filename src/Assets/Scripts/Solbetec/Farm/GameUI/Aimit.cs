@@ -171,7 +171,8 @@ namespace Melvator.Farm
             var m = now.Month;
             var d = now.Day;
             
-            if (xmasStartM <= m && m <= xmasEndM && xmasStartD <= d && d <= xmasEndD)
+            var today = m * 100 + d;
+            if (xmasStartM * 100 + xmasStartD <= today && today <= xmasEndM * 100 + xmasEndD)
             {
                 animator.gameObject.SetActive(false);
                 xmasAnimator.gameObject.SetActive(true);
