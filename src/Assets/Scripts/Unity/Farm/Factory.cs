@@ -658,7 +658,7 @@ namespace Melvator.Farm {
 			int passed = (int)(now - facility.ProducingFactoryAt[completed]);
 			var itemId = facility.Producing[completed];
 			var data = ConstData.Instance.Item[itemId];
-			var remains = data.ProductionTime - passed;
+			var remains = Model.CalcProductionTime(User.Instance, itemId) - passed;
 			var cash = Calculator.TimeToCashValue(remains);
 			// With double-click confirmation on, the first tap only shows an alert and sets the
 			// flag, and the next tap proceeds.
@@ -685,9 +685,9 @@ namespace Melvator.Farm {
 				yield break;
 			}
 
-			string itemId = Model.Producing[0];
 			int remains = 0;
-			Model.GetCompletedCount(User.Instance, out remains);
+			int completed = Model.GetCompletedCount(User.Instance, out remains);
+			string itemId = Model.Producing[Math.Min(completed, Model.Producing.Count - 1)];
 			// Sends the remaining seconds as read from the model at the time of the request.
 			var action = new FactoryInstanceCompleteAction(User.Instance.Context, ObjectId, remains);
 			action.GameObject = gameObject;
