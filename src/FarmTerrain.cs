@@ -153,7 +153,7 @@ public class FarmTerrain
                   {
                     for (int index2 = 0; index2 < this.Tiles.Tiles.GetLength(1); ++index2)
                     {
-                      if ((index1 != current.Value.Col || index2 != current.Value.Row) && this.Tiles[index1, index2] != null && !((Object) this.Tiles[index1, index2].GetBuilding(isFloorDeco) == (Object) null) && this.Tiles[index1, index2].GetBuilding(isFloorDeco).Equals((object) current.Value) && (index1 > current.Value.Col + current.Value.ColSize || index1 < current.Value.Col || index2 > current.Value.Row + current.Value.RowSize || index2 < current.Value.Row))
+                      if ((index1 != current.Value.Col || index2 != current.Value.Row) && this.Tiles[index1, index2] != null && !((Object) this.Tiles[index1, index2].GetBuilding(isFloorDeco) == (Object) null) && this.Tiles[index1, index2].GetBuilding(isFloorDeco).Equals((object) current.Value) && (index1 >= current.Value.Col + current.Value.ColSize || index1 < current.Value.Col || index2 >= current.Value.Row + current.Value.RowSize || index2 < current.Value.Row))
                       {
                         facilityLogInfo1 = new FarmTerrain.FacilityLogInfo();
                         facilityLogInfo1.id = current.Value.Data.Id;
@@ -174,6 +174,8 @@ public class FarmTerrain
           Debug.LogError((object) string.Format("[ [Facility_Standard] fail Facility Sync__WrongPos]  Col: {0} Row: {1} ObjectId: {2}", (object) logInfo.col, (object) logInfo.row, (object) logInfo.id));
         foreach (FarmTerrain.FacilityLogInfo logInfo in WrongAlloc)
           Debug.LogError((object) string.Format("[ [Facility_Standard] fail Facility Sync__WrongAlloc]  Col: {0} Row: {1} ObjectId: {2}", (object) logInfo.col, (object) logInfo.row, (object) logInfo.id));
+        foreach (FarmTerrain.FacilityLogInfo logInfo in DoubleLandFacility)
+          Debug.LogError((object) string.Format("[ [Facility_Standard] fail Facility Sync__DoubleLand]  Col: {0} Row: {1} ObjectId: {2}", (object) logInfo.col, (object) logInfo.row, (object) logInfo.id));
         DoubleLandFacility.Clear();
         WrongAlloc.Clear();
         WrongPos.Clear();
@@ -200,7 +202,7 @@ public class FarmTerrain
                 {
                   if (flag)
                   {
-                    if (index1 > current.Value.Col + current.Value.ColSize || index1 < current.Value.Col || index2 > current.Value.Row + current.Value.RowSize || index2 < current.Value.Row)
+                    if (index1 >= current.Value.Col + current.Value.ColSize || index1 < current.Value.Col || index2 >= current.Value.Row + current.Value.RowSize || index2 < current.Value.Row)
                     {
                       facilityLogInfo1 = new FarmTerrain.FacilityLogInfo();
                       facilityLogInfo1.id = this.Tiles[index1, index2].Facility.Data.Id;
@@ -257,6 +259,8 @@ public class FarmTerrain
           Debug.LogError((object) string.Format("[ [Tile_Standard] fail Facility Sync__WrongPos] Col: {0} Row: {1} ObjectId: {2}", (object) logInfo.col, (object) logInfo.row, (object) logInfo.id));
         foreach (FarmTerrain.FacilityLogInfo logInfo in WrongAlloc)
           Debug.LogError((object) string.Format("[ [Tile_Standard] fail Facility Sync__WrongAlloc] Col: {0} Row: {1} ObjectId: {2}", (object) logInfo.col, (object) logInfo.row, (object) logInfo.id));
+        foreach (FarmTerrain.FacilityLogInfo logInfo in DoubleLandFacility)
+          Debug.LogError((object) string.Format("[ [Tile_Standard] fail Facility Sync__DoubleLand] Col: {0} Row: {1} ObjectId: {2}", (object) logInfo.col, (object) logInfo.row, (object) logInfo.id));
         yield return (object) new WaitForSeconds(1.5f);
         DoubleLandFacility.Clear();
         WrongAlloc.Clear();
@@ -283,7 +287,7 @@ public class FarmTerrain
                 {
                   if (flag)
                   {
-                    if (index1 > current.Value.Col + current.Value.ColSize || index1 < current.Value.Col || index2 > current.Value.Row + current.Value.RowSize || index2 < current.Value.Row)
+                    if (index1 >= current.Value.Col + current.Value.ColSize || index1 < current.Value.Col || index2 >= current.Value.Row + current.Value.RowSize || index2 < current.Value.Row)
                     {
                       facilityLogInfo1 = new FarmTerrain.FacilityLogInfo();
                       facilityLogInfo1.id = this.Tiles[index1, index2].Floor.Data.Id;
@@ -340,6 +344,8 @@ public class FarmTerrain
           Debug.LogError((object) string.Format("[ [Tile_Standard] fail Floor Sync__WrongPos] Col: {0} Row: {1} ObjectId: {2}", (object) logInfo.col, (object) logInfo.row, (object) logInfo.id));
         foreach (FarmTerrain.FacilityLogInfo logInfo in WrongAlloc)
           Debug.LogError((object) string.Format("[ [Tile_Standard] fail Floor Sync__WrongAlloc] Col: {0} Row: {1} ObjectId: {2}", (object) logInfo.col, (object) logInfo.row, (object) logInfo.id));
+        foreach (FarmTerrain.FacilityLogInfo logInfo in DoubleLandFacility)
+          Debug.LogError((object) string.Format("[ [Tile_Standard] fail Floor Sync__DoubleLand] Col: {0} Row: {1} ObjectId: {2}", (object) logInfo.col, (object) logInfo.row, (object) logInfo.id));
         yield return (object) new WaitForSeconds(4f);
       }
       else
