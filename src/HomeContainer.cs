@@ -17,6 +17,8 @@ public class HomeContainer : MonoBehaviour
     public GameObject QuestList;
     public GameObject MelvatorPoint;
 
+    private bool inEditMode;
+
     void Start()
     {
         GameEvent.Level += OnLevel;
@@ -35,6 +37,8 @@ public class HomeContainer : MonoBehaviour
     /// </summary>
     public void SetEditMode(bool isEditMode)
     {
+        inEditMode = isEditMode;
+
         if (UserResourceUI != null)
             UserResourceUI.SetActive(!isEditMode);
 
@@ -74,6 +78,6 @@ public class HomeContainer : MonoBehaviour
     private void OnLevel(object sender, LevelEventArgs e)
     {
         if (e.LevelUp > 0)
-            SetActiveMelvatorPoint(true);
+            SetActiveMelvatorPoint(!inEditMode);
     }
 }
