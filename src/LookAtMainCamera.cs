@@ -23,6 +23,6 @@ public class LookAtMainCamera : MonoBehaviour {
 			return;
 		}
 		Vector3 targetPos = mainCamera.transform.position - transform.position;
-		transform.LookAt(targetPos);
+		transform.LookAt(transform.position + targetPos);
 	}
 }
