@@ -373,6 +373,10 @@ public class MarkingObjMgr
             markingObj.HideMarkingShowFacility();
         }
         AllMarkingObjs.Add(markingObj);
+        if (facility.Data.Type == Types.FacilityType.Cage)
+        {
+            CageMarkingObjs.Add(markingObj);
+        }
     }
 
     /// <summary>
