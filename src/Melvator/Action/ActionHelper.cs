@@ -205,6 +205,7 @@ namespace Melvator.Action
         {
             var latencyWait = Define.NetworkReadWriteTimeoutsMillis[0] / 1000.0f;
             yield return new WaitForSeconds(latencyWait);
+            indicator.Show();
 
             Debug.LogFormat("ShowIndicator: ActionHelper waited {0} for {1} seconds.",
                 Action.GetType().Name, latencyWait);
@@ -626,7 +627,7 @@ namespace Melvator.Action
                         // NotEnoughCash 대신 NotEnoughGachaTicket 이지만
                         // 뽑기권 상점 및 획득 루트에 대한 논의가 끝나지 않아 Cash처럼 샵 오픈 하지 않음
                         NetworkBehaviour.Instance.IsShowErrorPopup = true;
-                        CommonUI.Show(text, L.Get("ResultType.NotEnoughGachaTicket"));
+                        CommonUI.Show(text, L.Get("ResultType.NotEnoughGachaTicket.Text"));
                         break;
                     case ResultType.NGWord:
                         NetworkBehaviour.Instance.IsShowErrorPopup = true;
