@@ -10,7 +10,7 @@ namespace Melvator.Analytics.Logger
         public static void ShopBuy(string id, int gamemoney)
         {
             LogEvent(Category, "shop_buy", id);
-            Retention("gacha_buy");
+            Retention("shop_buy");
         }
 
         public static void GachaBuy(string id, int cash)
