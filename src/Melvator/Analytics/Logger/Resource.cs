@@ -9,7 +9,7 @@ namespace Melvator.Analytics.Logger
         /// </summary>
         public static void EarnGameMoney(int gamemoney)
         {
-            LogEvent(Category, "earn_gamemoney", string.Empty, 100100);
+            LogEvent(Category, "earn_gamemoney", string.Empty, gamemoney);
         }
 
         /// <summary>
@@ -25,7 +25,7 @@ namespace Melvator.Analytics.Logger
         /// </summary>
         public static void EarnCash(int cash)
         {
-            LogEvent(Category, "earn_cash", string.Empty, 100100);
+            LogEvent(Category, "earn_cash", string.Empty, cash);
         }
 
         /// <summary>
