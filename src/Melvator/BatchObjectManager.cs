@@ -87,17 +87,13 @@ namespace Melvator
                 if (!materiallist.TryGetValue(objectname, out pack))
                 {
                     pack = new MaterialPackForShared();
-                    pack.Original = new Material(objrenderer.material);
+                    pack.Original = new Material(objrenderer.sharedMaterial);
                     pack.Original.name = "Origin";
-                    pack.Color = new Material(objrenderer.material);
+                    pack.Color = new Material(objrenderer.sharedMaterial);
                     pack.Color.name = "Color";
 
-                    pack.Translucence = new Material(objrenderer.material);
+                    pack.Translucence = new Material(objrenderer.sharedMaterial);
                     pack.Translucence.name = "Translucence";
-
-                    // Added before the shader lookup below, so a later call for this key returns
-                    // the stored pack even when that lookup made this call return null.
-                    materiallist.Add(objectname, pack);
 
                     //원본(BatchedColorObject)에 옵션을 넣어주어서 원본에 해당하는 쉐이더를 적용하지 않도록 한다.
                     bool notuseshader = false;
@@ -109,11 +105,16 @@ namespace Melvator
                         // Maps an Unlit shader name to its Melvator counterpart, for example
                         // "Unlit/Texture" becomes "Melvator/Texture", which must be present in
                         // ShaderCache.
-                        string shadername = objrenderer.material.shader.name.Replace("Unlit", "Melvator");
+                        string shadername = objrenderer.sharedMaterial.shader.name.Replace("Unlit", "Melvator");
 
                         if (StaticObjects.Instance.ShaderCache == null
                            || !StaticObjects.Instance.ShaderCache.ContainsKey(shadername))
+                        {
+                            MonoBehaviour.Destroy(pack.Original);
+                            MonoBehaviour.Destroy(pack.Color);
+                            MonoBehaviour.Destroy(pack.Translucence);
                             return null;
+                        }
 
                         pack.Color.shader = StaticObjects.Instance.ShaderCache[shadername];
                     }
@@ -121,6 +122,10 @@ namespace Melvator
                     // The translucent copy gets the cached Melvator/Transparent shader whatever
                     // the option says.
                     pack.Translucence.shader = StaticObjects.Instance.ShaderCache["Melvator/Transparent"];
+
+                    // Stored only after its shaders are set, so a failed lookup leaves no pack
+                    // for this key.
+                    materiallist.Add(objectname, pack);
                 }
 
                 return pack;
