@@ -48,8 +48,8 @@ namespace Melvator
 
             /// <summary>
             /// Filled by Init in renderer order, one key for each renderer that passes
-            /// IsBatchRenderer; the set-switching loops read it by the same index i as
-            /// ChildRenderer.
+            /// IsBatchRenderer; the set-switching loops read it in the same order, one entry per
+            /// batchable renderer.
             /// </summary>
             public List<string> MaterialKeys = new List<string>();
             
@@ -99,6 +99,7 @@ namespace Melvator
                 bool isreuse = Facility != null ? Facility.isReuseObject == IsReuse : false;
 
                 int count = 0;
+                int k = 0;
                 for (int i = 0; i < ChildRenderer.Length; i++)
                 {
                     if (!IsBatchRenderer(ChildRenderer[i]))
@@ -106,17 +107,18 @@ namespace Melvator
 
                     // Returning here leaves materaltype unchanged, so a later call tries the whole
                     // swap again.
-                    if (MaterialKeys.Count <= i)
+                    if (MaterialKeys.Count <= k)
                         return false;
 
-                    if (string.IsNullOrEmpty(MaterialKeys[i]))
+                    string key = MaterialKeys[k++];
+                    if (string.IsNullOrEmpty(key))
                         continue;
 
                     BatchedObjectOption option = ChildRenderer[i].gameObject.GetComponent<BatchedObjectOption>();
 
                     // Only swaps the manager accepts are counted; it refuses facility types that
                     // are not dynamic-batch types and keys whose pack could not be built.
-                    if (BatchObjectManager.Instance.SetSharedMaterial(MaterialKeys[i], ChildRenderer[i], Facilitytype,
+                    if (BatchObjectManager.Instance.SetSharedMaterial(key, ChildRenderer[i], Facilitytype,
                         MaterialType.Original, isreuse, option))
                     {
                         count++;
@@ -151,19 +153,21 @@ namespace Melvator
 
                 int count = 0;
                 bool isreuse = Facility != null ? Facility.isReuseObject == IsReuse : false;
+                int k = 0;
                 for (int i = 0; i < ChildRenderer.Length; i++)
                 {
                     if (!IsBatchRenderer(ChildRenderer[i]))
                         continue;
 
-                    if (MaterialKeys.Count <= i)
+                    if (MaterialKeys.Count <= k)
                         return false;
 
-                    if (string.IsNullOrEmpty(MaterialKeys[i]))
+                    string key = MaterialKeys[k++];
+                    if (string.IsNullOrEmpty(key))
                         continue;
                     count++;
                     BatchedObjectOption option = ChildRenderer[i].gameObject.GetComponent<BatchedObjectOption>();
-                    BatchObjectManager.Instance.SetSharedMaterial(MaterialKeys[i], ChildRenderer[i], Facilitytype,
+                    BatchObjectManager.Instance.SetSharedMaterial(key, ChildRenderer[i], Facilitytype,
                         type, isreuse, option);
                 }
 
