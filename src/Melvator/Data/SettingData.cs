@@ -51,7 +51,7 @@ namespace Melvator.Data
 				return defaultValue;
 			}
 			
-			return float.Parse( result );
+			return float.Parse( result, System.Globalization.CultureInfo.InvariantCulture );
 		}
     }
 }
