@@ -138,6 +138,8 @@ namespace Melvator.GameAction.Facility {
                     }
                     user.EventSpendCurrency(GameObject, Define.CashItem, notifyCashValue);
                 }
+            } else if (facilityModel.ProducingAt - Define.NetworkToleranceSeconds > now) {
+                return ResultType.Invalid;
             }
 
             facilityModel.ProducingAt = now - 60;
