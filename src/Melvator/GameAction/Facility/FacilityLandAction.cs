@@ -66,8 +66,12 @@ namespace Melvator.GameAction.Facility
                 return ResultType.NeedSync;
             }
 
-            FacilityData data = ConstData.Instance.Facility[DataId];
             Model.FacilityModel model = user.Facility[ObjectId];
+            FacilityData data;
+            if (!ConstData.Instance.Facility.TryGetValue(model.DataId, out data))
+            {
+                return ResultType.NotExistsData;
+            }
 
             // 창고에 보관된 시설물 배치 조건 체크
             if (model.IsStored)
