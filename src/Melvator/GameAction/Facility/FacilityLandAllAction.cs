@@ -33,6 +33,7 @@ namespace Melvator.GameAction.Facility
             UserSchema user = Context.User;
 
             // 1. 예외 처리
+            var placed = new List<int[]>();
             for (int i = 0; i < Info.Count; i++)
             {
                 string dataId = Info[i].DataId;
@@ -60,6 +61,11 @@ namespace Melvator.GameAction.Facility
                     return Types.ResultType.NotExistsModel;
                 }
 
+                if (user.Facility[Info[i].ObjectId].DataId != dataId)
+                {
+                    return Types.ResultType.Invalid;
+                }
+
                 FacilityData d = ConstData.Instance.Facility[dataId];
 
                 var colSize = d.ColSize;
@@ -75,6 +81,23 @@ namespace Melvator.GameAction.Facility
                 {
                     return Types.ResultType.NotLandable;
                 }
+
+                // A floor may lie under a decoration, bush, tree or treasure; livestock, workers
+                // and obstacles take no cells.
+                int layer = d.Type == FacilityType.Livestock || d.Type == FacilityType.Melvator || d.Type == FacilityType.Obstacle ? -1
+                    : d.DecoType == DecoType.Floor ? 1
+                    : d.Type == FacilityType.Deco || d.Type == FacilityType.FruitBush || d.Type == FacilityType.FruitTree || d.Type == FacilityType.Treasure ? 2 : 0;
+                for (int j = 0; j < placed.Count; j++)
+                {
+                    int[] p = placed[j];
+                    if (layer >= 0 && p[4] >= 0 && layer + p[4] != 3 &&
+                        Info[i].Col < p[0] + p[2] && p[0] < Info[i].Col + colSize &&
+                        Info[i].Row < p[1] + p[3] && p[1] < Info[i].Row + rowSize)
+                    {
+                        return Types.ResultType.NotLandable;
+                    }
+                }
+                placed.Add(new int[] { Info[i].Col, Info[i].Row, colSize, rowSize, layer });
             }
 
             // 2. 처리
