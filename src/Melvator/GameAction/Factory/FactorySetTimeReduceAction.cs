@@ -120,6 +120,12 @@ namespace Melvator.GameAction.Factory
 
             if (factory != null)
             {
+                if (string.IsNullOrEmpty(factory.TimeReduceDecoObjectId) == false
+                    && factory.TimeReduceDecoObjectId != this.DecoObjectId
+                    && this.Context.User.Facility.ContainsKey(factory.TimeReduceDecoObjectId))
+                {
+                    this.Context.User.Facility[factory.TimeReduceDecoObjectId].TimeReduceFacilityObjectId = string.Empty;
+                }
                 factory.TimeReduceDecoObjectId = this.DecoObjectId;
                 factory.TimeReduceFacilityObjectId = string.Empty;
                 // The percent is the first integer parameter; a landmark without parameters gives
