@@ -53,10 +53,10 @@ namespace Melvator.GameAction.ShopMelvator
 
             long now = Timer.GetTimestamp();
 
-            int clientRemains = this.ClientRemains;
+            int remains = (int)System.Math.Max(0L, (long)melvator.FinishAt - now);
 
             // 即完了の使用是否チェック
-            int gemCount = Calculator.TimeToCashValue(clientRemains);
+            int gemCount = Calculator.TimeToCashValue(remains);
             if (gemCount > 0)
             {
                 if (!CashHelper.GetHelper().SpendCash(this.Context, gemCount, CashHelper.CashSpendType.MELVATOR_INST_ACTION_WAIT_COMPLETE))
