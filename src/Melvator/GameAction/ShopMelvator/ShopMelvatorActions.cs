@@ -182,7 +182,7 @@ namespace Melvator.GameAction.ShopMelvator
                                 item.Type == Types.ItemType.Logging)
                             {
                                 logMessage = string.Format("MelvatorReward {0}", melvator.DataId);
-                                Logger.Instance.WriteRdbChangeMaterialLog(this.Context, dataId, originalItemCount, 1, user.GetItemCount(dataId), logMessage);
+                                Logger.Instance.WriteRdbChangeMaterialLog(this.Context, dataId, originalItemCount, count, user.GetItemCount(dataId), logMessage);
                             }
                         }
                     }
