@@ -132,15 +132,12 @@ namespace Melvator.Helper
 
             list.Sort((x, y) =>
             {
-                if (x.Level == y.Level) return 0;
+                bool xOk = isStorage ? ((x.SL + x.SM) > 0) : ((x.LL + x.LM) > 0);
+                bool yOk = isStorage ? ((y.SL + y.SM) > 0) : ((y.LL + y.LM) > 0);
 
-                if (y.Level > x.Level)
-                {
-                    if (isStorage && ((y.SL + y.SM) > 0)) return 1;
-                    if (!isStorage && ((y.LL + y.LM) > 0)) return 1;
-                }
+                if (xOk != yOk) return xOk ? -1 : 1;
 
-                return -1;
+                return y.Level.CompareTo(x.Level);
             });
 
             if (HasEnoughMaterials(ownItemCount, needItemCount)) return list[0];
