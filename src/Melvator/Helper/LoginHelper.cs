@@ -60,12 +60,14 @@ namespace Melvator.Helper
             // マスターデータ
             if (Assets.MasterDataInfo != null)
             {
+                bool downloaded = false;
                 yield return monoTitle.StartCoroutine(DownLoadMasterDataZip(monoTitle, Assets.MasterDataInfo.Url, zipBytes =>
                 {
                     ExtractMasterDataZip(zipBytes, () => 
                     {
                         monoTitle.ShowMessage(ResultType.DiskFull, null);
                     });
+                    downloaded = true;
                     StaticObjects.Instance.CacheHelperRetryCount = 0;
                     Assets.DownloadedSizeQlt += Assets.MasterDataInfo.Size;
                     Assets.DownloadedCount++;
@@ -74,7 +76,10 @@ namespace Melvator.Helper
                 {
                     monoTitle.ShowMessage(ResultType.NetworkException, null);
                 }));
-                ResourceHelper.SetGameDataVersion(Assets.MasterDataInfo.GameDataVersion);
+                if (downloaded)
+                {
+                    ResourceHelper.SetGameDataVersion(Assets.MasterDataInfo.GameDataVersion);
+                }
             }
             else if (string.IsNullOrEmpty(ResourceHelper.LoadText("SettingData.qlt")))
             {
@@ -188,12 +193,21 @@ namespace Melvator.Helper
             }
             Melvator.Log.Logger.Instance.LogErrorFormat ("RefreshMasterData", "gameDataVersion {0}", dataZipInfo.GameDataVersion);
             var url = dataZipInfo.Url;
+            bool downloaded = false;
             yield return networkBehaviour.StartCoroutine(DownLoadMasterDataZip(networkBehaviour, url, zipBytes =>
             {
                 ExtractMasterDataZip(zipBytes);
+                downloaded = true;
             }, restart =>
             {
             }));
+            if (!downloaded)
+            {
+                if (updateCallback != null) {
+                    updateCallback (false);
+                }
+                yield break;
+            }
             ResourceHelper.SetGameDataVersion (dataZipInfo.GameDataVersion);
             //Masterのデータ更新
             var updateData = dataCheckLoader.response.UpdateData;
