@@ -214,7 +214,7 @@ namespace Melvator.Helper
 				{
 					boxes[2].Count++;
 				}
-				boxes.Add(new BoxInfo(items[2].DataId, items[2].Count / 2));
+				boxes.Add(new BoxInfo(items[2].DataId, items[2].Count));
 			}
 
 			return boxes;
