@@ -113,7 +113,7 @@ namespace Melvator.Helper
             var sum = CalcWeightSum();
             if (sum <= 1)
             {
-                sum = 2;            // 選択肢が一つしかないときのために重みを2にしておく
+                sum = 1;            // 選択肢が一つしかないときのために重みを1にしておく
             }
             List<T> list = new List<T>();
 
