@@ -289,7 +289,7 @@ namespace Melvator {
         }
 
         public List<string> FindIndex(string index, object find) {
-            if (!this.Index.ContainsKey(index) || !this.Index[index].ContainsKey(find)) {
+            if (this.Index == null || !this.Index.ContainsKey(index) || !this.Index[index].ContainsKey(find)) {
                 return new List<string>();
             } else {
                 return this.Index[index][find];
