@@ -126,9 +126,9 @@ namespace Melvator.Model
 		/// 도움받은 칸이 있는지 확인
 		/// </summary>
 		public bool HasHelpedSlot(int questIdx) {
-			// A null Box gives true here, whereas the other queries return false on null.
+			// A null Box gives false here, like the other queries.
 			if(Box == null)
-				return true;
+				return false;
 
 			for(int i=0; i<Box.Count; i++) {
 				if(IsHelpedSlot(questIdx, i))
