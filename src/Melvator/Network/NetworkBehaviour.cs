@@ -143,7 +143,8 @@ namespace Melvator.Network
             req.RawData = Encoding.UTF8.GetBytes(jsonString);
 
             currentUrlLoader = batchedLoader;
-            currentIndicator = new ScopedIndicator();
+            if (currentIndicator == null)
+                currentIndicator = new ScopedIndicator();
             req.Send();
         }
 
@@ -253,7 +254,11 @@ namespace Melvator.Network
             }
             catch (Exception e)
             {
-                currentIndicator.Dispose();
+                if (currentIndicator != null)
+                {
+                    currentIndicator.Dispose();
+                    currentIndicator = null;
+                }
                 Debug.LogError(e.Message);
                 Debug.LogError(e.StackTrace);
             }
@@ -269,6 +274,7 @@ namespace Melvator.Network
                 return;
 
             currentIndicator.Dispose();
+            currentIndicator = null;
             if (currentNetworkException != null)
             {
                 currentUrlLoader.NetworkException = currentNetworkException;
