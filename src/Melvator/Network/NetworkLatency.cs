@@ -52,6 +52,7 @@ namespace Melvator.Network
 
             double min = 0;
             double max = 0;
+            bool hasMinMax = false;
 
             double sum = 0;
             double sumSqr = 0;
@@ -66,12 +67,12 @@ namespace Melvator.Network
 
                 int statBatchedResponseCount = data.BatchedResponseCount;
 
-                // Min and max start at zero, so the first entry, or any later one while both are
-                // still below one in size, sets them directly.
-                if (Math.Abs(min) < 1 && Math.Abs(max) < 1)
+                // Min and max start at zero, so the first entry sets them directly.
+                if (!hasMinMax)
                 {
                     min = statElapsed;
                     max = statElapsed;
+                    hasMinMax = true;
                 }
                 else
                 {
