@@ -1194,10 +1194,10 @@ namespace Melvator.Schema
             foreach (KeyValuePair<string, QuestModel> quests in Quests)
             {
                 QuestModel quest = quests.Value;
-                if (!ConstData.Instance.Quest.ContainsKey(quest.Id)) { return false; }
+                if (!ConstData.Instance.Quest.ContainsKey(quest.Id)) { continue; }
 
                 QuestData currentQuestData = ConstData.Instance.Quest[quest.Id];
-                if (currentQuestData.Missions.Count == 0) { return false; }
+                if (currentQuestData.Missions.Count == 0) { continue; }
 
                 QuestMissionData questMissionData = currentQuestData.Missions[0];
                 if (questMissionData.Type == missionType && !quest.RewardReceived) { return true; }
