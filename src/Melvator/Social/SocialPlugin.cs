@@ -197,6 +197,7 @@ namespace Melvator.Social
                 ObscuredPrefs.DeleteKey(string.Format(SocialUidPrefsKey, type));
 
             ObscuredPrefs.Save();
+            UpdateSocialInfo();
         }
 
         #region Implements
