@@ -27,7 +27,7 @@ namespace Melvator
 			}
 
 			// 타입(Type)과 값(Value)의 비교를 수행하여 결과를 반환합니다.
-			if (this.Uid == null && socialInfo.Uid == null)
+			if (this.Uid == null || socialInfo.Uid == null)
 			{
 				return false;
 			}
