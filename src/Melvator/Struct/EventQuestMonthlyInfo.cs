@@ -52,7 +52,8 @@ namespace Melvator.Struct
 
             if (Progress[missionIdx] == mission.Count)
             {
-                RewardReceived.Add(false);
+                while (RewardReceived.Count <= missionIdx)
+                    RewardReceived.Add(false);
             }
         }
 
