@@ -91,7 +91,8 @@ namespace Melvator.Struct
 				FollowerCount = FollowerCount,
 				MelvatorCount  = MelvatorCount ,
 				DecoCount = DecoCount,
-				AchievementCount = AchievementCount
+				AchievementCount = AchievementCount,
+				TrophyCount = TrophyCount
 			};
 		}
 
