@@ -59,6 +59,7 @@ namespace Melvator.UI {
                 }
                 
 
+                StopAllCoroutines();
                 StartCoroutine(UpdatePosition(isVertical));
             }
         }
