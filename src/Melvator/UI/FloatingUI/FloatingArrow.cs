@@ -38,7 +38,7 @@ namespace Melvator.UI.FloatingUI
 
             // 揺れ処理.
             base.StopCoroutine(CoroutineTremble);
-            base.StartCoroutine(Tremble(time));
+            base.StartCoroutine(CoroutineTremble, time);
         }
 
         /// <summary>
