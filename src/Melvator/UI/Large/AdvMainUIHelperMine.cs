@@ -291,6 +291,8 @@ namespace Melvator.UI.Large {
 				
 				StaticObjects.Instance.IsAdvDoingAction = false;
 				
+				UIManager.Instance.HideIndicator();
+				
 				return true;
 			}, delegate(ResponseAdvQuest response) {
 				StaticObjects.Instance.IsAdvDoingAction = false;
