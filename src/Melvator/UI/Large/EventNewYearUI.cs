@@ -50,6 +50,10 @@ namespace Melvator.UI.Large
                 Icon[i].alpha = (count > 0) ? 1f : 0.35f;
                 LabelOwnCount[i].text = string.Format("{0}{1}", count, L.Get("Unit.Count"));
             }
+            if (LabelCompleteCount != null)
+            {
+                LabelCompleteCount.text = User.Instance.EventNewYearCompleteCount.ToString();
+            }
         }
 
         #endregion
