@@ -564,7 +564,10 @@ namespace Melvator.UI.Large
 			}
 			
 			CurrentList = list;
-			rowCount = (int)Mathf.Ceil( (float)list.Count / 2f );
+			var slotCount = list.Count;
+			if (currentTab == FriendsUITab.Recommend && !(SocialPlugin.GetInstance(SocialType.FACEBOOK).IsLoggedIn() && User.Instance.SocialInfo.SocialType != SocialType.GUEST))
+				slotCount++;
+			rowCount = (int)Mathf.Ceil( (float)slotCount / 2f );
 			if (currentTab == FriendsUITab.Recommend)
 				rowCount++;
 			
