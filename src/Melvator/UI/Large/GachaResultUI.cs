@@ -191,9 +191,11 @@ namespace Melvator.UI.Large
                     this.gachaAnimation.StartAnimation();
 				
 					GachaData data = ConstData.Instance.Gacha[this.gachaId];
-					// Reports a spend event with the theme's Cash price, then a decoration-earned
-					// event and a currency-earned event of 1.
-					User.Instance.EventSpendCurrency(this.gameObject, "10200000", data.Cash);
+					// A cash draw reports a spend event with the theme's Cash price;
+					// every draw then reports a decoration-earned event and a currency-earned event of 1.
+					if (this.buyType == GachaBuyType.Cash) {
+						User.Instance.EventSpendCurrency(this.gameObject, "10200000", data.Cash);
+					}
 
                     GameEvent.GameEvent.OnDecoEarn(this.gameObject, new CommonEventArgs(helper.Response.FacilityId));
                     User.Instance.EventEarnCurrency(this.gameObject, "10600000", 1, true);
