@@ -17,6 +17,7 @@ namespace Melvator.UI.Large
 
 		float unitIncreaseAlpha;
 		UITexture texture;
+		Material textureMaterial;
 
 		string objectId;
 		int exp;
@@ -26,6 +27,13 @@ namespace Melvator.UI.Large
 		public override void OnBackBtn()
 		{
 			Close();
+		}
+
+		void OnDestroy()
+		{
+			if ( textureMaterial != null ) {
+				Destroy(textureMaterial);
+			}
 		}
 
 		void Close()
@@ -79,7 +87,8 @@ namespace Melvator.UI.Large
 
 				texture = TextureForward.GetComponentInChildren<UITexture>();
 				if ( texture != null ) {
-					texture.material = new Material(Shader.Find("Melvator/Particles/Additive Back Cull"));
+					textureMaterial = new Material(Shader.Find("Melvator/Particles/Additive Back Cull"));
+					texture.material = textureMaterial;
 					texture.alpha = 0f;
 					TweenAlpha tween  = texture.gameObject.AddComponent<TweenAlpha>();
 					tween.from = 0f;
