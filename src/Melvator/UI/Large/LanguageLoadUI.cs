@@ -24,6 +24,7 @@ namespace Melvator.UI.Large
 		{
 			if (GameSettings.Locale == locale)
 			{
+				OnClose();
 				yield break;
 			}
 			
