@@ -74,6 +74,7 @@ namespace Melvator.UI.Large
 
         public void Init(string objectId)
         {
+            this.objectId = objectId;
             if (User.Instance.Qltons.ContainsKey(objectId) == false)
             {
                 Close();
