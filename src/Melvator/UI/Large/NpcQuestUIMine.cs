@@ -93,7 +93,7 @@ namespace Melvator.UI.Large
 				var arrowY = isUpSide ? -17 : -265;
 				var arrowRotation = isUpSide ? 0 : 180;
 				MainUI.PopupArrow.transform.localPosition = new Vector3(0, arrowY, 0);
-				MainUI.PopupArrow.transform.localRotation = new Quaternion(0, 0, arrowRotation, 0);
+				MainUI.PopupArrow.transform.localRotation = Quaternion.Euler(0, 0, arrowRotation);
 
 				var cnt = User.Instance.GetItemCount(boxInfo.DataId);
 				var color = cnt >= boxInfo.Count ? "714432" : "FF5753";
@@ -114,7 +114,7 @@ namespace Melvator.UI.Large
 				var arrowY = isUpSide ? 44 : -153;
 				var arrowRotation = isUpSide ? 0 : 180;
 				MainUI.PopupHelpedInfoArrow.transform.localPosition = new Vector3(0, arrowY, 0);
-				MainUI.PopupHelpedInfoArrow.transform.localRotation = new Quaternion(0, 0, arrowRotation, 0);
+				MainUI.PopupHelpedInfoArrow.transform.localRotation = Quaternion.Euler(0, 0, arrowRotation);
 				
 				Profile.SetProfile(MainUI, MainUI.HelpedProfileObj, helpedInfo.UserProfileUrl);
 				MainUI.LabelHelpedLevel.text = helpedInfo.UserLevel.ToString();
