@@ -598,6 +598,8 @@ namespace Melvator.UI.Large {
             } else {
                 pixels = resizedTexture.GetPixels(0, (resizedTexture.height - targetSize) / 2, targetSize, targetSize);
             }
+            Destroy(resizedTexture);
+            Destroy(source);
             // The result is RGB24, so any alpha in the picked image is dropped.
             Texture2D finalTexture = new Texture2D(targetSize, targetSize, TextureFormat.RGB24, false);
             finalTexture.SetPixels(0, 0, targetSize, targetSize, pixels);
