@@ -50,6 +50,7 @@ namespace Melvator.UI.Large
             {
                 Log.Logger.Instance.LogException("SpeicalBonusUI.Awake", e, "Failed to load rewardType");
                 Close();
+                return;
             }
 
             try
@@ -64,6 +65,7 @@ namespace Melvator.UI.Large
             {
                 Log.Logger.Instance.LogException("SpeicalBonusUI.Awake", e, "Failed to load rewardId");
                 Close();
+                return;
             }
             
             slots = new List<GameObject>();
