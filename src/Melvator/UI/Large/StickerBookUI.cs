@@ -81,7 +81,7 @@ namespace Melvator.UI.Large
     {
       // Only for the player's own book: the trophy facility's BasicObj is told to SetInfo again
       // after its sticker set may have changed.
-      if (userInfo.UserId == User.Instance.UserId)
+      if (userInfo != null && userInfo.UserId == User.Instance.UserId)
       {
         Facility facility = Farm.Farm.Instance.Terrain.Facilities.Values.Where (x => x.DataId == Define.TrophyId).FirstOrDefault();
         if (facility != null)
