@@ -133,6 +133,7 @@ namespace Melvator.UI.Middle
 			}
 
 			// コスト.
+			ClearPrices();
 			upgradeCost = ConstData.Instance.FacilityUpgradeCost
 				.Where(x => x.Value.DataId == facility.DataId && x.Value.Level == facility.UpgradeInfo.TotalLevel)
 				.Select(x => x.Value)
@@ -169,6 +170,26 @@ namespace Melvator.UI.Middle
 		public override void OnBackBtn()
 		{
 			OnClose();
+		}
+
+		// Removes price entries added by an earlier Init, including those moved to the row grids.
+		void ClearPrices()
+		{
+			foreach (var grid in new[] { PriceGrid, PriceGridTop, PriceGridBottom })
+			{
+				if (grid == null)
+				{
+					continue;
+				}
+				foreach (var child in grid.GetChildList())
+				{
+					if ((PriceGridTop != null && child == PriceGridTop.transform) || (PriceGridBottom != null && child == PriceGridBottom.transform))
+					{
+						continue;
+					}
+					NGUITools.Destroy(child.gameObject);
+				}
+			}
 		}
 
 		// 価格追加.
