@@ -456,7 +456,7 @@ namespace Melvator.UI.Screen
         {
             FarmShopSlot slot = item as FarmShopSlot;
             slot.ShowStored(items[index]);
-            slot.separateLine.gameObject.SetActive(items.Count > index);
+            slot.separateLine.gameObject.SetActive(items.Count - 1 > index);
         }
 
         /// <summary>
