@@ -749,7 +749,7 @@ using Melvator.Action; using Melvator.GameAction; using Melvator.GameAction.Faci
 			newBoard.SetActive (false);
 			newFriend.SetActive (false);
 			newGift.SetActive (false);
-			SetMenuNewCount (false, newGift, LabelNewGift, PlayerPrefs.GetInt ("GiftBoxNewCount", 0));
+			SetMenuNewCount (false, newGift, LabelNewGift, PlayerPrefs.GetInt (string.Format("{0}:GiftBoxNewCount", User.Instance.UserId), 0));
 			SetMenuNew ((PlayerPrefs.GetInt(string.Format("{0}.{1}", User.Instance.UserId, "PrivateBoardNewCount"), 0) > 0), newBoard);
             
             CheckUISystemOption();                
