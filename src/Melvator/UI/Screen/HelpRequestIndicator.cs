@@ -45,6 +45,7 @@ namespace Melvator.UI.Screen
 
             if (false == indicator.Init(tree, objectId))
             {
+                Destroy(go);
                 return null;
             }
 
