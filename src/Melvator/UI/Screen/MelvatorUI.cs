@@ -131,9 +131,9 @@ namespace Melvator.UI.Screen
             BtnFullExp.SetActive(nextLevelQltonsData != null && melvator.Exp < qltonsData.Exp);
             BtnFullEnergy.SetActive(melvator.Energy < qltonsData.Energy);
             
-            // The level-up button appears once Exp reaches the requirement, and the full-energy
-            // label replaces its button once energy is full.
-            BtnLevelUp.SetActive(melvator.Exp >= qltonsData.Exp);
+            // The level-up button appears once Exp reaches the requirement below max level, and the
+            // full-energy label replaces its button once energy is full.
+            BtnLevelUp.SetActive(nextLevelQltonsData != null && melvator.Exp >= qltonsData.Exp);
             LabelFullEnergy.SetActive(melvator.Energy >= qltonsData.Energy);
 
             if (melvator.Exp < qltonsData.Exp)
