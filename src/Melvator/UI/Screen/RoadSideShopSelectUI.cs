@@ -612,6 +612,7 @@ public class RoadSideShopSelectUI : UIBase
     public void OnEntry()
     {
         StopCoroutine("ChangeValueRoutine");
+        isChangingValue = false;
 
         // Refuses entry when the user no longer holds the chosen quantity.
         if (!User.Instance.CheckSpendItem(data.ItemId, data.Quantity))
