@@ -230,6 +230,12 @@ namespace Melvator.UI.Screen
 			List<string> follows = new List<string>(User.Instance.Follows);
 			// This entry is removed so that it is never offered as a previous or next friend.
 			follows.Remove("FarmNpcCoco");
+			if (follows.Count == 0)
+			{
+				btnLeftFriend.gameObject.SetActive(false);
+				btnRightFriend.gameObject.SetActive(false);
+				return;
+			}
 			int index = follows.IndexOf(User.Instance.VisitingUserId);
 			int prevIndex = 0;
 			int nextIndex = 0;
