@@ -140,6 +140,7 @@ namespace Melvator.UI.Slot
                     if (null != userInfo)
                     {
                         this.labelName.color = SecretNameColor;
+                        this.labelName.gameObject.SetActive(true);
                         if (IsViewable) // 비밀게시글
                         {
                             this.labelName.text = name;
@@ -272,8 +273,9 @@ namespace Melvator.UI.Slot
             {
                 this.ProfileBtn.enabled = false; // 더블 클릭 방지
             }
-            if ((true == User.Instance.IsVisiting) ||
-                (false == userInfo.UserId.Equals(User.Instance.UserId))) // 방문화면이거나 내가 아닌경우에만 프로필, 자신은 스페셜 버튼에서 진입합니다
+            if ((null != userInfo) &&
+                ((true == User.Instance.IsVisiting) ||
+                (false == userInfo.UserId.Equals(User.Instance.UserId)))) // 방문화면이거나 내가 아닌경우에만 프로필, 자신은 스페셜 버튼에서 진입합니다
             {
                 PlayerInfoUI.Show(userInfo);
             }
@@ -363,6 +365,10 @@ namespace Melvator.UI.Slot
                     (response) =>
                 {
                     UIManager.Instance.HideIndicator();
+                    // A retry after a network error sends boardInfo again, so the toggle stays for it.
+                    if (response.Result != ResultType.NetworkException && response.Result != ResultType.NetworkTimeout)
+                        boardInfo.Type = boardInfo.Type.Equals(PrivateBoardType.Notice)
+                            ? PrivateBoardType.Normal : PrivateBoardType.Notice;
                     return false;
                 }
             );
