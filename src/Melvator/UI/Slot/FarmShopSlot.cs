@@ -277,6 +277,7 @@ namespace Melvator.UI.Slot {
 
                 isStoredDeco = true;
                 IsEnabled = true;
+                Bg.alpha = 1f;
             }
             else {
                 // Two causes of locking: the user level is below the unlock level, or the item is
@@ -328,7 +329,7 @@ namespace Melvator.UI.Slot {
             }
             
             // DP 비용
-            if (amountGreenPoint < 0 && objectCount < limitCount && !isFacilitySpecialDisabled && LabelPriceDP1 != null) {
+            if (amountGreenPoint < 0 && (limitCount == 0 || objectCount < limitCount) && info.UnlockLevel <= (int)user.Info.Level && !isFacilitySpecialDisabled && LabelPriceDP1 != null) {
                 // Shows the facility's own green-point cost as a positive number, for example -20
                 // shows as 20.
                 LabelPriceDP1.gameObject.SetActive(true);
@@ -610,6 +611,10 @@ namespace Melvator.UI.Slot {
 
         private void Start() {
             playTweens = gameObject.GetComponentsInChildren<UIPlayTween>();
+            if (!string.IsNullOrEmpty(dataId)) {
+                foreach (var tween in playTweens)
+                    tween.enabled = isEnabled;
+            }
         }
 
         /// <summary>
