@@ -229,6 +229,11 @@ namespace Melvator.UI.Slot
                 }
 
                 if (this.labelBtn != null) {
+                    // Shown again here, since the unfollow branch hides the label for farm NPCs.
+                    if (ConstData.Instance.FarmNpc.ContainsKey(this.friendUid))
+                    {
+                        this.labelBtn.gameObject.SetActive(true);
+                    }
                     this.labelBtn.effectColor = onVisiting ? ConstButtonColor.labelOutlineDisabledYellow : ConstButtonColor.labelOutlineEnabledYellow;
                     this.labelBtn.text = L.Get("Btn.Visit");
                 }
