@@ -364,8 +364,11 @@ namespace Melvator.UI.Slot
 
                 // 애널리틱스
                 Melvator.Analytics.Logger.Deco.GachaBuy(helper.Response.FacilityId, data.Cash);
-                Melvator.Analytics.Logger.CashUsage.Common("gacha", data.Id, data.Cash);
-                Farm.User.Instance.EventSpendCurrency(gameObject, "10200000", data.Cash);
+                if (type == GachaBuyType.Cash)
+                {
+                    Melvator.Analytics.Logger.CashUsage.Common("gacha", data.Id, data.Cash);
+                    Farm.User.Instance.EventSpendCurrency(gameObject, "10200000", data.Cash);
+                }
 
                 GameEvent.GameEvent.OnDecoEarn(gameObject, new CommonEventArgs(helper.Response.FacilityId));
 
