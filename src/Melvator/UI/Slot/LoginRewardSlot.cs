@@ -92,7 +92,7 @@ namespace Melvator.UI.Slot
                 if(slotIdx == drawableDay) ItemEffect.SetActive(true);
             } 
 
-            BgEffect.SetActive(slotIdx == drawableDay);
+            BgEffect.SetActive(!disableEffect && slotIdx == drawableDay);
         }
 
         public void InitMonthlyReward(LoginMonthlyRewardData data, bool isLast, bool disableEffect)
