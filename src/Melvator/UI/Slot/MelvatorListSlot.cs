@@ -356,7 +356,8 @@ namespace Melvator.UI.Slot
             {
                 BgStored.SetActive(isStored);
             }
-            BtnStore.SetActive(!facility.IsStored);
+            BtnStore.SetActive(!facility.IsStored && melvator.State == MelvatorState.Idle);
+            LabelCannotStore.SetActive(!facility.IsStored && melvator.State != MelvatorState.Idle);
             BtnInstall.SetActive(facility.IsStored);
 
             ui.ShowMelvatorRemainCount();
