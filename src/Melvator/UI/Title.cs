@@ -397,7 +397,7 @@ namespace Melvator.UI
                 var serverInfo = loader.Get<ServerInfo>();
                 if(serverInfo == null) {
                     Melvator.Log.Logger.Instance.LogErrorFormat("PullServerInfo","url:{0} response_data:NULL", url);  
-                    result(null, false);
+                    result(null, true);
                 }
                 else {
                     result(serverInfo, true);
@@ -804,8 +804,6 @@ namespace Melvator.UI
             StaticObjects.Instance.CacheHelperRetryCount = 0;
             foreach(var file in cacheFiles)
             {
-                Assets.DownloadedCount++;
-                Assets.DownloadedSizeUrl += file.Size;
                 ShowAssetDownloadProgress();
                 var fileForLambdaCapture = file;
                 yield return StartCoroutine(CacheHelper.LoadTextureAtStart
