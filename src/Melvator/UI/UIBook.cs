@@ -96,13 +96,13 @@ namespace Melvator.UI{
 						Holoville.HOTween.HOTween.To(go.transform, 0.1f, "localScale", new Vector3(1f, 1f, 1f));
 					}
 
-					go.gameObject.SetActive(true);
+					go.gameObject.SetActive(!(isOdd && i == maxPage - 1));
 				}
 				else if (i == 0 || i == prevLeft || i == nextRight)
 				{
 					// 좌측 마지막 페이지, 좌측 이전쪽 페이지, 우측 다음쪽 페이지
 					go.transform.localScale = new Vector3(1f, 1f, 1f);
-					go.gameObject.SetActive(true);
+					go.gameObject.SetActive(!(isOdd && i == maxPage - 1));
 
 					if (optFunc != null)
 					{
