@@ -123,7 +123,7 @@ namespace Melvator.UI {
 			// A missing prefab, or one without ReusableUI, leaves nothing cached. A cached window
 			// is parked inactive under this manager.
 			Assets.LoadAsync<GameObject>( "UI/Prefab/UI/" + typeName + ".prefab", (prefab)=>{
-				if (prefab == null) {
+				if (prefab == null || reuse.ContainsKey(typeName)) {
 					return;
 				}
 
@@ -234,6 +234,7 @@ namespace Melvator.UI {
 
 			UICloseCallback callback; 
 			if (closeCallbackDict.TryGetValue(ui.gameObject, out callback)) {
+				closeCallbackDict.Remove(ui.gameObject);
 				callback();
 			}
 
