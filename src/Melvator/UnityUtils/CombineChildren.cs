@@ -74,8 +74,14 @@ namespace Melvator.UnityUtils
 						// Destroy is deferred to the end of the frame, so the renderer is also
 						// disabled to hide it at once.
 						curRenderer.enabled = false;
-						Destroy(filter);
-						Destroy(curRenderer);
+						if (filter.gameObject == gameObject)
+						{
+							DestroyImmediate(filter);
+							DestroyImmediate(curRenderer);
+						} else {
+							Destroy(filter);
+							Destroy(curRenderer);
+						}
             		}
             		
         		}
