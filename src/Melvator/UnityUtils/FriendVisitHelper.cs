@@ -21,6 +21,8 @@ namespace Melvator.UnityUtils {
 	public class FriendVisitHelper : MonoBehaviour {
 		static bool isFriendFetched = false;
 
+		static bool isFriendFetchFailed = false;
+
 		static bool isTryingVisit = false;
 
 		public static string PrevUid {
@@ -115,6 +117,15 @@ namespace Melvator.UnityUtils {
 				yield return null;
 			}
 
+			if (isFriendFetchFailed) {
+				Farm.Farm.Instance.IsMovingToOtherFarm = false;
+				Farm.Farm.Instance.IsTouchable = true;
+				MainCamera.Instance.IsTouchable = true;
+				isTryingVisit = false;
+				Destroy(gameObject);
+				yield break;
+			}
+
 			VisitClouds.ProgressLoadingPercent(30);
 
 			Farm.Farm.Instance.RemoveObjects();
@@ -145,6 +156,7 @@ namespace Melvator.UnityUtils {
 
 		IEnumerator FetchFriendAsync(string friendUid) {
 			isFriendFetched = false;
+			isFriendFetchFailed = false;
 
 			User user = User.Instance;
 			FetchFriendAction action = new FetchFriendAction(user.Context, friendUid);
@@ -207,6 +219,7 @@ namespace Melvator.UnityUtils {
 			
 					isFriendFetched = true;
 			
+					isFriendFetchFailed = true;
 					VisitClouds.Create(true);
 					VisitClouds.Open(false, true);
 
