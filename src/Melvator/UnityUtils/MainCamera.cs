@@ -334,11 +334,11 @@ namespace Melvator.UnityUtils {
 							touchMovedTime = Time.time;
 							scrollDirection = deltaWorldPoint.normalized;
 							scrollVelocity = deltaWorldPoint.magnitude;
-							touchPrevPosition = Input.touches[0].position;
 						}
+						touchPrevPosition = Input.touches[0].position;
 					}
 				}
-				else if (Input.touches[0].phase == TouchPhase.Ended) {
+				else if (Input.touches[0].phase == TouchPhase.Ended || Input.touches[0].phase == TouchPhase.Canceled) {
 					isTouching = false;
 
 					uiTouched = false;
