@@ -22,7 +22,7 @@ namespace Melvator.UnityUtils
 		void Update ()
 		{
 			Vector3 lookVec	= transform.position - target.transform.position;
-        	transform.LookAt(lookVec);
+        	transform.LookAt(transform.position + lookVec);
 		}
 	}
 }
