@@ -59,10 +59,12 @@ namespace Melvator.UnityUtils
 			// its texture is discarded.
 			if (www.url != url)
 			{
+				www.Dispose();
 				yield break;
 			}
         
 			this.target.mainTexture = www.texture;
+			www.Dispose();
 			
 			if (this.makePixelPerfect)
 			{
