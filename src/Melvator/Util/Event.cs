@@ -35,7 +35,7 @@ namespace Melvator.Util
                 var resultEndTime = Timer.ParseQltDateString(schedule.Value.ResultEndDate);
 
                 // 表示対象イベント
-                if (teaserStartTime <= now && now <= resultEndTime)
+                if (teaserStartTime <= now && now < resultEndTime)
                 {
                     eventHarvest.Number = int.Parse(schedule.Key);
                     latestEventNumber = eventHarvest.Number;
