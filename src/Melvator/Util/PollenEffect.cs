@@ -111,13 +111,13 @@ namespace Melvator.Util{
                 var endY = downY - 100;
                 tweenPosition.from = new Vector2(startX, startY);
                 tweenPosition.to = new Vector2(endX, endY);
-                tweenPosition.duration = Random.Range(2, 3);
+                tweenPosition.duration = Random.Range(2f, 3f);
                 // The random scale of 1 to 1.9 is applied at once, and the tween then moves to the
                 // same size with one axis negated.
                 float scale = Random.Range(1f, 1.9f);
                 transform.localScale = new Vector2(scale, scale);
                 tweenScale.from = new Vector2(scale, scale);
-                if (Random.Range(0, 1) == 0)
+                if (Random.Range(0, 2) == 0)
                 {
                     tweenScale.to = new Vector2(scale, -scale);
                 }
