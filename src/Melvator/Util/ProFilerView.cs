@@ -72,6 +72,7 @@ namespace Melvator.Util
             if (null != proc)
             {
                 memUsed = proc.WorkingSet64 / (1024 * 1024); // 1MB  =  1024(KB) * 1024(byte) 
+                proc.Dispose();
             }
             text.AppendFormat("{0} MB", memUsed);
 
