@@ -80,8 +80,8 @@ namespace Melvator.Util {
 			profile.mainTexture = texture2D;
 			profile.keepAspectRatio = UIWidget.AspectRatioSource.Free;
 			profile.MakePixelPerfect();
-			profile.width = width;
-			profile.height = height;
+			profile.width = roundingShader ? width - 2 : width;
+			profile.height = roundingShader ? height - 2 : height;
 			profile.autoResizeBoxCollider = true;
 			profile.depth = depth + 1;
 			profile.pivot = pivot;
