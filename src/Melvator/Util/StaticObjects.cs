@@ -293,7 +293,8 @@ namespace Melvator.Util
 		/// </summary>
 		public void DestroyWebView()
 		{
-			Destroy(WebviewObject);
+			if (WebviewObject != null)
+				Destroy(WebviewObject.gameObject);
 			SetScreenOrientation(ScreenOrientation.LandscapeLeft);
 		}
 		
@@ -371,9 +372,11 @@ namespace Melvator.Util
 		
 		private void SetGrantPermissionExternalStorage()
 		{
-			AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-			AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject>("currentActivity");
-			HasPermissionExternalStorage = jo.Call<bool>("IsGrantedExternalStoragePermission");
+			using (AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
+			using (AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject>("currentActivity"))
+			{
+				HasPermissionExternalStorage = jo.Call<bool>("IsGrantedExternalStoragePermission");
+			}
 		}
 		
 		/// <summary>
@@ -383,9 +386,11 @@ namespace Melvator.Util
 		{
 			IsGrantPermissionAnswered = false;
 			
-			AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-			AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject>("currentActivity");
-			jo.Call("TryToGrantExternalStoragePermission");
+			using (AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
+			using (AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject>("currentActivity"))
+			{
+				jo.Call("TryToGrantExternalStoragePermission");
+			}
 		}
 		
 		/// <summary>
