@@ -22,6 +22,7 @@ public class ScreenshotManager : MonoBehaviour
 
 	private float PrevZoomSize;
 	private Vector3 PrevPos;
+	private int PrevCullingMask;
 
 	public static ScreenshotManager Instance
 	{
@@ -87,6 +88,7 @@ public class ScreenshotManager : MonoBehaviour
 
 		SetCamera(preset.Zoom, preset.Zoom, preset.Pos);
 
+		PrevCullingMask = MainCamera.Instance.GetComponent<Camera>().cullingMask;
 		Rect area = new Rect(0, 0, Screen.width, Screen.height);
 		Instance.StartCoroutine(Instance.TakeScreenshot(fileType, area));
     }
@@ -99,6 +101,8 @@ public class ScreenshotManager : MonoBehaviour
 		string path = null;
 		try
 		{
+			if (screenshotTexture != null)
+				Destroy(screenshotTexture);
 			screenshotTexture = new Texture2D((int)screenArea.width, (int)screenArea.height, TextureFormat.RGB24, false);
 			screenshotTexture.ReadPixels(screenArea, 0, 0);
 			screenshotTexture.Apply();
@@ -115,7 +119,7 @@ public class ScreenshotManager : MonoBehaviour
 				typeStr = ".jpg";
 			}
 
-			string dateStr = DateTime.Now.ToString("hh-mm-ss_dd-MM-yy");
+			string dateStr = DateTime.Now.ToString("HH-mm-ss_dd-MM-yy");
 			string filename = string.Format("{0}{1}", dateStr, typeStr);
 			if (Application.platform == RuntimePlatform.Android)
 			{
@@ -175,6 +179,7 @@ public class ScreenshotManager : MonoBehaviour
 
 		// overrride to Screenshot only Background
 		Camera mainCamera = MainCamera.Instance.GetComponent<Camera>();
+		PrevCullingMask = mainCamera.cullingMask;
 		mainCamera.cullingMask &= ~(1 << LayerMask.NameToLayer("Crop"));
 		mainCamera.cullingMask &= ~(1 << LayerMask.NameToLayer("Livestock"));
 		mainCamera.cullingMask &= ~(1 << LayerMask.NameToLayer("Melvator"));
@@ -203,6 +208,8 @@ public class ScreenshotManager : MonoBehaviour
 			screenshotTexture.Apply();
 			
         	MainCamera.Instance.GetComponent<Camera>().targetTexture = null;
+			RenderTexture.active = null;
+			Destroy(renderTex);
         	
 			string typeStr;
 			if (fileType == FileType.Png)
@@ -316,7 +323,7 @@ public class ScreenshotManager : MonoBehaviour
 			yield break;
 		}
 
-		if (saved == SaveResult.NotSaved)
+		if (saved == SaveResult.NotSaved && Application.platform == RuntimePlatform.Android)
 		{
 			CommonUI.Show(L.Get("Btn.Menu.ScreenShot.Result", true), L.Get("Btn.Menu.ScreenShot.Failure", true));
 		}
@@ -341,6 +348,7 @@ public class ScreenshotManager : MonoBehaviour
 		FarmUI.Instance.ScreenShotMode(false);
 
 		SetCamera(5.3f, PrevZoomSize, PrevPos);
+		MainCamera.Instance.GetComponent<Camera>().cullingMask = PrevCullingMask;
 
 		ShowVisibleIndicator();
 
