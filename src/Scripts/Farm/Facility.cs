@@ -911,6 +911,7 @@ namespace Melvator.Farm
             this.IsDuringstore = true;
             if (!this.CanStore())
             {
+                this.IsDuringstore = false;
                 return;
             }
             if (this.Data.Rank == Deco_Rank.SRare || this.Data.DecoType == DecoType.Landmark)
@@ -2634,7 +2635,7 @@ namespace Melvator.Farm
 					}
 					Facility facility3 = selected[k].Facility;
 					Farm.Instance.EditModeMgr.UpdateSelectedMarks(facility3, deltaFloatingCol[k], deltaFloatingRow[k]);
-					flag &= User.Instance.IsLandable(this.floatingCol + deltaFloatingCol[k], this.floatingRow + deltaFloatingRow[k], this.ColSize, this.RowSize, this.ObjectId, StaticObjects.Instance.FacilitySelectedObjectId, selected[k].Facility.Data);
+					flag &= User.Instance.IsLandable(facility3.floatingCol + deltaFloatingCol[k], facility3.floatingRow + deltaFloatingRow[k], facility3.ColSize, facility3.RowSize, facility3.ObjectId, StaticObjects.Instance.FacilitySelectedObjectId, selected[k].Facility.Data);
 				}
 				Color newColor = (!flag) ? ColorObject.NotLandableColor : Color.white;
 				for (int l = 0; l < selected.Count; l++)
