@@ -360,6 +360,10 @@ namespace Melvator.Farm
 
                         Model = User.Instance.Facility[ObjectId];
                         Farm.Instance.UpgradeFacility(ObjectId);
+                        if (callback != null)
+                        {
+                            callback(true);
+                        }
 
                         return true;
                     },
@@ -385,6 +389,7 @@ namespace Melvator.Farm
 
             if (State != FacilityState.Disabled || Model.Level < Model.GetFruitTreeMaxLevel() || Model.HelpReceived > 0)
             {
+                isReviving = false;
                 yield break;
             }
 
