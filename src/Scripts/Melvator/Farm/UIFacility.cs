@@ -113,8 +113,8 @@ namespace Melvator.Farm
                     User.Instance.IsVisiting && !this.enableFriend)
             { return; }
 
-            // Without an animator the screen opens on release. With one, only IsOnClicked is set,
-            // and OpenDelay opens the screen when the effect ends.
+            // Without an animator the screen opens on release. With one, IsOnClicked is set, and
+            // OpenDelay opens the screen when the effect ends, or this does once it has ended.
             if (this.ani == null)
             {
                 Open();
@@ -122,6 +122,11 @@ namespace Melvator.Farm
             else
             {
                 IsOnClicked = true;
+                // The effect has already ended, so OpenDelay will not see this click.
+                if (!isAniStarted)
+                {
+                    OpenUIPrefab();
+                }
             }
         }
 
