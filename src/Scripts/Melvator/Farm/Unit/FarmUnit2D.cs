@@ -31,6 +31,7 @@ namespace Melvator.Farm.Unit
         /// to EndFrame inclusive.
         /// </summary>
         private int CurrentFrame;
+        private bool FrameRewound;
         private bool IsLeft;
 
         public void OnEnable()
@@ -88,13 +89,13 @@ namespace Melvator.Farm.Unit
                     prevUv.y = -hWeight * size.y;
 
                     this.ChangeUv(prevUv, size, uvs);
+                    this.FrameRewound = false;
 
                     yield return new WaitForSeconds(this.CurAniState.FrameWaitTime);
 
                     // The frame advances only after the wait, so a PlayAni call made during the
                     // wait shows its StartFrame on the next tick.
-                    this.CurrentFrame++;
-                    if (this.CurrentFrame > this.CurAniState.EndFrame)
+                    if (!this.FrameRewound && ++this.CurrentFrame > this.CurAniState.EndFrame)
                     {
                         this.CurrentFrame = this.CurAniState.StartFrame;
                     }
@@ -127,6 +128,7 @@ namespace Melvator.Farm.Unit
 
             this.CurAniState = curAniState;
             this.CurrentFrame = curAniState.StartFrame;
+            this.FrameRewound = true;
         }
 
         /// <summary>
