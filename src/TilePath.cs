@@ -166,6 +166,8 @@ public class TilePath
 
                         if (!openSet.Contains(neighbour))
                             openSet.Add(neighbour);
+                        else
+                            ReorderOpenSet(openSet);
                     }
                 }
             }
@@ -180,6 +182,15 @@ public class TilePath
         {
             return null;
         }
+    }
+
+    private void ReorderOpenSet(Heap<Node> openSet)
+    {
+        List<Node> items = new List<Node>();
+        while (openSet.Count > 0)
+            items.Add(openSet.RemoveFirst());
+        foreach (Node item in items)
+            openSet.Add(item);
     }
 
     /// <summary>
