@@ -66,6 +66,7 @@ public class UITextureLoop : MonoBehaviour {
 			if (IsTemporary) {
 				break;
 			}
+			yield return null;
 
 		}
 		if (alphaduration <= 0) {
@@ -91,7 +92,9 @@ public class UITextureLoop : MonoBehaviour {
 	/// テクスチャのUVアニメーションを再スタート.
 	/// </summary>
 	public void RestartAnimation() {
-		StartCoroutine(PlayLoop());
+		if (!playing) {
+			loop = StartCoroutine(PlayLoop());
+		}
 	}
 
 	/// <summary>
@@ -99,9 +102,13 @@ public class UITextureLoop : MonoBehaviour {
 	/// </summary>
 	public void StopAnimation() {
 		playing = false;
-		StopCoroutine(PlayLoop());
+		if (loop != null) {
+			StopCoroutine(loop);
+			loop = null;
+		}
 
 	}
 
     bool playing;
+    Coroutine loop;
 }
