@@ -573,7 +573,7 @@ namespace Melvator.Farm {
                 // Only on the player's own farm after its first load are the live terrain
                 // facilities rebound to the freshly copied models. Terrain entries with no
                 // matching key keep their old model.
-                if( Farm.Instance.IsFirstFarmLoaded )
+                if( Farm.Instance.IsFirstFarmLoaded && _instance.Facility != null )
                 {
                     FacilityModel facility = null;
                     foreach( KeyValuePair<string, Facility> data in Farm.Instance.Terrain.Facilities )
