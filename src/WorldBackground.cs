@@ -38,6 +38,12 @@ public class WorldBackground : MonoBehaviour
         GameEvent.LazyLoadEnd += OnLazyLoadEnd;
     }
 
+    void OnDestroy()
+    {
+        GameEvent.LazyLoadStart -= OnLazyLoadStart;
+        GameEvent.LazyLoadEnd -= OnLazyLoadEnd;
+    }
+
     private void OnLazyLoadStart(object sender, CommonEventArgs e)
     {
         if (world_Tile != null)
