@@ -93,6 +93,8 @@ namespace Melvator.Farm
                 // state 에 해당하는 코루틴을 실행한다.
                 if (!string.IsNullOrEmpty(this.unit.currentState))
                     StopCoroutine(this.unit.currentState);
+                StopCoroutine(FacilityState.InProgress.ToString());
+                isInProgress = false;
 
                 // The enum name is stored and used as the coroutine name, so each FacilityState
                 // value assigned here needs a coroutine method with exactly that name on this
@@ -583,10 +585,10 @@ namespace Melvator.Farm
 
         protected virtual IEnumerator Complete()
         {
-            // Starts the wandering loop only if it has not started on this component yet, so a
-            // finished animal keeps moving like a producing one.
+            // Starts the wandering loop unless it is running, so a finished animal keeps moving
+            // like a producing one.
             if(isInProgress == false)
-                StartCoroutine(InProgress());
+                StartCoroutine(FacilityState.InProgress.ToString());
             yield return null;
         }
 
