@@ -1,5 +1,6 @@
 using Melvator.Attribute;
 using Melvator.Context;
+using Melvator.Data;
 using Melvator.Log;
 using Melvator.Network;
 using Melvator.Response;
@@ -39,7 +40,7 @@ namespace Melvator.GameAction.Facility
                 return Types.ResultType.Invalid;
             }
 
-            int remains = ClientRemains;
+            int remains = (int)System.Math.Max(0L, facility.CreateAt + ConstData.Instance.Facility[facility.DataId].BuildTime - Timer.GetTimestamp());
             int cashValue = Calculator.TimeToCashValue(remains);
 
             if (!CashHelper.GetHelper().SpendCash(Context, cashValue, CashHelper.CashSpendType.FACILITY_INST_COMP, facility.DataId))
