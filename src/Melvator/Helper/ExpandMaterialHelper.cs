@@ -256,7 +256,7 @@ namespace Melvator.Helper
 
             float maxProbabilityPerDay =
               float.Parse(ConstData.Instance.Setting[
-                "ExpandMaterialMaxProbabilityPerDay"].Value) * 0.01f;
+                "ExpandMaterialMaxProbabilityPerDay"].Value, System.Globalization.CultureInfo.InvariantCulture) * 0.01f;
 
             int remains = (int)Math.Floor(user.GatherCountOnToday * maxProbabilityPerDay);
             if (user.EarnExpandMaterialCountOnToday >= remains) return null;
