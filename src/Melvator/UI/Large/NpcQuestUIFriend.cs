@@ -82,7 +82,7 @@ namespace Melvator.UI.Large
 			var arrowY = isUpSide ? 45 : -186;
 			var arrowRotation = isUpSide ? 0 : 180;
 			MainUI.PopupHelpArrow.transform.localPosition = new Vector3(0, arrowY, 0);
-			MainUI.PopupHelpArrow.transform.localRotation = new Quaternion(0, 0, arrowRotation, 0);
+			MainUI.PopupHelpArrow.transform.localRotation = Quaternion.Euler(0, 0, arrowRotation);
 
 			var cnt = User.Instance.GetItemCount(boxInfo.DataId);
 			var color = cnt >= boxInfo.Count ? "714432" : "FF5753";
