@@ -42,6 +42,10 @@ namespace Tests
                 Game.Click("OptionUI/BtnLanguage");
                 Assert.NotNull(Game.RunUntilFound("OptionLanguageUI/Grid/Korean/Check"));
                 Assert.Null(Game.Find("OptionLanguageUI/Grid/English/Check"));
+                // Picking the language already in use closes the loading window at once.
+                Game.Click("OptionLanguageUI/Grid/Korean");
+                Game.Run(1f);
+                Assert.Null(Game.Find("UI Root/UIManager/LanguageLoadUI"));
             });
         }
 

@@ -30,11 +30,14 @@ namespace Tests
             next.onClick.Add(new EventDelegate(book, "NextPage"));
             UICamera.Notify(next.gameObject, "OnClick", null);
             Assert.Equal(2, book.CurrentLeftPage);
+            // The page that pads the odd count stays blank, as the next spread's right page too.
+            Assert.False(book.transform.Find("5").gameObject.activeSelf);
 
             UICamera.Notify(next.gameObject, "OnClick", null);
             UICamera.Notify(next.gameObject, "OnClick", null);
             Assert.Equal(2, book.currentPage);
             Assert.Equal(5, book.CurrentRightPage);
+            Assert.False(book.transform.Find("5").gameObject.activeSelf);
         }
 
         [Fact]
