@@ -296,8 +296,8 @@ namespace Melvator.UI.Large
         return;
 
       GameObject leftPage = Book.GetCurrentLeftPage();
-      StickerSlot[] leftСomponents = leftPage.GetComponentsInChildren<StickerSlot>();
-      foreach (var slot in leftСomponents)
+      StickerSlot[] leftComponents = leftPage.GetComponentsInChildren<StickerSlot>();
+      foreach (var slot in leftComponents)
       {
         slot.Collider.enabled = true;
 
@@ -309,8 +309,8 @@ namespace Melvator.UI.Large
       }
 
       GameObject rightPage = Book.GetCurrentRightPage();
-      StickerSlot[] rightСomponents = rightPage.GetComponentsInChildren<StickerSlot>();
-      foreach (var slot in rightСomponents)
+      StickerSlot[] rightComponents = rightPage.GetComponentsInChildren<StickerSlot>();
+      foreach (var slot in rightComponents)
       {
         slot.Collider.enabled = true;
 
