@@ -61,13 +61,12 @@ namespace Melvator.GameAction.Obstacle
 
             user.Obstacles[DataId].Remove(coord);
             
-            string itemId2 = itemId;
-            int before = user.GetItemCount(itemId2);
+            int before = user.GetItemCount(itemId);
             user.SpendItem(itemId, 1);
             user.EventSpendItem(this.GameObject, itemId, 1);
 
             string reason = string.Format("ObstacleDestroy {0} ({1},{2})", facilityId, Col, Row);
-            Logger.Instance.WriteRdbChangeMaterialLog(this.Context, itemId2, before, -1, user.GetItemCount(itemId2), reason);
+            Logger.Instance.WriteRdbChangeMaterialLog(this.Context, itemId, before, -1, user.GetItemCount(itemId), reason);
 
 			response.EarnedExp = data.IntParams[0];
 			response.EarnedLevel = user.EarnExp(response.EarnedExp, this.Context, response);
