@@ -296,10 +296,10 @@ namespace Melvator.Farm
                         this.color.FindRenderers();
                     }
                     base.transform.GetChild(0).localPosition = new Vector3(0f, -10f, 0f);
-                    Transform transform = base.transform.Find("melvator");
-                    if (null != transform)
+                    Transform melvator = base.transform.Find("melvator");
+                    if (null != melvator)
                     {
-                        transform.localPosition = new Vector3(0f, -10f, 0f);
+                        melvator.localPosition = new Vector3(0f, -10f, 0f);
                     }
                 }
                 else if (value == FacilityState.Complete)
@@ -314,10 +314,10 @@ namespace Melvator.Farm
                     this.workingBox.transform.parent = base.transform;
                     this.workingBox.transform.localPosition = Vector3.zero;
                     base.transform.GetChild(0).localPosition = new Vector3(0f, -10f, 0f);
-                    Transform transform2 = base.transform.Find("melvator");
-                    if (null != transform2)
+                    Transform melvator = base.transform.Find("melvator");
+                    if (null != melvator)
                     {
-                        transform2.localPosition = new Vector3(0f, -10f, 0f);
+                        melvator.localPosition = new Vector3(0f, -10f, 0f);
                     }
                 }
                 else if (value == FacilityState.Idle)
@@ -332,11 +332,11 @@ namespace Melvator.Farm
                         {
                             component.Play("Open");
                         }
-                        EffectController component2 = this.workingBox.GetComponent<EffectController>();
-                        if (component2 != null)
+                        EffectController effectController = this.workingBox.GetComponent<EffectController>();
+                        if (effectController != null)
                         {
-                            GameObject[] effectList = component2.effectList;
-                            GameObject[] othereffectList = component2.othereffectList;
+                            GameObject[] effectList = effectController.effectList;
+                            GameObject[] othereffectList = effectController.othereffectList;
                             for (int i = 0; i < effectList.Length; i++)
                             {
                                 UnityEngine.Object.Destroy(effectList[i], 1.8f);
@@ -345,9 +345,9 @@ namespace Melvator.Farm
                             {
                                 // Each entry in othereffectList is expected to carry a TweenAlpha;
                                 // the delay matches the 1.8 second destroy of effectList.
-                                TweenAlpha component3 = othereffectList[j].GetComponent<TweenAlpha>();
-                                component3.delay = 1.8f;
-                                component3.enabled = true;
+                                TweenAlpha tweenAlpha = othereffectList[j].GetComponent<TweenAlpha>();
+                                tweenAlpha.delay = 1.8f;
+                                tweenAlpha.enabled = true;
                             }
                             UnityEngine.Object.Destroy(this.workingBox, 2.5f);
                         }
@@ -365,10 +365,10 @@ namespace Melvator.Farm
                     {
                         base.transform.GetChild(0).localPosition = Vector3.zero;
                     }
-                    Transform transform3 = base.transform.Find("melvator");
-                    if (null != transform3)
+                    Transform melvator = base.transform.Find("melvator");
+                    if (null != melvator)
                     {
-                        transform3.localPosition = Vector3.zero;
+                        melvator.localPosition = Vector3.zero;
                     }
                 }
             }
@@ -1010,10 +1010,10 @@ namespace Melvator.Farm
             this.Model.IsStored = true;
             if (this.Data.Type == FacilityType.Deco)
             {
-                Deco component2 = base.GetComponent<Deco>();
-                if (null != component2)
+                Deco deco = base.GetComponent<Deco>();
+                if (null != deco)
                 {
-                    component2.ClearButterfly();
+                    deco.ClearButterfly();
                 }
                 FarmUI.Instance.bottom.UpdateInstalledDeco(-1, this.Data.DecoType);
             }
@@ -1111,10 +1111,10 @@ namespace Melvator.Farm
                 }
                 else if (this.Model.IsStored)
                 {
-                    Fence component = base.GetComponent<Fence>();
-                    if (null != component)
+                    Fence fence = base.GetComponent<Fence>();
+                    if (null != fence)
                     {
-                        component.Unlink();
+                        fence.Unlink();
                     }
                     Farm.Instance.Terrain.RemoveFacility(this.ObjectId, this.Col, this.Row);
                     UnityEngine.Object.Destroy(base.gameObject);
@@ -1128,10 +1128,10 @@ namespace Melvator.Farm
                     this.floatingRow = this.Row;
                     this.IsRotate = this.prevRotate;
                     base.transform.position = Coordinate.CalcStructPosition(this.Col, this.Row, this.ColSize, this.RowSize);
-                    Fence component2 = base.GetComponent<Fence>();
-                    if (null != component2)
+                    Fence fence = base.GetComponent<Fence>();
+                    if (null != fence)
                     {
-                        component2.UpdateLink(false);
+                        fence.UpdateLink(false);
                     }
                 }
             }
@@ -1146,10 +1146,10 @@ namespace Melvator.Farm
             else
             {
                 // A purchase dropped on a blocked spot is thrown away and the bottom bar returns.
-                Fence component3 = base.GetComponent<Fence>();
-                if (null != component3)
+                Fence fence = base.GetComponent<Fence>();
+                if (null != fence)
                 {
-                    component3.Unlink();
+                    fence.Unlink();
                 }
                 Farm.Instance.Terrain.RemoveFacility(this.ObjectId, this.Col, this.Row);
                 UnityEngine.Object.Destroy(base.gameObject);
@@ -1411,8 +1411,8 @@ namespace Melvator.Farm
 						editModeMgr.OnLandFacility(this);
 						editModeMgr.ClearAllEdit(false, true);
 						Facility facility = null;
-						bool flag2 = floorMode.CreateFloatingFloor(out facility, this);
-						if (!flag2)
+						bool floorCreated = floorMode.CreateFloatingFloor(out facility, this);
+						if (!floorCreated)
 						{
 							floorMode.LandFloating();
 							floorMode.EndFloating();
@@ -1851,19 +1851,19 @@ namespace Melvator.Farm
             long createAt = this.Model.CreateAt;
             int buildTime = this.Data.BuildTime;
             long timestamp = Timer.GetTimestamp();
-            int num = (int)(timestamp - createAt);
-            int num2 = buildTime - num;
-            if (num2 < 0)
+            int elapsed = (int)(timestamp - createAt);
+            int remains = buildTime - elapsed;
+            if (remains < 0)
             {
-                num2 = 0;
+                remains = 0;
             }
             if (this.HasFloatingUI)
             {
                 FloatingProgress progress = FloatingUI.Instance.progress;
-                progress.Time = num2;
-                progress.Value = 1f - (float)num2 / (float)buildTime;
+                progress.Time = remains;
+                progress.Value = 1f - (float)remains / (float)buildTime;
             }
-            return num2;
+            return remains;
         }
 
         private void HideProgress()
@@ -1886,16 +1886,16 @@ namespace Melvator.Farm
             long createAt = this.Model.CreateAt;
             int buildTime = ConstData.Instance.Facility[this.DataId].BuildTime;
             long timestamp = Timer.GetTimestamp();
-            int num = (int)(timestamp - createAt);
-            int num2 = buildTime - num;
-            int num3 = Calculator.TimeToCashValue(num2);
-            if (num3 > 0 && GameSettings.IsDoubleClickToUseCash && !FarmUI.Instance.IsCashUsageAlerted)
+            int elapsed = (int)(timestamp - createAt);
+            int remains = buildTime - elapsed;
+            int cash = Calculator.TimeToCashValue(remains);
+            if (cash > 0 && GameSettings.IsDoubleClickToUseCash && !FarmUI.Instance.IsCashUsageAlerted)
             {
                 FloatingMessage.Create(L.Get("BuyAlert", true), FloatingUI.Instance.progress.btnComplete.gameObject);
                 FarmUI.Instance.IsCashUsageAlerted = true;
                 return;
             }
-            if (!User.Instance.CheckCurrency("10200000", num3))
+            if (!User.Instance.CheckCurrency("10200000", cash))
             {
                 CashShopUI.OpenCashShop(null, "facility_activate");
                 FarmUI.Instance.IsCashUsageAlerted = false;
@@ -2260,28 +2260,28 @@ namespace Melvator.Farm
 			List<Facility> list = new List<Facility>();
 			if (this.selectType == Facility.SelectType.None)
 			{
-				List<FacilityEditInfo> list2 = this.SelectLine("row");
-				List<FacilityEditInfo> list3 = this.SelectLine("col");
+				List<FacilityEditInfo> rowLine = this.SelectLine("row");
+				List<FacilityEditInfo> colLine = this.SelectLine("col");
 				this.Land();
-				if (list2.Count >= list3.Count)
+				if (rowLine.Count >= colLine.Count)
 				{
-					for (int i = 0; i < list2.Count; i++)
+					for (int i = 0; i < rowLine.Count; i++)
 					{
-						StaticObjects.Instance.FacilitySelected.Add(list2[i]);
-						list2[i].Facility.IsFloating = true;
-						list2[i].Facility.IsMoving = true;
-						list.Add(list2[i].Facility);
+						StaticObjects.Instance.FacilitySelected.Add(rowLine[i]);
+						rowLine[i].Facility.IsFloating = true;
+						rowLine[i].Facility.IsMoving = true;
+						list.Add(rowLine[i].Facility);
 					}
 					this.selectType = Facility.SelectType.Row;
 				}
 				else
 				{
-					for (int j = 0; j < list3.Count; j++)
+					for (int j = 0; j < colLine.Count; j++)
 					{
-						StaticObjects.Instance.FacilitySelected.Add(list3[j]);
-						list3[j].Facility.IsFloating = true;
-						list3[j].Facility.IsMoving = true;
-						list.Add(list3[j].Facility);
+						StaticObjects.Instance.FacilitySelected.Add(colLine[j]);
+						colLine[j].Facility.IsFloating = true;
+						colLine[j].Facility.IsMoving = true;
+						list.Add(colLine[j].Facility);
 					}
 					this.selectType = Facility.SelectType.Col;
 				}
@@ -2299,25 +2299,25 @@ namespace Melvator.Farm
 				list.Add(this);
 				if (this.selectType == Facility.SelectType.Row)
 				{
-					List<FacilityEditInfo> list4 = this.SelectLine("col");
-					for (int k = 0; k < list4.Count; k++)
+					List<FacilityEditInfo> colLine = this.SelectLine("col");
+					for (int k = 0; k < colLine.Count; k++)
 					{
-						StaticObjects.Instance.FacilitySelected.Add(list4[k]);
-						list4[k].Facility.IsFloating = true;
-						list4[k].Facility.IsMoving = true;
-						list.Add(list4[k].Facility);
+						StaticObjects.Instance.FacilitySelected.Add(colLine[k]);
+						colLine[k].Facility.IsFloating = true;
+						colLine[k].Facility.IsMoving = true;
+						list.Add(colLine[k].Facility);
 					}
 					this.selectType = Facility.SelectType.Col;
 				}
 				else
 				{
-					List<FacilityEditInfo> list5 = this.SelectLine("row");
-					for (int l = 0; l < list5.Count; l++)
+					List<FacilityEditInfo> rowLine = this.SelectLine("row");
+					for (int l = 0; l < rowLine.Count; l++)
 					{
-						StaticObjects.Instance.FacilitySelected.Add(list5[l]);
-						list5[l].Facility.IsFloating = true;
-						list5[l].Facility.IsMoving = true;
-						list.Add(list5[l].Facility);
+						StaticObjects.Instance.FacilitySelected.Add(rowLine[l]);
+						rowLine[l].Facility.IsFloating = true;
+						rowLine[l].Facility.IsMoving = true;
+						list.Add(rowLine[l].Facility);
 					}
 					this.selectType = Facility.SelectType.Row;
 				}
@@ -2348,8 +2348,8 @@ namespace Melvator.Farm
 				return list;
 			}
 			FacilityEditInfo info = facilitySelected[0];
-			List<FacilityEditInfo> list2 = new List<FacilityEditInfo>();
-			List<FacilityEditInfo> list3 = new List<FacilityEditInfo>();
+			List<FacilityEditInfo> before = new List<FacilityEditInfo>();
+			List<FacilityEditInfo> after = new List<FacilityEditInfo>();
 			foreach (KeyValuePair<string, Facility> pair in Farm.Instance.Terrain.Facilities)
 			{
 				if (!(pair.Key == this.ObjectId))
@@ -2368,46 +2368,46 @@ namespace Melvator.Farm
 									OriginalRow = pair.Value.Row,
 									IsRotate = pair.Value.IsRotate
 								};
-								int num = pair.Value.Row - info.Facility.floatingRow + (pair.Value.Col - info.Facility.floatingCol);
-								if (num < 0)
+								int offset = pair.Value.Row - info.Facility.floatingRow + (pair.Value.Col - info.Facility.floatingCol);
+								if (offset < 0)
 								{
-									list2.Add(item);
+									before.Add(item);
 								}
-								else if (num > 0)
+								else if (offset > 0)
 								{
-									list3.Add(item);
+									after.Add(item);
 								}
 							}
 						}
 					}
 				}
 			}
-			this.SortList(ref list2, info);
-			this.SortList(ref list3, info);
-			int num2 = 0;
+			this.SortList(ref before, info);
+			this.SortList(ref after, info);
+			int prevOffset = 0;
 			// Walks outward from the reference: the negative list runs from its end and the
 			// positive list from its start, stopping at the first step that is not exactly 1; an
 			// offset of 0 is never collected.
-			for (int i = list2.Count - 1; i >= 0; i--)
+			for (int i = before.Count - 1; i >= 0; i--)
 			{
-				int num3 = list2[i].OriginalRow - info.Facility.floatingRow + (list2[i].OriginalCol - info.Facility.floatingCol);
-				if (Mathf.Abs(num2 - num3) != 1)
+				int offset = before[i].OriginalRow - info.Facility.floatingRow + (before[i].OriginalCol - info.Facility.floatingCol);
+				if (Mathf.Abs(prevOffset - offset) != 1)
 				{
 					break;
 				}
-				num2 = num3;
-				list.Add(list2[i]);
+				prevOffset = offset;
+				list.Add(before[i]);
 			}
-			num2 = 0;
-			for (int j = 0; j < list3.Count; j++)
+			prevOffset = 0;
+			for (int j = 0; j < after.Count; j++)
 			{
-				int num4 = list3[j].OriginalRow - info.Facility.floatingRow + (list3[j].OriginalCol - info.Facility.floatingCol);
-				if (Mathf.Abs(num2 - num4) != 1)
+				int offset = after[j].OriginalRow - info.Facility.floatingRow + (after[j].OriginalCol - info.Facility.floatingCol);
+				if (Mathf.Abs(prevOffset - offset) != 1)
 				{
 					break;
 				}
-				num2 = num4;
-				list.Add(list3[j]);
+				prevOffset = offset;
+				list.Add(after[j]);
 			}
 			return list;
 		}
@@ -2419,13 +2419,13 @@ namespace Melvator.Farm
 		{
 			list.Sort(delegate(FacilityEditInfo x, FacilityEditInfo y)
 			{
-				int num = x.OriginalRow - origin.Facility.floatingRow + (x.OriginalCol - origin.Facility.floatingCol);
-				int num2 = y.OriginalRow - origin.Facility.floatingRow + (y.OriginalCol - origin.Facility.floatingCol);
-				if (num < num2)
+				int offsetX = x.OriginalRow - origin.Facility.floatingRow + (x.OriginalCol - origin.Facility.floatingCol);
+				int offsetY = y.OriginalRow - origin.Facility.floatingRow + (y.OriginalCol - origin.Facility.floatingCol);
+				if (offsetX < offsetY)
 				{
 					return -1;
 				}
-				if (num > num2)
+				if (offsetX > offsetY)
 				{
 					return 1;
 				}
@@ -2469,20 +2469,20 @@ namespace Melvator.Farm
 							// are not counted as neighbours.
 							if (StaticObjects.Instance.FacilitySelected.Count <= 1 || !this.IsSelected(pair.Value.ObjectId))
 							{
-								int num = 0;
+								int distance = 0;
 								if (this.selectType == Facility.SelectType.Row && pair.Value.Col == this.floatingCol)
 								{
-									num = Mathf.Abs(pair.Value.Row - this.floatingRow);
+									distance = Mathf.Abs(pair.Value.Row - this.floatingRow);
 								}
 								if (this.selectType == Facility.SelectType.Col && pair.Value.Row == this.floatingRow)
 								{
-									num = Mathf.Abs(pair.Value.Col - this.floatingCol);
+									distance = Mathf.Abs(pair.Value.Col - this.floatingCol);
 								}
 								if (this.selectType == Facility.SelectType.None)
 								{
-									num = Mathf.Abs(pair.Value.Col - this.floatingCol) + Mathf.Abs(pair.Value.Row - this.floatingRow);
+									distance = Mathf.Abs(pair.Value.Col - this.floatingCol) + Mathf.Abs(pair.Value.Row - this.floatingRow);
 								}
-								if (num == 1)
+								if (distance == 1)
 								{
 									return true;
 								}
@@ -2597,11 +2597,11 @@ namespace Melvator.Farm
 				Vector3 xzintersect = Coordinate.GetXZIntersectByScreenPoint(Input.mousePosition);
 				for (int j = 0; j < selected.Count; j++)
 				{
-					Facility facility2 = selected[j].Facility;
-					Coordinate.GetIndexByXZIntersect(xzintersect, out facility2.floatingCol, out facility2.floatingRow);
-					prevFloatingCol[j] = facility2.floatingCol;
-					prevFloatingRow[j] = facility2.floatingRow;
-					facility2.transform.position = Coordinate.CalcStructPosition(facility2.floatingCol + deltaFloatingCol[j], facility2.floatingRow + deltaFloatingRow[j], facility2.ColSize, facility2.RowSize);
+					Facility facility = selected[j].Facility;
+					Coordinate.GetIndexByXZIntersect(xzintersect, out facility.floatingCol, out facility.floatingRow);
+					prevFloatingCol[j] = facility.floatingCol;
+					prevFloatingRow[j] = facility.floatingRow;
+					facility.transform.position = Coordinate.CalcStructPosition(facility.floatingCol + deltaFloatingCol[j], facility.floatingRow + deltaFloatingRow[j], facility.ColSize, facility.RowSize);
 				}
 				Vector3 viewport = Camera.main.ScreenToViewportPoint(Input.mousePosition);
 				float delta = 0.001f;
@@ -2633,9 +2633,9 @@ namespace Melvator.Farm
 					{
 						fences[k].UpdateLink(true);
 					}
-					Facility facility3 = selected[k].Facility;
-					Farm.Instance.EditModeMgr.UpdateSelectedMarks(facility3, deltaFloatingCol[k], deltaFloatingRow[k]);
-					flag &= User.Instance.IsLandable(facility3.floatingCol + deltaFloatingCol[k], facility3.floatingRow + deltaFloatingRow[k], facility3.ColSize, facility3.RowSize, facility3.ObjectId, StaticObjects.Instance.FacilitySelectedObjectId, selected[k].Facility.Data);
+					Facility facility = selected[k].Facility;
+					Farm.Instance.EditModeMgr.UpdateSelectedMarks(facility, deltaFloatingCol[k], deltaFloatingRow[k]);
+					flag &= User.Instance.IsLandable(facility.floatingCol + deltaFloatingCol[k], facility.floatingRow + deltaFloatingRow[k], facility.ColSize, facility.RowSize, facility.ObjectId, StaticObjects.Instance.FacilitySelectedObjectId, selected[k].Facility.Data);
 				}
 				Color newColor = (!flag) ? ColorObject.NotLandableColor : Color.white;
 				for (int l = 0; l < selected.Count; l++)
@@ -2647,10 +2647,10 @@ namespace Melvator.Farm
 			this.isDraggingEdit = false;
 			for (int m = 0; m < selected.Count; m++)
 			{
-				Facility facility4 = selected[m].Facility;
-				facility4.floatingCol += deltaFloatingCol[m];
-				facility4.floatingRow += deltaFloatingRow[m];
-				facility4.IsDragging = false;
+				Facility facility = selected[m].Facility;
+				facility.floatingCol += deltaFloatingCol[m];
+				facility.floatingRow += deltaFloatingRow[m];
+				facility.IsDragging = false;
 				if (fences[m] != null)
 				{
 					fences[m].UpdateLink(true);
@@ -2663,8 +2663,8 @@ namespace Melvator.Farm
 			}
 			else if (selected.Count > 0)
 			{
-				Facility facility5 = selected[0].Facility;
-				FloatingUI.Instance.EditMode.Show(facility5.gameObject);
+				Facility facility = selected[0].Facility;
+				FloatingUI.Instance.EditMode.Show(facility.gameObject);
 			}
 			yield break;
 		}
@@ -2702,45 +2702,45 @@ namespace Melvator.Farm
 			for (int i = 1; i < facilitySelected.Count; i++)
 			{
 				Facility facility = facilitySelected[i].Facility;
-				int num = facility.floatingCol - floatingCol;
-				int num2 = facility.floatingRow - floatingRow;
-				if (num > 0)
+				int colOffset = facility.floatingCol - floatingCol;
+				int rowOffset = facility.floatingRow - floatingRow;
+				if (colOffset > 0)
 				{
-					facility.floatingCol -= num;
-					facility.floatingRow += num;
+					facility.floatingCol -= colOffset;
+					facility.floatingRow += colOffset;
 				}
-				else if (num2 > 0)
+				else if (rowOffset > 0)
 				{
-					facility.floatingCol -= num2;
-					facility.floatingRow -= num2;
+					facility.floatingCol -= rowOffset;
+					facility.floatingRow -= rowOffset;
 				}
-				else if (num < 0)
+				else if (colOffset < 0)
 				{
-					facility.floatingCol -= num;
-					facility.floatingRow += num;
+					facility.floatingCol -= colOffset;
+					facility.floatingRow += colOffset;
 				}
-				else if (num2 < 0)
+				else if (rowOffset < 0)
 				{
-					facility.floatingCol -= num2;
-					facility.floatingRow -= num2;
+					facility.floatingCol -= rowOffset;
+					facility.floatingRow -= rowOffset;
 				}
 			}
 			for (int j = 0; j < facilitySelected.Count; j++)
 			{
-				Facility facility2 = facilitySelected[j].Facility;
-				facility2.transform.position = Coordinate.CalcStructPosition(facility2.floatingCol, facility2.floatingRow, facility2.ColSize, facility2.RowSize);
+				Facility facility = facilitySelected[j].Facility;
+				facility.transform.position = Coordinate.CalcStructPosition(facility.floatingCol, facility.floatingRow, facility.ColSize, facility.RowSize);
 			}
 			bool isLandable = Farm.Instance.EditModeMgr.IsAllLandable();
 			for (int k = 0; k < facilitySelected.Count; k++)
 			{
-				Facility facility3 = facilitySelected[k].Facility;
-				Fence component = facility3.GetComponent<Fence>();
+				Facility facility = facilitySelected[k].Facility;
+				Fence component = facility.GetComponent<Fence>();
 				if (component != null)
 				{
 					component.UpdateLink(true);
 				}
-				Farm.Instance.EditModeMgr.UpdateSelectedMarks(facility3, 0, 0);
-				facility3.ChangeColor((!isLandable) ? ColorObject.NotLandableColor : Color.white);
+				Farm.Instance.EditModeMgr.UpdateSelectedMarks(facility, 0, 0);
+				facility.ChangeColor((!isLandable) ? ColorObject.NotLandableColor : Color.white);
 			}
 			if (this.selectType == Facility.SelectType.Row)
 			{
