@@ -100,15 +100,15 @@ namespace Melvator.Farm
             int count = children.Count;
             for (int i = 0; i < count; i++)
             {
-                Transform item2 = children[i];
-                if (item2.name.IndexOf(this.decoType.ToString()) > -1)
+                Transform child = children[i];
+                if (child.name.IndexOf(this.decoType.ToString()) > -1)
                 {
-                    this.useObjects.Add(item2);
+                    this.useObjects.Add(child);
                     this.qltons.Add(null);
                 }
-                if (item2.name.IndexOf("Walk") > -1)
+                if (child.name.IndexOf("Walk") > -1)
                 {
-                    this.roads.Add(item2);
+                    this.roads.Add(child);
                 }
             }
             if (this.useObjects.Count == 0)
@@ -571,7 +571,7 @@ namespace Melvator.Farm
             HappySecondsSound();
 
             var visitingUserId = User.Instance.VisitingUserId;
-            var helper2 = new ActionHelper<ResponseHappySeconds>(
+            var touchHelper = new ActionHelper<ResponseHappySeconds>(
                 new HappySecondsTouchAction(
                     User.Instance.Context,
                     visitingUserId,
@@ -581,7 +581,7 @@ namespace Melvator.Farm
                 {
                     GameObject = this.gameObject
                 });
-            yield return helper2.StartCoroutine(
+            yield return touchHelper.StartCoroutine(
                 delegate (ResponseHappySeconds response) {
                     if (response == null)
                     {
@@ -656,7 +656,7 @@ namespace Melvator.Farm
                     }
                     return false;
                 });
-            if ((helper2.Response != null) && (helper2.Response.Result == ResultType.OK))
+            if ((touchHelper.Response != null) && (touchHelper.Response.Result == ResultType.OK))
             {
                 yield return new WaitForSeconds(0.5f);
                 SoundManager.Instance.PlaySound("se156_happy_tap_add.ogg", SoundType.E_EFFECT_TYPE);
@@ -692,13 +692,13 @@ namespace Melvator.Farm
 
             this.PlaySoundByClick();
 
-            var helper2 = new ActionHelper<ResponseBase>(
+            var helper = new ActionHelper<ResponseBase>(
                 new HappySecondsReceiveAction(User.Instance.Context, info.Key)
                 {
                     GameObject = this.gameObject
                 });
 
-            yield return helper2.StartCoroutine(
+            yield return helper.StartCoroutine(
                 delegate (ResponseBase response) {
                     return true;
                 },
