@@ -506,12 +506,12 @@ namespace Melvator.UI.Large
             }
             slot.LabelReceived.text = L.Get("Received", true);
             long timestamp = Timer.GetTimestamp();
-            int num2 = (int) (timestamp - giftInfo.CreatedAt);
-            if (num2 < 0)
+            int elapsed = (int) (timestamp - giftInfo.CreatedAt);
+            if (elapsed < 0)
             {
-                num2 = 0;
+                elapsed = 0;
             }
-            slot.LabelTime.text = string.Format("{0} {1}", Timer.ToString((long) num2), L.Get("Ago", true));
+            slot.LabelTime.text = string.Format("{0} {1}", Timer.ToString((long) elapsed), L.Get("Ago", true));
             slot.IsReceived = giftInfo.IsReceived;
             slot.Dotted.gameObject.SetActive(index != (this.selectedList.Count - 1));
             slot.Init(giftInfo);

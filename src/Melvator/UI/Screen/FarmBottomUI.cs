@@ -303,9 +303,9 @@ namespace Melvator.UI.Screen
       if ((Object) this.LabelDP == (Object) null)
         return;
       StaticObjects instance = StaticObjects.Instance;
-      string str1 = "59382BFF";
-      string str2 = instance.UsingDP > instance.TotalDP ? "E20000FF" : str1;
-      this.LabelDP.text = string.Format("[{0}]{1}[-][{2}]/{3}", (object) str2, (object) instance.UsingDP, (object) str1, (object) instance.TotalDP);
+      string normalColor = "59382BFF";
+      string dpColor = instance.UsingDP > instance.TotalDP ? "E20000FF" : normalColor;
+      this.LabelDP.text = string.Format("[{0}]{1}[-][{2}]/{3}", (object) dpColor, (object) instance.UsingDP, (object) normalColor, (object) instance.TotalDP);
     }
 
     public void UpdateDP(int multiplier, int deltaDP)
