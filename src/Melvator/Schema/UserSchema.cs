@@ -1975,15 +1975,15 @@ namespace Melvator.Schema
 
         private void GetCollideRect(int facility1Col, int facility1Row, int facility1ColSize, int facility1RowSize, FacilityModel facility2, FacilityData facility2Data, out int minCol, out int minRow, out int maxCol, out int maxRow)
         {
-            int index1 = facility1ColSize - 1;
-            int index2 = facility1RowSize - 1;
-            int index3 = facility2Data.ColSize - 1;
-            int index4 = facility2Data.RowSize - 1;
+            int facility1LastColOffset = facility1ColSize - 1;
+            int facility1LastRowOffset = facility1RowSize - 1;
+            int facility2LastColOffset = facility2Data.ColSize - 1;
+            int facility2LastRowOffset = facility2Data.RowSize - 1;
 
             minCol = facility1Col < facility2.Col ? facility2.Col : facility1Col;
-            maxCol = facility1Col + index1 > facility2.Col + index3 ? facility2.Col + index3 : facility1Col + index1;
+            maxCol = facility1Col + facility1LastColOffset > facility2.Col + facility2LastColOffset ? facility2.Col + facility2LastColOffset : facility1Col + facility1LastColOffset;
             minRow = facility1Row < facility2.Row ? facility2.Row : facility1Row;
-            maxRow = facility1Row + index2 > facility2.Row + index4 ? facility2.Row + index4 : facility1Row + index2;
+            maxRow = facility1Row + facility1LastRowOffset > facility2.Row + facility2LastRowOffset ? facility2.Row + facility2LastRowOffset : facility1Row + facility1LastRowOffset;
         }
 
         bool IsIntersect(int col1, int row1, int colSize1, int rowSize1, int col2, int row2, int colSize2, int rowSize2)
