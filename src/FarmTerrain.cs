@@ -149,11 +149,11 @@ public class FarmTerrain
                       }
                     }
                   }
-                  for (int index1 = 0; index1 < this.Tiles.Tiles.GetLength(0); ++index1)
+                  for (int col = 0; col < this.Tiles.Tiles.GetLength(0); ++col)
                   {
-                    for (int index2 = 0; index2 < this.Tiles.Tiles.GetLength(1); ++index2)
+                    for (int row = 0; row < this.Tiles.Tiles.GetLength(1); ++row)
                     {
-                      if ((index1 != current.Value.Col || index2 != current.Value.Row) && this.Tiles[index1, index2] != null && !((Object) this.Tiles[index1, index2].GetBuilding(isFloorDeco) == (Object) null) && this.Tiles[index1, index2].GetBuilding(isFloorDeco).Equals((object) current.Value) && (index1 >= current.Value.Col + current.Value.ColSize || index1 < current.Value.Col || index2 >= current.Value.Row + current.Value.RowSize || index2 < current.Value.Row))
+                      if ((col != current.Value.Col || row != current.Value.Row) && this.Tiles[col, row] != null && !((Object) this.Tiles[col, row].GetBuilding(isFloorDeco) == (Object) null) && this.Tiles[col, row].GetBuilding(isFloorDeco).Equals((object) current.Value) && (col >= current.Value.Col + current.Value.ColSize || col < current.Value.Col || row >= current.Value.Row + current.Value.RowSize || row < current.Value.Row))
                       {
                         facilityLogInfo1 = new FarmTerrain.FacilityLogInfo();
                         facilityLogInfo1.id = current.Value.Data.Id;
@@ -181,44 +181,44 @@ public class FarmTerrain
         WrongPos.Clear();
         WrongSize.Clear();
         yield return (object) new WaitForSeconds(1.5f);
-        for (int index1 = 0; index1 < this.Tiles.Tiles.GetLength(0); ++index1)
+        for (int col = 0; col < this.Tiles.Tiles.GetLength(0); ++col)
         {
-          for (int index2 = 0; index2 < this.Tiles.Tiles.GetLength(1); ++index2)
+          for (int row = 0; row < this.Tiles.Tiles.GetLength(1); ++row)
           {
-            if (this.Tiles[index1, index2] != null && !((Object) this.Tiles[index1, index2].Facility == (Object) null) && (!((Object) this.Tiles[index1, index2].Facility != (Object) null) || this.Tiles[index1, index2].Facility.Data.Type != FacilityType.Melvator && (!((Object) this.Tiles[index1, index2].Facility != (Object) null) || this.Tiles[index1, index2].Facility.Data.Type != FacilityType.Livestock)))
+            if (this.Tiles[col, row] != null && !((Object) this.Tiles[col, row].Facility == (Object) null) && (!((Object) this.Tiles[col, row].Facility != (Object) null) || this.Tiles[col, row].Facility.Data.Type != FacilityType.Melvator && (!((Object) this.Tiles[col, row].Facility != (Object) null) || this.Tiles[col, row].Facility.Data.Type != FacilityType.Livestock)))
             {
-              if (index1 != this.Tiles[index1, index2].gridX || index2 != this.Tiles[index1, index2].gridY)
+              if (col != this.Tiles[col, row].gridX || row != this.Tiles[col, row].gridY)
               {
                 wrongPos = new FarmTerrain.FacilityLogInfo();
-                wrongPos.id = this.Tiles[index1, index2].Facility.Data.Id;
-                wrongPos.col = this.Tiles[index1, index2].gridX;
-                wrongPos.row = this.Tiles[index1, index2].gridY;
+                wrongPos.id = this.Tiles[col, row].Facility.Data.Id;
+                wrongPos.col = this.Tiles[col, row].gridX;
+                wrongPos.row = this.Tiles[col, row].gridY;
                 WrongPos.Add(wrongPos);
               }
               bool flag = false;
               foreach (KeyValuePair<string, Facility> current in this.Facilities)
               {
-                if ((Object) current.Value == (Object) this.Tiles[index1, index2].Facility)
+                if ((Object) current.Value == (Object) this.Tiles[col, row].Facility)
                 {
                   if (flag)
                   {
-                    if (index1 >= current.Value.Col + current.Value.ColSize || index1 < current.Value.Col || index2 >= current.Value.Row + current.Value.RowSize || index2 < current.Value.Row)
+                    if (col >= current.Value.Col + current.Value.ColSize || col < current.Value.Col || row >= current.Value.Row + current.Value.RowSize || row < current.Value.Row)
                     {
                       facilityLogInfo1 = new FarmTerrain.FacilityLogInfo();
-                      facilityLogInfo1.id = this.Tiles[index1, index2].Facility.Data.Id;
-                      facilityLogInfo1.col = index1;
-                      facilityLogInfo1.row = index2;
+                      facilityLogInfo1.id = this.Tiles[col, row].Facility.Data.Id;
+                      facilityLogInfo1.col = col;
+                      facilityLogInfo1.row = row;
                       DoubleLandFacility.Add(facilityLogInfo1);
                     }
                   }
                   else
                   {
                     flag = true;
-                    for (int index3 = this.Tiles[index1, index2].Facility.Col; index3 < this.Tiles[index1, index2].Facility.Col + this.Tiles[index1, index2].Facility.ColSize; ++index3)
+                    for (int tileCol = this.Tiles[col, row].Facility.Col; tileCol < this.Tiles[col, row].Facility.Col + this.Tiles[col, row].Facility.ColSize; ++tileCol)
                     {
-                      for (int index4 = this.Tiles[index1, index2].Facility.Row; index4 < this.Tiles[index1, index2].Facility.Row + this.Tiles[index1, index2].Facility.RowSize; ++index4)
+                      for (int tileRow = this.Tiles[col, row].Facility.Row; tileRow < this.Tiles[col, row].Facility.Row + this.Tiles[col, row].Facility.RowSize; ++tileRow)
                       {
-                        if (this.Tiles[index3, index4] == null || (Object) this.Tiles[index3, index4].Facility == (Object) null)
+                        if (this.Tiles[tileCol, tileRow] == null || (Object) this.Tiles[tileCol, tileRow].Facility == (Object) null)
                         {
                           facilityLogInfo = new FarmTerrain.FacilityLogInfo();
                           facilityLogInfo.id = current.Value.Data.Id;
@@ -226,9 +226,9 @@ public class FarmTerrain
                           facilityLogInfo.row = current.Value.Row;
                           WrongSize.Add(facilityLogInfo);
                         }
-                        else if (this.Tiles[index3, index4].Facility.Col != 0 || this.Tiles[index3, index4].Facility.Row != 0)
+                        else if (this.Tiles[tileCol, tileRow].Facility.Col != 0 || this.Tiles[tileCol, tileRow].Facility.Row != 0)
                         {
-                          if (!this.Tiles[index3, index4].Facility.Equals((object) current.Value))
+                          if (!this.Tiles[tileCol, tileRow].Facility.Equals((object) current.Value))
                           {
                             wrongPos = new FarmTerrain.FacilityLogInfo();
                             wrongPos.id = current.Value.Data.Id;
@@ -245,9 +245,9 @@ public class FarmTerrain
               if (!flag)
               {
                 facilityLogInfo1 = new FarmTerrain.FacilityLogInfo();
-                facilityLogInfo1.id = this.Tiles[index1, index2].Facility.Data.Id;
-                facilityLogInfo1.col = index1;
-                facilityLogInfo1.row = index2;
+                facilityLogInfo1.id = this.Tiles[col, row].Facility.Data.Id;
+                facilityLogInfo1.col = col;
+                facilityLogInfo1.row = row;
                 WrongAlloc.Add(facilityLogInfo1);
               }
             }
@@ -266,44 +266,44 @@ public class FarmTerrain
         WrongAlloc.Clear();
         WrongPos.Clear();
         WrongSize.Clear();
-        for (int index1 = 0; index1 < this.Tiles.Tiles.GetLength(0); ++index1)
+        for (int col = 0; col < this.Tiles.Tiles.GetLength(0); ++col)
         {
-          for (int index2 = 0; index2 < this.Tiles.Tiles.GetLength(1); ++index2)
+          for (int row = 0; row < this.Tiles.Tiles.GetLength(1); ++row)
           {
-            if (this.Tiles[index1, index2] != null && !((Object) this.Tiles[index1, index2].Floor == (Object) null) && (!((Object) this.Tiles[index1, index2].Floor != (Object) null) || this.Tiles[index1, index2].Floor.Data.Type != FacilityType.Melvator && (!((Object) this.Tiles[index1, index2].Floor != (Object) null) || this.Tiles[index1, index2].Floor.Data.Type != FacilityType.Livestock)))
+            if (this.Tiles[col, row] != null && !((Object) this.Tiles[col, row].Floor == (Object) null) && (!((Object) this.Tiles[col, row].Floor != (Object) null) || this.Tiles[col, row].Floor.Data.Type != FacilityType.Melvator && (!((Object) this.Tiles[col, row].Floor != (Object) null) || this.Tiles[col, row].Floor.Data.Type != FacilityType.Livestock)))
             {
-              if (index1 != this.Tiles[index1, index2].gridX || index2 != this.Tiles[index1, index2].gridY)
+              if (col != this.Tiles[col, row].gridX || row != this.Tiles[col, row].gridY)
               {
                 wrongPos = new FarmTerrain.FacilityLogInfo();
-                wrongPos.id = this.Tiles[index1, index2].Floor.Data.Id;
-                wrongPos.col = this.Tiles[index1, index2].gridX;
-                wrongPos.row = this.Tiles[index1, index2].gridY;
+                wrongPos.id = this.Tiles[col, row].Floor.Data.Id;
+                wrongPos.col = this.Tiles[col, row].gridX;
+                wrongPos.row = this.Tiles[col, row].gridY;
                 WrongPos.Add(wrongPos);
               }
               bool flag = false;
               foreach (KeyValuePair<string, Facility> current in this.Facilities)
               {
-                if ((Object) current.Value == (Object) this.Tiles[index1, index2].Floor)
+                if ((Object) current.Value == (Object) this.Tiles[col, row].Floor)
                 {
                   if (flag)
                   {
-                    if (index1 >= current.Value.Col + current.Value.ColSize || index1 < current.Value.Col || index2 >= current.Value.Row + current.Value.RowSize || index2 < current.Value.Row)
+                    if (col >= current.Value.Col + current.Value.ColSize || col < current.Value.Col || row >= current.Value.Row + current.Value.RowSize || row < current.Value.Row)
                     {
                       facilityLogInfo1 = new FarmTerrain.FacilityLogInfo();
-                      facilityLogInfo1.id = this.Tiles[index1, index2].Floor.Data.Id;
-                      facilityLogInfo1.col = index1;
-                      facilityLogInfo1.row = index2;
+                      facilityLogInfo1.id = this.Tiles[col, row].Floor.Data.Id;
+                      facilityLogInfo1.col = col;
+                      facilityLogInfo1.row = row;
                       DoubleLandFacility.Add(facilityLogInfo1);
                     }
                   }
                   else
                   {
                     flag = true;
-                    for (int index3 = this.Tiles[index1, index2].Floor.Col; index3 < this.Tiles[index1, index2].Floor.Col + this.Tiles[index1, index2].Floor.ColSize; ++index3)
+                    for (int tileCol = this.Tiles[col, row].Floor.Col; tileCol < this.Tiles[col, row].Floor.Col + this.Tiles[col, row].Floor.ColSize; ++tileCol)
                     {
-                      for (int index4 = this.Tiles[index1, index2].Floor.Row; index4 < this.Tiles[index1, index2].Floor.Row + this.Tiles[index1, index2].Floor.RowSize; ++index4)
+                      for (int tileRow = this.Tiles[col, row].Floor.Row; tileRow < this.Tiles[col, row].Floor.Row + this.Tiles[col, row].Floor.RowSize; ++tileRow)
                       {
-                        if (this.Tiles[index3, index4] == null || (Object) this.Tiles[index3, index4].Floor == (Object) null)
+                        if (this.Tiles[tileCol, tileRow] == null || (Object) this.Tiles[tileCol, tileRow].Floor == (Object) null)
                         {
                           facilityLogInfo = new FarmTerrain.FacilityLogInfo();
                           facilityLogInfo.id = current.Value.Data.Id;
@@ -311,9 +311,9 @@ public class FarmTerrain
                           facilityLogInfo.row = current.Value.Row;
                           WrongSize.Add(facilityLogInfo);
                         }
-                        else if (this.Tiles[index3, index4].Floor.Col != 0 || this.Tiles[index3, index4].Floor.Row != 0)
+                        else if (this.Tiles[tileCol, tileRow].Floor.Col != 0 || this.Tiles[tileCol, tileRow].Floor.Row != 0)
                         {
-                          if (!this.Tiles[index3, index4].Floor.Equals((object) current.Value))
+                          if (!this.Tiles[tileCol, tileRow].Floor.Equals((object) current.Value))
                           {
                             wrongPos = new FarmTerrain.FacilityLogInfo();
                             wrongPos.id = current.Value.Data.Id;
@@ -330,9 +330,9 @@ public class FarmTerrain
               if (!flag)
               {
                 facilityLogInfo1 = new FarmTerrain.FacilityLogInfo();
-                facilityLogInfo1.id = this.Tiles[index1, index2].Floor.Data.Id;
-                facilityLogInfo1.col = index1;
-                facilityLogInfo1.row = index2;
+                facilityLogInfo1.id = this.Tiles[col, row].Floor.Data.Id;
+                facilityLogInfo1.col = col;
+                facilityLogInfo1.row = row;
                 WrongAlloc.Add(facilityLogInfo1);
               }
             }
