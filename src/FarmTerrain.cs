@@ -43,7 +43,7 @@ public class FarmTerrain
     if (!this.Facilities.TryGetValue(key, out facility))
       return;
     this.Facilities.Remove(key);
-    if ((Object) facility == (Object) null)
+    if (facility == null)
       return;
     if (facility.Data.Type == FacilityType.Melvator || facility.Data.Type == FacilityType.Livestock)
     {
@@ -105,7 +105,7 @@ public class FarmTerrain
               if (type != FacilityType.Livestock)
               {
                 bool isFloorDeco = current.Value.Data.DecoType == DecoType.Floor;
-                if (this.Tiles[current.Value.Col, current.Value.Row] == null || (Object) this.Tiles[current.Value.Col, current.Value.Row].GetBuilding(isFloorDeco) == (Object) null)
+                if (this.Tiles[current.Value.Col, current.Value.Row] == null || this.Tiles[current.Value.Col, current.Value.Row].GetBuilding(isFloorDeco) == null)
                 {
                   WrongAlloc.Add(new FarmTerrain.FacilityLogInfo()
                   {
@@ -114,7 +114,7 @@ public class FarmTerrain
                     row = current.Value.Row
                   });
                 }
-                else if (!this.Tiles[current.Value.Col, current.Value.Row].GetBuilding(isFloorDeco).Equals((object) current.Value))
+                else if (!this.Tiles[current.Value.Col, current.Value.Row].GetBuilding(isFloorDeco).Equals(current.Value))
                 {
                   wrongPos = new FarmTerrain.FacilityLogInfo();
                   wrongPos.id = current.Value.Data.Id;
@@ -128,7 +128,7 @@ public class FarmTerrain
                   {
                     for (int row = current.Value.Row; row < current.Value.Row + current.Value.RowSize; ++row)
                     {
-                      if ((Object) this.Tiles[col, row].GetBuilding(isFloorDeco) == (Object) null)
+                      if (this.Tiles[col, row].GetBuilding(isFloorDeco) == null)
                       {
                         facilityLogInfo = new FarmTerrain.FacilityLogInfo();
                         facilityLogInfo.id = current.Value.Data.Id;
@@ -138,7 +138,7 @@ public class FarmTerrain
                       }
                       else if (this.Tiles[col, row].GetBuilding(isFloorDeco).Col != 0 || this.Tiles[col, row].GetBuilding(isFloorDeco).Row != 0)
                       {
-                        if (!this.Tiles[col, row].GetBuilding(isFloorDeco).Equals((object) current.Value))
+                        if (!this.Tiles[col, row].GetBuilding(isFloorDeco).Equals(current.Value))
                         {
                           wrongPos = new FarmTerrain.FacilityLogInfo();
                           wrongPos.id = current.Value.Data.Id;
@@ -153,7 +153,7 @@ public class FarmTerrain
                   {
                     for (int row = 0; row < this.Tiles.Tiles.GetLength(1); ++row)
                     {
-                      if ((col != current.Value.Col || row != current.Value.Row) && this.Tiles[col, row] != null && !((Object) this.Tiles[col, row].GetBuilding(isFloorDeco) == (Object) null) && this.Tiles[col, row].GetBuilding(isFloorDeco).Equals((object) current.Value) && (col >= current.Value.Col + current.Value.ColSize || col < current.Value.Col || row >= current.Value.Row + current.Value.RowSize || row < current.Value.Row))
+                      if ((col != current.Value.Col || row != current.Value.Row) && this.Tiles[col, row] != null && !(this.Tiles[col, row].GetBuilding(isFloorDeco) == null) && this.Tiles[col, row].GetBuilding(isFloorDeco).Equals(current.Value) && (col >= current.Value.Col + current.Value.ColSize || col < current.Value.Col || row >= current.Value.Row + current.Value.RowSize || row < current.Value.Row))
                       {
                         facilityLogInfo1 = new FarmTerrain.FacilityLogInfo();
                         facilityLogInfo1.id = current.Value.Data.Id;
@@ -169,23 +169,23 @@ public class FarmTerrain
           }
         }
         foreach (FarmTerrain.FacilityLogInfo logInfo in WrongSize)
-          Debug.LogError((object) string.Format("[ [Facility_Standard]  fail Facility Sync__WrongSize] Col: {0} Row: {1} ObjectId: {2}", (object) logInfo.col, (object) logInfo.row, (object) logInfo.id));
+          Debug.LogError(string.Format("[ [Facility_Standard]  fail Facility Sync__WrongSize] Col: {0} Row: {1} ObjectId: {2}", logInfo.col, logInfo.row, logInfo.id));
         foreach (FarmTerrain.FacilityLogInfo logInfo in WrongPos)
-          Debug.LogError((object) string.Format("[ [Facility_Standard] fail Facility Sync__WrongPos]  Col: {0} Row: {1} ObjectId: {2}", (object) logInfo.col, (object) logInfo.row, (object) logInfo.id));
+          Debug.LogError(string.Format("[ [Facility_Standard] fail Facility Sync__WrongPos]  Col: {0} Row: {1} ObjectId: {2}", logInfo.col, logInfo.row, logInfo.id));
         foreach (FarmTerrain.FacilityLogInfo logInfo in WrongAlloc)
-          Debug.LogError((object) string.Format("[ [Facility_Standard] fail Facility Sync__WrongAlloc]  Col: {0} Row: {1} ObjectId: {2}", (object) logInfo.col, (object) logInfo.row, (object) logInfo.id));
+          Debug.LogError(string.Format("[ [Facility_Standard] fail Facility Sync__WrongAlloc]  Col: {0} Row: {1} ObjectId: {2}", logInfo.col, logInfo.row, logInfo.id));
         foreach (FarmTerrain.FacilityLogInfo logInfo in DoubleLandFacility)
-          Debug.LogError((object) string.Format("[ [Facility_Standard] fail Facility Sync__DoubleLand]  Col: {0} Row: {1} ObjectId: {2}", (object) logInfo.col, (object) logInfo.row, (object) logInfo.id));
+          Debug.LogError(string.Format("[ [Facility_Standard] fail Facility Sync__DoubleLand]  Col: {0} Row: {1} ObjectId: {2}", logInfo.col, logInfo.row, logInfo.id));
         DoubleLandFacility.Clear();
         WrongAlloc.Clear();
         WrongPos.Clear();
         WrongSize.Clear();
-        yield return (object) new WaitForSeconds(1.5f);
+        yield return new WaitForSeconds(1.5f);
         for (int col = 0; col < this.Tiles.Tiles.GetLength(0); ++col)
         {
           for (int row = 0; row < this.Tiles.Tiles.GetLength(1); ++row)
           {
-            if (this.Tiles[col, row] != null && !((Object) this.Tiles[col, row].Facility == (Object) null) && (!((Object) this.Tiles[col, row].Facility != (Object) null) || this.Tiles[col, row].Facility.Data.Type != FacilityType.Melvator && (!((Object) this.Tiles[col, row].Facility != (Object) null) || this.Tiles[col, row].Facility.Data.Type != FacilityType.Livestock)))
+            if (this.Tiles[col, row] != null && !(this.Tiles[col, row].Facility == null) && (!(this.Tiles[col, row].Facility != null) || this.Tiles[col, row].Facility.Data.Type != FacilityType.Melvator && (!(this.Tiles[col, row].Facility != null) || this.Tiles[col, row].Facility.Data.Type != FacilityType.Livestock)))
             {
               if (col != this.Tiles[col, row].gridX || row != this.Tiles[col, row].gridY)
               {
@@ -198,7 +198,7 @@ public class FarmTerrain
               bool flag = false;
               foreach (KeyValuePair<string, Facility> current in this.Facilities)
               {
-                if ((Object) current.Value == (Object) this.Tiles[col, row].Facility)
+                if (current.Value == this.Tiles[col, row].Facility)
                 {
                   if (flag)
                   {
@@ -218,7 +218,7 @@ public class FarmTerrain
                     {
                       for (int tileRow = this.Tiles[col, row].Facility.Row; tileRow < this.Tiles[col, row].Facility.Row + this.Tiles[col, row].Facility.RowSize; ++tileRow)
                       {
-                        if (this.Tiles[tileCol, tileRow] == null || (Object) this.Tiles[tileCol, tileRow].Facility == (Object) null)
+                        if (this.Tiles[tileCol, tileRow] == null || this.Tiles[tileCol, tileRow].Facility == null)
                         {
                           facilityLogInfo = new FarmTerrain.FacilityLogInfo();
                           facilityLogInfo.id = current.Value.Data.Id;
@@ -228,7 +228,7 @@ public class FarmTerrain
                         }
                         else if (this.Tiles[tileCol, tileRow].Facility.Col != 0 || this.Tiles[tileCol, tileRow].Facility.Row != 0)
                         {
-                          if (!this.Tiles[tileCol, tileRow].Facility.Equals((object) current.Value))
+                          if (!this.Tiles[tileCol, tileRow].Facility.Equals(current.Value))
                           {
                             wrongPos = new FarmTerrain.FacilityLogInfo();
                             wrongPos.id = current.Value.Data.Id;
@@ -254,14 +254,14 @@ public class FarmTerrain
           }
         }
         foreach (FarmTerrain.FacilityLogInfo logInfo in WrongSize)
-          Debug.LogError((object) string.Format("[ [Tile_Standard]  fail Facility Sync__WrongSize] Col: {0} Row: {1} ObjectId: {2}", (object) logInfo.col, (object) logInfo.row, (object) logInfo.id));
+          Debug.LogError(string.Format("[ [Tile_Standard]  fail Facility Sync__WrongSize] Col: {0} Row: {1} ObjectId: {2}", logInfo.col, logInfo.row, logInfo.id));
         foreach (FarmTerrain.FacilityLogInfo logInfo in WrongPos)
-          Debug.LogError((object) string.Format("[ [Tile_Standard] fail Facility Sync__WrongPos] Col: {0} Row: {1} ObjectId: {2}", (object) logInfo.col, (object) logInfo.row, (object) logInfo.id));
+          Debug.LogError(string.Format("[ [Tile_Standard] fail Facility Sync__WrongPos] Col: {0} Row: {1} ObjectId: {2}", logInfo.col, logInfo.row, logInfo.id));
         foreach (FarmTerrain.FacilityLogInfo logInfo in WrongAlloc)
-          Debug.LogError((object) string.Format("[ [Tile_Standard] fail Facility Sync__WrongAlloc] Col: {0} Row: {1} ObjectId: {2}", (object) logInfo.col, (object) logInfo.row, (object) logInfo.id));
+          Debug.LogError(string.Format("[ [Tile_Standard] fail Facility Sync__WrongAlloc] Col: {0} Row: {1} ObjectId: {2}", logInfo.col, logInfo.row, logInfo.id));
         foreach (FarmTerrain.FacilityLogInfo logInfo in DoubleLandFacility)
-          Debug.LogError((object) string.Format("[ [Tile_Standard] fail Facility Sync__DoubleLand] Col: {0} Row: {1} ObjectId: {2}", (object) logInfo.col, (object) logInfo.row, (object) logInfo.id));
-        yield return (object) new WaitForSeconds(1.5f);
+          Debug.LogError(string.Format("[ [Tile_Standard] fail Facility Sync__DoubleLand] Col: {0} Row: {1} ObjectId: {2}", logInfo.col, logInfo.row, logInfo.id));
+        yield return new WaitForSeconds(1.5f);
         DoubleLandFacility.Clear();
         WrongAlloc.Clear();
         WrongPos.Clear();
@@ -270,7 +270,7 @@ public class FarmTerrain
         {
           for (int row = 0; row < this.Tiles.Tiles.GetLength(1); ++row)
           {
-            if (this.Tiles[col, row] != null && !((Object) this.Tiles[col, row].Floor == (Object) null) && (!((Object) this.Tiles[col, row].Floor != (Object) null) || this.Tiles[col, row].Floor.Data.Type != FacilityType.Melvator && (!((Object) this.Tiles[col, row].Floor != (Object) null) || this.Tiles[col, row].Floor.Data.Type != FacilityType.Livestock)))
+            if (this.Tiles[col, row] != null && !(this.Tiles[col, row].Floor == null) && (!(this.Tiles[col, row].Floor != null) || this.Tiles[col, row].Floor.Data.Type != FacilityType.Melvator && (!(this.Tiles[col, row].Floor != null) || this.Tiles[col, row].Floor.Data.Type != FacilityType.Livestock)))
             {
               if (col != this.Tiles[col, row].gridX || row != this.Tiles[col, row].gridY)
               {
@@ -283,7 +283,7 @@ public class FarmTerrain
               bool flag = false;
               foreach (KeyValuePair<string, Facility> current in this.Facilities)
               {
-                if ((Object) current.Value == (Object) this.Tiles[col, row].Floor)
+                if (current.Value == this.Tiles[col, row].Floor)
                 {
                   if (flag)
                   {
@@ -303,7 +303,7 @@ public class FarmTerrain
                     {
                       for (int tileRow = this.Tiles[col, row].Floor.Row; tileRow < this.Tiles[col, row].Floor.Row + this.Tiles[col, row].Floor.RowSize; ++tileRow)
                       {
-                        if (this.Tiles[tileCol, tileRow] == null || (Object) this.Tiles[tileCol, tileRow].Floor == (Object) null)
+                        if (this.Tiles[tileCol, tileRow] == null || this.Tiles[tileCol, tileRow].Floor == null)
                         {
                           facilityLogInfo = new FarmTerrain.FacilityLogInfo();
                           facilityLogInfo.id = current.Value.Data.Id;
@@ -313,7 +313,7 @@ public class FarmTerrain
                         }
                         else if (this.Tiles[tileCol, tileRow].Floor.Col != 0 || this.Tiles[tileCol, tileRow].Floor.Row != 0)
                         {
-                          if (!this.Tiles[tileCol, tileRow].Floor.Equals((object) current.Value))
+                          if (!this.Tiles[tileCol, tileRow].Floor.Equals(current.Value))
                           {
                             wrongPos = new FarmTerrain.FacilityLogInfo();
                             wrongPos.id = current.Value.Data.Id;
@@ -339,17 +339,17 @@ public class FarmTerrain
           }
         }
         foreach (FarmTerrain.FacilityLogInfo logInfo in WrongSize)
-          Debug.LogError((object) string.Format("[ [Tile_Standard]  fail Floor Sync__WrongSize] Col: {0} Row: {1} ObjectId: {2}", (object) logInfo.col, (object) logInfo.row, (object) logInfo.id));
+          Debug.LogError(string.Format("[ [Tile_Standard]  fail Floor Sync__WrongSize] Col: {0} Row: {1} ObjectId: {2}", logInfo.col, logInfo.row, logInfo.id));
         foreach (FarmTerrain.FacilityLogInfo logInfo in WrongPos)
-          Debug.LogError((object) string.Format("[ [Tile_Standard] fail Floor Sync__WrongPos] Col: {0} Row: {1} ObjectId: {2}", (object) logInfo.col, (object) logInfo.row, (object) logInfo.id));
+          Debug.LogError(string.Format("[ [Tile_Standard] fail Floor Sync__WrongPos] Col: {0} Row: {1} ObjectId: {2}", logInfo.col, logInfo.row, logInfo.id));
         foreach (FarmTerrain.FacilityLogInfo logInfo in WrongAlloc)
-          Debug.LogError((object) string.Format("[ [Tile_Standard] fail Floor Sync__WrongAlloc] Col: {0} Row: {1} ObjectId: {2}", (object) logInfo.col, (object) logInfo.row, (object) logInfo.id));
+          Debug.LogError(string.Format("[ [Tile_Standard] fail Floor Sync__WrongAlloc] Col: {0} Row: {1} ObjectId: {2}", logInfo.col, logInfo.row, logInfo.id));
         foreach (FarmTerrain.FacilityLogInfo logInfo in DoubleLandFacility)
-          Debug.LogError((object) string.Format("[ [Tile_Standard] fail Floor Sync__DoubleLand] Col: {0} Row: {1} ObjectId: {2}", (object) logInfo.col, (object) logInfo.row, (object) logInfo.id));
-        yield return (object) new WaitForSeconds(4f);
+          Debug.LogError(string.Format("[ [Tile_Standard] fail Floor Sync__DoubleLand] Col: {0} Row: {1} ObjectId: {2}", logInfo.col, logInfo.row, logInfo.id));
+        yield return new WaitForSeconds(4f);
       }
       else
-        yield return (object) null;
+        yield return null;
     }
   }
 
