@@ -70,8 +70,8 @@ namespace Melvator.UI.Screen
       FloatingUI.FloatingUI.Instance.HideAll();
       this.prevShopActive = true;
       this.prevDecoActive = false;
-      ((Component) this.shop).gameObject.SetActive(true);
-      ((Component) this.deco).gameObject.SetActive(false);
+      this.shop.gameObject.SetActive(true);
+      this.deco.gameObject.SetActive(false);
       this.shop.SelectShopType(shopType);
       this.shop.FocusItem();
       this.SlideUp();
@@ -89,8 +89,8 @@ namespace Melvator.UI.Screen
       FloatingUI.FloatingUI.Instance.HideAll();
       this.prevShopActive = false;
       this.prevDecoActive = true;
-      ((Component) this.shop).gameObject.SetActive(false);
-      ((Component) this.deco).gameObject.SetActive(true);
+      this.shop.gameObject.SetActive(false);
+      this.deco.gameObject.SetActive(true);
       this.deco.HideNewCountAll();
       this.deco.SelectTabIndex(tabIndex);
       this.SlideUp();
@@ -110,10 +110,10 @@ namespace Melvator.UI.Screen
       if (this.IsActive)
         return;
       this.IsActive = true;
-      ((Component) this.shop).gameObject.SetActive(this.prevShopActive);
-      ((Component) this.deco).gameObject.SetActive(this.prevDecoActive);
+      this.shop.gameObject.SetActive(this.prevShopActive);
+      this.deco.gameObject.SetActive(this.prevDecoActive);
       FarmUI.Instance.questListTween.PlayForward();
-      ((Component) this).GetComponent<TweenTransform>().PlayForward();
+      this.GetComponent<TweenTransform>().PlayForward();
       if (Farm.Farm.Instance.EditModeMgr.IsOnEditMode())
         Farm.Farm.Instance.EditModeMgr.OnShopOpen(true);
       FarmUI.Instance.SetBtnsOnBack(false);
@@ -125,64 +125,64 @@ namespace Melvator.UI.Screen
         return;
       this.IsActive = false;
       FarmUI.Instance.questListTween.PlayReverse();
-      ((Component) this).GetComponent<TweenTransform>().PlayReverse();
+      this.GetComponent<TweenTransform>().PlayReverse();
       FarmUI.Instance.SetBtnsOnBack(true);
       if (Farm.Farm.Instance.EditModeMgr.IsOnEditMode())
         Farm.Farm.Instance.EditModeMgr.OnShopOpen(false);
-      this.shop.FocusItemId = (string) null;
+      this.shop.FocusItemId = null;
     }
 
     public void ActivateTabs()
     {
       if (this.IsActive)
         return;
-      this.prevShopActive = ((Component) this.shop).gameObject.activeSelf;
-      this.prevDecoActive = ((Component) this.deco).gameObject.activeSelf;
-      ((Component) this.shop).gameObject.SetActive(true);
-      ((Component) this.deco).gameObject.SetActive(true);
+      this.prevShopActive = this.shop.gameObject.activeSelf;
+      this.prevDecoActive = this.deco.gameObject.activeSelf;
+      this.shop.gameObject.SetActive(true);
+      this.deco.gameObject.SetActive(true);
     }
 
     public void OnClickShop()
     {
       UIToggle component = this.btnShop.GetComponent<UIToggle>();
-      if ((Object) null != (Object) component)
+      if (null != component)
         component.value = true;
       FarmUI.Instance.menu.value = false;
-      if (!((Component) this.shop).gameObject.activeSelf || !this.IsActive)
+      if (!this.shop.gameObject.activeSelf || !this.IsActive)
         this.ShowShop();
       else
         this.Hide();
-      SoundManager.Instance.PlaySound("tab_locker_shop.ogg", SoundType.E_EFFECT_TYPE, (object) null, 1f, false, false, true);
+      SoundManager.Instance.PlaySound("tab_locker_shop.ogg", SoundType.E_EFFECT_TYPE, null, 1f, false, false, true);
     }
 
     public void OnClickDeco()
     {
       UIToggle component = this.btnDeco.GetComponent<UIToggle>();
-      if ((Object) null != (Object) component)
+      if (null != component)
         component.value = true;
       FarmUI.Instance.menu.value = false;
-      if (!((Component) this.deco).gameObject.activeSelf || !this.IsActive)
+      if (!this.deco.gameObject.activeSelf || !this.IsActive)
         this.ShowDeco();
       else
         this.Hide();
-      SoundManager.Instance.PlaySound("tab_locker_shop.ogg", SoundType.E_EFFECT_TYPE, (object) null, 1f, false, false, true);
+      SoundManager.Instance.PlaySound("tab_locker_shop.ogg", SoundType.E_EFFECT_TYPE, null, 1f, false, false, true);
     }
 
     private void Start()
     {
-      ((Component) this.labelNewShop).gameObject.SetActive(false);
-      ((Component) this.labelNewShop2).gameObject.SetActive(false);
-      ((Component) this.labelNewDeco).gameObject.SetActive(false);
-      ((Component) this.labelNewDeco2).gameObject.SetActive(false);
-      if ((Object) this.NewEdit != (Object) null)
+      this.labelNewShop.gameObject.SetActive(false);
+      this.labelNewShop2.gameObject.SetActive(false);
+      this.labelNewDeco.gameObject.SetActive(false);
+      this.labelNewDeco2.gameObject.SetActive(false);
+      if (this.NewEdit != null)
         this.NewEdit.SetActive(false);
-      UIHelper.ChangeFont(((Component) this).gameObject);
+      UIHelper.ChangeFont(this.gameObject);
       this.decoLandLimit = SettingData.GetSettingValueAsInteger("DecoLandLimit", 100);
       this.fenceLandLimit = SettingData.GetSettingValueAsInteger("FenceLandLimit", 200);
       this.floorLandLimit = SettingData.GetSettingValueAsInteger("FloorLandLimit", 150);
       this.melvatorMaxCount = SettingData.GetSettingValueAsInteger("MelvatorMaxCount", 10);
-      if ((Object) this.LabelMelvatorCount != (Object) null)
-        this.LabelMelvatorCount.text = string.Format("0/{0}", (object) this.melvatorMaxCount);
+      if (this.LabelMelvatorCount != null)
+        this.LabelMelvatorCount.text = string.Format("0/{0}", this.melvatorMaxCount);
       this.UpdateInstalledDecoLabel();
       this.UpdateLabelDP();
     }
@@ -213,8 +213,8 @@ namespace Melvator.UI.Screen
 
     private void ShowNewCountShopLabel()
     {
-      ((Component) this.labelNewShop).gameObject.SetActive(this.newCountShop > 0);
-      ((Component) this.labelNewShop2).gameObject.SetActive(this.newCountShop > 0);
+      this.labelNewShop.gameObject.SetActive(this.newCountShop > 0);
+      this.labelNewShop2.gameObject.SetActive(this.newCountShop > 0);
       if (this.newCountShop <= 0)
         return;
       this.labelNewShop.text = this.newCountShop.ToString();
@@ -225,9 +225,9 @@ namespace Melvator.UI.Screen
 
     private void ShowNewCountDecoLabel()
     {
-      ((Component) this.labelNewDeco).gameObject.SetActive(this.newCountDeco > 0);
-      ((Component) this.labelNewDeco2).gameObject.SetActive(this.newCountDeco > 0);
-      if ((Object) this.NewEdit != (Object) null)
+      this.labelNewDeco.gameObject.SetActive(this.newCountDeco > 0);
+      this.labelNewDeco2.gameObject.SetActive(this.newCountDeco > 0);
+      if (this.NewEdit != null)
         this.NewEdit.SetActive(this.newCountDeco > 0);
       if (this.newCountDeco <= 0)
         return;
@@ -239,13 +239,13 @@ namespace Melvator.UI.Screen
 
     public void EnableDecoInstalledCount(bool value, bool isFloorTab)
     {
-      if ((Object) this.ContainerDecoCount != (Object) null)
+      if (this.ContainerDecoCount != null)
         this.ContainerDecoCount.SetActive(value);
-      if ((Object) this.DecoLimitSprite != (Object) null)
+      if (this.DecoLimitSprite != null)
         this.DecoLimitSprite.SetActive(!isFloorTab);
-      if ((Object) this.DecoFenceRoadSprite != (Object) null)
+      if (this.DecoFenceRoadSprite != null)
         this.DecoFenceRoadSprite.SetActive(!isFloorTab);
-      if (!((Object) this.DecoFloorSprite != (Object) null))
+      if (!(this.DecoFloorSprite != null))
         return;
       this.DecoFloorSprite.SetActive(isFloorTab);
     }
@@ -265,18 +265,18 @@ namespace Melvator.UI.Screen
 
     private void UpdateInstalledDecoLabel()
     {
-      if ((Object) this.LabelDecoCount != (Object) null)
-        this.LabelDecoCount.text = string.Format("{0}/{1}", (object) this.installedDeco, (object) this.decoLandLimit);
-      if ((Object) this.LabelFenceRoadCount != (Object) null)
-        this.LabelFenceRoadCount.text = string.Format("{0}/{1}", (object) this.installedFenceRoad, (object) this.fenceLandLimit);
-      if (!((Object) this.LabelFloorCount != (Object) null))
+      if (this.LabelDecoCount != null)
+        this.LabelDecoCount.text = string.Format("{0}/{1}", this.installedDeco, this.decoLandLimit);
+      if (this.LabelFenceRoadCount != null)
+        this.LabelFenceRoadCount.text = string.Format("{0}/{1}", this.installedFenceRoad, this.fenceLandLimit);
+      if (!(this.LabelFloorCount != null))
         return;
-      this.LabelFloorCount.text = string.Format("{0}/{1}", (object) this.installedFloor, (object) this.floorLandLimit);
+      this.LabelFloorCount.text = string.Format("{0}/{1}", this.installedFloor, this.floorLandLimit);
     }
 
     public void EnableMelvatorInstalledCount(bool value)
     {
-      if (!((Object) this.ContainerMelvatorCount != (Object) null))
+      if (!(this.ContainerMelvatorCount != null))
         return;
       this.ContainerMelvatorCount.SetActive(value);
     }
@@ -284,28 +284,28 @@ namespace Melvator.UI.Screen
     public void UpdateInstalledMelvator(int deltaVal)
     {
       this.installedMelvator += deltaVal;
-      if (!((Object) this.LabelMelvatorCount != (Object) null))
+      if (!(this.LabelMelvatorCount != null))
         return;
-      this.LabelMelvatorCount.text = string.Format("{0}/{1}", (object) this.installedMelvator, (object) this.melvatorMaxCount);
+      this.LabelMelvatorCount.text = string.Format("{0}/{1}", this.installedMelvator, this.melvatorMaxCount);
     }
 
     public void SetActiveDPContainer(bool active)
     {
       if (active && User.Instance.Info.Level < SettingData.GetSettingValueAsInteger("ShowGreenPointContainerLevel", 7))
         active = false;
-      if (!((Object) this.DPContainer != (Object) null))
+      if (!(this.DPContainer != null))
         return;
       this.DPContainer.SetActive(active);
     }
 
     private void UpdateLabelDP()
     {
-      if ((Object) this.LabelDP == (Object) null)
+      if (this.LabelDP == null)
         return;
       StaticObjects instance = StaticObjects.Instance;
       string normalColor = "59382BFF";
       string dpColor = instance.UsingDP > instance.TotalDP ? "E20000FF" : normalColor;
-      this.LabelDP.text = string.Format("[{0}]{1}[-][{2}]/{3}", (object) dpColor, (object) instance.UsingDP, (object) normalColor, (object) instance.TotalDP);
+      this.LabelDP.text = string.Format("[{0}]{1}[-][{2}]/{3}", dpColor, instance.UsingDP, normalColor, instance.TotalDP);
     }
 
     public void UpdateDP(int multiplier, int deltaDP)
