@@ -152,6 +152,10 @@ namespace Tests
                 Game.Click(Windows + "CoworkInfoUI/Ranking");
                 // No one has points yet: the ranking's list is empty.
                 Game.RunUntilFound(Windows + "CoworkInfoUI/RankingUI/LabelLoadError", 10f);
+                // The last event's points show as its points.
+                Melvator.Farm.User.Instance.EventCoworkLastInfo = new Melvator.Struct.CoworkInfo(1) { EP = 120 };
+                Game.Click(Windows + "CoworkInfoUI/LastResult");
+                Assert.Equal("120", Game.Label(Windows + "CoworkInfoUI/LastResultUI/LabelEP"));
             }, data);
         }
 

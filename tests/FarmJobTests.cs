@@ -169,7 +169,7 @@ namespace Tests
         }
 
         // The feed mill, bought from the shop and placed at 30,38.
-        static GameObject BuyFeedMill()
+        internal static GameObject BuyFeedMill()
         {
             Game.Click("UI Root/FarmUI/homeContainer/BtnShop");
             var slot = StandIn.AllObjects.Single(g => g.activeInHierarchy && g.GetComponent<FarmShopSlot>() != null && g.GetComponentsInChildren<UILabel>().Any(l => l.name == "LabelName" && l.text == L.Facility("04000001")));

@@ -103,6 +103,11 @@ namespace Tests
 
             new FieldProduceAction(user.Context, field, RuleWorld.Crop, false).Execute();
             int exp = user.Info.Exp;
+            // Not ripe before its minute (less the network's five seconds) is over.
+            user.Facility[field].ProducingAt -= 50;
+            Assert.Equal(ResultType.Invalid, new FieldGatherAction(user.Context, field).Execute().Result);
+            Assert.Equal(3, user.GetItemCount(RuleWorld.Crop));
+            user.Facility[field].ProducingAt -= 5;
             Assert.Equal(ResultType.OK, new FieldGatherAction(user.Context, field).Execute().Result);
             Assert.Equal(5, user.GetItemCount(RuleWorld.Crop));
             Assert.Equal(exp + 1, (int)user.Info.Exp);
@@ -113,6 +118,7 @@ namespace Tests
 
             // The storage (capacity 50) can't take two more: nothing is harvested.
             new FieldProduceAction(user.Context, field, RuleWorld.Crop, false).Execute();
+            user.Facility[field].ProducingAt -= 60;
             user.EarnItem(RuleWorld.Crop, 46, true);
             var full = new FieldGatherAction(user.Context, field).Execute();
             Assert.Equal(ResultType.FullStorage, full.Result);
@@ -341,12 +347,16 @@ namespace Tests
             Assert.False(user.Facility[field].IsStored);
 
             var flowerThere = new FacilityLandInfo { ObjectId = flower, DataId = "05000001", Col = 20, Row = 20 };
-            var rareOff = new FacilityLandInfo { ObjectId = rare, DataId = "05000002", Col = Define.FarmColSize, Row = 20 };
-            Assert.Equal(ResultType.NotLandable, new FacilityLandAllAction(user.Context, new List<FacilityLandInfo> { flowerThere, rareOff }, null).Execute().Result);
+            var rareOff = new FacilityLandInfo { ObjectId = rare, DataId = "05000002", Col = 22, Row = 20 };
+            // A stored one comes out alone, through the placement that checks its limits.
+            Assert.Equal(ResultType.Invalid, new FacilityLandAllAction(user.Context, new List<FacilityLandInfo> { flowerThere, rareOff }, null).Execute().Result);
             Assert.True(user.Facility[flower].IsStored);
+            Assert.Equal(ResultType.OK, new FacilityLandAction(user.Context, flower, "05000001", false, 10, 10).Execute().Result);
+            rareOff.Col = Define.FarmColSize;
+            Assert.Equal(ResultType.NotLandable, new FacilityLandAllAction(user.Context, new List<FacilityLandInfo> { flowerThere, rareOff }, null).Execute().Result);
+            Assert.Equal(10, user.Facility[flower].Col);
             rareOff.Col = 22;
             Assert.Equal(ResultType.OK, new FacilityLandAllAction(user.Context, new List<FacilityLandInfo> { flowerThere, rareOff }, null).Execute().Result);
-            Assert.False(user.Facility[flower].IsStored);
             Assert.Equal(new[] { 20, 20, 22 }, new[] { user.Facility[flower].Col, user.Facility[flower].Row, user.Facility[rare].Col });
         }
 

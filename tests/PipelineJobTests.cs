@@ -65,6 +65,31 @@ namespace Tests
         }
 
         [Fact]
+        public void AProduceResentByRetryLeavesTheFactorysInstantCompleteWorking()
+        {
+            Game.Start(server =>
+            {
+                Game.LoginAsNewGuest();
+                FarmJobTests.CloseWindows();
+                var factory = FarmJobTests.BuyFeedMill();
+                var model = server.Users.All.Single().Facility.Values.Single(f => f.DataId == "04000001");
+                server.Stop();
+                FarmJobTests.Tap(factory);
+                FarmJobTests.Drag(FarmJobTests.MenuItem("20400002"), factory);
+                server.Start();
+                Game.Click(Game.RunUntilFound(Popup + "btnOK", 30f));
+                Game.Run(1f);
+                Assert.Single(model.Producing);
+
+                // The first tap asks to confirm the cash, the second completes the feed at once.
+                Game.Click("UI Root/FloatingUI/slot/btnComplete");
+                Game.Click("UI Root/FloatingUI/slot/btnComplete");
+                Game.Run(1f);
+                Assert.Empty(model.Producing);
+            }, FarmJobTests.FactoriesBuiltAtOnce());
+        }
+
+        [Fact]
         public void TheNetworkPopupsRestartGoesBackToSceneZeroAndTheTitle()
         {
             Game.Start(server =>

@@ -164,6 +164,10 @@ namespace Melvator.Action
                     {
                         yield return NetworkBehaviour.Instance.WaitWithCoroutine(loader);
                         CheckServerResult(loader);
+                        if (ServerCallback != null)
+                        {
+                            ServerCallback(Response);
+                        }
                         if (Response.IsError())
                         {
                             NetworkBehaviour.Instance.Dequeue();

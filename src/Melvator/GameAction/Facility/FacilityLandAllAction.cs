@@ -61,7 +61,8 @@ namespace Melvator.GameAction.Facility
                     return Types.ResultType.NotExistsModel;
                 }
 
-                if (user.Facility[Info[i].ObjectId].DataId != dataId)
+                // A stored facility comes out only through FacilityLandAction, which checks its limits.
+                if (user.Facility[Info[i].ObjectId].DataId != dataId || user.Facility[Info[i].ObjectId].IsStored)
                 {
                     return Types.ResultType.Invalid;
                 }

@@ -1,9 +1,9 @@
 /*
- * Handles harvesting a field, which always yields two units of its crop. After the storage check
- * it grants the crop and experience, empties the field, raises the daily gather count and the
- * lifetime crop total, and advances missions. It may also award one expansion material, chosen
- * using the crop's production time. ExecuteLocal repeats only the grant, the experience, the reset
- * and the counters, without validation, missions or the material award.
+ * Handles harvesting a field, which always yields two units of its crop. After the ripeness and
+ * storage checks it grants the crop and experience, empties the field, raises the daily gather
+ * count and the lifetime crop total, and advances missions. It may also award one expansion
+ * material, chosen using the crop's production time. ExecuteLocal repeats only the grant, the
+ * experience, the reset and the counters, without validation, missions or the material award.
  */
 using System;
 using Melvator.Attribute;
@@ -15,6 +15,7 @@ using Melvator.Schema;
 using Melvator.Types;
 using Melvator.Helper;
 using Melvator.Network;
+using Melvator.Util;
 
 namespace Melvator.GameAction.Field
 {
@@ -50,6 +51,12 @@ namespace Melvator.GameAction.Field
             if(!ConstData.Instance.Item.TryGetValue(productId, out itemData))
             {
                 return ResultType.NotExistsData;
+            }
+
+            // 네트워크 지연만큼은 일찍 거두어도 된다.
+            if (fieldSlot.ProducingAt + itemData.ProductionTime - Define.NetworkToleranceSeconds > Timer.GetTimestamp())
+            {
+                return ResultType.Invalid;
             }
 
             var warehouseId = string.Empty;

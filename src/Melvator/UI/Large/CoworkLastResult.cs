@@ -42,7 +42,7 @@ namespace Melvator.UI.Large
 
             Profile.SetImageByMapping(this, this.ResultImage, KeyCombineHelper.GetKeyCoworkBannerMain(info.EventNumber.ToString()), null);
 
-            this.LabelTotalEPRate.text = StringHelper.Numbering(info.EP);
+            this.LabelEP.text = StringHelper.Numbering(info.EP);
             // How the rank is written depends on RankShowType, and the formatting is left to
             // CoworkInfoUI.
             this.LabelRank.text = ui.SetRankLabel(info.RankShowType, info.Rank, info.RankPercent);
