@@ -357,6 +357,7 @@ namespace Tests
             Assert.Equal(10, user.Facility[flower].Col);
             rareOff.Col = 22;
             Assert.Equal(ResultType.OK, new FacilityLandAllAction(user.Context, new List<FacilityLandInfo> { flowerThere, rareOff }, null).Execute().Result);
+            Assert.False(user.Facility[flower].IsStored);
             Assert.Equal(new[] { 20, 20, 22 }, new[] { user.Facility[flower].Col, user.Facility[flower].Row, user.Facility[rare].Col });
         }
 
